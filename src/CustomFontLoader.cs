@@ -1,0 +1,44 @@
+using System;
+using System.Drawing;
+using System.Drawing.Text;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+public class CustomFontLoader
+{
+    private static PrivateFontCollection privateFonts = new PrivateFontCollection();
+    private static Font? customFont;
+
+    public static Font GetCustomFont(float size, FontStyle style = FontStyle.Regular)
+    {
+        if (customFont == null)
+        {
+            LoadFontFromResource();
+        }
+
+        return new Font(privateFonts.Families[0], size, style);
+    }
+
+    private static void LoadFontFromResource()
+    {
+        string resourceName = "EVLAZA.MEFnt.otf";
+        using (Stream? fontStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+        {
+            if (fontStream == null)
+            {
+                throw new Exception("❌ Font resource not found! Check the resource name.");
+            }
+
+            byte[] fontData = new byte[fontStream.Length];
+            fontStream.Read(fontData, 0, (int)fontStream.Length);
+
+            IntPtr fontPtr = Marshal.AllocCoTaskMem(fontData.Length);
+            Marshal.Copy(fontData, 0, fontPtr, fontData.Length);
+            privateFonts.AddMemoryFont(fontPtr, fontData.Length);
+            Marshal.FreeCoTaskMem(fontPtr);
+
+            customFont = new Font(privateFonts.Families[0], 14, FontStyle.Regular);
+        }
+    }
+}

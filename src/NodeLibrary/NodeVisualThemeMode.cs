@@ -1,0 +1,11 @@
+namespace EVLAZA.NodeLibrary
+{
+    /// <summary>
+    /// Colour theme for the node view.
+    /// </summary>
+    public enum NodeVisualThemeMode
+    {
+        Dark,
+        Light
+    }
+}

@@ -1,0 +1,10 @@
+namespace EVLAZA.UI.Dispatcher
+{
+    public interface ISendOrPostCallbackWrapper
+    {
+        /// <summary>
+        /// Cancels the wrapped callback.
+        /// </summary>
+        void Cancel();
+    }
+}
