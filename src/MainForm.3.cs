@@ -1,12 +1,9 @@
-using EVLAZA.Configuration;
 using EVLAZA.CustomEditors;
-using EVLAZA.Engine;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
 using EVLAZA.Support;
 using EVLAZA.UI;
 using EVLAZA.Core;
-using EVLAZA.Core.Logger;
 using EVLAZA.Core.StateMachine;
 using System;
 using System.Windows.Forms;

@@ -4,13 +4,11 @@ using EVLAZA.Testing;
 using EVLAZA.Tests;
 using EVLAZA.UI;
 using EVLAZA.UI.Helpers;
-using EVLAZA.UI.Macros;
 using MelneTor.Support;
 using Newtonsoft.Json;
 using EVLAZA.HelperClasses;
 using Diagnostics = System.Diagnostics;
 using File = System.IO.File;
-using EVLAZA.Commands;
 namespace EVLAZA
 {
     public partial class MainForm : Form, IMainFormView

@@ -7,7 +7,6 @@ using EVLAZA.Support;
 using EVLAZA.UI;
 using EVLAZA.UI.Controllers;
 using EVLAZA.UI.Helpers;
-using EVLAZA.UI.Models;
 
 namespace EVLAZA
 {

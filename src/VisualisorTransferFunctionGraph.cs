@@ -5,7 +5,7 @@ using System.Linq;
 using System.Drawing.Drawing2D;
 using EVLAZA.PDMObjects;
 
-namespace EvlaZa
+namespace EVLAZA
 {
     /// <summary>
     /// Draws an editable transfer-function curve into a PictureBox; the point data is edited in

@@ -10,9 +10,7 @@ using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
 using static System.Net.Mime.MediaTypeNames;
 using EVLAZA.PDMObjects;
 using EVLAZA.Core;
-using EVLAZA.UI.NodeVisualSystem.Panels;
 using EVLAZA.NodeLibrary;
-using EVLAZA.Logging;
 using EVLAZA.UI.NodeVisualSystem;
 
 namespace EVLAZA

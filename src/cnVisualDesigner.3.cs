@@ -1,14 +1,8 @@
 using EVLAZA.Core;
-using EVLAZA.Drawing;
-using EVLAZA.Models.ObjectCollates;
 using EVLAZA.PDMObjects;
 using EVLAZA.Properties;
-using EVLAZA.Shared.Models.Renderable;
 using EVLAZA.UI;
-using EVLAZA.UI.ChildForms;
 using EVLAZA.UI.Helpers;
-using EVLAZA.UI.Selectors;
-using EVLAZA.UI.Wizards.Signal_Processing;
 using EVLAZA.UI.WizardsGeneral;
 using EVLAZA.Wizards;
 using System.Diagnostics;

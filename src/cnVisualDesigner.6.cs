@@ -1,17 +1,10 @@
 using System.Drawing.Drawing2D;
 using EVLAZA.Core;
-using EVLAZA.Exceptions;
 using EVLAZA.NodeLibrary;
-using EVLAZA.UI.NewSimulation;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI;
 using EVLAZA.UI.CircuitBuilder;
-using EVLAZA.UI.NodeLibrary;
 using EVLAZA.UI.NodeVisualSystem.Common;
-using EVLAZA.UI.Subwindows.Schematic;
-using EVLAZA.UI.Subwindows.Schematic.Events;
-using EVLAZA.UI.Subwindows.Schematic.UI;
-using EVLAZA.UI.Subwindows.Schematic.UI.Forms;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,4 @@
 using EVLAZA.NodeLibrary;
-using EVLAZA.NodeLibrary.Config;
-using EVLAZA.NodeLibrary.Nodes;
 using EVLAZA.UI.NodeVisualSystem.Common;
 using System;
 using System.Collections;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using EVLAZA.HelperClasses;
-using EVLAZA.HelperClasses.Expressions;
 
 using EVLAZA.PDMObjects;
 using EVLAZA.Core;

@@ -5,11 +5,7 @@ using EVLAZA.ExtensionMethods.Generic;
 using EVLAZA.Util.Log;
 
 using EVLAZA.Comms.Messages;
-using EVLAZA.Comms.Messages.PDMObjects;
-using EVLAZA.Comms.Payload;
-using EVLAZA.Payloads;
 using EVLAZA.Properties;
-using EVLAZA.Utilities;
 using System;
 
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using EVLAZA.UI;
-using EVLAZA.UI.Component.PortScan;
 
 namespace EVLAZA.Core
 {

@@ -1,4 +1,3 @@
-using EVLAZA.Core.Interfaces;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
 using System.Collections.Generic;

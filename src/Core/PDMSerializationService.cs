@@ -1,6 +1,6 @@
 using EVLAZA.PDMObjects;
 using EVLAZA.PDMObjects.Logging;
-using EVLAZA.Support.PlotRepository;
+using EVLAZA.Core.StateMachine;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using EVLAZA.Comms.Messages;
-using EVLAZA.Comms.Messages.BlockManipulation;
 using EVLAZA.Comms.Messages.Reporting;
 using EVLAZA.PDMObjects;
 using EVLAZA.Util.Log;

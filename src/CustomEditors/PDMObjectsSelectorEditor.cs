@@ -1,5 +1,4 @@
 using EVLAZA.PDMObjects;
-using EVLAZA.PDMObjects.Interfaces;
 using EVLAZA.UI;
 using System;
 using System.ComponentModel;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.Json.Serialization;
 using EVLAZA.CustomEditors;
 using EVLAZA.Core;
-using EVLAZA.Services;
 using DbcParserLib.Model;
 using System.IO;
 using System.Collections.Generic;

@@ -6,8 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Serialization;
 using EVLAZA.CustomEditors;
-using EVLAZA.Serialization;
-using EVLAZA.Utils;
 
 namespace EVLAZA.PDMObjects
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Serialization;
 
-using EVLAZA.Helpers;
 
 #endregion
 

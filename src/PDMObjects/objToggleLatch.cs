@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Serialization;
 using EVLAZA.CustomEditors;
-using EVLAZA.Utilities;
 
 namespace EVLAZA.PDMObjects
 {

@@ -1,8 +1,6 @@
 using EVLAZA.Comms;
 using EVLAZA.Comms.Channels;
-using EVLAZA.Comms.Framing;
 using EVLAZA.Comms.Messages;
-using EVLAZA.Comms.Messages.Db;
 using EVLAZA.Comms.Messages.Sys;
 using EVLAZA.Core;
 

@@ -2,7 +2,6 @@ namespace EVLAZA.Wizards
 {
     using EVLAZA.Core; // For PDMApplicationCoordinator
     using EVLAZA.HelperClasses;
-    using EVLAZA.HelperClasses.Capabilities;
     using EVLAZA.PDMObjects;
     using EVLAZA.PDMObjects.Pins;
     using EVLAZA.UI; // For frmPinSelector

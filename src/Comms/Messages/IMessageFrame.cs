@@ -17,12 +17,12 @@ namespace EVLAZA.Comms.Messages
         /// <summary>
         /// Gets the Message class of the message
         /// </summary>
-        Class.MessageClass Class { get; }
+        Enumerations.Class.MessageClass Class { get; }
 
         /// <summary>
         /// Gets the command of the message
         /// </summary>
-        Commands.MessageCommand Command { get; }
+        Enumerations.Commands.MessageCommand Command { get; }
 
         /// <summary>
         /// Gets the payload (aka body) of the message 

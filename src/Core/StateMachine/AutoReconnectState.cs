@@ -1,6 +1,5 @@
 using EVLAZA.Comms.Messages;
 using EVLAZA.Comms.Messages.Enumerations;
-using EVLAZA.Comms.Messages.ME;
 using EVLAZA.Comms.Messages.Sys;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;

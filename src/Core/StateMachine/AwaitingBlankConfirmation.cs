@@ -1,7 +1,5 @@
-using EVLAZA.Comms.Messages.Stream;
 using EVLAZA.Core.StateMachine;
-using EVLAZA.Forms;
-using static EVLAZA.Comms.Messages.Enumerations.Type;
+using EVLAZA.Comms.Messages.Enumerations.Type;
 
 namespace EVLAZA.Core.StateMachine
 {

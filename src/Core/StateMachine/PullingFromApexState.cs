@@ -2,10 +2,8 @@ using EVLAZA.Comms;
 using EVLAZA.Comms.Messages;
 using EVLAZA.Comms.Messages.Enumerations;
 using EVLAZA.Comms.Messages.Sys;
-using EVLAZA.Comms.Messages.ME;
-using EVLAZA.Comms.Messages.ME.NVM;
 using EVLAZA.PDMObjects;
-using static EVLAZA.Comms.Messages.Enumerations.Type;
+using EVLAZA.Comms.Messages.Enumerations.Type;
 
 namespace EVLAZA.Core.StateMachine
 {

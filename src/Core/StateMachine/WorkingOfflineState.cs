@@ -1,6 +1,4 @@
 using EVLAZA.Comms;
-using EVLAZA.Comms.Messages.ME.NVM;
-using EVLAZA.Forms;
 using System.Windows.Forms;
 using EVLAZA.PDMObjects;
 

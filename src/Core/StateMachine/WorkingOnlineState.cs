@@ -1,6 +1,4 @@
-using EVLAZA.Comms.Messages.Stream;
 using EVLAZA.Core.StateMachine;
-using EVLAZA.Forms;
 using EVLAZA.PDMObjects;
 
 namespace EVLAZA.Core.StateMachine

@@ -1,7 +1,5 @@
 using DbcParserLib;
 using DbcParserLib.Model;
-using EVLAZA.PDMObjects.Interfaces;
-using EVLAZA.PDMObjects.objCANInputMessage;
 
 namespace EVLAZA.HelperClasses.DBCSystem
 {

@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System;
 using System.Linq;
+using EVLAZA.HelperClasses;
 
 namespace EVLAZA.UI.VisualElements
 {

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Linq;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using EVLAZA.PDMObjects;
 
 namespace EVLAZA.UI.VisualElements

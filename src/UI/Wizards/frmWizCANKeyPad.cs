@@ -3,7 +3,6 @@ using System.Text.Json;
 using EVLAZA.Core;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
-using EVLAZA.UI.GraphElements;
 using EVLAZA.UI.WizardsGeneral;
 
 namespace EVLAZA.UI.Wizards;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using EVLAZA.Core;
-using EVLAZA.Data;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI.WizardsGeneral;

@@ -1,9 +1,7 @@
 using EVLAZA.Core;
 using EVLAZA.HelperClasses;
-using EVLAZA.Models.UpdatedVersion.PDMObjects;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI.Helpers;
-using EVLAZA.UI.WarningBuilder;
 using EVLAZA.UI.WizardsGeneral;
 using System;
 using System.Collections.Generic;

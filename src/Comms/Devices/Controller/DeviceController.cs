@@ -1,4 +1,3 @@
-using EVLAZA.Comms.Messages.Error;
 using EVLAZA.Comms.Devices.Model;
 using EVLAZA.Comms.Messages.Sys;
 using EVLAZA.Util.Log;

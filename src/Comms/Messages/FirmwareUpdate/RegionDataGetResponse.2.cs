@@ -14,7 +14,7 @@ namespace EVLAZA.Comms.Messages.FirmwareUpdate
     /// Answers a RegionDataGet request by echoing the region index, offset and length, then
     /// carrying that slice of the region's data.
     /// </summary>
-    public class RegionDataGetResponse : MessageResponse
+    public partial class RegionDataGetResponse : MessageResponse
     {
         public uint Length { get; private set; }
         public uint Offset { get; private set; }
@@ -51,14 +51,6 @@ namespace EVLAZA.Comms.Messages.FirmwareUpdate
 
             this.Payload.AddRange(payloadLst.ToArray());
             Console.Out.WriteLine("[FW UPDATE] Sending region " + regionIdx + " offset: " + offset);
-        }
-
-        /// <summary>
-        /// Creates a region data get response from a payload array of bytes
-        /// </summary>
-        public RegionDataGetResponse(byte[] payload) : base(MessageType.RSP, MessageClass.FirmwareUpdate, FirmwareUpdateCommand.RegionDataGet, payload)
-        {
-            // do nothing
         }
     }
 }

@@ -2,7 +2,7 @@ using EVLAZA.Comms.Messages.Enumerations.Commands;
 
 namespace EVLAZA.Comms.Messages.FirmwareUpdate
 {
-    public class RegionDataGetResponse : MessageResponse
+    public partial class RegionDataGetResponse : MessageResponse
     {
         public byte[] Data { get; private set; }
         public RegionDataGetResponse(byte[] payload) : base(Enumerations.Type.MessageType.RSP, Enumerations.Class.MessageClass.FirmwareUpdate, FirmwareUpdateCommand.RegionDataGet, payload)

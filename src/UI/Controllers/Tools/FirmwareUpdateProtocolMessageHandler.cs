@@ -1,9 +1,7 @@
-using EVLAZA.Comms.Connection.Controller;
 using EVLAZA.Comms.Messages;
 using EVLAZA.Comms.Messages.FirmwareUpdate;
 using EVLAZA.Core;
 using EVLAZA.Models.Firmware;
-using EVLAZA.Repositories.DataModel.Device;
 using EVLAZA.Resources;
 using EVLAZA.UI.Views.Tools;
 using System;

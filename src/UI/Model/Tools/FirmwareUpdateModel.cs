@@ -1,6 +1,7 @@
 using EVLAZA.Comms;
 using EVLAZA.Models.App;
 using EVLAZA.Util.ComponentModel;
+using PropertyValueChangedEventArgs = EVLAZA.Util.ComponentModel.PropertyValueChangedEventArgs;
 using System;
 
 namespace EVLAZA.UI.Model.Tools

@@ -1,6 +1,5 @@
 using EVLAZA.NodeLibrary;
 using EVLAZA.PDMObjects;
-using EVLAZA.App;
 using EVLAZA.UI.NodeVisualSystem.Common;
 
 namespace EVLAZA.UI.NodeVisualSystem.NodeObjects

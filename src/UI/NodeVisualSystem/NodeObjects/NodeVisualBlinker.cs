@@ -1,4 +1,3 @@
-using EVLAZA.App;
 using EVLAZA.NodeLibrary;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI.NodeVisualSystem.Common;

@@ -1,7 +1,6 @@
 using EVLAZA.NodeLibrary;
 using EVLAZA.PDMObjects;
 using System.Drawing;
-using EVLAZA.Utilities;
 
 namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 {

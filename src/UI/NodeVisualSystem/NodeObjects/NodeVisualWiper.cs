@@ -1,5 +1,3 @@
-using EVLAZA.Common;
-using EVLAZA.Common.DorbeTro.Classes;
 using EVLAZA.NodeLibrary;
 using EVLAZA.PDMObjects;
 using System.Drawing;
