@@ -1,5 +1,6 @@
 using DbcParserLib;
 using DbcParserLib.Model;
+using Message = DbcParserLib.Model.Message;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI.DBCHandling;
 using System.IO;

@@ -1,4 +1,3 @@
-using ExtendedSerialPort;
 using EVLAZA.Comms;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;

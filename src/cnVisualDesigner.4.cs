@@ -1,4 +1,3 @@
-using FastColoredTextBoxNS;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.HelperClasses;

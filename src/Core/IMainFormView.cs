@@ -1,7 +1,4 @@
-using LANBERALib;
-using LANBERARuntime;
 using EVLAZA.UI.Helpers;
-using cnControls;
 using System.Collections.Generic;
 
 

@@ -1,5 +1,4 @@
 using LANBERALib;
-using LANBERAConfigurationTools;
 using System.Collections.Generic;
 
 namespace EVLAZA.Core

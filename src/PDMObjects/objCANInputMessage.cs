@@ -1,4 +1,3 @@
-using FirmwareEnumGenerator;
 
 using static EVLAZA.Api.PDMObjectFactory;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-using FirmwareEnumGenerator;
 
 using System.ComponentModel;
 using System.Linq; // Required for LINQ methods
