@@ -4,6 +4,11 @@ namespace EVLAZA.NodeLibrary;
 
 public sealed class SimulationNodeHitTarget
 {
+    /// <summary>
+    /// No simulation control under the mouse; the designer tests targets against null.
+    /// </summary>
+    public static readonly SimulationNodeHitTarget None = null;
+
     public Cursor Cursor { get; init; } = Cursors.Hand;
 
     public RectangleF Bounds { get; init; }
