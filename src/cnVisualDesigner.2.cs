@@ -644,7 +644,7 @@ namespace EVLAZA
             if (passedVariable == null)
             {
                 // Create Mode
-                using (var selectorDln = new UI.frmPDMObjectsSelector(null, PDMObjectType.CANInputVariable, isOutputSelector:false, showAddButton: false))
+                using (var selectorDln = new UI.frmPDMObjectsSelector(null, PDMObjectType.CANInputVariable))
                 {
                     if (selectorDln.ShowDialog() == DialogResult.OK)
                     {
@@ -683,7 +683,7 @@ namespace EVLAZA
             }
             else
             {
-                using (var selectorDln = new UI.frmPDMObjectsSelector(passedVariable, PDMObjectType.CANInputVariable, isOutputSelector: false, showAddButton: false))
+                using (var selectorDln = new UI.frmPDMObjectsSelector(passedVariable, PDMObjectType.CANInputVariable))
                 {
                     if (selectorDln.ShowDialog() == DialogResult.OK)
                     {

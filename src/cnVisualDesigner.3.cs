@@ -5,6 +5,7 @@ using EVLAZA.UI;
 using EVLAZA.UI.Helpers;
 using EVLAZA.UI.WizardsGeneral;
 using EVLAZA.Wizards;
+using EVLAZA.WindowPages.Prototyping;
 using System.Diagnostics;
 using System.Drawing.Imaging;
 using System.Linq;
@@ -85,7 +86,7 @@ namespace EVLAZA
                     GroupName = MouseGroupName,
                     OwnerTab = CurrentTab
                 };
-                if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
+                PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
                 {
                 }
             }
@@ -128,7 +129,7 @@ namespace EVLAZA
                         created.Threshold = dlg.SelectedThreshold;
 
                         
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
                         {
                         }
                     }
@@ -172,7 +173,7 @@ namespace EVLAZA
                         created.GroupName = MouseGroupName;
                         created.OwnerTab = CurrentTab;
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
                         {
                         }
                     }
@@ -216,7 +217,7 @@ namespace EVLAZA
             newVar.GroupName = MouseGroupName;
             newVar.OwnerTab = CurrentTab;
 
-            if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(newVar))
+            PDMApplicationCoordinator.Instance!.AddObjectToSystem(newVar);
             {
             }
         }
@@ -237,7 +238,7 @@ namespace EVLAZA
             // present this one is named "StateDecoder2".
             created.Name = "StateDecoder" + PDMApplicationCoordinator.Instance!.Repository.GetObjectsOfType<objDenumerator>().Count.ToString();
 
-            if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
+            PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
             {
             }
         }
@@ -269,10 +270,10 @@ namespace EVLAZA
             {
                 // The helper asks for the keypad and the button and builds the variable. Only a
                 // non-null variable is added to the system.
-                var (createdVar, kp, btn) = KeyPadSelectorHelper.PromptAndCreateLinkedVariable(spawnPoint, MouseGroupName, CurrentTab, promptForKeyPad: true);
+                var (createdVar, kp, btn) = KeyPadSelectorHelper.PromptAndCreateLinkedVariable(spawnPoint, MouseGroupName, CurrentTab);
                 if (createdVar != null)
                 {
-                    if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVar))
+                    PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVar);
                     {
 
                     }
@@ -432,7 +433,7 @@ namespace EVLAZA
                         createdTimer.OwnerTab = CurrentTab;
                         createdTimer.GroupName = MouseGroupName;
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdTimer))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdTimer);
                         {
 
                         }
@@ -527,7 +528,7 @@ namespace EVLAZA
                         newTfr.OwnerTab = CurrentTab;
                         newTfr.GroupName = MouseGroupName;
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(newTfr))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(newTfr);
                         {
 
                         }
@@ -715,7 +716,7 @@ namespace EVLAZA
                         obj.GroupName = MouseGroupName;
                         obj.OwnerTab = CurrentTab;
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(obj))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(obj);
                         {
 
                         }
@@ -841,7 +842,7 @@ namespace EVLAZA
                 newCon.GroupName = MouseGroupName;
                 newCon.OwnerTab = CurrentTab;
 
-                if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(newCon))
+                PDMApplicationCoordinator.Instance!.AddObjectToSystem(newCon);
                 {
                    
                 }
@@ -875,7 +876,7 @@ namespace EVLAZA
                             OwnerTab = CurrentTab
                         };
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVariable))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVariable);
                         {
                           
                         }
@@ -920,7 +921,7 @@ namespace EVLAZA
                         createdObject.GroupName = MouseGroupName;
                         createdObject.OwnerTab = CurrentTab;
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject);
                         {
                         }
                     }
@@ -966,7 +967,7 @@ namespace EVLAZA
                         createdObject.GroupName = MouseGroupName;
                         createdObject.OwnerTab = CurrentTab;
 
-                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject))
+                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject);
                         {
                         }
                     }

@@ -236,7 +236,7 @@ namespace EVLAZA
                 return;
 
             // 2. Block protected objects
-            if (nodesToDelete.Any(n => n is VisualSystemStatus))
+            if (nodesToDelete.Any(n => n is UI.NodeVisualSystem.NodeObjects.NodeVisualSystemStats))
             {
                 MessageBox.Show("Internal system objects cannot be deleted.", "Protected Object", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
@@ -348,12 +348,12 @@ namespace EVLAZA
                     // Keep object in storage - mark position to hide it
                     canVar.X = -9999f;
                     canVar.Y = -9999f;
-                    SD.Console?.Write($"🗑️ Deleted CAN Input Variable: {canVar.Name} (set to X=-9999, Y=-9999)");
+                    AppLogger.LogInformation($"🗑️ Deleted CAN Input Variable: {canVar.Name} (set to X=-9999, Y=-9999)");
                     needRepaint = true;
                 }
                 else
                 {
-                    SD.Console?.Write($"🗑️ Deleted {n.nodeObj.Name} (ID: {n.nodeObj.ObjectID})");
+                    AppLogger.LogInformation($"🗑️ Deleted {n.nodeObj.Name} (ID: {n.nodeObj.ObjectID})");
                     PDMApplicationCoordinator.Instance.RemoveObjectFromSystemById(n.nodeObj.ObjectID);
                 }
             }

@@ -655,7 +655,7 @@ namespace EVLAZA
 
             // Export reports success only through its return value; on failure the user just gets
             // a message.
-            bool success = CircuitManager.Instance.ExportPredefinedCircuit(sfd.FileName, groupObjects);
+            bool success = CircuitManager.Instance.ExportPredefinedCircuit(sfd.FileName, groupObjects, PDMApplicationCoordinator.Instance.GetNewObjectVersion());
             if (success)
             {
                 MessageBox.Show("Predefined circuit exported successfully!", "Export Complete", MessageBoxButtons.OK,

@@ -57,8 +57,8 @@ namespace EVLAZA
 
             // Set the start coordinate so the TOP-LEFT of the new block is near the viewport center.
             // This guarantees the entirety of the new block will appear on the screen!
-            float startOriginX = Math.Clamp(viewportWorldCenter.X - blockSize.Width / 2f, 0f, maxOriginX);
-            float startOriginY = Math.Clamp(viewportWorldCenter.Y - blockSize.Height / 2f, 0f, maxOriginY);
+            float startOriginX = Math.Min(Math.Max(viewportWorldCenter.X - blockSize.Width / 2f, 0f), maxOriginX);
+            float startOriginY = Math.Min(Math.Max(viewportWorldCenter.Y - blockSize.Height / 2f, 0f), maxOriginY);
 
             // 1. Create a HashSet of IDs to ignore
             HashSet<int> excludedIds = excludeObjects?
@@ -127,6 +127,16 @@ namespace EVLAZA
             // This is reached only when every candidate failed, so the returned slot may overlap
             // existing nodes.
             return new PointF(startOriginX, startOriginY); // Fallback if no space is found nearby
+
+            // A candidate origin fits when the whole block stays inside the world and touches no
+            // padded occupied rectangle.
+            bool CanPlaceAt(float x, float y)
+            {
+                if (x < 0 || y < 0 || x > maxOriginX || y > maxOriginY)
+                    return false;
+                var candidate = new RectangleF(x, y, blockSize.Width, blockSize.Height);
+                return !paddedOccupied.Any(r => r.IntersectsWith(candidate));
+            }
         }
 
      

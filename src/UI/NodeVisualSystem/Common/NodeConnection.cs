@@ -18,6 +18,16 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 		public string InputSocketName { get; set; }
 
 		/// <summary>
+		/// The consuming end of the wire: the same node as <see cref="InputNode"/>.
+		/// </summary>
+		public NodeVisualBase FromNode => InputNode;
+
+		/// <summary>
+		/// The source end of the wire: the same node as <see cref="OutputNode"/>.
+		/// </summary>
+		public NodeVisualBase ToNode => OutputNode;
+
+		/// <summary>
 		/// The resolved output SocketVisual on OutputNode for drawing.
 		/// </summary>
 		public SocketVisual OutputSocket

@@ -45,6 +45,11 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 		public int OwnerTab { get; set; }
 
 		/// <summary>
+		/// ObjectID of the first member node's object; 0 for an empty group.
+		/// </summary>
+		public int ObjectID { get; private set; }
+
+		/// <summary>
 		/// Creates a group from an initial list of nodes and derives OwnerTab from the first node.
 		/// </summary>
 		public NodeGroup(string label, List<NodeVisualBase> nodes)
@@ -58,6 +63,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			if (firstNode?.nodeObj != null)
 			{
 				OwnerTab = firstNode.nodeObj.OwnerTab;
+				ObjectID = firstNode.nodeObj.ObjectID;
 			}
 			UpdateBoundingBox();
 		}

@@ -159,7 +159,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             const float statusLineHeight = 16f;
             // Values not listed show their raw number, so a new status code still shows up instead
             // of failing.
-            string sdStatus = dataLogger.SDCardStatus switch
+            string sdStatus = (objOnboardDatalogger.SDCardStatus_t)dataLogger.SDCardStatus switch
             {
                 objOnboardDatalogger.SDCardStatus_t.SD_CARD_STATUS_INIT => "Initializing",
                 objOnboardDatalogger.SDCardStatus_t.SD_CARD_STATUS_READY => "Ready",

@@ -118,7 +118,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             string triggerTypeText = "";
             // Anything other than Normal is shown as a forced state; AlwaysOn gives "FORCED ON"
             // and every other mode gives "FORCED OFF".
-            if (outputNode.TriggerMode != TriggerMode.Normal)
+            if (outputNode.TriggerMode != TriggerMode.TriggerDriven)
             {
                 triggerTypeText = outputNode.TriggerMode == TriggerMode.AlwaysOn ? "FORCED ON" : "FORCED OFF";
             }
@@ -157,7 +157,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             {
                 g.DrawString("[FAULT]", font, new SolidBrush(Color.Red), outputRect, format);
             }
-            else if (curPowerOutput == objPowerOutput.OutputStates.Inactive)
+            else if (curPowerOutput == objPowerOutput.OutputStates.Invalid)
             {
                 g.DrawString("[INVALID] " + triggerTypeText, font, new SolidBrush(Color.DeepSkyBlue), outputRect, format);
             }else

@@ -181,7 +181,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
             
             if (nodeObj is objVariable v){
-                var src = v.GetValueSourceObjectAndLink().sourceObject;
+                var src = v.GetValueSourceObjectAndLink().obj;
                 if (src != null) return "[VARIABLE] from " + src.Name;
             }
             return "BROKEN LINK";

@@ -125,10 +125,10 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             // clicked.
             float trackLeft = bounds.Left + 44f * scale;
             // Width is at least 1 so a very narrow node never divides by zero.
-            float trackWidth = MathF.Max(1f, bounds.Width - 84f * scale);
+            float trackWidth = Math.Max(1f, bounds.Width - 84f * scale);
             // The ratio is clamped to 0..1, so clicks past either end pin to the limits. Example:
             // a click halfway along the track gives ratio 0.5, so 6 + 0.5 * 18 = 15 V.
-            float ratio = MathF.Max(0f, MathF.Min(1f, (point.X - trackLeft) / trackWidth));
+            float ratio = Math.Max(0f, Math.Min(1f, (point.X - trackLeft) / trackWidth));
             environment.BatteryVoltage = SliderMinVoltage + (ratio * (SliderMaxVoltage - SliderMinVoltage));
             coordinator.SimulationService.StepOnce();
         }
@@ -140,14 +140,14 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             SimulationEnvironment environment = PDMApplicationCoordinator.Instance.SimulationService.Environment;
             // The environment voltage may lie outside the slider range, so it is clamped here only
             // for drawing. The knob stays on the track and the label shows the clamped value.
-            float supplyVoltage = MathF.Max(SliderMinVoltage, MathF.Min(SliderMaxVoltage, environment.BatteryVoltage));
+            float supplyVoltage = Math.Max(SliderMinVoltage, Math.Min(SliderMaxVoltage, environment.BatteryVoltage));
             // 20 V matches the Warn level of the supply bar in the pop-out, so the slider and the
             // bar graph flag the same voltage.
             bool showAlert = supplyVoltage > 20.0f;
 
             float sliderLeft = controlBounds.Left + 44f * scale;
             float sliderY = controlBounds.Top + 34f * scale;
-            float sliderWidth = MathF.Max(1f, controlBounds.Width - 84f * scale);
+            float sliderWidth = Math.Max(1f, controlBounds.Width - 84f * scale);
             // The knob position is the inverse of the click mapping. Example: 15 V gives (15 - 6)
             // / 18 = 0.5 of the slider width.
             float knobX = sliderLeft + ((supplyVoltage - SliderMinVoltage) / (SliderMaxVoltage - SliderMinVoltage)) * sliderWidth;
