@@ -1,4 +1,3 @@
-using ExtendedSerialPort;
 using EVLAZA.Comms;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
@@ -10,6 +9,7 @@ using EVLAZA.PDMObjects;
 using EVLAZA.Properties;
 using EVLAZA.Support;
 using EVLAZA.UI;
+using EVLAZA.UI.Component.PortScan;
 using EVLAZA.UI.CustomControls;
 using EVLAZA.UI.Forms.Tools;
 using EVLAZA.UI.Helpers;

@@ -9,11 +9,9 @@ using System.IO;
 using System.Collections.Generic;
 using Microsoft.Win32;
 
-using LANBERALib;
 using EVLAZA.Core;
 using System.ComponentModel;
 using System.Text.Json;
-using DbcParserLib;
 using System.Threading;
 
 

@@ -1,4 +1,3 @@
-using DbcParserLib.Model;
 using EVLAZA.Comms;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;

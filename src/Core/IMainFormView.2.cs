@@ -1,4 +1,5 @@
 using EVLAZA.UI;
+using EVLAZA.UI.Component.PortScan;
 
 namespace EVLAZA.Core
 {
