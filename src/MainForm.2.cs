@@ -192,7 +192,7 @@ namespace EVLAZA
         /// discardNodeCaches is true on state changes, which rebuild simulation visuals. It is
         /// false on ticks, which only repaint the current simulation frame.
         /// </summary>
-        private void UpdateSimulationUi(bool discardNodeCaches)
+        private void UpdateSimulationUi(bool discardNodeCaches = true)
         {
             if (simulationModeToolStripMenuItem == null)
                 return;

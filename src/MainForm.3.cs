@@ -181,7 +181,7 @@ namespace EVLAZA
 
         private void pDMToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            UpdateSimulationUi(reevaluateState: false);
+            UpdateSimulationUi(discardNodeCaches: false);
         }
 
         private void AddSimulationToolMenuItems()
@@ -252,7 +252,7 @@ namespace EVLAZA
             }
 
             _coordinator.SimulationService.StepOnce();
-            UpdateSimulationUi(reevaluateState: false);
+            UpdateSimulationUi(discardNodeCaches: false);
         }
 
         private void canSimulationInjectorToolStripMenuItem_Click(object sender, EventArgs e)

@@ -311,7 +311,7 @@ namespace EVLAZA
                 }
 
                 // False means the object exists in the repository but has no node on the canvas.
-                if (!cnVisualDesigner1.FindObject(pdmObject, focusCentered: true, zoom: 120f))
+                if (!cnVisualDesigner1.FindObject(pdmObject, autoZoomToFit: true, fitPaddingPx: 120f))
                 {
                     MessageBox.Show($"Object {id} exists, but no visual node was found.",
                                     "Find Object",
@@ -403,15 +403,15 @@ namespace EVLAZA
 
                     var httpSender = new BugReportHttpSender(
                         endpointUrl: "https://support.example/bugreport/bugreport_upload.php",
-                        bearerToken: "YOUR_BUGREPORT_TOKEN"
+                        apiKey: "YOUR_BUGREPORT_TOKEN"
                     );
 
                     // Progress<T> captures the UI synchronization context when it is created, so
                     // these callbacks can touch the progress form's controls.
                     var progress = new Progress<BugReportHttpSender.ProgressReport>(p =>
                     {
-                        prog.SetProgress(p.Percent);
-                        prog.SetStatus($"{p.Stage}...");
+                        if (p.PercentComplete.HasValue) prog.SetProgress(p.PercentComplete.Value);
+                        prog.SetStatus(p.Status);
                     });
 
                     var appVersion = Application.ProductVersion;
@@ -420,7 +420,7 @@ namespace EVLAZA
                     // finishes or fails.
                     var res = await httpSender.SendAsync(
                         zipPath: build.ZipPath,
-                        report: dlg.Result,
+                        userReport: dlg.Result,
                         appVersion: appVersion,
                         progress: progress,
                         ct: default);

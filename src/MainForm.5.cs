@@ -29,7 +29,7 @@ namespace EVLAZA
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.MainPanel = new EVLAZA.UI.Helpers.NoAutoScrollPanel();
             this.progressBar = new System.Windows.Forms.ProgressBar();
-            this.cnVisualDesigner1 = new cnControls.cnVisualDesigner();
+            this.cnVisualDesigner1 = new EVLAZA.cnVisualDesigner();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.launchStartHubToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();

@@ -484,7 +484,7 @@ namespace EVLAZA
 
             InitPowerOutputStrip();
 
-            UpdateSimulationUi(force: true);
+            UpdateSimulationUi(discardNodeCaches: true);
 
         }
 
@@ -492,7 +492,7 @@ namespace EVLAZA
         {
             // Offer to save if the design has unsaved changes.
             // Cancel from the dialog aborts the close.
-            if (PromptToSaveCurrentDesign(allowCancel: true)
+            if (PromptToSaveCurrentDesign(isExit: true)
                 == System.Windows.Forms.DialogResult.Cancel)
             {
                 e.Cancel = true;
@@ -620,7 +620,7 @@ namespace EVLAZA
                     // than NoError marks the channel as faulted.
                     var hasFault =
                                     s == EVLAZA.PDMObjects.objPowerOutput.OutputStates.Fault ||
-                                    e != EVLAZA.PDMObjects.objPowerOutput.ErrorStates.NoError;
+                                    e != EVLAZA.PDMObjects.objPowerOutput.ErrorStates.Normal;
 
                     var runtimeState = hasFault
                                     ? PowerOutputRuntimeState.Fault

@@ -61,7 +61,7 @@ namespace EVLAZA
             Application.SetCompatibleTextRenderingDefault(false);
             // These settings must be applied before any window is created, which is why they
             // precede the splash screen and forms.
-            Application.SetHighDpiMode(HighDpiMode.PerMonitorV2);
+            // Application.SetHighDpiMode(HighDpiMode.PerMonitorV2): not in net48 nor Mono, which has no per-monitor DPI.
 
             FormPositionHelper.Install();
 
@@ -83,7 +83,7 @@ namespace EVLAZA
             if (Properties.Settings.Default.UpdateAutoCheck)
             {
                 updateCoordinator = new UpdateCoordinator(
-                    getCurrentVersion: HelperClasses.ChangeLogEntry.GetSoftwareVersion,
+                    getVersion: HelperClasses.ChangeLogEntry.GetSoftwareVersion,
                     manifestUrl: "https://vendor.example/updates/pdm/manifest.json");
                 updateCheckTask = updateCoordinator.CheckForUpdatesAsync(CancellationToken.None);
             }
