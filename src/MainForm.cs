@@ -524,7 +524,7 @@ namespace EVLAZA
     AppSettings.Instance.UseLightRenderTheme
         ? NodeVisualThemeMode.Light
         : NodeVisualThemeMode.Dark,
-    saveSetting: false);
+    save: false);
 
             // The logger side of the form lives in splitContainer_Vertical.Panel2;
             // keep it collapsed at startup.

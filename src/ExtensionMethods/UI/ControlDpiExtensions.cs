@@ -1,3 +1,5 @@
+// Lets the lines that read DeviceDpi bare, inside a control's own members, find it too.
+global using static EVLAZA.ControlDpiExtensions;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -13,25 +15,30 @@ namespace EVLAZA
     {
         private static int _systemDpi;
 
+        /// <summary>
+        /// The DPI of the display (96 at 100% scale).
+        /// </summary>
+        public static int DeviceDpi
+        {
+            get
+            {
+                if (_systemDpi == 0)
+                {
+                    using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+                    {
+                        _systemDpi = (int)Math.Round(g.DpiX);
+                    }
+                }
+                return _systemDpi;
+            }
+        }
+
         extension(Control control)
         {
             /// <summary>
-            /// The DPI of the display the control is shown on (96 at 100% scale).
+            /// The DPI of the display the control is shown on.
             /// </summary>
-            public int DeviceDpi
-            {
-                get
-                {
-                    if (_systemDpi == 0)
-                    {
-                        using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
-                        {
-                            _systemDpi = (int)Math.Round(g.DpiX);
-                        }
-                    }
-                    return _systemDpi;
-                }
-            }
+            public int DeviceDpi => ControlDpiExtensions.DeviceDpi;
         }
     }
 }
