@@ -199,10 +199,11 @@ namespace EVLAZA.UI.Controllers
 
         private void OnViewPortSelected(object sender, DeviceInformationModel port)
         {
-            View.Close();
             // A null selection passes a null port to the model.
             selectedPort = port?.Port;
             Model.SelectPort(selectedPort);
+            // Closed last: under Mono, Close raises FormClosed at once, and OnViewDisposed nulls Model.
+            View.Close();
         }
     }
 }
