@@ -12,6 +12,7 @@ using Microsoft.Win32;
 using EVLAZA.Core;
 using System.ComponentModel;
 using System.Text.Json;
+using DbcParserLib;
 using System.Threading;
 
 

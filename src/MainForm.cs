@@ -1,3 +1,4 @@
+using DbcParserLib.Model;
 using EVLAZA.Comms;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
