@@ -9,6 +9,7 @@ using EVLAZA.PDMObjects;
 using EVLAZA.Properties;
 using EVLAZA.Support;
 using EVLAZA.UI;
+using EVLAZA.UI.Component.PortScan;
 using EVLAZA.UI.CustomControls;
 using EVLAZA.UI.Forms.Tools;
 using EVLAZA.UI.Helpers;
@@ -191,7 +192,7 @@ namespace EVLAZA
         /// discardNodeCaches is true on state changes, which rebuild simulation visuals. It is
         /// false on ticks, which only repaint the current simulation frame.
         /// </summary>
-        private void UpdateSimulationUi(bool discardNodeCaches)
+        private void UpdateSimulationUi(bool discardNodeCaches = true)
         {
             if (simulationModeToolStripMenuItem == null)
                 return;

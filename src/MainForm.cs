@@ -485,7 +485,7 @@ namespace EVLAZA
 
             InitPowerOutputStrip();
 
-            UpdateSimulationUi(force: true);
+            UpdateSimulationUi(discardNodeCaches: true);
 
         }
 
@@ -493,7 +493,7 @@ namespace EVLAZA
         {
             // Offer to save if the design has unsaved changes.
             // Cancel from the dialog aborts the close.
-            if (PromptToSaveCurrentDesign(allowCancel: true)
+            if (PromptToSaveCurrentDesign(isExit: true)
                 == System.Windows.Forms.DialogResult.Cancel)
             {
                 e.Cancel = true;
@@ -525,7 +525,7 @@ namespace EVLAZA
     AppSettings.Instance.UseLightRenderTheme
         ? NodeVisualThemeMode.Light
         : NodeVisualThemeMode.Dark,
-    saveSetting: false);
+    save: false);
 
             // The logger side of the form lives in splitContainer_Vertical.Panel2;
             // keep it collapsed at startup.
@@ -621,7 +621,7 @@ namespace EVLAZA
                     // than NoError marks the channel as faulted.
                     var hasFault =
                                     s == EVLAZA.PDMObjects.objPowerOutput.OutputStates.Fault ||
-                                    e != EVLAZA.PDMObjects.objPowerOutput.ErrorStates.NoError;
+                                    e != EVLAZA.PDMObjects.objPowerOutput.ErrorStates.Normal;
 
                     var runtimeState = hasFault
                                     ? PowerOutputRuntimeState.Fault
