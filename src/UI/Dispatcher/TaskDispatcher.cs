@@ -4,6 +4,7 @@ using System.Linq;
 
 using System.Windows;
 using System.Threading;
+using Timer = System.Threading.Timer;
 using System.Threading.Tasks;
 using EVLAZA.Util.Log;
 

@@ -6,6 +6,7 @@ using EVLAZA.Util.ComponentModel;
 using System;
 using System.IO;
 using System.Windows.Forms;
+using PropertyValueChangedEventArgs = EVLAZA.Util.ComponentModel.PropertyValueChangedEventArgs;
 
 namespace EVLAZA.UI.Controllers.Tools
 {
