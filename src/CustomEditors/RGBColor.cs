@@ -81,7 +81,7 @@ public struct RGBColor
 
     public override int GetHashCode()
     {
-        return HashCode.Combine(Red, Green, Blue);
+        return (Red, Green, Blue).GetHashCode();
     }
 
     public static bool operator ==(RGBColor left, RGBColor right) => left.Equals(right);
@@ -118,7 +118,7 @@ public class RGBColorConverter : TypeConverter
             catch
             {
                 // Try parsing as comma-separated values
-                var parts = strValue.Replace("RGB(", string.Empty, StringComparison.OrdinalIgnoreCase).TrimEnd(')').Split(',');
+                var parts = System.Text.RegularExpressions.Regex.Replace(strValue, @"RGB\(", string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase).TrimEnd(')').Split(',');
                 // Each part must parse as a byte (0–255). Otherwise the text goes on to
                 // base.ConvertFrom, which throws NotSupportedException.
                 if (parts.Length == 3 &&

@@ -87,10 +87,10 @@ namespace MelneTor.Support
                 var sender = new BugReportHttpSender(_settings.EndpointUrl, _settings.ApiKey);
 
                 var r = await sender.SendAsync(
-                    bundlePath: build.ZipPath,
-                    report: dlg.Result,
+                    zipPath: build.ZipPath,
+                    userReport: dlg.Result,
                     appVersion: _getAppVersion(),
-                    exceptionText: null);
+                    progress: null);
 
                 if (r.Success)
                 {
@@ -165,7 +165,7 @@ namespace MelneTor.Support
             using var dlg = new FolderBrowserDialog
             {
                 Description = _settings.ZipFileDialogTitle,
-                UseDescriptionForTitle = true
+                // UseDescriptionForTitle = true (not in .NET Framework: the description shows above the folder tree)
             };
 
             if (dlg.ShowDialog(owner) != DialogResult.OK) return null;

@@ -225,7 +225,7 @@ namespace MelneTor.Support
                 AppLogger.LogInformation($"BugReport HTTP response received in {stopwatch.ElapsedMilliseconds}ms - Status: {(int)resp.StatusCode} {resp.StatusCode}");
                 Report("Processing...", "Server responded", 80);
                 
-                var text = await resp.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
+                var text = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
                 // For example, a 1,200-character body is logged as its first 500 characters
                 // followed by "...".
                 AppLogger.LogDebug($"BugReport response body ({text.Length} chars): {(text.Length > 500 ? text.Substring(0, 500) + "..." : text)}");

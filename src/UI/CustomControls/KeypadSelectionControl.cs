@@ -113,7 +113,7 @@ namespace EVLAZA.UI.CustomControls
         private void BtnChoose_Click(object sender, EventArgs e)
         {
             // Trigger your existing picker dialog logic from KeyPadSelectorHelper
-            var result = KeyPadSelectorHelper.PromptAndCreateLinkedVariable(SpawnPoint, null, 0, forceSelectionDlg: ForcedOutputLinkID == -1);
+            var result = KeyPadSelectorHelper.PromptAndCreateLinkedVariable(SpawnPoint, null, 0, allowStateSelection: ForcedOutputLinkID == -1);
 
             if (result.Item1 != null)
             {

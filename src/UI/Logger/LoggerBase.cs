@@ -74,7 +74,7 @@ namespace EVLAZA.UI.Logger
 
 
         // Circular buffer storage we call it dataPoints
-        private readonly (DateTime Time, float Value)[] dataPoints;
+        private readonly (DateTime time, float value)[] dataPoints;
         private int head = 0;
         private int count = 0;
         private readonly int capacity;
@@ -89,7 +89,7 @@ namespace EVLAZA.UI.Logger
         }
 
         // Expose only valid points in order (oldest -> newest)
-        public IReadOnlyList<(DateTime Time, float Value)> DataPoints => new CircularBufferView(this);
+        public IReadOnlyList<(DateTime time, float value)> DataPoints => new CircularBufferView(this);
 
         /// <summary>
         /// When the buffer is full the oldest sample is overwritten; observed min and max still
@@ -119,7 +119,7 @@ namespace EVLAZA.UI.Logger
             if (DisableStaleCheck)
                 return false;
             // Base class does the FIFO stale check
-            return count == 0 || (now - dataPoints[(head - 1 + capacity) % capacity].Time > StaleTimeout);
+            return count == 0 || (now - dataPoints[(head - 1 + capacity) % capacity].time > StaleTimeout);
         }
 
         // Effective range for plotting
@@ -127,7 +127,7 @@ namespace EVLAZA.UI.Logger
         public float AutoMax => observedMax;
 
         // IReadOnlyList implementation walks buffer in chronological order
-        private class CircularBufferView : IReadOnlyList<(DateTime Time, float Value)>
+        private class CircularBufferView : IReadOnlyList<(DateTime time, float value)>
         {
             private readonly LoggerChannel channel;
 
@@ -142,7 +142,7 @@ namespace EVLAZA.UI.Logger
             /// </summary>
             public int Count => channel.count;
 
-            public (DateTime Time, float Value) this[int index]
+            public (DateTime time, float value) this[int index]
             {
                 get
                 {
@@ -157,7 +157,7 @@ namespace EVLAZA.UI.Logger
                 }
             }
 
-            public IEnumerator<(DateTime Time, float Value)> GetEnumerator()
+            public IEnumerator<(DateTime time, float value)> GetEnumerator()
             {
                 for (int i = 0; i < Count; i++)
                     yield return this[i];

@@ -29,13 +29,13 @@ namespace EVLAZA.UI.WizardsGeneral
             // row 1 (left): Refresh, Download, Erase, Format
             WizardLayoutHelper.PlaceLeftRow(this, CurrentAutoScaleDimensions,
                                                AutoScaleDimensions,
-                                               startX: 12, bottomBase: 69, spacing: 6,
+                                               designLeftMargin: 12, designBottomMargin: 69, designSpacing: 6,
                                                btnRefresh, btnDownload, btnErase, btnFormat);
 
             // cancel on the right
             WizardLayoutHelper.PlaceRightRow(this, CurrentAutoScaleDimensions,
                                                 AutoScaleDimensions,
-                                                startX: 12, bottomBase: 69, spacing: 6,
+                                                designRightMargin: 12, designBottomMargin: 69, designSpacing: 6,
                                                 btnCancel);
         }
 

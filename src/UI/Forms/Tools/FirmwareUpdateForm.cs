@@ -1,6 +1,7 @@
 using EVLAZA.Comms;
 using Microsoft.Extensions.Logging;
 using EVLAZA.Models.App;
+using EVLAZA.Resources;
 using EVLAZA.UI.Controllers.Tools;
 using EVLAZA.UI.Dispatcher;
 using EVLAZA.UI.Forms.MessageBoxes;
