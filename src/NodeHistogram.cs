@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using EVLAZA.NodeLibrary;
+using EVLAZA;
 
 public class NodeHistogram
 {

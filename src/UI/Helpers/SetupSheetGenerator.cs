@@ -353,7 +353,7 @@ namespace EVLAZA.UI.Helpers
             // Classification depends on the type name containing "Digital", compared
             // case-insensitively. Any other type is printed with its raw pull setting and a
             // generic signal wire size.
-            if (type.Contains("Digital", StringComparison.OrdinalIgnoreCase))
+            if (type.IndexOf("Digital", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 // Digital pin acts as an active-LOW (pullup) or active-HIGH (pulldown) switch.
                 // Show the trigger threshold and a hint for the installer's wiring.

@@ -434,7 +434,7 @@ namespace EVLAZA.UI.Tutorial
 
             if (FindControl(wizard, "lblSelectedPinInfo") is Label pinInfo)
                 return !string.IsNullOrWhiteSpace(pinInfo.Text)
-                    && !pinInfo.Text.Contains("PIN NOT SET", StringComparison.OrdinalIgnoreCase);
+                    && pinInfo.Text.IndexOf("PIN NOT SET", StringComparison.OrdinalIgnoreCase) < 0;
 
             return false;
         }
