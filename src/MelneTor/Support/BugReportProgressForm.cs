@@ -78,12 +78,13 @@ namespace MelneTor.Support
 
             AutoScaleMode = AutoScaleMode.None;
             BackColor = Color.FromArgb(16, 16, 16);
+            // The border style goes first, so the client size is kept for the tool window frame.
+            FormBorderStyle = FormBorderStyle.FixedToolWindow;
             ClientSize = new Size(420, 94);
             Controls.Add(lblStatus);
             Controls.Add(progressBar);
             ControlBox = false;
             ForeColor = Color.White;
-            FormBorderStyle = FormBorderStyle.FixedToolWindow;
             MaximizeBox = false;
             MinimizeBox = false;
             Name = "BugReportProgressForm";

@@ -15,7 +15,7 @@ namespace EVLAZA.UI.WizardsGeneral
     public class frmOnBoardLoggingSettings : Form
     {
         private readonly objOnboardDatalogger _datalogger;
-        private readonly List<LoggingGroup> _groups;
+        private readonly OnBoardLoggingSettings _settings;
 
         private Label lblFileInterval;
         private NumericUpDown numFileInterval;
@@ -30,22 +30,26 @@ namespace EVLAZA.UI.WizardsGeneral
             _datalogger = datalogger ?? throw new ArgumentNullException(nameof(datalogger));
 
             // Copies of the groups, so Cancel leaves the datalogger untouched.
-            _datalogger.OnBoardLogging.EnsureGroupCount(3);
-            _groups = _datalogger.OnBoardLogging.Groups.Select(g => new LoggingGroup
+            _settings = new OnBoardLoggingSettings
             {
-                Name = g.Name,
-                RateHz = g.RateHz,
-                LogOnCondition = g.LogOnCondition == null ? null : new TriggerSource(g.LogOnCondition.SourceObjectID, g.LogOnCondition.OutputLinkID),
-                Channels = g.Channels.Select(c => new LoggedChannel
+                Groups = _datalogger.OnBoardLogging.Groups.Select(g => new LoggingGroup
                 {
-                    ChannelSource = new TriggerSource(c.ChannelSource.SourceObjectID, c.ChannelSource.OutputLinkID)
+                    Name = g.Name,
+                    RateHz = g.RateHz,
+                    LogOnCondition = g.LogOnCondition == null ? null : new TriggerSource(g.LogOnCondition.SourceObjectID, g.LogOnCondition.OutputLinkID),
+                    Channels = g.Channels.Select(c => new LoggedChannel
+                    {
+                        ChannelSource = new TriggerSource(c.ChannelSource.SourceObjectID, c.ChannelSource.OutputLinkID)
+                    }).ToList()
                 }).ToList()
-            }).ToList();
+            };
+            // The firmware always has three group slots, so three tabs are shown.
+            _settings.EnsureGroupCount(3);
 
             InitializeComponent();
 
             numFileInterval.Value = Math.Max(numFileInterval.Minimum, Math.Min(numFileInterval.Maximum, (decimal)_datalogger.OnBoardLoggingFileInterval));
-            foreach (LoggingGroup group in _groups)
+            foreach (LoggingGroup group in _settings.Groups)
             {
                 tabGroups.TabPages.Add(BuildGroupPage(group));
             }
@@ -130,8 +134,8 @@ namespace EVLAZA.UI.WizardsGeneral
         private void btnOK_Click(object sender, EventArgs e)
         {
             _datalogger.OnBoardLoggingFileInterval = (float)numFileInterval.Value;
-            // A new settings object, so the property setter normalises it and raises its change.
-            _datalogger.OnBoardLogging = new OnBoardLoggingSettings { Groups = _groups };
+            // A different settings object, so the property setter normalises it and raises its change.
+            _datalogger.OnBoardLogging = _settings;
             DialogResult = DialogResult.OK;
         }
 
