@@ -355,7 +355,7 @@ public static class DBCExporter
     }
 
     private static string GetInputSignalSign(objCANInputVariable v) =>
-        v.DataFormat == objCANInputVariable.eDataFormat.Signed ? "-" : "+";
+        v.DataFormat == objCANInputMessage.CANDataInputFormats.SignedInt ? "-" : "+";
 
     private static string BuildInputSignalComment(objCANInputVariable v)
     {

@@ -144,9 +144,9 @@ public partial class PropertyGridWithThumbnail : UserControl
         UpdatePreviewHeight();
     }
 
-    protected override void OnDpiChangedAfterParent(EventArgs e)
+    // Mono's UserControl has no OnDpiChangedAfterParent to override.
+    protected void OnDpiChangedAfterParent(EventArgs e)
     {
-        base.OnDpiChangedAfterParent(e);
         ApplyScaledMetrics();
     }
 

@@ -114,21 +114,22 @@ namespace EVLAZA.UI.Themes
 
         public static void ApplyToPropertyGrid(PropertyGrid grid)
         {
+            // The lines commented out below set colours that Mono's PropertyGrid does not have.
             grid.BackColor = PanelBack;
             grid.CategoryForeColor = Accent;
-            grid.CategorySplitterColor = Line;
+            // grid.CategorySplitterColor = Line;
             grid.CommandsBackColor = PanelBack;
-            grid.CommandsBorderColor = Line;
+            // grid.CommandsBorderColor = Line;
             grid.CommandsForeColor = Fore;
-            grid.DisabledItemForeColor = DisabledFore;
+            // grid.DisabledItemForeColor = DisabledFore;
             grid.HelpBackColor = Color.FromArgb(39, 45, 52);
-            grid.HelpBorderColor = Line;
+            // grid.HelpBorderColor = Line;
             grid.HelpForeColor = MutedFore;
             grid.LineColor = Line;
-            grid.SelectedItemWithFocusBackColor = AccentSelected;
-            grid.SelectedItemWithFocusForeColor = Fore;
+            // grid.SelectedItemWithFocusBackColor = AccentSelected;
+            // grid.SelectedItemWithFocusForeColor = Fore;
             grid.ViewBackColor = RowBack;
-            grid.ViewBorderColor = Line;
+            // grid.ViewBorderColor = Line;
             grid.ViewForeColor = Fore;
             // The property grid hosts its own tool strip, which needs the dark renderer too.
             ApplyToNestedToolStrips(grid);

@@ -33,7 +33,7 @@ public static class TutorialValidation
     {
         return powerOutput is not null &&
                HasSelectedPin(powerOutput.OutputPin) &&
-               powerOutput.TriggerMode == PowerOutputTriggerMode.ConnectionBased &&
+               powerOutput.TriggerMode == TriggerMode.TriggerDriven &&
                powerOutput.PWMType == PowerOutputType.OnOff;
     }
 

@@ -31,7 +31,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 			NodeColor = System.Drawing.Color.FromArgb(140, 220, 160);
 			// The rectangle is only a starting size; the pop-out resets it with SetTraceRect
 			// before every draw.
-			histoRawFreq = new NodeHistogram(new System.Drawing.RectangleF(0f, 0f, 100f, 100f), sliding: false, plotType3: true);
+			histoRawFreq = new NodeHistogram(new System.Drawing.RectangleF(0f, 0f, 100f, 100f), false, true);
 			histoRawFreq.TraceColor = NodeColor;
 			// Trace range matches the slider's 500 Hz ceiling, with the lower bound held at zero.
 			histoRawFreq.SetMinMax(0f, 500f);
@@ -244,7 +244,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 			// pop-out is drawn.
 			histoRawFreq.AddData(time, node.CurrentFreq);
 			histoRawFreq.SetTraceRect(popOutBounds);
-			histoRawFreq.Draw(g, NodeColor, isThin: true);
+			histoRawFreq.Draw(g, NodeColor, true);
 
 			using var brush = new SolidBrush(NodeVisualTheme.NodeText);
 			g.DrawString("Freq.", customFont10, brush, popOutBounds.X, popOutBounds.Y);

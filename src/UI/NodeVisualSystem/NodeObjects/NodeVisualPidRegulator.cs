@@ -113,7 +113,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             histoOutput.AddData(timestamp, pid.CurrentOutput);
 
             histoOutput.SetTraceRect(popoutRect);
-            histoOutput.Draw(g, NodeColor, showAllLastPointValues: true);
+            histoOutput.Draw(g, NodeColor, true);
 
             // Threshold lines for the configured output limits (same options
             // as PowerOutput's trip lines).

@@ -369,7 +369,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             histoCurrent.AddData(timestamp, (float)outputNode.curCurrentA);
 
             histoCurrent.SetTraceRect(popoutRect);
-            histoCurrent.Draw(g, NodeColor, showAllLastPointValues: true);
+            histoCurrent.Draw(g, NodeColor, true);
 
             // The red line marks the fuse current and the orange line the minimum current.
             histoCurrent.DrawTripLine(g, outputNode.FuseCurrent, Color.Red, 1.75f, DashStyle.Dash);

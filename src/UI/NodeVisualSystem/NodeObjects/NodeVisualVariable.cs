@@ -528,7 +528,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
             histogram.AddData(t, val);
             histogram.SetTraceRect(graphRect);
-            histogram.Draw(g, NodeColor, drawHistoPopOut: true);
+            histogram.Draw(g, NodeColor, true);
         }
 
         private void DrawCANInputVariablePopOut(Graphics g, RectangleF nodeRect)
@@ -544,7 +544,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
             histogram.AddData(t, val);
             histogram.SetTraceRect(graphRect);
-            histogram.Draw(g, NodeColor, drawHistoPopOut: true);
+            histogram.Draw(g, NodeColor, true);
         }
 
         private void DrawKeyPadButtonPopOutInfo(Graphics g, RectangleF nodeRect, objCANKeyPadButton btn)
