@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using static EVLAZA.PDMObjects.PDMObject;
 using System.Reflection;
 using System.ComponentModel;
 

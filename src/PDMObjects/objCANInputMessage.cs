@@ -1,6 +1,4 @@
-using FirmwareEnumGenerator;
 
-using static EVLAZA.Api.PDMObjectFactory;
 using System.Diagnostics;
 using System.ComponentModel;
 using System.Text.Json.Serialization;
@@ -207,7 +205,7 @@ namespace EVLAZA.PDMObjects
         }
 
 
-        public override List<PDMobjBaseClass> GetChildObjects()
+        public override IEnumerable<PDMobjBaseClass> GetChildObjects()
         {
             var children = new List<PDMobjBaseClass>();
             if (Variables != null)

@@ -1,9 +1,7 @@
-using FirmwareEnumGenerator;
 
 using System.ComponentModel;
 using System.Linq; // Required for LINQ methods
 using System.Text.Json.Serialization;
-using static EVLAZA.Api.PDMObjectFactory;
 
 namespace EVLAZA.PDMObjects
 {

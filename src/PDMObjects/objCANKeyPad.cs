@@ -235,7 +235,7 @@ namespace EVLAZA.PDMObjects
             return Buttons != null ? Buttons.Select(b => b.ObjectID) : Enumerable.Empty<int>();
         }
 
-        public override List<PDMobjBaseClass> GetChildObjects()
+        public override IEnumerable<PDMobjBaseClass> GetChildObjects()
         {
             // A fresh list is returned, so adding to or removing from it leaves Buttons unchanged.
             List<PDMobjBaseClass> list = new();

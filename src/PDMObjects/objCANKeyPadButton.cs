@@ -438,7 +438,7 @@ namespace EVLAZA.PDMObjects
 
         public override Type GetOutputStatesEnumType() => typeof(OutputStates);
 
-        protected override string GetLinkValueAsString(PDMobjBaseClass.OutPutLink link)
+        protected override string GetLinkValueAsString(OutPutLink link)
         {
             if (link == null) return "N/A";
 

@@ -199,7 +199,7 @@ namespace EVLAZA.PDMObjects
         public override IEnumerable<int> GetChildObjectIDs() =>
             Variables != null ? Variables.Select(v => v.ObjectID) : Enumerable.Empty<int>();
 
-        public override List<PDMobjBaseClass> GetChildObjects()
+        public override IEnumerable<PDMobjBaseClass> GetChildObjects()
         {
             var children = new List<PDMobjBaseClass>();
             if (Variables != null)

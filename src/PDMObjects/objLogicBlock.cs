@@ -414,6 +414,10 @@ namespace EVLAZA.PDMObjects
         }
 
 
+        public enum ConfigIndex : byte
+        {
+        }
+
         public enum OutputIndex : byte
         {
             [FirmwareRange(1)]

@@ -372,6 +372,10 @@ namespace EVLAZA.PDMObjects
             Expression = MathsExpressionParser.ToInfix(expressionResult.ParsedTree);
         }
 
+        public enum ConfigIndex : byte
+        {
+        }
+
         public enum OutputIndex : byte
         {
             [FirmwareRange(1)]

@@ -2,6 +2,7 @@ using EVLAZA.PDMObjects;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using DataAnnotations = System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Serialization;

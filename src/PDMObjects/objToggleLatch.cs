@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using DataAnnotations = System.ComponentModel.DataAnnotations;
 using System.Drawing.Design;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,7 @@ namespace EVLAZA.PDMObjects
         // ============================================================
 
         public enum TriggerIndex : byte { [FirmwareRange(1)] Pulse = 0, [FirmwareRange(1)] Reset, [FirmwareRange(1)] Set }
+        public enum ConfigIndex : byte { }
         /// <summary>
         /// Q is the only output. OutputLinkID 0 is cast back to this enum when link values are
         /// displayed.

@@ -25,6 +25,10 @@ namespace EVLAZA.PDMObjects
             Input = 0,
         }
 
+        public enum ConfigIndex : byte
+        {
+        }
+
         /// <summary>
         /// The final computed value of this transfer function.
         /// </summary>

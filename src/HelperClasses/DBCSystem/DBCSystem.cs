@@ -1,5 +1,6 @@
 using DbcParserLib;
 using DbcParserLib.Model;
+using static EVLAZA.PDMObjects.objCANInputMessage;
 
 namespace EVLAZA.HelperClasses.DBCSystem
 {

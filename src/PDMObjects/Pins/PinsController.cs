@@ -1,4 +1,3 @@
-using PDMObjectModelLib._2024;
 
 namespace EVLAZA.PDMObjects.Pins
 {
