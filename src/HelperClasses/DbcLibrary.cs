@@ -121,7 +121,7 @@ public static class DbcLibrary
 
     private static string ToDisplayName(string root, string file)
     {
-        string rel = Path.GetRelativePath(root, file);
+        string rel = Uri.UnescapeDataString(new Uri(Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).MakeRelativeUri(new Uri(Path.GetFullPath(file))).ToString()).Replace('/', Path.DirectorySeparatorChar);
         // A file "a\b\X.dbc" under root shows as "a / b / X".
         return Path.Combine(Path.GetDirectoryName(rel) ?? string.Empty, Path.GetFileNameWithoutExtension(rel))
             .Replace(Path.DirectorySeparatorChar, '/').Replace(Path.AltDirectorySeparatorChar, '/').Replace("/", " / ");

@@ -78,7 +78,7 @@ namespace EVLAZA.HelperClasses
 						isStart = false;
 					}
 					// Variables
-					else if (token.StartsWith('$') && variableMappings.ContainsKey(token[1..]))
+					else if (token.StartsWith("$", StringComparison.Ordinal) && variableMappings.ContainsKey(token[1..]))
 					{
 						string varName = token[1..];
 						var mapping = variableMappings[varName];

@@ -718,7 +718,7 @@ public abstract class PDMobjBaseClass : INotifyPropertyChanged
     {
         switch (dataType)
         {
-            case SerializeDataType.Config:
+            case SerializeDataType.ConfigData:
                 SerializeConfigToFirmwareBinary(writer);
                 break;
             case SerializeDataType.TriggerSources:

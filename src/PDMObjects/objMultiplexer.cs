@@ -37,6 +37,10 @@ namespace EVLAZA.PDMObjects
             Source2 = 2
         }
 
+        public enum ConfigIndex : byte
+        {
+        }
+
         [System.ComponentModel.Category("Inputs")]
         [System.ComponentModel.DataAnnotations.Display(Order = 1)]
         [System.ComponentModel.Description("Selects which source to pass: 0 → Source1, 1 → Source2.")]

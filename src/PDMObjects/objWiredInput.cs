@@ -152,7 +152,7 @@ namespace EVLAZA.PDMObjects
             string raw = $"{bank}{pinNum}";
 
             var connectionPin = PinsController.Instance.GetPinbyConnectionPinName(raw);
-            return connectionPin?.PelmeRio ?? $"Unknown ({raw})";
+            return connectionPin?.MENaming ?? $"Unknown ({raw})";
         }
 
 

@@ -61,7 +61,7 @@ public sealed class UpdateHttpService
         using var resp = await http.GetAsync(url, ct).ConfigureAwait(false);
         resp.EnsureSuccessStatusCode();
 
-        var json = await resp.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
+        var json = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
         AppLogger.LogDebug($"Update: JSON received ({json.Length} chars)", nameof(FetchJsonAsync));
 
         var result = System.Text.Json.JsonSerializer.Deserialize<T>(json,
@@ -108,7 +108,7 @@ public sealed class UpdateHttpService
         {
             stallCts.CancelAfter(stallTimeout);
 
-            using var contentStream = await resp.Content.ReadAsStreamAsync(stallCts.Token).ConfigureAwait(false);
+            using var contentStream = await resp.Content.ReadAsStreamAsync().ConfigureAwait(false);
             using var fileStream = new FileStream(savePath, FileMode.Create, FileAccess.Write, FileShare.None, bufferSize: 8192, useAsync: true);
 
             var buffer = new byte[8192];

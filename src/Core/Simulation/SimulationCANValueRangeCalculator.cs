@@ -12,7 +12,7 @@ public static class SimulationCANValueRangeCalculator
         var bitLength = Math.Clamp(variable.BitLength, 1, 63);
         (double Min, double Max) rawRange = variable.DataFormat switch
         {
-            objCANInputMessage.CANDataInputFormats.Signed =>
+            objCANInputMessage.CANDataInputFormats.SignedInt =>
                 (-Math.Pow(2d, bitLength - 1), Math.Pow(2d, bitLength - 1) - 1d),
             objCANInputMessage.CANDataInputFormats.Bool =>
                 (0d, 1d),

@@ -78,11 +78,11 @@ namespace EVLAZA.Models.App
                 return false;
             }
 
-            byte[] input = SHA256.HashData(Encoding.UTF8.GetBytes(password));
-            byte[] expected = Convert.FromHexString(ExpertPasswordSha256);
+            byte[] input = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(password));
+            byte[] expected = Enumerable.Range(0, ExpertPasswordSha256.Length / 2).Select(i => Convert.ToByte(ExpertPasswordSha256.Substring(i * 2, 2), 16)).ToArray();
 
             // Fixed-time comparison so timing does not reveal how many leading bytes matched.
-            return CryptographicOperations.FixedTimeEquals(input, expected);
+            return input.Length == expected.Length && input.Zip(expected, (a, b) => a ^ b).Aggregate(0, (acc, x) => acc | x) == 0;
         }
     }
 }

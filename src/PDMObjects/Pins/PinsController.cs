@@ -203,8 +203,8 @@ namespace EVLAZA.PDMObjects.Pins
             {
                 // Pins without a display name fall back to connector plus number, e.g. "B27", so
                 // every pin has a sort key.
-                string aName = string.IsNullOrWhiteSpace(a.PelmeRio) ? $"{a.ConnectorName}{a.PinNumber}" : a.PelmeRio.Trim();
-                string bName = string.IsNullOrWhiteSpace(b.PelmeRio) ? $"{b.ConnectorName}{b.PinNumber}" : b.PelmeRio.Trim();
+                string aName = string.IsNullOrWhiteSpace(a.MENaming) ? $"{a.ConnectorName}{a.PinNumber}" : a.MENaming.Trim();
+                string bName = string.IsNullOrWhiteSpace(b.MENaming) ? $"{b.ConnectorName}{b.PinNumber}" : b.MENaming.Trim();
 
                 int aNum = ExtractTrailingNumber(aName);
                 int bNum = ExtractTrailingNumber(bName);
@@ -284,7 +284,7 @@ namespace EVLAZA.PDMObjects.Pins
         {
             objRWPin pin = new objRWPin
             {
-                PelmeRio = _PelmeRio,
+                MENaming = _PelmeRio,
                 PinNumber = pinNum,
                 ConnectorName = connector,
                 UserTitle = userTitle,

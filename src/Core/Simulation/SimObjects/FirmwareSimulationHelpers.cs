@@ -28,6 +28,6 @@ internal static class FirmwareSimulationHelpers
     /// </summary>
     public static int RoundLikeFirmware(float value)
     {
-        return (int)MathF.Round(value, MidpointRounding.AwayFromZero);
+        return (int)Math.Round(value, MidpointRounding.AwayFromZero);
     }
 }

@@ -255,7 +255,7 @@ internal sealed class SimCANPOTriggering : SimulationObjectBehavior<objCANPOTrig
         {
             state.AppliedMask = state.LiveBitmask & obj.EnabledOutputsMask;
         }
-        else if (obj.TimeoutMode != objCANPOTriggering.CANPOTriggeringTypes.Retain)
+        else if (obj.TimeoutMode != CANPOTimeoutMode.HoldLastState)
         {
             state.AppliedMask = 0;
         }

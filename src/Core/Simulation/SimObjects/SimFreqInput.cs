@@ -11,7 +11,7 @@ internal sealed class SimFreqInput : SimulationObjectBehavior<objFreqInput>
         var state = context.GetState<FrequencyInputState>(obj);
         var stimulus = context.Stimuli.GetFrequencyInputStimulus(obj.ObjectID);
         // A delta that is zero, negative or not finite is replaced by 0.5 ms.
-        var deltaMs = context.DeltaMs > 0f && float.IsFinite(context.DeltaMs) ? context.DeltaMs : 0.5f;
+        var deltaMs = context.DeltaMs > 0f && !float.IsNaN(context.DeltaMs) && !float.IsInfinity(context.DeltaMs) ? context.DeltaMs : 0.5f;
 
         // FilterLevel is clamped to 0..100 and halved, giving a minimum pulse gap of 0..50 ms.
         var configuredMs = Math.Max(0f, Math.Min(100f, obj.FilterLevel)) * 0.5f;

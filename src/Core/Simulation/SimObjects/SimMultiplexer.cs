@@ -14,7 +14,7 @@ namespace EVLAZA.Core.Simulation.SimObjects
             float choice = context.ReadTriggerValue(obj.Choice);
             // A non-finite choice selects Source1; any rounded value other than zero, including
             // negative values, selects Source2.
-            int sel = float.IsFinite(choice) ? FirmwareSimulationHelpers.RoundLikeFirmware(choice) : 0;
+            int sel = !float.IsNaN(choice) && !float.IsInfinity(choice) ? FirmwareSimulationHelpers.RoundLikeFirmware(choice) : 0;
 
             float output = sel == 0
                 ? context.ReadTriggerValue(obj.Source1)

@@ -92,7 +92,7 @@ internal sealed class SimPowerOutput : SimulationObjectBehavior<objPowerOutput>
                 obj,
                 0f,
                 state.FaultLatched ? objPowerOutput.OutputStates.Fault : objPowerOutput.OutputStates.Off,
-                state.FaultLatched ? objPowerOutput.ErrorStates.RetryAttemptsExceeded : objPowerOutput.ErrorStates.None,
+                state.FaultLatched ? objPowerOutput.ErrorStates.Overcurrent : objPowerOutput.ErrorStates.Normal,
                 state);
             return;
         }
@@ -135,14 +135,14 @@ internal sealed class SimPowerOutput : SimulationObjectBehavior<objPowerOutput>
         state.OnTimeMs += context.DeltaMs;
 
         var outputState = state.OnTimeMs < obj.InrushTimerMs
-            ? objPowerOutput.OutputStates.InrushTimout
-            : objPowerOutput.OutputStates.Normal;
+            ? objPowerOutput.OutputStates.InRushTmr
+            : objPowerOutput.OutputStates.On;
 
         WritePowerOutput(
             obj,
             current,
             outputState,
-            underCurrent ? objPowerOutput.ErrorStates.Undercurrent : objPowerOutput.ErrorStates.None,
+            underCurrent ? objPowerOutput.ErrorStates.Undercurrent : objPowerOutput.ErrorStates.Normal,
             state);
     }
 

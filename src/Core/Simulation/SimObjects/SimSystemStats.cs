@@ -106,7 +106,7 @@ internal sealed class SimSystemStats : SimulationObjectBehavior<objSystemStats>
         var faultCount = repository.GetObjectsOfType<objPowerOutput>().Count(output =>
         {
             var output1 = (objPowerOutput.OutputStates)(int)output.GetOutputValue(1);
-            return (int)output.GetOutputValue(2) != (int)objPowerOutput.ErrorStates.None
+            return (int)output.GetOutputValue(2) != (int)objPowerOutput.ErrorStates.Normal
                    || output1 == objPowerOutput.OutputStates.Fault
                    || output1 == objPowerOutput.OutputStates.OvercurrentRetryTimeout;
         });
@@ -127,7 +127,7 @@ internal sealed class SimSystemStats : SimulationObjectBehavior<objSystemStats>
 
             // Also clears the published values so the fault clears this tick, before the outputs
             // re-evaluate.
-            output.UpdateRealTimeValue(2, (float)objPowerOutput.ErrorStates.None);
+            output.UpdateRealTimeValue(2, (float)objPowerOutput.ErrorStates.Normal);
             output.UpdateRealTimeValue(4, 0f);
         }
     }

@@ -8,7 +8,7 @@ namespace EVLAZA.Core.Simulation.SimObjects
         {
             float input = context.ReadTriggerValue(obj.Input);
             // NaN or infinite input gives 0 instead of being passed to the curve evaluation.
-            float output = float.IsFinite(input)
+            float output = !float.IsNaN(input) && !float.IsInfinity(input)
                 ? SimulationExpressionEvaluator.EvaluateTransferFunction(obj.TransferFunction, input)
                 : 0f;
             // Output is kept on the object as well as in the real-time slot.

@@ -172,7 +172,7 @@ namespace EVLAZA.Util.Log.Trace
         /// </summary>
         public virtual void LogVerbose(string message)
         {
-            if (LogLevel >= LogLevel.Debug)
+            if (LogLevel >= LogLevel.Verbose)
             {
                 AppLogger.LogDebug(Format(message));
             }
@@ -180,7 +180,7 @@ namespace EVLAZA.Util.Log.Trace
 
         public virtual void LogVerbose(string format, params object[] args)
         {
-            if (LogLevel >= LogLevel.Debug)
+            if (LogLevel >= LogLevel.Verbose)
             {
                 AppLogger.LogDebug(Format(format, args));
             }
@@ -188,7 +188,7 @@ namespace EVLAZA.Util.Log.Trace
 
         public virtual void LogVerbose(object data)
         {
-            if (LogLevel >= LogLevel.Debug)
+            if (LogLevel >= LogLevel.Verbose)
             {
                 AppLogger.LogDebug(Format(data));
             }
@@ -196,7 +196,7 @@ namespace EVLAZA.Util.Log.Trace
 
         public virtual void LogVerbose(params object[] data)
         {
-            if (LogLevel >= LogLevel.Debug)
+            if (LogLevel >= LogLevel.Verbose)
             {
                 AppLogger.LogDebug(Format(data));
             }
