@@ -21,5 +21,9 @@ namespace EVLAZA.PDMObjects
             [System.ComponentModel.Description("Current Voltage")][FirmwareRange(1)] CurrentV = 0,
             [System.ComponentModel.Description("After Tfr Function")][FirmwareRange(1)] ReadingAfterTfrFunc,
         }
+
+        public enum TriggerIndex : byte
+        {
+        }
     }
 }

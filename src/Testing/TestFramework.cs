@@ -165,6 +165,23 @@ namespace EVLAZA.Testing
                 throw new AssertionException(message ?? $"Expected no exception, but got {ex.GetType().Name}: {ex.Message}");
             }
         }
+
+        public static void Throws<TException>(Action action, string message = null) where TException : Exception
+        {
+            try
+            {
+                action();
+            }
+            catch (TException)
+            {
+                return;
+            }
+            catch (Exception ex)
+            {
+                throw new AssertionException(message ?? $"Expected {typeof(TException).Name}, but got {ex.GetType().Name}: {ex.Message}");
+            }
+            throw new AssertionException(message ?? $"Expected {typeof(TException).Name}, but no exception was thrown");
+        }
     }
 
     /// <summary>
