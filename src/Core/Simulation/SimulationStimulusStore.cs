@@ -215,7 +215,7 @@ public sealed class SimulationStimulusStore
         // raise the event on every identical set.
         if (_canInputMessages.TryGetValue(objectId, out var existing)
             && existing.Received == stimulus.Received
-            && existing.Data.SequenceEqual(stimulus.Data))
+            && Enumerable.SequenceEqual(existing.Data, stimulus.Data))
         {
             return;
         }
