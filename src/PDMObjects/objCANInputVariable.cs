@@ -2,7 +2,6 @@
 using System.ComponentModel;
 using System.Linq; // Required for LINQ methods
 using System.Text.Json.Serialization;
-using static EVLAZA.Api.PDMObjectFactory;
 
 namespace EVLAZA.PDMObjects
 {
