@@ -1,5 +1,6 @@
 using EVLAZA.Comms.Messages.DataLog;
 using EVLAZA.Comms.Messages.Enumerations;
+using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.Models.Datalogging;
 
 namespace EVLAZA.Core

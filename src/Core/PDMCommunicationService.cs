@@ -7,6 +7,7 @@ using EVLAZA.Comms;
 using EVLAZA.Comms.Channels;
 using EVLAZA.Comms.Messages;
 using EVLAZA.Comms.Messages.Enumerations;
+using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.Comms.Messages.Modules;
 using EVLAZA.Comms.Messages.Models;
 using EVLAZA.Comms.Messages.Reporting;

@@ -1,10 +1,9 @@
 using EVLAZA.Comms.Messages;
 using EVLAZA.Comms.Messages.Enumerations;
+using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.Comms.Messages.Sys;
 using EVLAZA.Core;
-using EVLAZA.Resources;
 using EVLAZA.UI.Forms.Tools;
-using QuestPDF;
 using System;
 
 namespace EVLAZA.UI.Controllers.Tools
