@@ -13,7 +13,7 @@ namespace EVLAZA.Comms.Messages.FirmwareUpdate
             if (length > (uint)(payload.Length - 5))
                 throw new ArgumentOutOfRangeException(nameof(payload), "Insufficient data in payload for the declared data length.");
             // Takes exactly length bytes from offset 5 and ignores any trailing bytes.
-            Data = payload[5..(int)(length+5)];
+            Data = payload.Skip(5).Take((int)length).ToArray();
         }
     }
 }
