@@ -261,6 +261,11 @@ namespace EVLAZA.Comms.Channels
                     {
                         offsetOut += n;
                     }
+                    else
+                    {
+                        // Mono returns 0 instead of waiting once the other end of the port is gone.
+                        throw new IOException("Serial port closed by the device.");
+                    }
                 }
                 catch (TimeoutException)
                 {
