@@ -23,12 +23,6 @@ namespace EVLAZA.UI.Forms.Tools
 
         private void resetButton_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show("All objects and settings on the PDM will be erased.\n\nReset the PDM to factory settings?",
-                "Factory Reset", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
-            {
-                return;
-            }
-
             resetButton.Enabled = false;
             StatusLabel.Text = "Resetting...";
             Start?.Invoke(this, EventArgs.Empty);
