@@ -152,7 +152,7 @@ namespace EVLAZA.Comms.Channels
         {
             Logger.LogInfo("{0}:{1}:Start [{2}].", nameof(AbstractDeviceChannel), nameof(ConnectionLoop), DeviceId);
 
-            while (!stopToken.IsCancellationRequested)
+            while (!stopToken.IsCancellationRequested && ReconnectEnabled)
             {
                 Open();
 
