@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Numerics;
 using EVLAZA.UI.Forms.Tools;
+using EVLAZA.UI.Forms;
 using System.Diagnostics;
 using EVLAZA.UI.Tutorial;
 using System.IO;

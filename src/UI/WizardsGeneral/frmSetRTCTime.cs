@@ -6,6 +6,7 @@ using EVLAZA.Comms.Messages.Enumerations;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.Comms.Messages.Sys;
+using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.PDMObjects;
 
 namespace EVLAZA.UI.WizardsGeneral
