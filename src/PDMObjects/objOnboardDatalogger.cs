@@ -30,6 +30,19 @@ namespace EVLAZA.PDMObjects
             [FirmwareRange(1)] FileIntervalMinutes = 0,
         }
 
+        /// <summary>SD-card states the firmware reports through the SDCardStatus output.</summary>
+        public enum SDCardStatus_t
+        {
+            SD_CARD_STATUS_INIT,
+            SD_CARD_STATUS_READY,
+            SD_CARD_STATUS_LOGGING,
+            SD_CARD_STATUS_ERROR_CARD,
+            SD_CARD_STATUS_ERROR,
+            SD_CARD_STATUS_NOT_FORMATTED,
+            SD_CARD_STATUS_FORMATTING,
+            SD_CARD_STATUS_FORMATTED_DONE,
+        }
+
         /// <summary>Real-time-fed outputs — values PULLED from the firmware.</summary>
         public enum OutputIndex : byte
         {

@@ -36,7 +36,7 @@ namespace EVLAZA.UI
                 liveById.TryGetValue(id, out var liveObject);
 
                 bool same = fileObject != null && liveObject != null &&
-                            FirmwareImage(fileObject).SequenceEqual(FirmwareImage(liveObject));
+                            Enumerable.SequenceEqual(FirmwareImage(fileObject), FirmwareImage(liveObject));
 
                 lvFile.Items.Add(MakeItem(id, fileObject, same));
                 lvPDM.Items.Add(MakeItem(id, liveObject, same));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using EVLAZA.Core;
+using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
 
 namespace EVLAZA.UI.CircuitBuilder
