@@ -85,7 +85,7 @@ namespace EVLAZA
 
 		private async void checkForUpdatesToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-            var updateCoordinator = new UpdateCoordinator(() => ChangeLogEntry.GetSoftwareVersion(), "https://updates.example/updates/pdm/manifest.json");
+            var updateCoordinator = new UpdateCoordinator(() => ChangeLogEntry.GetSoftwareVersion(), Properties.Settings.Default.UpdateManifestUrl);
             await updateCoordinator.RunInteractiveUpdateAsync(this);
         }
 

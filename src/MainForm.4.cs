@@ -402,7 +402,7 @@ namespace EVLAZA
                     prog.SetStatus("Uploading...");
 
                     var httpSender = new BugReportHttpSender(
-                        endpointUrl: "https://support.example/bugreport/bugreport_upload.php",
+                        endpointUrl: Properties.Settings.Default.BugReportUploadUrl,
                         apiKey: "YOUR_BUGREPORT_TOKEN"
                     );
 

@@ -84,7 +84,7 @@ namespace EVLAZA
             {
                 updateCoordinator = new UpdateCoordinator(
                     getVersion: HelperClasses.ChangeLogEntry.GetSoftwareVersion,
-                    manifestUrl: "https://vendor.example/updates/pdm/manifest.json");
+                    manifestUrl: Properties.Settings.Default.StartupUpdateManifestUrl);
                 updateCheckTask = updateCoordinator.CheckForUpdatesAsync(CancellationToken.None);
             }
 

@@ -130,5 +130,68 @@ namespace EVLAZA.Properties {
                 this["DefaultProjectFolder"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://vendor.example/updates/pdm/manifest.json")]
+        public string StartupUpdateManifestUrl {
+            get {
+                return ((string)(this["StartupUpdateManifestUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://updates.example/updates/pdm/manifest.json")]
+        public string UpdateManifestUrl {
+            get {
+                return ((string)(this["UpdateManifestUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://firmware-updates.example/updates/pdm/firmware-manifest.json")]
+        public string FirmwareManifestUrl {
+            get {
+                return ((string)(this["FirmwareManifestUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://vendor.example/pdm-boot/")]
+        public string SplashBootPageUrl {
+            get {
+                return ((string)(this["SplashBootPageUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://vendor.example")]
+        public string SplashSiteUrl {
+            get {
+                return ((string)(this["SplashSiteUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://support.example/bugreport/bugreport_upload.php")]
+        public string BugReportUploadUrl {
+            get {
+                return ((string)(this["BugReportUploadUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://melnetor.example/bugreport/bugreport_upload.php")]
+        public string BugReportEndpointUrl {
+            get {
+                return ((string)(this["BugReportEndpointUrl"]));
+            }
+        }
     }
 }

@@ -15,8 +15,8 @@ namespace EVLAZA.Support
     {
         // ── Firmware update ────────────────────────────────────────────────
 
-        private const string ManifestUrl =
-            "https://firmware-updates.example/updates/pdm/firmware-manifest.json";
+        private static string ManifestUrl =>
+            Properties.Settings.Default.FirmwareManifestUrl;
 
         /// <summary>
         /// File name for the last-fetched firmware manifest

@@ -115,7 +115,7 @@ namespace EVLAZA.UI
                 using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
                 var head = new HttpRequestMessage(
                     HttpMethod.Head,
-                    "https://vendor.example/pdm-boot/");
+                    Settings.Default.SplashBootPageUrl);
 
                 // Blocks the caller for at most the 5-second timeout. Any non-2xx status counts as
                 // offline.
@@ -172,7 +172,7 @@ namespace EVLAZA.UI
                 if (acknowledged.Contains(relPath)) continue;
 
                 // build absolute URI
-                var uri = new Uri("https://vendor.example" + relPath);
+                var uri = new Uri(Settings.Default.SplashSiteUrl + relPath);
 
                 // blocking modal √
                 using var dlg = new SplashForm(relPath, uri);
@@ -197,7 +197,7 @@ namespace EVLAZA.UI
         private static async System.Threading.Tasks.Task<string> FetchHtmlAsync()
         {
             using var client = new HttpClient();
-            return await client.GetStringAsync("https://vendor.example/pdm-boot/");
+            return await client.GetStringAsync(Settings.Default.SplashBootPageUrl);
         }
 
         /// <summary>

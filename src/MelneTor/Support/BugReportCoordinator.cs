@@ -232,7 +232,7 @@ namespace MelneTor.Support
 
         public sealed class Settings
         {
-            public string EndpointUrl { get; set; } = "https://melnetor.example/bugreport/bugreport_upload.php";
+            public string EndpointUrl { get; set; } = EVLAZA.Properties.Settings.Default.BugReportEndpointUrl;
             public string ApiKey { get; set; } = "";
 
             public string SupportEmail { get; set; } = "support@melnetor.example";
