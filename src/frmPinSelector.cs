@@ -115,7 +115,7 @@ namespace EVLAZA
                 this,
                 this.CurrentAutoScaleDimensions, 
                 this.AutoScaleDimensions,
-                right: 6, top: 6, spacing: 6,
+                6, 6, 6,
                 btnClearPin, btnCancel
             );
 

@@ -175,7 +175,7 @@ namespace EVLAZA.UI
             {
                 // The wizard edits a deep clone, so Cancel or a null result leaves the registered
                 // keypad unchanged.
-                using (frmWizCANKeyPad wizard = new frmWizCANKeyPad(keypad.DeepClone(), ""))
+                using (frmWizCANKeyPad wizard = new frmWizCANKeyPad(keypad.DeepClone<objCANKeyPad>(), ""))
                 {
                     wizard.ShowDialog();
 
@@ -218,7 +218,7 @@ namespace EVLAZA.UI
             {
                 // Same edit flow as the Configure button. A change to one should be mirrored in
                 // the other.
-                using (frmWizCANKeyPad wizard = new frmWizCANKeyPad(keypad.DeepClone(), ""))
+                using (frmWizCANKeyPad wizard = new frmWizCANKeyPad(keypad.DeepClone<objCANKeyPad>(), ""))
                 {
                     wizard.ShowDialog();
 

@@ -155,7 +155,7 @@ namespace EVLAZA.Wizards
         private void frmWizDigitalInput_Load(object sender, EventArgs e)
         {
             WizardLayoutHelper.PlaceRightRow(this, CurrentAutoScaleDimensions, AutoScaleDimensions,
-              dpiWidth: 9, dpiHeight: 4, marginDpi: 6,
+              9, 4, 6,
               btnHelp, btnFinish, btnCancel);
 
             // The bitmap size is fixed at the picture box size at load time.

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.Json;
 using EVLAZA.Core;
 using EVLAZA.PDMObjects;
+using EVLAZA.Core.StateMachine;
 
 namespace EVLAZA.UI.CircuitBuilder
 {

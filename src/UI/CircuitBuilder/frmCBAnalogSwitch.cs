@@ -72,7 +72,7 @@ namespace EVLAZA.UI.CircuitBuilder
 
         private void frmCBAnalogSwitch_Load(object sender, EventArgs e)
         {
-            WizardLayoutHelper.PlaceRightRow(this, this.CurrentAutoScaleDimensions, this.AutoScaleDimensions, fromRight: 16, fromBottom: 7, gap: 6,
+            WizardLayoutHelper.PlaceRightRow(this, this.CurrentAutoScaleDimensions, this.AutoScaleDimensions, 16, 7, 6,
             btnCancel, btnBack, btnNext);
 
             // INPUT Validator
@@ -104,7 +104,7 @@ namespace EVLAZA.UI.CircuitBuilder
             lblWiredTriggerPin.BackColor = Color.DarkRed;
             lblWiredTriggerPin.ForeColor = Color.White;
 
-            graph = new VisualisorTransferFunctionGraph(picTransferThumb, AnalogInput.TransferFunction, showTopLeftCoord: true, showMouseCoords: true);
+            graph = new VisualisorTransferFunctionGraph(picTransferThumb, AnalogInput.TransferFunction);
         }
 
         #region Pin Selection
@@ -379,7 +379,7 @@ namespace EVLAZA.UI.CircuitBuilder
         private void btnConfigureCurve_Click(object sender, EventArgs e)
         {
             // 1. Launch the Advanced Editor
-            using (frmWizTransferFunctionEditor editor = new frmWizTransferFunctionEditor(AnalogInput.TransferFunction, showDigitalTrigger: true))
+            using (frmWizTransferFunctionEditor editor = new frmWizTransferFunctionEditor(AnalogInput.TransferFunction))
             {
                 if (editor.ShowDialog() == DialogResult.OK)
                 {

@@ -231,7 +231,7 @@ namespace EVLAZA.UI.DBCHandling
                 // its path. It lives only in this dialog's list.
                 var entry = new DbcLibraryEntry(
                     Path.GetFileNameWithoutExtension(dlg.FileName) + "  (browsed)",
-                    dlg.FileName, isBuiltIn: true);
+                    dlg.FileName, isBundled: true);
                 _cmbLibrary.Items.Insert(0, entry);
                 _cmbLibrary.SelectedIndex = 0;
                 UpdateSelection();

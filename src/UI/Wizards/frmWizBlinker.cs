@@ -256,9 +256,9 @@ namespace EVLAZA.UI.Wizards
                 this,
                 CurrentAutoScaleDimensions,
                 AutoScaleDimensions,
-                marginChars: 8,
-                marginLines: 11,
-                interChars: 6,
+                8,
+                11,
+                6,
                 btnHelp, btnFinish, btnCancel);
 
             // Runs once from Load. A second call would subscribe the mouse handlers twice.

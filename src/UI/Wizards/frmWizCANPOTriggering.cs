@@ -104,7 +104,7 @@ namespace EVLAZA.UI.Wizards
             if (obj != null)
             {
                 originalObject = obj;
-                _editableObject = originalObject.DeepClone();
+                _editableObject = originalObject.DeepClone<objCANPOTriggering>();
                 btnFinish.Text = "Save";
             }
             else

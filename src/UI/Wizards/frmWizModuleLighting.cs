@@ -187,7 +187,7 @@ namespace EVLAZA.UI.Wizards
         private void frmWizModuleLighting_Load(object sender, EventArgs e)
         {
             // Runs on Load so the button row is placed using the scaled dimensions.
-            WizardLayoutHelper.PlaceRightRow(this, CurrentAutoScaleDimensions, AutoScaleDimensions, rightMargin: 12, bottomMargin: 12, gap: 6, btnHelp, btnFinish, btnCancel);
+            WizardLayoutHelper.PlaceRightRow(this, CurrentAutoScaleDimensions, AutoScaleDimensions, 12, 12, 6, btnHelp, btnFinish, btnCancel);
         }
 
         // --- Event Handlers ---

@@ -24,7 +24,7 @@ namespace EVLAZA.UI.Wizards
             _originalPid = existingPid;
             if (existingPid != null)
             {
-                _editablePid = existingPid.DeepClone();
+                _editablePid = existingPid.DeepClone<objPidRegulator>();
             }
             else
             {

@@ -43,7 +43,7 @@ namespace EVLAZA.UI.Wizards
                 originalTimer = timer;
                 // Edits go to a deep clone, so Cancel leaves the caller's timer untouched until
                 // Finish copies the values back.
-                this._editableTimer = originalTimer.DeepClone(); //< Clone versus deep copy, inherited members.
+                this._editableTimer = originalTimer.DeepClone<objTimer>(); //< Clone versus deep copy, inherited members.
                 this.btnFinish.Text = "Save";
             }
             else // New object creation

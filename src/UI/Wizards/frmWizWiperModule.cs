@@ -61,7 +61,7 @@ namespace EVLAZA.UI.Wizards
         private void frmWizWiperModule_Load(object sender, EventArgs e)
         {
             WizardLayoutHelper.PlaceRightRow(this, this.CurrentAutoScaleDimensions, this.AutoScaleDimensions,
-                 buttonTop: 10, margin: 12, spacing: 6, btnHelp, btnFinish, btnCancel);
+                 10, 12, 6, btnHelp, btnFinish, btnCancel);
 
             BindFields(_editableWiper);
             AutoWireFieldDescriptions();

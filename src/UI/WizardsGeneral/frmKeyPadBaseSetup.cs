@@ -51,12 +51,12 @@ namespace EVLAZA.UI.WizardsGeneral
             // Position button at left on button row
             WizardLayoutHelper.PlaceLeftRow(this,
                 CurrentAutoScaleDimensions, AutoScaleDimensions,
-                rowY: 55, spacingPx: 9, rightMarginPx: 6,
+                55, 9, 6,
                 button1);
 
             WizardLayoutHelper.PlaceRightRow(this,
                 CurrentAutoScaleDimensions, AutoScaleDimensions,
-                rowY: 44, spacingPx: 9, rightMarginPx: 6,
+                44, 9, 6,
                 btnCancel);
 
             // Populate speed combos (ordered by blink count: 125=1, 250=2, 500=3, 1000=4)
