@@ -130,7 +130,7 @@ namespace EVLAZA
                 _pinCategories[fullName] = HeaderPinCategory.Unused;
                 _pinTooltipText[fullName] = $"{fullName} | {pin.MENaming}";
 
-                if (pin.pinType != PinType.SpecialSignal) continue;
+                if (pin.pinType != PDMPinsType.Unknown) continue;
 
                 string menName = pin.MENaming ?? string.Empty;
                 // NC pins keep the Unused category and so never appear in the list.

@@ -36,7 +36,7 @@ namespace EVLAZA
 				txtExpression.Text = _existingLogicBlock.Expression;
 				// A separate dictionary, so added variables reach the block's mappings only when
 				// Save succeeds.
-				createdVariables = new Dictionary<string, PDMObjects.TriggerSource>(_existingLogicBlock.VariableMappings);
+				createdVariables = _existingLogicBlock.VariableMappings.ToDictionary(kv => kv.Key, kv => kv.Value);
 				listVariables.Items.AddRange(createdVariables.Keys.ToArray());
 				this.Text = "Edit Logic Block";
 

@@ -37,7 +37,7 @@ namespace EVLAZA
                 txtExpression.Text = _existingMathsBlock.Expression;
                 // Copying the mappings means variables added before Cancel never reach the
                 // existing block.
-                createdVariables = new Dictionary<string, TriggerSource>(_existingMathsBlock.VariableMappings);
+                createdVariables = _existingMathsBlock.VariableMappings.ToDictionary(kv => kv.Key, kv => kv.Value);
 
                 // populate the list
                 listVariables.Items.AddRange(createdVariables.Keys.ToArray());

@@ -337,7 +337,7 @@ namespace EVLAZA.UI
             // CAN input messages and variables are excluded here; they are only listed in CANInput
             // mode.
             var groupedObjects = allObjects
-                .Where(obj => obj.ObjectType != PDMObjectType.None
+                .Where(obj => obj.ObjectType != PDMObjectType.Empty
                               && obj is not objCANInputMessage
                               && obj is not objCANInputVariable)
                 .GroupBy(obj => obj.GetObjectTypeAsString())

@@ -144,7 +144,7 @@ namespace EVLAZA.Wizards
             VisualDesignerTheme.ApplyToButton(btnAddFrame);
             VisualDesignerTheme.ApplyToButton(btnSendtoUI);
             VisualDesignerTheme.ApplyToButton(btnDeleteMessage, destructive: true);
-            VisualDesignerTheme.ApplyToButton(btnFinish, accent: true);
+            VisualDesignerTheme.ApplyToButton(btnFinish, primary: true);
             VisualDesignerTheme.ApplyToButton(btnCancel);
             VisualDesignerTheme.ApplyDisabledTextFix(this);
         }

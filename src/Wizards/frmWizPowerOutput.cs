@@ -120,7 +120,7 @@ namespace EVLAZA.Wizards
             // --- Enable/Disable PWM specific controls ---
             if ((PowerOutputType)cmbPOType.SelectedItem == PowerOutputType.PWM)
             {
-                if ((TriggerMode)cmbPOMode.SelectedItem == TriggerMode.Digital)
+                if ((TriggerMode)cmbPOMode.SelectedItem == TriggerMode.TriggerDriven)
                 {
                     numPWMMaxScale.Visible = true;
                     lblPWMMaxScale.Visible = true;
@@ -299,12 +299,12 @@ namespace EVLAZA.Wizards
             bool isDuo = PDMApplicationCoordinator.Instance.Repository.DeviceInfo.ModelName == "APEX16";
             using (var pinSelector = new frmPinSelector(
                                             allowedType: PDMPinsType.PowerOutput,
-                                            currentPinName: currentPinName, // If item is being edited
-                                            deniedPinNames: deniedPinNames,
-                                            showRes: true,
-                                            maxCapacity: null,
-                                            showDuoResistors: true,
-                                            isDuo: isDuo))
+                                            selectedPin: currentPinName, // If item is being edited
+                                            extrasAssigned: deniedPinNames,
+                                            showCurrentHeatMap: true,
+                                            requiredCurrent: null,
+                                            /* showDuoResistors: true: frmPinSelector has no such option */
+                                            enforceApex16Availability: isDuo))
             {
                 if (pinSelector.ShowDialog() == DialogResult.OK && pinSelector.SelectedPin != null)
                 {
@@ -501,7 +501,7 @@ namespace EVLAZA.Wizards
                 numPWMFreq.Visible = true;
                 lblPWMFreqH.Visible = true;
 
-                if ((TriggerMode)cmbPOMode.SelectedItem == TriggerMode.Digital)
+                if ((TriggerMode)cmbPOMode.SelectedItem == TriggerMode.TriggerDriven)
                 {
                     numPWMMaxScale.Visible = true;
                     lblPWMMaxScale.Visible = true;

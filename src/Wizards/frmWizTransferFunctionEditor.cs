@@ -3,6 +3,7 @@ using EVLAZA.PDMObjects;
 using EVLAZA.UI.Helpers;
 using EVLAZA.UI.WizardsGeneral;
 using EVLAZA.UI.WizardsGeneral.SensorRepositoryUI;
+using LANBERA.hardwarefile;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections.Generic;

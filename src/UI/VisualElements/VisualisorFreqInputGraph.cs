@@ -92,7 +92,7 @@ namespace EVLAZA.UI.VisualElements
                 float trigLvl = freqInput.TriggerLevelVoltage;
                 bool triggered = false;
 
-                if (freqInput.TriggerEdge == objFreqInput.FreqTriggerEdge.Rising)
+                if (freqInput.TriggerEdge == objFreqInput.EdgeMode.Rising)
                 {
                     // Strict on one side and inclusive on the other, so a run of samples sitting
                     // exactly on the level counts once.
@@ -201,7 +201,7 @@ namespace EVLAZA.UI.VisualElements
                 g.DrawString(xLabel, axisFont, axisBrush, plotRect.X + (plotRect.Width - xSize.Width) / 2, plotRect.Bottom + 25);
 
                 // Edge label
-                string edgeText = freqInput.TriggerEdge == objFreqInput.FreqTriggerEdge.Rising ? "Detecting Rising Edge" : "Detecting Falling Edge";
+                string edgeText = freqInput.TriggerEdge == objFreqInput.EdgeMode.Rising ? "Detecting Rising Edge" : "Detecting Falling Edge";
                 // This shares its vertical position with the axis title, which is centred, so the
                 // two can overlap on narrow controls.
                 g.DrawString(edgeText, axisFont, Brushes.Cyan, plotRect.X, plotRect.Bottom + 25);

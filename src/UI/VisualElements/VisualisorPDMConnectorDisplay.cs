@@ -628,7 +628,7 @@ namespace EVLAZA.UI.VisualElements
                 // A null category map skips every pin. Pins without an entry or marked NotUsed get
                 // no marker, and a null visibleCategories shows every category.
                 if (pinCategories == null || !pinCategories.TryGetValue(pinName, out var category)) continue;
-                if (category == HeaderPinCategory.NotUsed) continue;
+                if (category == HeaderPinCategory.Unused) continue;
                 if (visibleCategories != null && !visibleCategories.Contains(category)) continue;
 
                 var color = GetCategoryColor(category);

@@ -50,7 +50,7 @@ namespace EVLAZA.UI.Wizards
                 
                 // OFF is always labelled and grey-bordered, so it never gets the current-colour
                 // highlight even when it is the current colour.
-                if (color == objCANKeyPadButton.KeypadLEDColor.OFF)
+                if (color == objCANKeyPadButton.KeypadLEDColor.Off)
                 {
                     btn.Text = "OFF";
                     btn.ForeColor = Color.White;

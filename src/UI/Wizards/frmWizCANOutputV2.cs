@@ -279,11 +279,11 @@ namespace EVLAZA.UI.Wizards
 
             VisualDesignerTheme.ApplyToButton(btnSetDataSourceForVariable);
             VisualDesignerTheme.ApplyToButton(btnRenameVariable);
-            VisualDesignerTheme.ApplyToButton(btnDeleteVariable, danger: true);
+            VisualDesignerTheme.ApplyToButton(btnDeleteVariable, destructive: true);
             VisualDesignerTheme.ApplyToButton(btnChangeBroadcastTrigger);
             VisualDesignerTheme.ApplyToButton(btnChangeCANID);
             VisualDesignerTheme.ApplyToButton(btnAddMessage);
-            VisualDesignerTheme.ApplyToButton(btnDeleteMessage, danger: true);
+            VisualDesignerTheme.ApplyToButton(btnDeleteMessage, destructive: true);
             VisualDesignerTheme.ApplyToButton(btnCreateFixedSteam);
             VisualDesignerTheme.ApplyToButton(btnFinish, primary: true);
             VisualDesignerTheme.ApplyDisabledTextFix(this);
@@ -685,10 +685,10 @@ namespace EVLAZA.UI.Wizards
                         gradientStartPoint,
                         gradientEndPoint,
                         highlightColor,
-                        rotationDegrees: 0,
-                        intensity: 50,
-                        ringAngle: 90,
-                        roundCornerRadius: cellHeight
+                        0,
+                        50,
+                        90,
+                        cellHeight
                     );
                     int underlineHeight = 8;
 
@@ -2007,10 +2007,10 @@ namespace EVLAZA.UI.Wizards
             try
             {
                 built = DBCImporter.LoadDBCAndBuildCANOutputs(
-                    dbcPath: dbcPath,
-                    onlyTheseIds: selectedIds,           // your HashSet<uint> of checked IDs
-                    budgetBus: null,                     // keep null to use DBC’s naming
-                    skippedOut: skipped                  // collect "Child signal" muxed-only reasons
+                    dbcFilePath: dbcPath,
+                    messageIdsToImport: selectedIds,           // your HashSet<uint> of checked IDs
+                    objectVersion: null,                     // keep null to use DBC’s naming
+                    warnings: skipped                  // collect "Child signal" muxed-only reasons
                 );
             }
             catch (Exception ex)

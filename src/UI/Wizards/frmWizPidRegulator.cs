@@ -1,6 +1,7 @@
 using EVLAZA.Core;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
+using EVLAZA.Generators;
 using EVLAZA.UI.Helpers;
 using EVLAZA.UI.WizardsGeneral;
 using System;

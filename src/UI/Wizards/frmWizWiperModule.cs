@@ -9,6 +9,7 @@ using EVLAZA.Core;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI.WizardsGeneral;
+using EVLAZA.Generators;
 
 namespace EVLAZA.UI.Wizards
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
 using EVLAZA.Comms.Messages.Enumerations;
+using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.Comms.Messages.Sys;
