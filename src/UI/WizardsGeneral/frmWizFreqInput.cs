@@ -65,7 +65,7 @@ namespace EVLAZA.UI.WizardsGeneral
             txtName.Text = editableFreqInput.Name;
             UpdateSelectedPinInfoLabel();
 
-            numFilterLevel.Value = editableFreqInput.FilterLevel;
+            numFilterLevel.Value = (decimal)editableFreqInput.FilterLevel;
             // NumericUpDown throws if the stored value lies outside the designer range (0 to 5
             // here, 0 to 10 for the filter). These assignments also fire ValueChanged before
             // visualisorGraph exists.
