@@ -130,37 +130,18 @@ namespace EVLAZA.UI.CircuitBuilder
             PDMobjBaseClass trigger;
             if (radWired.Checked)
             {
-                var switchInput = new objDigitalInput(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
-                {
-                    Name = baseName + " Switch",
-                    SourcePin = pinSwitch.Pin,
-                    Type = (objDigitalInput.DigitalType)cmbSwitchType.SelectedItem,
-                };
-
-                // A switch to ground pulls a pulled-up input low; a switch to +12V drives a
-                // pulled-down input high.
-                if (radWiredToGround.Checked)
-                {
-                    switchInput.Pullup = PullupMode.PullUp;
-                    switchInput.TriggerDir = objDigitalInput.DigitalInputTriggerDir.GoingLow;
-                }
-                else
-                {
-                    switchInput.Pullup = PullupMode.PullDown;
-                    switchInput.TriggerDir = objDigitalInput.DigitalInputTriggerDir.GoingHigh;
-                }
-                trigger = switchInput;
+                trigger = CBCircuitParts.AddSwitchInput(baseName + " Switch", pinSwitch.Pin, radWiredToGround.Checked,
+                    (objDigitalInput.DigitalType)cmbSwitchType.SelectedItem, spawnPoint.X, spawnPoint.Y, groupName);
             }
             else
             {
                 canLink.Name = baseName + " " + (radKeypad.Checked ? "Button" : "CAN");
+                canLink.X = spawnPoint.X;
+                canLink.Y = spawnPoint.Y;
+                canLink.GroupName = groupName;
+                PDMApplicationCoordinator.Instance.AddObjectToSystem(canLink);
                 trigger = canLink;
             }
-
-            trigger.X = spawnPoint.X;
-            trigger.Y = spawnPoint.Y;
-            trigger.GroupName = groupName;
-            PDMApplicationCoordinator.Instance.AddObjectToSystem(trigger);
             created.Add(trigger);
 
             // B. Output (Load). Output 0 of a digital input (State) and of a variable (Value) is the
@@ -168,13 +149,13 @@ namespace EVLAZA.UI.CircuitBuilder
             bool dual = numTotalCurrent.Value > 25;
             float current = (float)numTotalCurrent.Value / (dual ? 2 : 1);
 
-            created.Add(AddPowerOutput(baseName + " Power Output 1", pinOP1.Pin, trigger, current,
-                trigger.X + 450, trigger.Y, groupName));
+            created.Add(CBCircuitParts.AddPowerOutput(baseName + " Power Output 1", pinOP1.Pin,
+                CBCircuitParts.Link(trigger, 0), current, trigger.X + 450, trigger.Y, groupName));
 
             if (dual)
             {
-                created.Add(AddPowerOutput(baseName + " Power Output 2", pinOP2.Pin, trigger, current,
-                    trigger.X + 450, trigger.Y + 200, groupName));
+                created.Add(CBCircuitParts.AddPowerOutput(baseName + " Power Output 2", pinOP2.Pin,
+                    CBCircuitParts.Link(trigger, 0), current, trigger.X + 450, trigger.Y + 200, groupName));
             }
 
             // 4. Return Results
@@ -182,30 +163,6 @@ namespace EVLAZA.UI.CircuitBuilder
 
             this.DialogResult = DialogResult.OK;
             this.Close();
-        }
-
-        private objPowerOutput AddPowerOutput(string name, string pin, PDMobjBaseClass trigger, float current, float x, float y, string groupName)
-        {
-            var po = new objPowerOutput(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
-            {
-                Name = name,
-                X = x,
-                Y = y,
-                GroupName = groupName,
-                OutputPin = pin,
-                Trigger = new TriggerSource
-                {
-                    SourceObjectID = trigger.ObjectID,
-                    OutputLinkID = 0
-                },
-                FuseCurrent = current,
-                MinCurrent = 0.5f, // Safe default
-                InrushLimit = 50f,
-                InrushTimerMs = 500
-            };
-
-            PDMApplicationCoordinator.Instance.AddObjectToSystem(po);
-            return po;
         }
     }
 }
