@@ -48,10 +48,11 @@ namespace EVLAZA.UI.CircuitBuilder
 
         /// <summary>
         /// A power output on <paramref name="pin"/> switched by <paramref name="trigger"/>, with the
-        /// builders' safe defaults for minimum and inrush current.
+        /// builders' safe defaults for minimum and inrush current. <paramref name="configure"/>
+        /// sets anything else before the output is added, so it goes to the PDM complete.
         /// </summary>
         public static objPowerOutput AddPowerOutput(string name, string pin, TriggerSource trigger,
-            float fuseCurrent, float x, float y, string groupName)
+            float fuseCurrent, float x, float y, string groupName, System.Action<objPowerOutput> configure = null)
         {
             var po = new objPowerOutput(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
             {
@@ -66,6 +67,7 @@ namespace EVLAZA.UI.CircuitBuilder
                 InrushLimit = 50f,
                 InrushTimerMs = 500
             };
+            configure?.Invoke(po);
 
             PDMApplicationCoordinator.Instance.AddObjectToSystem(po);
             return po;
