@@ -69,8 +69,8 @@ namespace EVLAZA.UI.Wizards
             // 
             numValue.DecimalPlaces = 3;
             numValue.Location = new System.Drawing.Point(100, 60);
-            numValue.Maximum = new decimal(new int[] { 1000000, 0, 0, 0 });
-            numValue.Minimum = new decimal(new int[] { 1000000, 0, 0, int.MinValue });
+            numValue.Maximum = new decimal(new int[] { 1000000000, 0, 0, 0 });
+            numValue.Minimum = new decimal(new int[] { 1000000000, 0, 0, int.MinValue });
             numValue.Name = "numValue";
             numValue.Size = new System.Drawing.Size(120, 23);
             numValue.TabIndex = 3;
