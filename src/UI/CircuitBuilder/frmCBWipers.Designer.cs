@@ -61,7 +61,7 @@ namespace EVLAZA.UI.CircuitBuilder
             this.pinFastSwitch = new CBPinRow(this.grpSwitches, "Fast switch (optional):", PDMPinsType.AnalogInput, 12, 56, WizardUsedPinList);
             this.pinIntermittentSwitch = new CBPinRow(this.grpSwitches, "Intermittent (optional):", PDMPinsType.AnalogInput, 12, 90, WizardUsedPinList);
             this.pinWashSwitch = new CBPinRow(this.grpSwitches, "Wash switch (optional):", PDMPinsType.AnalogInput, 12, 124, WizardUsedPinList);
-            this.pinParkSwitch = new CBPinRow(this.grpSwitches, "Motor park switch:", PDMPinsType.AnalogInput, 12, 158, WizardUsedPinList);
+            this.pinParkSwitch = new CBPinRow(this.grpSwitches, "Park switch (optional):", PDMPinsType.AnalogInput, 12, 158, WizardUsedPinList);
             // 
             // pnlWiring
             // 
