@@ -1,6 +1,7 @@
 using EVLAZA.Core;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
+using EVLAZA.Generators;
 using EVLAZA.UI.Helpers;
 using EVLAZA.UI.WizardsGeneral;
 using System;
@@ -24,7 +25,7 @@ namespace EVLAZA.UI.Wizards
             _originalPid = existingPid;
             if (existingPid != null)
             {
-                _editablePid = existingPid.DeepClone();
+                _editablePid = existingPid.DeepClone<objPidRegulator>();
             }
             else
             {

@@ -9,6 +9,7 @@ using EVLAZA.Core;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI.WizardsGeneral;
+using EVLAZA.Generators;
 
 namespace EVLAZA.UI.Wizards
 {
@@ -61,7 +62,7 @@ namespace EVLAZA.UI.Wizards
         private void frmWizWiperModule_Load(object sender, EventArgs e)
         {
             WizardLayoutHelper.PlaceRightRow(this, this.CurrentAutoScaleDimensions, this.AutoScaleDimensions,
-                 buttonTop: 10, margin: 12, spacing: 6, btnHelp, btnFinish, btnCancel);
+                 10, 12, 6, btnHelp, btnFinish, btnCancel);
 
             BindFields(_editableWiper);
             AutoWireFieldDescriptions();
