@@ -320,7 +320,7 @@ namespace PdmDevice
                 {
                     case 0: return active != null ? active.GroupId : 0;                                   // IsLogging
                     case 1: return (float)(s.LogBytesUsed() * 100.0 / DeviceState.LogStorageBytes);       // Storage used %
-                    case 2: return active != null ? (float)(now - active.Start).TotalSeconds : 0;         // current log duration
+                    case 2: return active != null ? (float)(DateTime.Now - active.HostStart).TotalSeconds : 0;   // current log duration
                     case 3: return (float)now.TimeOfDay.TotalSeconds;                                     // RTC time
                     case 4: return now.Day * 10000 + now.Month * 100 + now.Year % 100;                    // RTC date DDMMYY
                     case 5: return active != null ? 2 : 1;                                                // SD card: logging / ready
@@ -383,14 +383,14 @@ namespace PdmDevice
                         activeLogs = new LogRecord[groups.Count];
                         nextSample = new DateTime[groups.Count];
                     }
-                    var now = s.Now;
+                    var now = DateTime.Now;
                     for (int g = 0; g < groups.Count; g++)
                     {
                         var grp = groups[g];
                         bool on = grp.Condition != 0 && grp.Channels.Count > 0 && grp.RateHz > 0 && ValueOf(grp.Condition) != 0;
                         if (on && activeLogs[g] == null)
                         {
-                            activeLogs[g] = new LogRecord { Id = s.NextLogId, Start = now, GroupId = (byte)(g + 1), Channels = grp.Channels };
+                            activeLogs[g] = new LogRecord { Id = s.NextLogId, Start = s.Now, HostStart = now, GroupId = (byte)(g + 1), Channels = grp.Channels };
                             s.NextLogId = (byte)(s.NextLogId == 255 ? 1 : s.NextLogId + 1);
                             s.Logs.Add(activeLogs[g]);
                             nextSample[g] = now;
@@ -405,7 +405,7 @@ namespace PdmDevice
                         while (nextSample[g] <= now && s.LogBytesUsed() + 4 + 4 * log.Channels.Count <= DeviceState.LogStorageBytes)
                         {
                             var entry = new float[1 + log.Channels.Count];
-                            entry[0] = (float)(nextSample[g] - log.Start).TotalSeconds;
+                            entry[0] = (float)(nextSample[g] - log.HostStart).TotalSeconds;
                             for (int i = 0; i < log.Channels.Count; i++) entry[1 + i] = ValueOf(log.Channels[i]);
                             log.Entries.Add(entry);
                             log.DurationSeconds = entry[0];
@@ -421,7 +421,7 @@ namespace PdmDevice
         {
             var log = activeLogs[g];
             activeLogs[g] = null;
-            log.DurationSeconds = (float)(s.Now - log.Start).TotalSeconds;
+            log.DurationSeconds = (float)(DateTime.Now - log.HostStart).TotalSeconds;
             s.Save();
             Log($"   log {log.Id} closed: {log.Entries.Count} entries, {log.DurationSeconds:F1} s");
         }

@@ -20,7 +20,8 @@ namespace PdmDevice
     class LogRecord
     {
         public byte Id;
-        public DateTime Start;
+        public DateTime Start;          // device clock when the log began
+        public DateTime HostStart;      // host clock then: sampling and duration do not jump when the clock is set
         public float DurationSeconds;
         public byte GroupId;
         public List<ushort> Channels = new List<ushort>();
