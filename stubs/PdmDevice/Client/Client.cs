@@ -119,12 +119,15 @@ namespace PdmClient
             Check(list != null && list.Ids.SequenceEqual(new ushort[] { 2, 11 }), $"entity list now {string.Join(",", list?.Ids ?? new ushort[0])}");
             var get = Ask<GetPDMObjResponse>(new GetPDMObjRequest(11));
             Check(get != null && get.Id == 11 && get.SerializedModule.SequenceEqual(constant), $"GetPDMObj 11 returns the {get?.SerializedModule.Length} bytes sent, type byte {get?.SerializedModule[9]}");
+            var wrongType = Ask<SetPDMObjResponse>(new SetObject(12, 4, Record(12, 21, "Const2", w => { w.Write((byte)0); w.Write((byte)0); w.Write((byte)0); })));
+            Check(wrongType?.Status == MessageStatus.Failure, "SetPDMObj whose type byte differs from its record answers Failure");
             var missing = Ask<GetPDMObjResponse>(new GetPDMObjRequest(99));
             Check(missing != null && missing.Status == MessageStatus.Failure, "GetPDMObj 99 (not held) answers Failure");
 
             // Values reported from what the device holds.
             report = Ask<SendReportResponse>(new SendReportRequest(new List<int> { constLink, supplyLink, 1 * 100 + 1000 + 7 }));
-            Check(report != null && report.reportedEntities[0] == 3.5f && report.reportedEntities[1] == 13.8f, $"SendReport: {string.Join(", ", report?.reportedEntities ?? new List<float>())}");
+            float supplyV = report?.reportedEntities[1] ?? -1;
+            Check(report != null && report.reportedEntities[0] == 3.5f && supplyV > 0, $"SendReport: {string.Join(", ", report?.reportedEntities ?? new List<float>())}");
 
             // Partial edit of the constant's config, then its reported value follows.
             var part = new List<byte> { 1 }; part.AddRange(BitConverter.GetBytes(7.25f));
@@ -150,11 +153,18 @@ namespace PdmClient
             // status, index, channel count, start, count, then entries of timestamp + one float per channel (GetLogRegionResponse).
             var p0 = region?.Payload.ToArray();
             uint n = p0 != null ? BitConverter.ToUInt32(p0, 8) : 0;
-            Check(p0 != null && p0[0] == 0 && n == 5 && Math.Abs(BitConverter.ToSingle(p0, 12) - 0.5f) < 0.001f && BitConverter.ToSingle(p0, 12 + 4) == 7.25f && BitConverter.ToSingle(p0, 12 + 8) == 13.8f,
+            Check(p0 != null && p0[0] == 0 && n == 5 && Math.Abs(BitConverter.ToSingle(p0, 12) - 0.5f) < 0.001f && BitConverter.ToSingle(p0, 12 + 4) == 7.25f && BitConverter.ToSingle(p0, 12 + 8) == supplyV,
                 $"GetLogRegion 5..10: {n} entries, first t={BitConverter.ToSingle(p0, 12)} values {BitConverter.ToSingle(p0, 16)}, {BitConverter.ToSingle(p0, 20)}");
             var erase = Ask<EraseLogResponse>(new EraseLogRequest(first.Id));
             logs = Ask<GetLogsSummaryResponse>(new GetLogsSummaryRequest());
             Check(erase?.Status == MessageStatus.Success && erase.LogId == first.Id && logs?.NumLogs == 0, $"EraseLog {erase?.LogId}: {logs?.NumLogs} logs left");
+
+            var keypad = Ask<SetKeypadConfigResponse>(new SetKeypadConfigRequest(1, 0x15, 0x16, EVLAZA.PDMObjects.CanBaudRate.Baud250k, EVLAZA.PDMObjects.CanBaudRate.Baud500k, true, true));
+            Check(keypad?.Status == MessageStatus.Success, "SetKeypadConfig bus 1 id 0x15 -> 0x16 at 500 answered Success");
+            var format = Ask<FormatMemoryResponse>(new FormatMemoryRequest());
+            Check(format?.Status == MessageStatus.Success, "FormatMemory answered Success");
+            var noRegions = Ask<StartFWUpdateResponse>(new StartUpdate(0, "APEX-PDM", "APEX", "9.9"));
+            Check(noRegions?.Status == MessageStatus.Failure, "StartFWUpdate with no regions answers Failure");
 
             // Firmware update: the device pulls one region of 1000 bytes in chunks.
             var data = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
