@@ -109,14 +109,15 @@ namespace EVLAZA.Wizards
             LogLayoutState("OnShown");
         }
 
-        protected override void OnDpiChanged(DpiChangedEventArgs e)
-        {
-            // Logging before and after the base call records the layout on both sides of the DPI
-            // rescale.
-            LogLayoutState($"OnDpiChanged_Pre({e.DeviceDpiOld}->{e.DeviceDpiNew})");
-            base.OnDpiChanged(e);
-            LogLayoutState($"OnDpiChanged_Post({e.DeviceDpiOld}->{e.DeviceDpiNew})");
-        }
+        // Mono's Form has no OnDpiChanged (nor DpiChangedEventArgs), so there is no DPI rescale to log:
+        // protected override void OnDpiChanged(DpiChangedEventArgs e)
+        // {
+        //     // Logging before and after the base call records the layout on both sides of the DPI
+        //     // rescale.
+        //     LogLayoutState($"OnDpiChanged_Pre({e.DeviceDpiOld}->{e.DeviceDpiNew})");
+        //     base.OnDpiChanged(e);
+        //     LogLayoutState($"OnDpiChanged_Post({e.DeviceDpiOld}->{e.DeviceDpiNew})");
+        // }
 
         protected override void OnResizeEnd(EventArgs e)
         {

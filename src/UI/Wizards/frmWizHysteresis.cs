@@ -241,7 +241,7 @@ namespace EVLAZA.UI.Wizards
             // 
             txtName.Location = new Point(114, 12);
             txtName.Name = "txtName";
-            txtName.PlaceholderText = "Name";
+            // txtName.PlaceholderText = "Name"; (TextBox has no PlaceholderText on net48 or Mono)
             txtName.Size = new Size(100, 23);
             txtName.TabIndex = 0;
             txtName.TextChanged += txtName_TextChanged;

@@ -270,7 +270,7 @@ namespace EVLAZA.UI.Wizards
             // 
             this.txtName.Location = new System.Drawing.Point(114, 12);
             this.txtName.Name = "txtName";
-            this.txtName.PlaceholderText = "Name";
+            // this.txtName.PlaceholderText = "Name"; (TextBox has no PlaceholderText on net48 or Mono)
             this.txtName.Size = new System.Drawing.Size(256, 23);
             this.txtName.TabIndex = 0;
             this.txtName.TextChanged += new System.EventHandler(this.txtName_TextChanged);

@@ -7,7 +7,6 @@ using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.Comms.Messages.Sys;
-using Status = EVLAZA.Comms.Messages.Enumerations.Status;
 using EVLAZA.PDMObjects;
 
 namespace EVLAZA.UI.WizardsGeneral
