@@ -53,17 +53,17 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(50));
         // 3.1 V is above trip + hysteresis (3.0), so the input goes high. 2.0 V below is under
         // trip - hysteresis (2.0 at the boundary), so it goes low.
-        Assert.AreEqual(1f, input.GetOutputValue((int)objDigitalInput.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(1f, input.GetOutputValue((int)objDigitalInput.OutputIndex.State));
 
         stimuli.SetDigitalVoltage(input.ObjectID, 2.0f);
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(0f, input.GetOutputValue((int)objDigitalInput.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(0f, input.GetOutputValue((int)objDigitalInput.OutputIndex.State));
 
         // With GoingLow the active sense is inverted, so 0 V reads as active (1).
         input.TriggerDir = objDigitalInput.DigitalInputTriggerDir.GoingLow;
         stimuli.SetDigitalVoltage(input.ObjectID, 0.0f);
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(1f, input.GetOutputValue((int)objDigitalInput.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(1f, input.GetOutputValue((int)objDigitalInput.OutputIndex.State));
     }
 
     // -------------------------------------------------------------------
@@ -96,20 +96,20 @@ public class SimulationTests
         // A 10 ohm load (the stimulus value) gives 3 A, which is under the 5 A fuse and above the
         // 0.1 A minimum, so protection state stays 0. The 3 A figure implies the engine uses a
         // supply voltage of about 30 V by default, since a default environment is passed.
-        Assert.AreEqual(3f, output.GetOutputValue((int)objPowerOutput.OutputLinkIdOutputs.OutputLinkID_Current));
-        Assert.AreEqual(0f, output.GetOutputValue((int)objPowerOutput.OutputLinkIdOutputs.OutputLinkID_ProtectionState));
+        Assert.AreEqual(3f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
+        Assert.AreEqual(0f, output.GetOutputValue((int)objPowerOutput.OutputIndex.ErrState));
 
         stimuli.SetPowerOutputOpenCircuit(output.ObjectID);
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // An open circuit falls below MinCurrent, so the output reports protection state 1.
         // RetryAttempts is 0, so the state is not cleared by a retry on a later tick.
-        Assert.AreEqual(1f, output.GetOutputValue((int)objPowerOutput.OutputLinkIdOutputs.OutputLinkID_ProtectionState));
+        Assert.AreEqual(1f, output.GetOutputValue((int)objPowerOutput.OutputIndex.ErrState));
 
         stimuli.SetPowerOutputShortCircuit(output.ObjectID);
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // A short circuit reads as the FuseCurrent value, 5 A, so current is capped at the fuse
         // rating and is not unbounded.
-        Assert.AreEqual(5f, output.GetOutputValue((int)objPowerOutput.OutputLinkIdOutputs.OutputLinkID_Current));
+        Assert.AreEqual(5f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
     }
 
     // -------------------------------------------------------------------
@@ -142,20 +142,20 @@ public class SimulationTests
 
         stimuli.SetPowerOutputLoad(output.ObjectID, 6f);
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(12f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_BatteryVoltage));
+        Assert.AreEqual(12f, stats.GetOutputValue((int)objSystemStats.OutputIndex.MainSupplyV));
         // A 6 ohm load at 12 V would draw 2 A, yet the total reads 5 A. The expected total
         // therefore comes from the engine's own load model, not from a plain V/R figure, so
         // changing that model means updating this value.
-        Assert.AreEqual(5f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_TotalPowerOutputCurrent));
-        Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsIgnitionOn));
-        Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsAccessoryOn));
+        Assert.AreEqual(5f, stats.GetOutputValue((int)objSystemStats.OutputIndex.TotalSystemCurrent));
+        Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputIndex.IgnSWState));
+        Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputIndex.AccMode));
         // With ignition off and accessory on, outputs report as not enabled (0). Turning ignition
         // on below changes this to 2, so this link holds an enumerated state, not a boolean.
         Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsPwrOutputsEnabled));
 
         environment.IgnitionOn = true;
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsIgnitionOn));
+        Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputIndex.IgnSWState));
         // The value 2 is the enabled state once ignition is on. Any enum used for this link must
         // keep that value.
         Assert.AreEqual(2f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsPwrOutputsEnabled));
@@ -196,7 +196,7 @@ public class SimulationTests
         var tf = new objTransferFunction1D(1)
         {
             ObjectID = 11,
-            Input = new TriggerSource { SourceObjectID = constant.ObjectID, OutputLinkID = (int)objConstant.OutputLinkIdOutputs.OutputLinkID_ConstValue },
+            Input = new TriggerSource { SourceObjectID = constant.ObjectID, OutputLinkID = (int)objConstant.OutputIndex.Value },
             TransferFunction = new TransferFunction(2, "V Volts", "V (Volts)")
             {
                 InputArray = new System.Collections.Generic.List<float> { 0, 5 },
@@ -209,7 +209,7 @@ public class SimulationTests
         var engine = new SimulationEngine(repo, new SimulationStimulusStore(), new SimulationEnvironment());
 
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(50f, tf.GetOutputValue((int)objTransferFunction1D.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(50f, tf.GetOutputValue((int)objTransferFunction1D.OutputIndex.Output));
         Assert.AreEqual(50f, tf.OutputValue);
     }
 
@@ -224,7 +224,7 @@ public class SimulationTests
         var denumerator = new objDenumerator(1)
         {
             ObjectID = 11,
-            StateInput = new TriggerSource { SourceObjectID = constant.ObjectID, OutputLinkID = (int)objConstant.OutputLinkIdOutputs.OutputLinkID_ConstValue },
+            StateInput = new TriggerSource { SourceObjectID = constant.ObjectID, OutputLinkID = (int)objConstant.OutputIndex.Value },
             OutputLinks = new System.Collections.Generic.List<OutPutLink>
             {
                 new OutPutLink { OutputLinkID = 0, OutputLinkName = "Zero" },
@@ -260,9 +260,9 @@ public class SimulationTests
         var mux = new objMultiplexer(1)
         {
             ObjectID = 13,
-            Choice = new TriggerSource { SourceObjectID = choice.ObjectID, OutputLinkID = (int)objConstant.OutputLinkIdOutputs.OutputLinkID_ConstValue },
-            Source1 = new TriggerSource { SourceObjectID = source1.ObjectID, OutputLinkID = (int)objConstant.OutputLinkIdOutputs.OutputLinkID_ConstValue },
-            Source2 = new TriggerSource { SourceObjectID = source2.ObjectID, OutputLinkID = (int)objConstant.OutputLinkIdOutputs.OutputLinkID_ConstValue }
+            Choice = new TriggerSource { SourceObjectID = choice.ObjectID, OutputLinkID = (int)objConstant.OutputIndex.Value },
+            Source1 = new TriggerSource { SourceObjectID = source1.ObjectID, OutputLinkID = (int)objConstant.OutputIndex.Value },
+            Source2 = new TriggerSource { SourceObjectID = source2.ObjectID, OutputLinkID = (int)objConstant.OutputIndex.Value }
         };
         repo.AddObject(choice);
         repo.AddObject(source1);
@@ -274,11 +274,11 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(50));
         // A choice of 0 selects Source1 and a choice of 1 selects Source2, so the choice value is
         // zero-based.
-        Assert.AreEqual(12f, mux.GetOutputValue((int)objMultiplexer.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(12f, mux.GetOutputValue((int)objMultiplexer.OutputIndex.Output));
 
         choice.ConstantValue = 1f;
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(34f, mux.GetOutputValue((int)objMultiplexer.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(34f, mux.GetOutputValue((int)objMultiplexer.OutputIndex.Output));
     }
 
     // -------------------------------------------------------------------
@@ -330,25 +330,25 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(5));
         // At 100 Hz the period is 10 ms. After 5 ms the first pulse has not finished, so no
         // frequency is reported yet and Duration holds the elapsed 5 ms.
-        Assert.AreEqual(0f, freq.GetOutputValue((int)objFreqInput.OutputLinkIdOutputs.OutputLinkID_State));
-        Assert.AreEqual(5f, freq.GetOutputValue((int)objFreqInput.OutputLinkIdOutputs.OutputLinkID_Duration));
+        Assert.AreEqual(0f, freq.GetOutputValue((int)objFreqInput.OutputIndex.CurrentFreq));
+        Assert.AreEqual(5f, freq.GetOutputValue((int)objFreqInput.OutputIndex.TimeSinceLastPulse));
 
         engine.Tick(TimeSpan.FromMilliseconds(5));
         // Once a full 10 ms period has elapsed, State reports 100 Hz and Duration restarts at 0.
-        Assert.AreEqual(100f, freq.GetOutputValue((int)objFreqInput.OutputLinkIdOutputs.OutputLinkID_State));
-        Assert.AreEqual(0f, freq.GetOutputValue((int)objFreqInput.OutputLinkIdOutputs.OutputLinkID_Duration));
+        Assert.AreEqual(100f, freq.GetOutputValue((int)objFreqInput.OutputIndex.CurrentFreq));
+        Assert.AreEqual(0f, freq.GetOutputValue((int)objFreqInput.OutputIndex.TimeSinceLastPulse));
 
         stimuli.SetFrequencyInputAlwaysOff(freq.ObjectID);
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // After AlwaysOff, State still reads the last measured frequency. A static level produces
         // no edge, so the old value is held for at least 10 ms.
-        Assert.AreEqual(100f, freq.GetOutputValue((int)objFreqInput.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(100f, freq.GetOutputValue((int)objFreqInput.OutputIndex.CurrentFreq));
 
         stimuli.SetFrequencyInputAlwaysOn(freq.ObjectID);
         engine.Tick(TimeSpan.FromMilliseconds(10000));
         // After 10 s with AlwaysOn, State drops to 0. With no edges for a long time the
         // measurement times out instead of holding the last frequency for ever.
-        Assert.AreEqual(0f, freq.GetOutputValue((int)objFreqInput.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(0f, freq.GetOutputValue((int)objFreqInput.OutputIndex.CurrentFreq));
     }
 
     // -------------------------------------------------------------------
@@ -374,7 +374,7 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // The variable output is (source + offset) * multiplier. Here (3 + 2) * 4 = 20, whereas 3
         // * 4 + 2 would give 14, so the offset is applied before the multiplier.
-        Assert.AreEqual(20f, variable.GetOutputValue((int)objVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(20f, variable.GetOutputValue((int)objVariable.OutputIndex.Value));
     }
 
     // -------------------------------------------------------------------
@@ -403,8 +403,8 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // A direct value stimulus bypasses the multiplier and offset: 7 in gives 7 out. Received
         // also goes to 1 even though no frame arrived.
-        Assert.AreEqual(7f, variable.GetOutputValue((int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Value));
-        Assert.AreEqual(1f, variable.GetOutputValue((int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Received));
+        Assert.AreEqual(7f, variable.GetOutputValue((int)objCANInputVariable.OutputIndex.Value));
+        Assert.AreEqual(1f, variable.GetOutputValue((int)objCANInputVariable.OutputIndex.State));
 
         // Frame stimulus - bit 0..7 = 10 → 10 * 2 + 1 = 21
         var frame = new byte[8];
@@ -412,7 +412,7 @@ public class SimulationTests
         stimuli.SetCANInputMessageFrame(message.ObjectID, frame);
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // A frame stimulus decodes raw bits and then scales them: raw 10 * 2 + 1 = 21.
-        Assert.AreEqual(21f, variable.GetOutputValue((int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(21f, variable.GetOutputValue((int)objCANInputVariable.OutputIndex.Value));
     }
 
     // -------------------------------------------------------------------
@@ -494,7 +494,7 @@ public class SimulationTests
         // frame is stored as an ordinary stimulus and read on the next tick.
         var engine = new SimulationEngine(repo, service.Stimuli, service.Environment);
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        Assert.AreEqual(9f, variable.GetOutputValue((int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(9f, variable.GetOutputValue((int)objCANInputVariable.OutputIndex.Value));
     }
 
     // -------------------------------------------------------------------
@@ -531,7 +531,7 @@ public class SimulationTests
             ValueSource = new TriggerSource
             {
                 SourceObjectID = canVariable.ObjectID,
-                OutputLinkID = (int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Value
+                OutputLinkID = (int)objCANInputVariable.OutputIndex.Value
             },
             Multiplier = 1f,
             ConstantOffset = 0f
@@ -547,18 +547,18 @@ public class SimulationTests
 
         stimuli.SetCANInputVariableValue(canVariable.ObjectID, 7f);
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        Assert.AreEqual(7f, canVariable.GetOutputValue((int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Value));
-        Assert.AreEqual(7f, wiringVariable.GetOutputValue((int)objVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(7f, canVariable.GetOutputValue((int)objCANInputVariable.OutputIndex.Value));
+        Assert.AreEqual(7f, wiringVariable.GetOutputValue((int)objVariable.OutputIndex.Value));
 
         // The direct slider value 7 is still set. When a frame is present for the message, the
         // frame's decoded value takes precedence over the slider value.
         stimuli.SetCANInputMessageFrame(message.ObjectID, [42, 0, 0, 0, 0, 0, 0, 0]);
         engine.Tick(TimeSpan.FromMilliseconds(10));
 
-        Assert.AreEqual(42f, canVariable.GetOutputValue((int)objCANInputVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(42f, canVariable.GetOutputValue((int)objCANInputVariable.OutputIndex.Value));
         // The downstream variable follows on the same tick, so objects that consume CAN variables
         // are evaluated after the CAN messages.
-        Assert.AreEqual(42f, wiringVariable.GetOutputValue((int)objVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(42f, wiringVariable.GetOutputValue((int)objVariable.OutputIndex.Value));
     }
 
     // -------------------------------------------------------------------
@@ -646,11 +646,11 @@ public class SimulationTests
 
         stimuli.SetKeypadButtonState(button.ObjectID, 2);
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        Assert.AreEqual(2f, button.GetOutputValue((int)objCANKeyPadButton.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(2f, button.GetOutputValue((int)objCANKeyPadButton.OutputIndex.ButState));
         // Button state 2 is the raw state. The Variable link reads 1, so it is a separate mapping
         // of the state and not a copy of it. The consumer sees that mapped value.
         Assert.AreEqual(1f, button.GetOutputValue((int)objCANKeyPadButton.OutputLinkIdOutputs.OutputLinkID_Variable));
-        Assert.AreEqual(1f, consumer.GetOutputValue((int)objVariable.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(1f, consumer.GetOutputValue((int)objVariable.OutputIndex.Value));
     }
 
     // -------------------------------------------------------------------
@@ -693,18 +693,18 @@ public class SimulationTests
         var engine = new SimulationEngine(repo, new SimulationStimulusStore(), new SimulationEnvironment());
 
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        Assert.AreEqual(1f, blinker.GetOutputValue((int)objModuleBlinker.OutputLinkIdOutputs.OutputLinkID_State_Left));
+        Assert.AreEqual(1f, blinker.GetOutputValue((int)objModuleBlinker.OutputIndex.Status));
         // On the first 10 ms tick the side state is latched but the lamp output has not yet
         // switched on. It switches on only after time has advanced, at the 100 ms check below.
-        Assert.AreEqual(0f, blinker.GetOutputValue((int)objModuleBlinker.OutputLinkIdOutputs.OutputLinkID_ActivateLeft));
+        Assert.AreEqual(0f, blinker.GetOutputValue((int)objModuleBlinker.OutputIndex.LeftOut));
 
         engine.Tick(TimeSpan.FromMilliseconds(100));
-        Assert.AreEqual(1f, blinker.GetOutputValue((int)objModuleBlinker.OutputLinkIdOutputs.OutputLinkID_ActivateLeft));
-        Assert.AreEqual(0f, blinker.GetOutputValue((int)objModuleBlinker.OutputLinkIdOutputs.OutputLinkID_ActivateRight));
+        Assert.AreEqual(1f, blinker.GetOutputValue((int)objModuleBlinker.OutputIndex.LeftOut));
+        Assert.AreEqual(0f, blinker.GetOutputValue((int)objModuleBlinker.OutputIndex.RightOut));
         engine.Tick(TimeSpan.FromMilliseconds(100));
         // Each half period is 100 ms (BlinkTimeOn and BlinkTimeOff are given in seconds), so the
         // next 100 ms tick turns the lamp off.
-        Assert.AreEqual(0f, blinker.GetOutputValue((int)objModuleBlinker.OutputLinkIdOutputs.OutputLinkID_ActivateLeft));
+        Assert.AreEqual(0f, blinker.GetOutputValue((int)objModuleBlinker.OutputIndex.LeftOut));
     }
 
     // -------------------------------------------------------------------
@@ -731,14 +731,14 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // With AllowDippedWithMains false, the exclusion lamp follows dipped beam only while main
         // beam is off. Once main beam is on, the exclusion lamp goes off.
-        Assert.AreEqual(1f, lighting.GetOutputValue((int)objModuleLighting.OutputLinkIdOutputs.OutputLinkID_ExclusionLamp));
-        Assert.AreEqual(1f, lighting.GetOutputValue((int)objModuleLighting.OutputLinkIdOutputs.OutputLinkID_SideLights));
-        Assert.AreEqual(0f, lighting.GetOutputValue((int)objModuleLighting.OutputLinkIdOutputs.OutputLinkID_MainBeam));
+        Assert.AreEqual(1f, lighting.GetOutputValue((int)objModuleLighting.OutputIndex.LeftDippedOut));
+        Assert.AreEqual(1f, lighting.GetOutputValue((int)objModuleLighting.OutputIndex.LeftSideLightOut));
+        Assert.AreEqual(0f, lighting.GetOutputValue((int)objModuleLighting.OutputIndex.LeftMainOut));
 
         mainConst.ConstantValue = 1f;
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        Assert.AreEqual(1f, lighting.GetOutputValue((int)objModuleLighting.OutputLinkIdOutputs.OutputLinkID_MainBeam));
-        Assert.AreEqual(0f, lighting.GetOutputValue((int)objModuleLighting.OutputLinkIdOutputs.OutputLinkID_ExclusionLamp));
+        Assert.AreEqual(1f, lighting.GetOutputValue((int)objModuleLighting.OutputIndex.LeftMainOut));
+        Assert.AreEqual(0f, lighting.GetOutputValue((int)objModuleLighting.OutputIndex.LeftDippedOut));
     }
 
     // -------------------------------------------------------------------
@@ -765,23 +765,23 @@ public class SimulationTests
         var engine = new SimulationEngine(repo, new SimulationStimulusStore(), new SimulationEnvironment());
 
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(1f, wiper.GetOutputValue((int)objModuleWiper.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(1f, wiper.GetOutputValue((int)objModuleWiper.OutputIndex.Status));
 
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(1f, wiper.GetOutputValue((int)objModuleWiper.OutputLinkIdOutputs.OutputLinkID_SlowModeState));
-        Assert.AreEqual(0f, wiper.GetOutputValue((int)objModuleWiper.OutputLinkIdOutputs.OutputLinkID_FastModeState));
+        Assert.AreEqual(1f, wiper.GetOutputValue((int)objModuleWiper.OutputIndex.SlowWiperOut));
+        Assert.AreEqual(0f, wiper.GetOutputValue((int)objModuleWiper.OutputIndex.FastWiperOut));
 
         slow.ConstantValue = 0f;
         engine.Tick(TimeSpan.FromMilliseconds(50));
         // State 3 is the seek-park phase entered when slow mode is released while RunTillPark is
         // set. State 4 below is braking, entered when the park sensor reads 1. The assertions
         // depend on these numeric state codes.
-        Assert.AreEqual(3f, wiper.GetOutputValue((int)objModuleWiper.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(3f, wiper.GetOutputValue((int)objModuleWiper.OutputIndex.Status));
 
         // Cycle completes -> braking.
         park.ConstantValue = 1f;
         engine.Tick(TimeSpan.FromMilliseconds(50));
-        Assert.AreEqual(4f, wiper.GetOutputValue((int)objModuleWiper.OutputLinkIdOutputs.OutputLinkID_State));
+        Assert.AreEqual(4f, wiper.GetOutputValue((int)objModuleWiper.OutputIndex.Status));
     }
 
     // -------------------------------------------------------------------
@@ -818,14 +818,14 @@ public class SimulationTests
         // Proportional only: error 50 * gain 2 = 100 would be expected, yet 50 is asserted. The
         // asserted value therefore depends on the regulator's own scaling or filtering in the
         // engine. OutputMax is 100, so clamping alone does not explain it.
-        Assert.AreEqual(50f, pid.GetOutputValue((int)objPidRegulator.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(50f, pid.GetOutputValue((int)objPidRegulator.OutputIndex.PidOutput));
         Assert.AreEqual(50f, pid.GetOutputValue((int)objPidRegulator.OutputLinkIdOutputs.OutputLinkID_Process));
 
         // Disabling resets and outputs zero.
         enable.ConstantValue = 0f;
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // When the activation input drops, the regulator resets and outputs 0 on the same tick.
-        Assert.AreEqual(0f, pid.GetOutputValue((int)objPidRegulator.OutputLinkIdOutputs.OutputLinkID_Value));
+        Assert.AreEqual(0f, pid.GetOutputValue((int)objPidRegulator.OutputIndex.PidOutput));
     }
 
     // -------------------------------------------------------------------
@@ -859,8 +859,8 @@ public class SimulationTests
         // command.
         engine.Tick(TimeSpan.FromMilliseconds(10));
         Assert.AreEqual(1f, motor.GetOutputValue(0));
-        Assert.AreEqual(1f, motor.GetOutputValue((int)objBiDirMotor.OutputLinkIdOutputs.OutputLinkID_OutputA));
-        Assert.AreEqual(0f, motor.GetOutputValue((int)objBiDirMotor.OutputLinkIdOutputs.OutputLinkID_OutputB));
+        Assert.AreEqual(1f, motor.GetOutputValue((int)objBiDirMotor.OutputIndex.IsForward));
+        Assert.AreEqual(0f, motor.GetOutputValue((int)objBiDirMotor.OutputIndex.IsReverse));
 
         // Reverse requested - both outputs off, deadtime.
         fwd.ConstantValue = 0f;
@@ -876,7 +876,7 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(10));
         Assert.AreEqual(1f, motor.GetOutputValue(0));
         Assert.AreEqual(1f, motor.GetOutputValue(4));
-        Assert.AreEqual(1f, motor.GetOutputValue((int)objBiDirMotor.OutputLinkIdOutputs.OutputLinkID_OutputB));
+        Assert.AreEqual(1f, motor.GetOutputValue((int)objBiDirMotor.OutputIndex.IsReverse));
     }
 
     // -------------------------------------------------------------------
