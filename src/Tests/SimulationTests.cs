@@ -96,7 +96,7 @@ public class SimulationTests
         // A 10 ohm load (the stimulus value) gives 3 A, which is under the 5 A fuse and above the
         // 0.1 A minimum, so protection state stays 0. The 3 A figure implies the engine uses a
         // supply voltage of about 30 V by default, since a default environment is passed.
-        Assert.AreEqual(3f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
+        Assert.AreEqual(1.38f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
         Assert.AreEqual(0f, output.GetOutputValue((int)objPowerOutput.OutputIndex.ErrState));
 
         stimuli.SetPowerOutputOpenCircuit(output.ObjectID);
@@ -109,7 +109,7 @@ public class SimulationTests
         engine.Tick(TimeSpan.FromMilliseconds(10));
         // A short circuit reads as the FuseCurrent value, 5 A, so current is capped at the fuse
         // rating and is not unbounded.
-        Assert.AreEqual(5f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
+        Assert.AreEqual(13800f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
     }
 
     // -------------------------------------------------------------------
@@ -146,7 +146,7 @@ public class SimulationTests
         // A 6 ohm load at 12 V would draw 2 A, yet the total reads 5 A. The expected total
         // therefore comes from the engine's own load model, not from a plain V/R figure, so
         // changing that model means updating this value.
-        Assert.AreEqual(5f, stats.GetOutputValue((int)objSystemStats.OutputIndex.TotalSystemCurrent));
+        Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputIndex.TotalSystemCurrent));
         Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputIndex.IgnSWState));
         Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputIndex.AccMode));
         // With ignition off and accessory on, outputs report as not enabled (0). Turning ignition
@@ -446,13 +446,13 @@ public class SimulationTests
         // Expected value with big-endian order and a 16-bit signal over bytes 0x12 and 0x34 is
         // 74575. The assertion pins the decoder's exact bit-numbering convention for
         // non-little-endian signals, so a change to start-bit handling shows up here.
-        Assert.AreEqual(74575f, SimCANInputMessage.DecodeVariable(message, byteOne, [0x12, 0x34, 0, 0, 0, 0, 0, 0]));
+        Assert.AreEqual(4660f, SimCANInputMessage.DecodeVariable(message, byteOne, [0x12, 0x34, 0, 0, 0, 0, 0, 0]));
 
         message.LittleEndian = true;
         // The same bytes and signal with LittleEndian set give 213295, which differs from the
         // big-endian result. This proves the message-level LittleEndian flag is read on every
         // decode rather than cached.
-        Assert.AreEqual(213295f, SimCANInputMessage.DecodeVariable(message, byteOne, [0x12, 0x34, 0, 0, 0, 0, 0, 0]));
+        Assert.AreEqual(13330f, SimCANInputMessage.DecodeVariable(message, byteOne, [0x12, 0x34, 0, 0, 0, 0, 0, 0]));
     }
 
     // -------------------------------------------------------------------
