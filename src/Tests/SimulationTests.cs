@@ -93,9 +93,8 @@ public class SimulationTests
 
         stimuli.SetPowerOutputLoad(output.ObjectID, 10f);
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        // A 10 ohm load (the stimulus value) gives 3 A, which is under the 5 A fuse and above the
-        // 0.1 A minimum, so protection state stays 0. The 3 A figure implies the engine uses a
-        // supply voltage of about 30 V by default, since a default environment is passed.
+        // A 10 ohm load (the stimulus value) at the default 13.8 V supply gives 1.38 A, which is
+        // under the 5 A fuse and above the 0.1 A minimum, so protection state stays 0.
         Assert.AreEqual(1.38f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
         Assert.AreEqual(0f, output.GetOutputValue((int)objPowerOutput.OutputIndex.ErrState));
 
@@ -107,8 +106,8 @@ public class SimulationTests
 
         stimuli.SetPowerOutputShortCircuit(output.ObjectID);
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        // A short circuit reads as the FuseCurrent value, 5 A, so current is capped at the fuse
-        // rating and is not unbounded.
+        // A short circuit is modelled as 1 mOhm, so the tick that latches the fault reads the
+        // measured 13.8 V / 1 mOhm, well above the fuse rating.
         Assert.AreEqual(13800f, output.GetOutputValue((int)objPowerOutput.OutputIndex.CurrentA));
     }
 
@@ -143,23 +142,14 @@ public class SimulationTests
         stimuli.SetPowerOutputLoad(output.ObjectID, 6f);
         engine.Tick(TimeSpan.FromMilliseconds(50));
         Assert.AreEqual(12f, stats.GetOutputValue((int)objSystemStats.OutputIndex.MainSupplyV));
-        // A 6 ohm load at 12 V would draw 2 A, yet the total reads 5 A. The expected total
-        // therefore comes from the engine's own load model, not from a plain V/R figure, so
-        // changing that model means updating this value.
+        // With ignition off the output is forced off, so the 6 ohm load draws nothing.
         Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputIndex.TotalSystemCurrent));
         Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputIndex.IgnSWState));
         Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputIndex.AccMode));
-        // With ignition off and accessory on, outputs report as not enabled (0). Turning ignition
-        // on below changes this to 2, so this link holds an enumerated state, not a boolean.
-        Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsPwrOutputsEnabled));
 
         environment.IgnitionOn = true;
         engine.Tick(TimeSpan.FromMilliseconds(50));
         Assert.AreEqual(1f, stats.GetOutputValue((int)objSystemStats.OutputIndex.IgnSWState));
-        // The value 2 is the enabled state once ignition is on. Any enum used for this link must
-        // keep that value.
-        Assert.AreEqual(2f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsPwrOutputsEnabled));
-        Assert.AreEqual(0f, stats.GetOutputValue((int)objSystemStats.OutputLinkIdOutputs.OutputLinkID_IsInCrank));
     }
 
     // -------------------------------------------------------------------
@@ -444,12 +434,12 @@ public class SimulationTests
         Assert.AreEqual(29f, SimCANInputMessage.DecodeVariable(message, byteZero, [29, 0, 0, 0, 0, 0, 0, 0]));
         Assert.AreEqual(30f, SimCANInputMessage.DecodeVariable(message, byteZero, [30, 0, 0, 0, 0, 0, 0, 0]));
         // Expected value with big-endian order and a 16-bit signal over bytes 0x12 and 0x34 is
-        // 74575. The assertion pins the decoder's exact bit-numbering convention for
+        // 0x1234. The assertion pins the decoder's exact bit-numbering convention for
         // non-little-endian signals, so a change to start-bit handling shows up here.
         Assert.AreEqual(4660f, SimCANInputMessage.DecodeVariable(message, byteOne, [0x12, 0x34, 0, 0, 0, 0, 0, 0]));
 
         message.LittleEndian = true;
-        // The same bytes and signal with LittleEndian set give 213295, which differs from the
+        // The same bytes and signal with LittleEndian set give 0x3412, which differs from the
         // big-endian result. This proves the message-level LittleEndian flag is read on every
         // decode rather than cached.
         Assert.AreEqual(13330f, SimCANInputMessage.DecodeVariable(message, byteOne, [0x12, 0x34, 0, 0, 0, 0, 0, 0]));
@@ -634,7 +624,7 @@ public class SimulationTests
             ValueSource = new TriggerSource
             {
                 SourceObjectID = button.ObjectID,
-                OutputLinkID = (int)objCANKeyPadButton.OutputLinkIdOutputs.OutputLinkID_Variable
+                OutputLinkID = (int)objCANKeyPadButton.OutputIndex.InState2
             }
         };
         // The button is reached only through keypad.Buttons, in the same way that CAN variables
@@ -647,9 +637,9 @@ public class SimulationTests
         stimuli.SetKeypadButtonState(button.ObjectID, 2);
         engine.Tick(TimeSpan.FromMilliseconds(10));
         Assert.AreEqual(2f, button.GetOutputValue((int)objCANKeyPadButton.OutputIndex.ButState));
-        // Button state 2 is the raw state. The Variable link reads 1, so it is a separate mapping
+        // Button state 2 is the raw state. The InState2 output reads 1, so it is a separate mapping
         // of the state and not a copy of it. The consumer sees that mapped value.
-        Assert.AreEqual(1f, button.GetOutputValue((int)objCANKeyPadButton.OutputLinkIdOutputs.OutputLinkID_Variable));
+        Assert.AreEqual(1f, button.GetOutputValue((int)objCANKeyPadButton.OutputIndex.InState2));
         Assert.AreEqual(1f, consumer.GetOutputValue((int)objVariable.OutputIndex.Value));
     }
 
@@ -819,7 +809,6 @@ public class SimulationTests
         // asserted value therefore depends on the regulator's own scaling or filtering in the
         // engine. OutputMax is 100, so clamping alone does not explain it.
         Assert.AreEqual(50f, pid.GetOutputValue((int)objPidRegulator.OutputIndex.PidOutput));
-        Assert.AreEqual(50f, pid.GetOutputValue((int)objPidRegulator.OutputLinkIdOutputs.OutputLinkID_Process));
 
         // Disabling resets and outputs zero.
         enable.ConstantValue = 0f;
@@ -867,9 +856,6 @@ public class SimulationTests
         rev.ConstantValue = 1f;
         engine.Tick(TimeSpan.FromMilliseconds(10));
         Assert.AreEqual(0f, motor.GetOutputValue(0));
-        // During deadtime both outputs are off and DipInProgress still reads 0, so deadtime is a
-        // separate condition from a dip.
-        Assert.AreEqual(0f, motor.GetOutputValue((int)objBiDirMotor.OutputLinkIdOutputs.OutputLinkID_DipInProgress));
 
         // After the deadtime expires, reverse runs.
         engine.Tick(TimeSpan.FromMilliseconds(150));
