@@ -13,6 +13,8 @@ namespace EVLAZA.Tests.Xunit
         [Fact]
         public void RunUnitTestsSuitePasses()
         {
+            // PDMApplicationCoordinator primes Capability at startup, before Run Unit Tests can be reached.
+            EVLAZA.PDMObjects.Capability.Initialise(typeof(EVLAZA.PDMObjects.PDMobjBaseClass).Assembly);
             var summary = new TestRunner()
                 .AddTestClass<VersioningTestsComprehensive>()
                 .AddTestClass<CANIDPrecisionTests>()
