@@ -74,14 +74,14 @@ namespace EVLAZA.UI.CircuitBuilder
                 var importedObjects = importResult.Objects;
 
                 Dictionary<int, int> idMap = new Dictionary<int, int>();
-                int nextFreeID = PDMApplicationCoordinator.Instance.Repository.GetNextUserObjectID();
+                int nextFreeID;
 
                 // Pass 1: Assign NEW IDs to every object locally to build map
                 foreach (var obj in importedObjects)
                 {
-                    // New IDs start one above GetNextUserObjectID. If it returns 50, objects read
-                    // with IDs 3 and 7 become 51 and 52, in file order.
-                    nextFreeID ++;
+                    // Each new ID comes from GetNextUserObjectID, in file order, so it skips every
+                    // ID the design holds (a loaded design can have gaps below its highest ID).
+                    nextFreeID = PDMApplicationCoordinator.Instance.Repository.GetNextUserObjectID();
                     idMap[obj.ObjectID] = nextFreeID;
                     obj.ObjectID = nextFreeID;
                 }

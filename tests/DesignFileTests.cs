@@ -1,0 +1,90 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using EVLAZA.Core;
+using EVLAZA.PDMObjects;
+using Xunit;
+
+namespace EVLAZA.Tests.Xunit
+{
+    /// <summary>
+    /// File menu jobs (New, Load, Save, Save As, Import A Circuit) through the classes MainForm's
+    /// handlers call, and the JSON and firmware forms they rest on.
+    /// </summary>
+    public class DesignFileTests
+    {
+        private static readonly PDMApplicationCoordinator Coordinator = PDMApplicationCoordinator.Instance;
+
+        private static string TempFile() => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdmproj");
+
+        /// <summary>New Design, then a digital input and a constant feeding an AND block that drives a power output.</summary>
+        private static void BuildMixedDesign()
+        {
+            Coordinator.ResetRepoToBlank();
+            int v = Coordinator.GetNewObjectVersion();
+            var input = new objDigitalInput(v) { Name = "Switch", SourcePin = "A1" };
+            var constant = new objConstant(v) { Name = "One", ConstantValue = 1f };
+            Coordinator.AddObjectToSystem(input);
+            Coordinator.AddObjectToSystem(constant);
+            var and = new objLogicBlock(v, "($A AND $B)", new Dictionary<string, TriggerSource>
+            {
+                ["A"] = new TriggerSource { SourceObjectID = input.ObjectID, OutputLinkID = 0 },
+                ["B"] = new TriggerSource { SourceObjectID = constant.ObjectID, OutputLinkID = 0 },
+            }) { Name = "Both" };
+            Coordinator.AddObjectToSystem(and);
+            Coordinator.AddObjectToSystem(new objPowerOutput(v)
+            {
+                Name = "Lamp", OutputPin = "B2", TriggerMode = TriggerMode.TriggerDriven,
+                Trigger = new TriggerSource { SourceObjectID = and.ObjectID, OutputLinkID = 0 },
+            });
+        }
+
+        /// <summary>Each object's saved JSON (less the resolved-link cache) with its input and output links.</summary>
+        private static List<string> Describe(IEnumerable<PDMobjBaseClass> objects) => objects.OrderBy(o => o.ObjectID).Select(o =>
+            Regex.Replace(Coordinator.SerializationService.ExportToJsonString(new[] { o }, 0), "\"sourceOutputLink\": (\\{\\}|null)", "")
+            + " in:" + string.Join(",", o.getInputLinks().Select(l => $"{l.InputLinkName}={l.triggerSource.SourceObjectID}.{l.triggerSource.OutputLinkID}"))
+            + " out:" + string.Join(",", o.OutputLinks.Select(l => $"{l.OutputLinkID}={l.OutputLinkName}"))).ToList();
+
+        [Fact]
+        public void SaveThenLoadGivesEqualObjectsAndLinks()
+        {
+            BuildMixedDesign();
+            var saved = Describe(Coordinator.Repository.GetAll());
+            string file = TempFile();
+
+            Assert.True(Coordinator.SaveConfiguration(file));
+            Coordinator.ResetRepoToBlank();
+            Assert.True(Coordinator.LoadConfiguration(file));
+
+            Assert.Equal(7, saved.Count);
+            Assert.Equal(saved, Describe(Coordinator.Repository.GetAll()));
+        }
+    
+        [Fact]
+        public void ImportACircuitAddsItsObjectsUnderFreshIdsWithTheirLinks()
+        {
+            // A design where an object was deleted before saving, opened with Load Design.
+            BuildMixedDesign();
+            Coordinator.RemoveObjectFromSystemById(12);
+            string design = TempFile(), circuit = TempFile();
+            Coordinator.SaveConfiguration(design);
+            var circuitObjects = Coordinator.Repository.GetAll().Where(o => o.Name == "Switch" || o.Name == "Both");
+            Coordinator.SerializationService.SaveToJsonFile(circuit, circuitObjects, Coordinator.GetNewObjectVersion());
+            Coordinator.ResetRepoToBlank();
+            Coordinator.LoadConfiguration(design);
+            var before = Describe(Coordinator.Repository.GetAll());
+            var beforeIds = Coordinator.Repository.GetAll().Select(o => o.ObjectID).ToList();
+
+            // CircuitManager is internal; MainForm.importACircuitToolStripMenuItem_Click calls it so.
+            var manager = typeof(PDMApplicationCoordinator).Assembly.GetType("EVLAZA.UI.CircuitBuilder.CircuitManager");
+            var imported = (List<PDMobjBaseClass>)manager.GetMethod("ImportPredefinedCircuit").Invoke(manager.GetField("Instance").GetValue(null), new object[] { circuit });
+
+            Assert.Equal(2, imported.Count);
+            var all = Coordinator.Repository.GetAll();
+            Assert.Equal(before, Describe(all.Where(o => !imported.Contains(o))));
+            Assert.Equal(8, all.Count);
+            Assert.Empty(imported.Select(o => o.ObjectID).Intersect(beforeIds));
+            var (sw, both) = (imported.Single(o => o.Name == "Switch"), imported.Single(o => o.Name == "Both"));
+            Assert.Equal(sw.ObjectID, both.getInputLinks().Single(l => l.InputLinkName == "A").triggerSource.SourceObjectID);
+        }
+    }
+}
