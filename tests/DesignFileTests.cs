@@ -16,7 +16,8 @@ namespace EVLAZA.Tests.Xunit
 
         private static string TempFile() => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pdmproj");
 
-        /// <summary>New Design, then a digital input and a constant feeding an AND block that drives a power output.</summary>
+        /// <summary>New Design, then a digital input and a constant feeding an AND block that drives a power
+        /// output, and the input toggling a latch that starts a timer.</summary>
         private static void BuildMixedDesign()
         {
             Coordinator.ResetRepoToBlank();
@@ -31,6 +32,9 @@ namespace EVLAZA.Tests.Xunit
                 ["B"] = new TriggerSource { SourceObjectID = constant.ObjectID, OutputLinkID = 0 },
             }) { Name = "Both" };
             Coordinator.AddObjectToSystem(and);
+            var latch = new objToggleLatch(v) { Name = "Latch", Pulse = new TriggerSource { SourceObjectID = input.ObjectID } };
+            Coordinator.AddObjectToSystem(latch);
+            Coordinator.AddObjectToSystem(new objTimer(v) { Name = "Run time", StartTriggerSource = new TriggerSource { SourceObjectID = latch.ObjectID } });
             Coordinator.AddObjectToSystem(new objPowerOutput(v)
             {
                 Name = "Lamp", OutputPin = "B2", TriggerMode = TriggerMode.TriggerDriven,
@@ -55,7 +59,7 @@ namespace EVLAZA.Tests.Xunit
             Coordinator.ResetRepoToBlank();
             Assert.True(Coordinator.LoadConfiguration(file));
 
-            Assert.Equal(7, saved.Count);
+            Assert.Equal(9, saved.Count);
             Assert.Equal(saved, Describe(Coordinator.Repository.GetAll()));
         }
     
@@ -81,10 +85,32 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(2, imported.Count);
             var all = Coordinator.Repository.GetAll();
             Assert.Equal(before, Describe(all.Where(o => !imported.Contains(o))));
-            Assert.Equal(8, all.Count);
+            Assert.Equal(10, all.Count);
             Assert.Empty(imported.Select(o => o.ObjectID).Intersect(beforeIds));
             var (sw, both) = (imported.Single(o => o.Name == "Switch"), imported.Single(o => o.Name == "Both"));
             Assert.Equal(sw.ObjectID, both.getInputLinks().Single(l => l.InputLinkName == "A").triggerSource.SourceObjectID);
+        }
+    
+        [Fact]
+        public void FirmwareBinaryRoundTripGivesEqualObjects()
+        {
+            // Written as SetPDMObjRequest sends it, read as PDMCommunicationService reads a pulled
+            // object; reading back must give the same record, and the power output the same object.
+            BuildMixedDesign();
+            foreach (var obj in Coordinator.Repository.GetAll())
+            {
+                var back = Coordinator.CommService.DeserializeFromFirmwareBinary(Firmware(obj), obj.ObjectVersion);
+                Assert.Equal(Firmware(obj), Firmware(back));
+                if (obj is objPowerOutput)
+                    Assert.Equal(Describe(new[] { obj }), Describe(new[] { back }));
+            }
+        }
+
+        private static byte[] Firmware(PDMobjBaseClass obj)
+        {
+            using var ms = new MemoryStream();
+            obj.SerializeToFirmwareBinary(new BinaryWriter(ms));
+            return ms.ToArray();
         }
     }
 }

@@ -239,7 +239,7 @@ namespace EVLAZA.PDMObjects
 			SerializeConfigValues(writer, validCfgs);
 			// --- 3. Write Output Links ---
 			foreach (OutPutLink o in OutputLinks!)
-				writer.Write(LinkidToFW(ObjectID, o.OutputLinkID));
+				writer.Write((ushort)LinkidToFW(ObjectID, o.OutputLinkID));
 
 			// --- 4. Write Triggers ---
 			// We iterate over the pre-calculated indices to ensure we write exactly what we promised the header
@@ -250,7 +250,7 @@ namespace EVLAZA.PDMObjects
 
 				if (src != null)
 				{
-					writer.Write(LinkidToFW(src.SourceObjectID, src.OutputLinkID));
+					writer.Write((ushort)LinkidToFW(src.SourceObjectID, src.OutputLinkID));
 				}
 				else
 				{

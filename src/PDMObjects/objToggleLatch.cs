@@ -132,7 +132,7 @@ namespace EVLAZA.PDMObjects
 
             // --- 4. Write Output Links ---
             foreach (OutPutLink o in OutputLinks!)
-                writer.Write(LinkidToFW(ObjectID, o.OutputLinkID));
+                writer.Write((ushort)LinkidToFW(ObjectID, o.OutputLinkID));
 
             // --- 5. Write Triggers ---
             foreach (var triggerIdx in validTrgs)
@@ -141,7 +141,7 @@ namespace EVLAZA.PDMObjects
                 // the trigger count announced.
                 var src = GetTriggerSourceByIndex(triggerIdx);
                 if (src != null)
-                    writer.Write(LinkidToFW(src.SourceObjectID, src.OutputLinkID));
+                    writer.Write((ushort)LinkidToFW(src.SourceObjectID, src.OutputLinkID));
                 else
                     writer.Write((ushort)0);
             }
