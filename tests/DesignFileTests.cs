@@ -1,6 +1,8 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Text.Json;
 using EVLAZA.Core;
+using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
 using Xunit;
 
@@ -48,6 +50,13 @@ namespace EVLAZA.Tests.Xunit
             + " in:" + string.Join(",", o.getInputLinks().Select(l => $"{l.InputLinkName}={l.triggerSource.SourceObjectID}.{l.triggerSource.OutputLinkID}"))
             + " out:" + string.Join(",", o.OutputLinks.Select(l => $"{l.OutputLinkID}={l.OutputLinkName}"))).ToList();
 
+        /// <summary>CircuitManager is internal; MainForm.importACircuitToolStripMenuItem_Click calls it so.</summary>
+        private static List<PDMobjBaseClass> ImportCircuit(string file)
+        {
+            var manager = typeof(PDMApplicationCoordinator).Assembly.GetType("EVLAZA.UI.CircuitBuilder.CircuitManager");
+            return (List<PDMobjBaseClass>)manager.GetMethod("ImportPredefinedCircuit").Invoke(manager.GetField("Instance").GetValue(null), new object[] { file });
+        }
+
         [Fact]
         public void SaveThenLoadGivesEqualObjectsAndLinks()
         {
@@ -78,9 +87,7 @@ namespace EVLAZA.Tests.Xunit
             var before = Describe(Coordinator.Repository.GetAll());
             var beforeIds = Coordinator.Repository.GetAll().Select(o => o.ObjectID).ToList();
 
-            // CircuitManager is internal; MainForm.importACircuitToolStripMenuItem_Click calls it so.
-            var manager = typeof(PDMApplicationCoordinator).Assembly.GetType("EVLAZA.UI.CircuitBuilder.CircuitManager");
-            var imported = (List<PDMobjBaseClass>)manager.GetMethod("ImportPredefinedCircuit").Invoke(manager.GetField("Instance").GetValue(null), new object[] { circuit });
+            var imported = ImportCircuit(circuit);
 
             Assert.Equal(2, imported.Count);
             var all = Coordinator.Repository.GetAll();
@@ -111,6 +118,71 @@ namespace EVLAZA.Tests.Xunit
             using var ms = new MemoryStream();
             obj.SerializeToFirmwareBinary(new BinaryWriter(ms));
             return ms.ToArray();
+        }
+    
+        [Fact]
+        public void ConfigValuesSentAreThoseOfTheLoadedDesignsVersion()
+        {
+            // A design saved for version-1 firmware loads at version 1; its System object then
+            // leaves StatusLEDBrightness (version 2 on) out of the config values sent to the PDM.
+            string file = TempFile();
+            Coordinator.SerializationService.SaveToJsonFile(file, new[] { new objSystemStats(1) { ObjectID = 1, Name = "System", StatusLEDBrightness = 40 } }, 1);
+            Assert.True(Coordinator.LoadConfiguration(file));
+            Assert.Equal(1, Coordinator.GetNewObjectVersion());
+            byte[] v1 = Config(Coordinator.Repository.GetObjectsOfType<objSystemStats>().Single());
+            byte[] v2 = Config(new objSystemStats(2) { StatusLEDBrightness = 40 });
+
+            Assert.Equal(new byte[] { 6, 7 }, new[] { v1[0], v2[0] });
+            Assert.Equal(v1.Skip(1), v2.Skip(1).Take(6 * 4));
+            Assert.Equal(40f, BitConverter.ToSingle(v2, 1 + 6 * 4));
+        }
+
+        private static byte[] Config(PDMobjBaseClass obj)
+        {
+            using var ms = new MemoryStream();
+            obj.PartiallySerializeToFirmwareBinary(new BinaryWriter(ms), SerializeDataType.ConfigData);
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void ObjectJsonCarriesItsClassTypeAndAnUnknownOneIsDroppedAndReported()
+        {
+            string json = Coordinator.SerializationService.ExportToJsonString(new PDMobjBaseClass[] { new objConstant(1) { ObjectID = 11, Name = "K" } }, 1);
+            Assert.Contains("\"ClassType\": 21", json);
+            Assert.DoesNotContain("\"ObjectType\"", json);
+
+            // A newer program's object kind (ClassType 99) next to a known one.
+            string newer = json.Replace("]", ", { \"ClassType\": 99, \"Name\": \"Future\", \"ObjectID\": 12 } ]");
+            var result = Coordinator.SerializationService.ImportContainerFromJsonString(newer);
+            Assert.IsType<objConstant>(Assert.Single(result.Objects));
+            Assert.Equal(new PDMObjectJsonConverter.DroppedObject(99, "Future", 12), Assert.Single(result.DroppedUnknownObjects));
+        }
+
+        [Fact]
+        public void EnumConvertersWriteNumbersAndRefuseText()
+        {
+            var options = new JsonSerializerOptions { Converters = { new PDMObjectTypeJsonConverter(), new JsonConverterEnumInt<TriggerMode>() } };
+            Assert.Equal("12", JsonSerializer.Serialize(PDMObjectType.Timer, options));
+            Assert.Equal(PDMObjectType.Timer, JsonSerializer.Deserialize<PDMObjectType>("12", options));
+            Assert.Equal(TriggerMode.TriggerDriven, JsonSerializer.Deserialize<TriggerMode>(JsonSerializer.Serialize(TriggerMode.TriggerDriven, options), options));
+            Assert.Throws<JsonException>(() => JsonSerializer.Deserialize<PDMObjectType>("\"Timer\"", options));
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("{ \"ObjectVersion\": 1, \"Objects\": [ { \"ClassType\": 21, \"Name\": ")]
+        public void EmptyOrDamagedFileIsRefusedAndTheDesignKept(string content)
+        {
+            // MainForm answers a false load with "Error loading project." and a null import with
+            // "No objects imported or file is invalid."
+            BuildMixedDesign();
+            var design = Describe(Coordinator.Repository.GetAll());
+            string file = TempFile();
+            File.WriteAllText(file, content);
+
+            Assert.False(Coordinator.LoadConfiguration(file));
+            Assert.Null(ImportCircuit(file));
+            Assert.Equal(design, Describe(Coordinator.Repository.GetAll()));
         }
     }
 }
