@@ -75,13 +75,13 @@ namespace EVLAZA.Tests.Xunit
         [Fact]
         public void ImportACircuitAddsItsObjectsUnderFreshIdsWithTheirLinks()
         {
-            // A design where an object was deleted before saving, opened with Load Design.
+            // The circuit: the switch and the constant feeding the AND block (IDs 11, 12, 13).
             BuildMixedDesign();
-            Coordinator.RemoveObjectFromSystemById(12);
             string design = TempFile(), circuit = TempFile();
+            Coordinator.SerializationService.SaveToJsonFile(circuit, Coordinator.Repository.GetAll().Where(o => o.ObjectID is >= 11 and <= 13), Coordinator.GetNewObjectVersion());
+            // The design it goes into lost its constant before it was saved, and is opened with Load.
+            Coordinator.RemoveObjectFromSystemById(12);
             Coordinator.SaveConfiguration(design);
-            var circuitObjects = Coordinator.Repository.GetAll().Where(o => o.Name == "Switch" || o.Name == "Both");
-            Coordinator.SerializationService.SaveToJsonFile(circuit, circuitObjects, Coordinator.GetNewObjectVersion());
             Coordinator.ResetRepoToBlank();
             Coordinator.LoadConfiguration(design);
             var before = Describe(Coordinator.Repository.GetAll());
@@ -89,13 +89,12 @@ namespace EVLAZA.Tests.Xunit
 
             var imported = ImportCircuit(circuit);
 
-            Assert.Equal(2, imported.Count);
             var all = Coordinator.Repository.GetAll();
+            Assert.Equal(11, all.Count);
             Assert.Equal(before, Describe(all.Where(o => !imported.Contains(o))));
-            Assert.Equal(10, all.Count);
             Assert.Empty(imported.Select(o => o.ObjectID).Intersect(beforeIds));
-            var (sw, both) = (imported.Single(o => o.Name == "Switch"), imported.Single(o => o.Name == "Both"));
-            Assert.Equal(sw.ObjectID, both.getInputLinks().Single(l => l.InputLinkName == "A").triggerSource.SourceObjectID);
+            var inputs = imported.Single(o => o.Name == "Both").getInputLinks().Select(l => l.triggerSource.SourceObjectID);
+            Assert.Equal(new[] { "Switch", "One" }, inputs.Select(id => imported.Single(o => o.ObjectID == id).Name));
         }
     
         [Fact]

@@ -89,9 +89,10 @@ namespace EVLAZA.UI.CircuitBuilder
                 // Pass 2: Re-Link connections using the Map
                 foreach (var obj in importedObjects)
                 {
-                    // Fix Standard Input Links (Wires)
+                    // Fix Standard Input Links (Wires). A logic or maths block's input links are its
+                    // mapping sources themselves, remapped once below, so they are left to that step.
                     var links = obj.getInputLinks();
-                    if (links != null)
+                    if (links != null && obj is not objLogicBlock && obj is not objMathsBlock)
                     {
                         foreach (var link in links)
                         {
