@@ -47,8 +47,12 @@ namespace EVLAZA.Tests.Xunit
         /// <summary>Each object's saved JSON (less the resolved-link cache) with its input and output links.</summary>
         private static List<string> Describe(IEnumerable<PDMobjBaseClass> objects) => objects.OrderBy(o => o.ObjectID).Select(o =>
             Regex.Replace(Coordinator.SerializationService.ExportToJsonString(new[] { o }, 0), "\"sourceOutputLink\": (\\{\\}|null)", "")
-            + " in:" + string.Join(",", o.getInputLinks().Select(l => $"{l.InputLinkName}={l.triggerSource.SourceObjectID}.{l.triggerSource.OutputLinkID}"))
+            + " in:" + string.Join(",", o.getInputLinks().Select(l => $"{l.InputLinkName}={l.triggerSource.SourceObjectID}.{l.triggerSource.OutputLinkID}{(Resolved(l.triggerSource) ? "" : " (unresolved)")}"))
             + " out:" + string.Join(",", o.OutputLinks.Select(l => $"{l.OutputLinkID}={l.OutputLinkName}"))).ToList();
+
+        /// <summary>Whether the source's cached output link (whose live value the canvas shows) is the source object's own.</summary>
+        private static bool Resolved(TriggerSource ts) =>
+            ts.sourceOutputLink == Coordinator.Repository.GetById(ts.SourceObjectID)?.OutputLinks.FirstOrDefault(l => l.OutputLinkID == ts.OutputLinkID);
 
         /// <summary>CircuitManager is internal; MainForm.importACircuitToolStripMenuItem_Click calls it so.</summary>
         private static List<PDMobjBaseClass> ImportCircuit(string file)
@@ -71,7 +75,7 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(9, saved.Count);
             Assert.Equal(saved, Describe(Coordinator.Repository.GetAll()));
         }
-    
+
         [Fact]
         public void ImportACircuitAddsItsObjectsUnderFreshIdsWithTheirLinks()
         {
@@ -79,7 +83,9 @@ namespace EVLAZA.Tests.Xunit
             BuildMixedDesign();
             string design = TempFile(), circuit = TempFile();
             Coordinator.SerializationService.SaveToJsonFile(circuit, Coordinator.Repository.GetAll().Where(o => o.ObjectID is >= 11 and <= 13), Coordinator.GetNewObjectVersion());
-            // The design it goes into lost its constant before it was saved, and is opened with Load.
+            // The design it goes into lost its constant before it was saved (deleted as the canvas
+            // deletes it, unhooking the AND block's B), and is opened with Load.
+            ((objLogicBlock)Coordinator.Repository.GetById(13)).SetVariableMapping("B", new TriggerSource());
             Coordinator.RemoveObjectFromSystemById(12);
             Coordinator.SaveConfiguration(design);
             Coordinator.ResetRepoToBlank();
@@ -93,10 +99,11 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(11, all.Count);
             Assert.Equal(before, Describe(all.Where(o => !imported.Contains(o))));
             Assert.Empty(imported.Select(o => o.ObjectID).Intersect(beforeIds));
+            Assert.DoesNotContain("(unresolved)", string.Concat(Describe(imported)));
             var inputs = imported.Single(o => o.Name == "Both").getInputLinks().Select(l => l.triggerSource.SourceObjectID);
             Assert.Equal(new[] { "Switch", "One" }, inputs.Select(id => imported.Single(o => o.ObjectID == id).Name));
         }
-    
+
         [Fact]
         public void FirmwareBinaryRoundTripGivesEqualObjects()
         {
@@ -118,7 +125,7 @@ namespace EVLAZA.Tests.Xunit
             obj.SerializeToFirmwareBinary(new BinaryWriter(ms));
             return ms.ToArray();
         }
-    
+
         [Fact]
         public void ConfigValuesSentAreThoseOfTheLoadedDesignsVersion()
         {
@@ -163,7 +170,9 @@ namespace EVLAZA.Tests.Xunit
             var options = new JsonSerializerOptions { Converters = { new PDMObjectTypeJsonConverter(), new JsonConverterEnumInt<TriggerMode>() } };
             Assert.Equal("12", JsonSerializer.Serialize(PDMObjectType.Timer, options));
             Assert.Equal(PDMObjectType.Timer, JsonSerializer.Deserialize<PDMObjectType>("12", options));
-            Assert.Equal(TriggerMode.TriggerDriven, JsonSerializer.Deserialize<TriggerMode>(JsonSerializer.Serialize(TriggerMode.TriggerDriven, options), options));
+            string mode = JsonSerializer.Serialize(TriggerMode.TriggerDriven, options);
+            Assert.Equal(((int)TriggerMode.TriggerDriven).ToString(), mode);
+            Assert.Equal(TriggerMode.TriggerDriven, JsonSerializer.Deserialize<TriggerMode>(mode, options));
             Assert.Throws<JsonException>(() => JsonSerializer.Deserialize<PDMObjectType>("\"Timer\"", options));
         }
 

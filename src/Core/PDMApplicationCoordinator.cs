@@ -530,6 +530,15 @@ namespace EVLAZA.Core
                 }
             }
 
+            // The trigger sources were read before their source objects were in the repository,
+            // so the output links they show values from are looked up again now.
+            foreach (var obj in loadedObjects)
+            {
+                foreach (var link in obj.getInputLinks())
+                    link.triggerSource?.Refresh();
+                (obj as objOnboardDatalogger)?.RefreshLoggingGroupBindings();
+            }
+
             AppLogger.LogInformation($"Load successful. {loadedObjects.Count} objects imported.");
             return true;
         }

@@ -156,6 +156,11 @@ namespace EVLAZA.UI.CircuitBuilder
                     AppLogger.LogInformation($"✅ Imported object: {obj.Name} with new ID {obj.ObjectID}");
                 }
 
+                // The remapped sources were looked up before their objects were added; look again.
+                foreach (var obj in importedObjects)
+                    foreach (var link in obj.getInputLinks())
+                        link.triggerSource?.Refresh();
+
                 return importedObjects;
             }
             catch (Exception ex)
