@@ -126,7 +126,10 @@ namespace EVLAZA.PDMObjects
         public float GetValue()
         {
             // An unresolved link reads as 0, so a missing source cannot be told apart from a real
-            // zero value.
+            // zero value. The link is looked up again on each read: a loaded design sets its
+            // sources before their objects are in the repository (or while the replaced design's
+            // objects still are), which would leave the cache empty or stale.
+            UpdateSourceOutputLink();
             if (sourceOutputLink != null)
                 return sourceOutputLink.CurrentValue;
             return 0f;

@@ -114,7 +114,8 @@ public sealed class PDMSimulationService : IDisposable
         _lastTickUtc = now;
 
         // First tick may include startup or pause-resume time, so keep it at the base interval.
-        if (elapsed.TotalMilliseconds <= 0 || elapsed.TotalMilliseconds > 1000)
+        // A step taken by hand while the timer is stopped is one tick of the base interval too.
+        if (!_timer.Enabled || elapsed.TotalMilliseconds <= 0 || elapsed.TotalMilliseconds > 1000)
         {
             // For example, a 3 s pause gives an elapsed time of 3000 ms, which is replaced by 50
             // ms. A zero or negative value from a clock change is replaced the same way.
