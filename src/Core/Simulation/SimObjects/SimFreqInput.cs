@@ -35,14 +35,16 @@ internal sealed class SimFreqInput : SimulationObjectBehavior<objFreqInput>
         {
             state.SignalPhaseMs -= periodMs;
 
+            // The pulse fell SignalPhaseMs before the end of this tick, so the gap is measured to
+            // it, not to the tick; several pulses in one 50 ms tick then still give their rate.
+            var gapMs = state.TimeSinceLastPulseMs - state.SignalPhaseMs;
             // Pulses that come sooner than the filter gap are ignored, and the gap keeps growing
             // until a later pulse is accepted.
-            if (state.TimeSinceLastPulseMs >= configuredMs)
+            if (gapMs >= configuredMs)
             {
-                // The frequency comes from the time since the last accepted pulse, so with 1 ms
-                // ticks it is quantised to the tick.
-                state.CurrentFrequencyHz = state.TimeSinceLastPulseMs > 0 ? 1000f / state.TimeSinceLastPulseMs : 0f;
-                state.TimeSinceLastPulseMs = 0f;
+                // The frequency comes from the time since the last accepted pulse.
+                state.CurrentFrequencyHz = gapMs > 0 ? 1000f / gapMs : 0f;
+                state.TimeSinceLastPulseMs = state.SignalPhaseMs;
             }
         }
 
