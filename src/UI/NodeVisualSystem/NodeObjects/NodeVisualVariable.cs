@@ -199,10 +199,10 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
 
             // The state text starts 20 units above the body bottom and is 40 tall, so it may run
-            // past the body edge.
+            // past the body edge. While simulating it sits above the SIM control strip.
             RectangleF stateTileRect = new RectangleF(
                 rect.Left + 4,
-                rect.Bottom - 20,
+                rect.Bottom - 20 - (IsSimulationActive && CanDrawSimulationControl() ? SimulationControlHeight * DpiScale : 0),
                 rect.Width,
                 40
             );
