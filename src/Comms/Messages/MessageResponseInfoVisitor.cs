@@ -21,6 +21,7 @@ namespace EVLAZA.Comms.Messages
                 case GetPDMObjRequest req2:
                 case RemovePDMObjRequest req6:
                 case SetPDMObjRequest req7:
+                case EditPDMObjRequest req16:
                 case SendReportRequest req3:
                 case StartFWUpdateRequest req4:
                 case GetStorageStatsRequest req8:

@@ -21,6 +21,7 @@ namespace EVLAZA.Comms.Messages.DataLog
         public List<UInt16> ChanIds { get; protected set; }
         public GetLogDetailResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.GetLogDetail, payload)
         {
+            if (!Status.IsSuccessful()) return;
             Summary = new LogInfo(payload, 1);
 
             int off = 19;

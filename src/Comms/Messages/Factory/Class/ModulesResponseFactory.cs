@@ -19,6 +19,8 @@ namespace EVLAZA.Comms.Messages.Factory.Class
                 response = new EVLAZA.Comms.Messages.Modules.SetPDMObjResponse(payload);
             } else if (command == ModulesCommand.RemoveModule) {
                 response = new EVLAZA.Comms.Messages.Modules.RemovePDMObjResponse(payload);
+            } else if (command == ModulesCommand.EditModule) {
+                response = new EVLAZA.Comms.Messages.Modules.EditPDMObjResponse(payload);
             }
 
             // Null for any other module command, including EditModule.
