@@ -339,6 +339,7 @@ namespace EVLAZA.Core
 
             try
             {
+                PDMApplicationCoordinator.Instance.HandleStateEvent(PDMStateEvent.SendingObjectAddRequest);
                 var message = new EditPDMObjRequest(obj, dataType); //serializes the object
 
                 var response = ProtocolService.SendMessageFrame(message).AwaitResponse() as EditPDMObjResponse;
