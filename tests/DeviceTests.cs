@@ -1,0 +1,309 @@
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using EVLAZA.Comms.Channels;
+using EVLAZA.Comms.Messages;
+using EVLAZA.Comms.Messages.DataLog;
+using EVLAZA.Comms.Messages.Enumerations.Status;
+using EVLAZA.Comms.Messages.Modules;
+using EVLAZA.Comms.Messages.Sys;
+using EVLAZA.Core;
+using EVLAZA.Core.StateMachine;
+using EVLAZA.PDMObjects;
+using Xunit;
+
+namespace EVLAZA.Tests.Xunit
+{
+    using Assert = global::Xunit.Assert;
+
+    /// <summary>The coordinator is one instance per process: these tests run alone, one at a time.</summary>
+    [CollectionDefinition("PDM device", DisableParallelization = true)]
+    public class PdmDeviceCollection { }
+
+    /// <summary>
+    /// The PDM device jobs (PDM > Connect..., online edits, pull back) through
+    /// PDMApplicationCoordinator and PDMCommunicationService against the device stand-in
+    /// (stubs/PdmDevice) over a socat pseudo-terminal, and the protocol rules they rest on.
+    /// Needs socat, the built stand-in and libptyfix.so preloaded into the test process (see README).
+    /// </summary>
+    [Collection("PDM device")]
+    public class DeviceTests
+    {
+        static string Root()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "stubs", "PdmDevice"))) dir = dir.Parent;
+            return dir?.FullName ?? throw new InvalidOperationException("stubs/PdmDevice not found above the test folder");
+        }
+
+        static bool WaitFor(Func<bool> condition, int ms)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.ElapsedMilliseconds > ms) return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>socat pair and device stand-in on a fresh state file, killed on Dispose.</summary>
+        sealed class DeviceStandIn : IDisposable
+        {
+            public readonly string Port, StateFile;
+            readonly string devEnd;
+            readonly Process socat, device;
+
+            public DeviceStandIn()
+            {
+                string root = Root();
+                Assert.True(File.ReadAllText("/proc/self/maps").Contains("libptyfix.so"),
+                    "the test process needs LD_PRELOAD=<repo>/stubs/ptyfix/libptyfix.so (see README)");
+                int pid = Process.GetCurrentProcess().Id;
+                Port = $"/dev/ttyUSB9{pid}";
+                devEnd = Path.Combine(Path.GetTempPath(), $"apexpdm-test-{pid}-dev");
+                StateFile = Path.Combine(Path.GetTempPath(), $"apexpdm-test-{pid}.state");
+                File.Delete(StateFile);
+                socat = Start("socat", $"pty,raw,echo=0,link={Port} pty,raw,echo=0,link={devEnd}");
+                Assert.True(WaitFor(() => File.Exists(Port) && File.Exists(devEnd), 5000), "socat made no pty pair");
+                device = Start("mono", $"\"{Path.Combine(root, "stubs/PdmDevice/bin/Debug/net48/PdmDevice.exe")}\" {devEnd} --state {StateFile}");
+                Thread.Sleep(1000);
+                Assert.False(device.HasExited, "the device stand-in did not start (build stubs/PdmDevice first)");
+            }
+
+            static Process Start(string file, string args) => Process.Start(new ProcessStartInfo(file, args)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardError = false,
+            });
+
+            public int ObjectsHeld() => File.Exists(StateFile) ? File.ReadAllLines(StateFile).Count(l => l.StartsWith("object\t")) : 0;
+
+            public void Dispose()
+            {
+                foreach (var p in new[] { device, socat })
+                {
+                    try { if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(3000); } } catch (InvalidOperationException) { }
+                }
+                File.Delete(StateFile);
+            }
+        }
+
+        /// <summary>Stands in for MainForm as the coordinator's view: records what it is told to show.</summary>
+        sealed class RecordingView : IMainFormView
+        {
+            public readonly List<string> Messages = new List<string>();
+            public double LastMallocUse = -1;
+            public void RefreshDisplay() { }
+            public UI.Component.PortScan.PortScanForm CreatePortScanForm() => null;
+            public UI.frmStartHub CreateStartHubForm() => null;
+            public void UpdateMemoryUse(double percUsedUtaskerMemory, double percUsedMallocMemory) => LastMallocUse = percUsedMallocMemory;
+            public void UpdateRefreshRate(double fps) { }
+            public void ShowMessage(string title, string message, MessageType type = MessageType.Info) { lock (Messages) Messages.Add(title + ": " + message); }
+            public void ShowProgressBar(string title, string message, int min, int max, int val) { }
+            public void HideProgressBar() { }
+        }
+
+        static Exception Thrown(Action action)
+        {
+            try { action(); return null; } catch (Exception e) { return e; }
+        }
+
+        static void GoOffline(PDMApplicationCoordinator app)
+        {
+            if (app.CurrentState == WorkingOnlineState.Instance)
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
+            else if (app.CurrentState != WorkingOfflineState.Instance)
+                app.ChangeState(WorkingOfflineState.Instance);
+        }
+
+        /// <summary>
+        /// PDM > Connect... to a blank PDM, the design sent object by object, one object edited
+        /// whole and one by a single-object partial update while online, then offline and connected
+        /// again: the design is pulled back from the PDM with the edited values.
+        /// </summary>
+        [Fact]
+        public void ConnectSendEditAndPullBackThroughTheStandIn()
+        {
+            using var pdm = new DeviceStandIn();
+            var app = PDMApplicationCoordinator.Instance;
+            GoOffline(app);
+            var view = new RecordingView();
+            var programView = app._mainFormView;
+            app.SetMainFormView(view);
+            try
+            {
+                // As TryConnectFromOffline does with the port picked in the connection dialog.
+                app.CommService.ProtocolService.SetSelectedDevice(app.CommService.ProtocolService.GetDevice(pdm.Port));
+                app.ChangeState(AttemptingConnectionState.Instance);
+                Assert.True(WaitFor(() => app.CurrentState == WorkingOnlineState.Instance, 10000), $"not online: {app.CurrentState}");
+                Assert.Empty(app.Repository.GetObjectsOfType<objConstant>());
+
+                var supply = new objConstant(app.GetNewObjectVersion()) { Name = "Supply", ConstantValue = 12.5f };
+                var limit = new objConstant(app.GetNewObjectVersion()) { Name = "Limit", ConstantValue = 3f };
+                app.AddObjectsToSystem(new List<PDMobjBaseClass> { supply, limit });
+                Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
+                Assert.Equal(2, pdm.ObjectsHeld());
+                Assert.True(view.LastMallocUse > 0, "no memory use reported for the status strip");
+
+                supply.ConstantValue = 13.8f;
+                app.EditObjectToSystem(supply);
+                limit.ConstantValue = 4.25f;
+                Assert.True(app.CommService.SendObjectPartialUpdate(limit, SerializeDataType.ConfigData));
+                Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
+
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
+                Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOnline);
+                Assert.True(WaitFor(() => app.CurrentState == WorkingOnlineState.Instance
+                    && app.Repository.GetObjectsOfType<objConstant>().Count() == 2, 10000), "the design was not pulled back");
+                var pulled = app.Repository.GetObjectsOfType<objConstant>().ToDictionary(c => c.Name, c => c.ConstantValue);
+                Assert.Equal(13.8f, pulled["Supply"]);
+                Assert.Equal(4.25f, pulled["Limit"]);
+                Assert.Empty(view.Messages);
+            }
+            finally
+            {
+                GoOffline(app);
+                app._mainFormView = programView;
+            }
+        }
+
+        /// <summary>A channel that reads its bytes from a buffer, for the frame reader.</summary>
+        sealed class BufferChannel : AbstractDeviceChannel
+        {
+            readonly Queue<byte> bytes;
+            public BufferChannel(byte[] data) { bytes = new Queue<byte>(data); }
+            public override void Initialize(CancellationTokenSource cancellationTokenSource) { }
+            public override void Open() { }
+            public override void Close() { }
+            public override void Write(byte[] buffer, int offset, int count, CancellationToken cancellationToken) { }
+            public override Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken)
+            {
+                for (int i = 0; i < count; i++) buffer[offset + i] = bytes.Dequeue();
+                return Task.FromResult(count);
+            }
+            public override Task<byte> ReadByteAsync(CancellationToken cancellationToken) => Task.FromResult(bytes.Dequeue());
+        }
+
+        static byte[] Frame(byte type, byte cls, byte cmd, params byte[] payload)
+        {
+            var body = new List<byte> { type, cls, cmd };
+            body.AddRange(payload);
+            var frame = new List<byte> { (byte)'M', (byte)'E' };
+            frame.AddRange(BitConverter.GetBytes((ushort)payload.Length));
+            frame.AddRange(body);
+            frame.AddRange(BitConverter.GetBytes(MessageFrame.ComputeCrc(body.ToArray())));
+            return frame.ToArray();
+        }
+
+        static byte[] EditReply(byte status, ushort id, byte command = 4) =>
+            Frame(0x0F, 2, command, new[] { status }.Concat(BitConverter.GetBytes(id)).Concat(BitConverter.GetBytes(100u)).Concat(BitConverter.GetBytes(200u)).ToArray());
+
+        [Fact]
+        public void FramesEncodeAndDecode()
+        {
+            // A request as the program writes it: start bytes, length, type, class, command, payload, CRC.
+            var request = new GetLogDetailRequest(0x0102);
+            byte[] wire = request.ToArray();
+            Assert.Equal(new byte[] { 0x4D, 0x45, 2, 0, 0 }, wire.Take(5).ToArray());
+            Assert.Equal(request.ComputeCrc(), BitConverter.ToUInt16(wire, wire.Length - 2));
+            Assert.Equal((ushort)0x0403, MessageFrame.ComputeCrc(new byte[] { 1, 2 }));
+
+            // Noise and a lone 'M' before the start bytes are skipped; an edit reply decodes as such.
+            var reply = EditReply(0, 7);
+            var ch = new BufferChannel(new byte[] { 0x00, 0x4D, 0x11 }.Concat(reply).ToArray());
+            var decoded = ch.ReadMessageAsync(CancellationToken.None).Result.Item2 as EditPDMObjResponse;
+            Assert.NotNull(decoded);
+            Assert.Equal((ushort)7, decoded.Id);
+            Assert.Equal(200u, decoded.MallocBytesUsed);
+
+            // A bad CRC gives no frame.
+            reply[reply.Length - 1] ^= 0xFF;
+            Assert.Null(new BufferChannel(reply).ReadMessageAsync(CancellationToken.None).Result.Item2);
+        }
+
+        static MessageFrame Decode(byte[] frame) => new BufferChannel(frame).ReadMessageAsync(CancellationToken.None).Result.Item2;
+
+        [Fact]
+        public void WrapperMatchesResponsesToTheirRequest()
+        {
+            var obj = new objConstant(1) { ObjectID = 7, Name = "c" };
+
+            // The right class, command and id settles the request with that response.
+            var ok = new MessageFrameWrapper(new EditPDMObjRequest(obj, SerializeDataType.ConfigData), new CancellationTokenSource());
+            Assert.False(ok.CheckMessageFrame(new GetPDMInfoRequest()));   // not a response: still waiting
+            Assert.True(ok.CheckMessageFrame(Decode(EditReply(0, 7))));
+            Assert.IsType<EditPDMObjResponse>(ok.AwaitResponse(100));
+            Assert.False(ok.CancellationTokenSource.IsCancellationRequested);
+
+            // The first response to another command settles it with none, and cancels the wait.
+            var other = new MessageFrameWrapper(new EditPDMObjRequest(obj, SerializeDataType.ConfigData), new CancellationTokenSource());
+            var setReply = EditReply(0, 7, 0);   // Set Module
+            Assert.IsType<SetPDMObjResponse>(Decode(setReply));
+            Assert.True(other.CheckMessageFrame(Decode(setReply)));
+            Assert.Null(other.AwaitResponse(100));
+            Assert.True(other.CancellationTokenSource.IsCancellationRequested);
+
+            // Nothing comes: the wait ends after its time with no response.
+            var silent = new MessageFrameWrapper(new GetStorageStatsRequest(), new CancellationTokenSource());
+            var sw = Stopwatch.StartNew();
+            Assert.Null(silent.AwaitResponse(300));
+            Assert.InRange(sw.ElapsedMilliseconds, 250, 2000);
+        }
+
+        [Fact]
+        public void RejectedStatusEndsTheWaitAtOnce()
+        {
+            // A Failure reply is a response: it is kept, and the request's token is cancelled.
+            var wrapper = new MessageFrameWrapper(new GetLogDetailRequest(1), new CancellationTokenSource());
+            var rejected = Decode(Frame(0x0F, 6, 2, 1));
+            Assert.IsType<GetLogDetailResponse>(rejected);
+            Assert.True(wrapper.CheckMessageFrame(rejected));
+            var sw = Stopwatch.StartNew();
+            var response = wrapper.AwaitResponse(CancellationToken.None) as MessageResponse;
+            Assert.True(sw.ElapsedMilliseconds < 1000);
+            Assert.Equal(MessageStatus.Failure, response.Status);
+            Assert.False(response.Status.IsSuccessful());
+            Assert.True(wrapper.CancellationTokenSource.IsCancellationRequested);
+        }
+
+        [Fact]
+        public void StateMachineTransitions()
+        {
+            var app = PDMApplicationCoordinator.Instance;
+            GoOffline(app);
+            try
+            {
+                // Online: each object send waits for its confirmation, then back online.
+                app.ChangeState(WorkingOnlineState.Instance);
+                app.HandleStateEvent(PDMStateEvent.SendingObjectAddRequest);
+                Assert.Equal(AwaitingSingleObjectSentConfirmationState.Instance, app.CurrentState);
+                app.HandleStateEvent(PDMStateEvent.ObjectAddEditConfirmed);
+                Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
+
+                // A dropped link goes to auto-reconnect, from the blank confirmation too; there the
+                // user may go offline, and an event it does not expect is refused.
+                app.HandleStateEvent(PDMStateEvent.ConnectionDropped);
+                Assert.Equal(AutoReconnectState.Instance, app.CurrentState);
+                app.ChangeState(AwaitingBlankConfirmation.Instance);
+                app.HandleStateEvent(PDMStateEvent.ConnectionDropped);
+                Assert.Equal(AutoReconnectState.Instance, app.CurrentState);
+                Assert.IsType<InvalidOperationException>(Thrown(() => app.HandleStateEvent(PDMStateEvent.SendingObjectAddRequest)));
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
+                Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);
+
+                // Offline ignores a second "go offline" and refuses events it does not know.
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
+                Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);
+                Assert.IsType<ArgumentOutOfRangeException>(Thrown(() => app.HandleStateEvent(PDMStateEvent.ObjectAddEditConfirmed)));
+            }
+            finally
+            {
+                app.ChangeState(WorkingOfflineState.Instance);
+            }
+        }
+    }
+}
