@@ -154,7 +154,9 @@ namespace EVLAZA.Tests.Xunit
                 Assert.True(app.CommService.SendObjectPartialUpdate(limit, SerializeDataType.ConfigData));
                 Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
 
+                // PDM > Disconnect: offline, and the link's close is not taken for a dropped link.
                 app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
+                Thread.Sleep(500);
                 Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);
                 app.HandleStateEvent(PDMStateEvent.UserChosenToGoOnline);
                 Assert.True(WaitFor(() => app.CurrentState == WorkingOnlineState.Instance

@@ -47,6 +47,7 @@ namespace EVLAZA.Core
         /// <see cref="_connectionGateLock"/> because it is updated from communication callbacks.
         /// </summary>
         private readonly object _connectionGateLock = new object();
+        private volatile bool _disconnectRequested;
         private bool _channelConnected;
 
         /// <summary>Tracks whether a device info packet has been accepted.</summary>
@@ -401,6 +402,7 @@ namespace EVLAZA.Core
         public void DisconnectDevice()
         {
             AppLogger.LogInformation("Coordinator: Requesting disconnect.");
+            _disconnectRequested = true;
             CommService.DisconnectDevice();
         }
 
@@ -1064,6 +1066,7 @@ namespace EVLAZA.Core
                 // so version checks never run against blank device info. The two can arrive in
                 // either order, and each side calls TryRaiseConnectionEstablished.
                 lock (_connectionGateLock) { _channelConnected = true; }
+                _disconnectRequested = false;
                 TryRaiseConnectionEstablished();
             }
             else if (e == EVLAZA.Comms.DeviceStatus.CLOSED)
@@ -1076,8 +1079,14 @@ namespace EVLAZA.Core
                     _deviceInfoReceived = false;
                 }
 
+                // A close that DisconnectDevice asked for is no dropped link: the state that asked
+                // for it moves on by itself.
+                if (_disconnectRequested) { _disconnectRequested = false; AppLogger.LogInformation("Device disconnected on request"); }
+                else
+                {
                 AppLogger.LogInformation("🚨 Device disconnected");
                 HandleStateEvent(PDMStateEvent.ConnectionDropped);
+                }
             }
 
             AppLogger.LogInformation($"Coordinator: Device Status Updated - Connected: {e == EVLAZA.Comms.DeviceStatus.CONNECTED}");
