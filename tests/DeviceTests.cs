@@ -297,6 +297,11 @@ namespace EVLAZA.Tests.Xunit
                 app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
                 Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);
 
+                // The connection attempt's "go offline" (its timeout prompt) leaves no channel trying.
+                app.ChangeState(AttemptingConnectionState.Instance);
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
+                Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);
+
                 // Offline ignores a second "go offline" and refuses events it does not know.
                 app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
                 Assert.Equal(WorkingOfflineState.Instance, app.CurrentState);

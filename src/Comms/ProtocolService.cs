@@ -185,7 +185,7 @@ namespace EVLAZA.Comms
 
         public void Disconnect()
         {
-            DeviceChannel.Disconnect();
+            DeviceChannel?.Disconnect();
         }
 
         /// <summary>

@@ -107,6 +107,9 @@ namespace EVLAZA.Core.StateMachine
 
                 case PDMStateEvent.UserChosenToGoOffline:
                     AppLogger.LogInformation("🛑 User canceled connection attempting — transitioning to WorkingOfflineState");
+                    // As from WorkingOnline: the channel stops retrying, so a PDM that answers later is not
+                    // connected behind the offline state.
+                    app.DisconnectDevice();
                     app.ChangeState(WorkingOfflineState.Instance);
                     break;
 

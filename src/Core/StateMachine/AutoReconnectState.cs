@@ -83,6 +83,9 @@ namespace EVLAZA.Core.StateMachine
 
                 case PDMStateEvent.UserChosenToGoOffline:
                     AppLogger.LogInformation("🔄 User chose to go offline — transitioning to WorkingOfflineState");
+                    // As from WorkingOnline: the channel stops retrying, so a PDM that answers later is not
+                    // connected behind the offline state.
+                    coordinator.DisconnectDevice();
                     coordinator.ChangeState(WorkingOfflineState.Instance);
                     break;
 
