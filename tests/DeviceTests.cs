@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using EVLAZA.Comms.Channels;
 using EVLAZA.Comms.Messages;
 using EVLAZA.Comms.Messages.DataLog;
@@ -11,6 +12,7 @@ using EVLAZA.Comms.Messages.Sys;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
+using EVLAZA.UI;
 using Xunit;
 
 namespace EVLAZA.Tests.Xunit
@@ -54,6 +56,7 @@ namespace EVLAZA.Tests.Xunit
             public readonly string Port, StateFile;
             readonly string devEnd;
             readonly Process socat, device;
+            static int started;
 
             public DeviceStandIn()
             {
@@ -61,7 +64,7 @@ namespace EVLAZA.Tests.Xunit
                 Assert.True(File.ReadAllText("/proc/self/maps").Contains("libptyfix.so"),
                     "the test process needs LD_PRELOAD=<repo>/stubs/ptyfix/libptyfix.so (see README)");
                 int pid = Process.GetCurrentProcess().Id;
-                Port = $"/dev/ttyUSB9{pid}";
+                Port = $"/dev/ttyUSB9{pid}{++started}";
                 devEnd = Path.Combine(Path.GetTempPath(), $"apexpdm-test-{pid}-dev");
                 StateFile = Path.Combine(Path.GetTempPath(), $"apexpdm-test-{pid}.state");
                 File.Delete(StateFile);
@@ -111,6 +114,29 @@ namespace EVLAZA.Tests.Xunit
             try { action(); return null; } catch (Exception e) { return e; }
         }
 
+        /// <summary>As TryConnectFromOffline does with the port picked in the connection dialog.</summary>
+        static void Connect(PDMApplicationCoordinator app, DeviceStandIn pdm)
+        {
+            app.CommService.ProtocolService.SetSelectedDevice(app.CommService.ProtocolService.GetDevice(pdm.Port));
+            app.ChangeState(AttemptingConnectionState.Instance);
+            Assert.True(WaitFor(() => app.CurrentState == WorkingOnlineState.Instance, 10000), $"not online: {app.CurrentState}");
+        }
+
+        static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        /// <summary>Runs the test thread's message loop (the forms' Invoke and timers) until the condition holds.</summary>
+        static bool Pump(Func<bool> condition, int ms)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.ElapsedMilliseconds > ms) return false;
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
         static void GoOffline(PDMApplicationCoordinator app)
         {
             if (app.CurrentState == WorkingOnlineState.Instance)
@@ -135,10 +161,7 @@ namespace EVLAZA.Tests.Xunit
             app.SetMainFormView(view);
             try
             {
-                // As TryConnectFromOffline does with the port picked in the connection dialog.
-                app.CommService.ProtocolService.SetSelectedDevice(app.CommService.ProtocolService.GetDevice(pdm.Port));
-                app.ChangeState(AttemptingConnectionState.Instance);
-                Assert.True(WaitFor(() => app.CurrentState == WorkingOnlineState.Instance, 10000), $"not online: {app.CurrentState}");
+                Connect(app, pdm);
                 Assert.Empty(app.Repository.GetObjectsOfType<objConstant>());
 
                 var supply = new objConstant(app.GetNewObjectVersion()) { Name = "Supply", ConstantValue = 12.5f };
@@ -165,6 +188,61 @@ namespace EVLAZA.Tests.Xunit
                 Assert.Equal(13.8f, pulled["Supply"]);
                 Assert.Equal(4.25f, pulled["Limit"]);
                 Assert.Empty(view.Messages);
+            }
+            finally
+            {
+                GoOffline(app);
+                app._mainFormView = programView;
+            }
+        }
+
+        /// <summary>
+        /// Expert Mode's tools, each opened as MainForm's menu handler opens it (the menu itself
+        /// stays behind the expert password): Storage Stats asks the PDM for its pools, Comms Form
+        /// shows the PDM's identity, Real Time Viewer and PDM Objects Manager list the PDM's objects.
+        /// </summary>
+        [Fact]
+        public void ExpertToolsShowTheConnectedPdm()
+        {
+            using var pdm = new DeviceStandIn();
+            var app = PDMApplicationCoordinator.Instance;
+            GoOffline(app);
+            var programView = app._mainFormView;
+            app.SetMainFormView(new RecordingView());
+            try
+            {
+                Connect(app, pdm);
+                app.AddObjectToSystem(new objConstant(app.GetNewObjectVersion()) { Name = "Supply", ConstantValue = 12f });
+                Assert.Equal(1, pdm.ObjectsHeld());
+
+                var stats = new frmExpertStorageStats();
+                stats.Show();
+                Find<Button>(stats, "button1").PerformClick();
+                Assert.True(Pump(() => Find<TextBox>(stats, "textBox1").Text.Length > 0, 5000), "no storage stats shown");
+                stats.Close();
+
+                using (var comms = new frmExpertCommunications())
+                {
+                    comms.Show();
+                    Find<Button>(comms, "DisplayPDMInfoBtn").PerformClick();
+                    Assert.Equal("APEX-PDM", Find<TextBox>(comms, "productNameTB").Text);
+                    comms.Close();
+                }
+
+                var viewer = new frmExpertRealTimeInspector();
+                viewer.Show();
+                var list = Find<ListBox>(viewer, "lstObjects");
+                list.SelectedItem = list.Items.Cast<PDMobjBaseClass>().Single(o => o.Name == "Supply");
+                Assert.True(Pump(() => Find<Label>(viewer, "lblValues").Text.StartsWith("Object: Supply"), 3000), "the viewer shows no values");
+                viewer.Close();
+
+                using (var manager = new frmExpertPDMObjectsManager())
+                {
+                    manager.Show();
+                    var tree = Find<TreeView>(manager, "treeView1");
+                    Assert.True(tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Any(n => n.Text == "Supply"), "the manager lists no Supply");
+                    manager.Close();
+                }
             }
             finally
             {
