@@ -177,6 +177,10 @@ namespace EVLAZA.Tests.Xunit
                 Assert.True(app.CommService.SendObjectPartialUpdate(limit, SerializeDataType.ConfigData));
                 Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
 
+                // A CAN keypad's id and baud as the keypad base setup sends them (SetKeypadConfigRequest).
+                Assert.True(app.UpdateCanConfiguration(1, 0x15, 0x16, CanBaudRate.Baud125k, CanBaudRate.Baud250k, true, true));
+                Assert.True(File.ReadAllText(pdm.StateFile).Contains("keypad\t" + (256 + 0x16) + "\t250000"), "the PDM holds no keypad 0x16 at 250k");
+
                 // PDM > Disconnect: offline, and the link's close is not taken for a dropped link.
                 app.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
                 Thread.Sleep(500);
