@@ -90,7 +90,8 @@ namespace EVLAZA.Tests.Xunit
                 {
                     try { if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(3000); } } catch (InvalidOperationException) { }
                 }
-                File.Delete(StateFile);
+                // socat killed leaves its links behind: remove them, or the port scan lists a dead port.
+                foreach (var f in new[] { StateFile, Port, devEnd }) File.Delete(f);
             }
         }
 
