@@ -258,6 +258,8 @@ namespace EVLAZA
             propertyGridWithThumbnail1?.Refresh();
         }
 
+        private IPDMState _lastCoordinatorState;
+
         private void OnCoordinatorStateChanged(IPDMState newState)
         {
             if (InvokeRequired)
@@ -280,7 +282,9 @@ namespace EVLAZA
                 }
 
                 // Auto-check for firmware updates on connect if enabled
-                if (AppSettings.Instance.FirmwareNotifyUpdates)
+                // On connect only, not on the return from each object send's confirmation.
+                if (AppSettings.Instance.FirmwareNotifyUpdates &&
+                    (_lastCoordinatorState == PullingFromApexState.Instance || _lastCoordinatorState == AttemptingConnectionState.Instance))
                 {
                     CheckAndNotifyFirmwareUpdate();
                 }
@@ -292,6 +296,7 @@ namespace EVLAZA
                 cnVisualLogger1.StopRealTimeLogging();
             }
 
+            _lastCoordinatorState = newState;
             statusStrip1?.Refresh();
         }
 
