@@ -82,6 +82,9 @@ namespace EVLAZA.Tests.Xunit
                 RedirectStandardError = false,
             });
 
+            /// <summary>A line typed on the stand-in's standard input (e.g. "set 1 0 12.1").</summary>
+            public void Type(string line) { device.StandardInput.WriteLine(line); device.StandardInput.Flush(); }
+
             public int ObjectsHeld() => File.Exists(StateFile) ? File.ReadAllLines(StateFile).Count(l => l.StartsWith("object\t")) : 0;
 
             public void Dispose()
@@ -204,7 +207,8 @@ namespace EVLAZA.Tests.Xunit
         /// <summary>
         /// Expert Mode's tools, each opened as MainForm's menu handler opens it (the menu itself
         /// stays behind the expert password): Storage Stats asks the PDM for its pools, Comms Form
-        /// shows the PDM's identity, Real Time Viewer and PDM Objects Manager list the PDM's objects.
+        /// shows the PDM's identity, Real Time Viewer lists the PDM's objects and follows a live value,
+        /// PDM Objects Manager lists the objects.
         /// </summary>
         [Fact]
         public void ExpertToolsShowTheConnectedPdm()
@@ -217,8 +221,10 @@ namespace EVLAZA.Tests.Xunit
             try
             {
                 Connect(app, pdm);
-                app.AddObjectToSystem(new objConstant(app.GetNewObjectVersion()) { Name = "Supply", ConstantValue = 12f });
-                Assert.Equal(1, pdm.ObjectsHeld());
+                app.AddObjectsToSystem(new List<PDMobjBaseClass> {
+                    new objSystemStats(app.GetNewObjectVersion()) { Name = "System", ObjectID = 1 },
+                    new objConstant(app.GetNewObjectVersion()) { Name = "Supply", ConstantValue = 12f } });
+                Assert.Equal(2, pdm.ObjectsHeld());
 
                 var stats = new frmExpertStorageStats();
                 stats.Show();
@@ -237,8 +243,14 @@ namespace EVLAZA.Tests.Xunit
                 var viewer = new frmExpertRealTimeInspector();
                 viewer.Show();
                 var list = Find<ListBox>(viewer, "lstObjects");
-                list.SelectedItem = list.Items.Cast<PDMobjBaseClass>().Single(o => o.Name == "Supply");
-                Assert.True(Pump(() => Find<Label>(viewer, "lblValues").Text.StartsWith("Object: Supply"), 3000), "the viewer shows no values");
+                Assert.True(list.Items.Cast<PDMobjBaseClass>().Any(o => o.Name == "Supply"), "the viewer lists no Supply");
+                list.SelectedItem = list.Items.Cast<PDMobjBaseClass>().Single(o => o.Name == "System");
+                // The PDM's supply voltage changes: the periodic reports carry it to the viewer.
+                pdm.Type("set 1 0 12.1");
+                Assert.True(Pump(() => Find<Label>(viewer, "lblValues").Text.Contains("MainSupplyV: 12.1"), 5000),
+                    "the viewer shows no new supply voltage: " + Find<Label>(viewer, "lblValues").Text);
+                pdm.Type("set 1 0 13.4");
+                Assert.True(Pump(() => Find<Label>(viewer, "lblValues").Text.Contains("MainSupplyV: 13.4"), 5000), "the viewer's value did not follow");
                 viewer.Close();
 
                 using (var manager = new frmExpertPDMObjectsManager())
