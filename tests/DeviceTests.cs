@@ -69,10 +69,14 @@ namespace EVLAZA.Tests.Xunit
                 StateFile = Path.Combine(Path.GetTempPath(), $"apexpdm-test-{pid}.state");
                 File.Delete(StateFile);
                 socat = Start("socat", $"pty,raw,echo=0,link={Port} pty,raw,echo=0,link={devEnd}");
-                Assert.True(WaitFor(() => File.Exists(Port) && File.Exists(devEnd), 5000), "socat made no pty pair");
-                device = Start("mono", $"\"{Path.Combine(root, "stubs/PdmDevice/bin/Debug/net48/PdmDevice.exe")}\" {devEnd} --state {StateFile}");
-                Thread.Sleep(1000);
-                Assert.False(device.HasExited, "the device stand-in did not start (build stubs/PdmDevice first)");
+                try
+                {
+                    Assert.True(WaitFor(() => File.Exists(Port) && File.Exists(devEnd), 5000), "socat made no pty pair");
+                    device = Start("mono", $"\"{Path.Combine(root, "stubs/PdmDevice/bin/Debug/net48/PdmDevice.exe")}\" {devEnd} --state {StateFile}");
+                    Thread.Sleep(1000);
+                    Assert.False(device.HasExited, "the device stand-in did not start (build stubs/PdmDevice first)");
+                }
+                catch { Dispose(); throw; }
             }
 
             static Process Start(string file, string args) => Process.Start(new ProcessStartInfo(file, args)
