@@ -1081,12 +1081,9 @@ namespace EVLAZA.Core
 
                 // A close that DisconnectDevice asked for is no dropped link: the state that asked
                 // for it moves on by itself.
-                if (_disconnectRequested) { _disconnectRequested = false; AppLogger.LogInformation("Device disconnected on request"); }
-                else
-                {
+                if (_disconnectRequested) { _disconnectRequested = false; AppLogger.LogInformation("Device disconnected on request"); return; }
                 AppLogger.LogInformation("🚨 Device disconnected");
                 HandleStateEvent(PDMStateEvent.ConnectionDropped);
-                }
             }
 
             AppLogger.LogInformation($"Coordinator: Device Status Updated - Connected: {e == EVLAZA.Comms.DeviceStatus.CONNECTED}");

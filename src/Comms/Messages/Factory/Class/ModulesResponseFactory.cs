@@ -5,7 +5,7 @@ namespace EVLAZA.Comms.Messages.Factory.Class
     class ModulesResponseFactory : IMessageFactory
     {
         /// <summary>
-        /// Decodes module responses; only get, set and remove are recognised here.
+        /// Decodes module responses; only get, set, remove and edit are recognised here.
         /// </summary>
         public MessageFrame createMessage(byte[] bytes, int index)
         {
@@ -23,7 +23,7 @@ namespace EVLAZA.Comms.Messages.Factory.Class
                 response = new EVLAZA.Comms.Messages.Modules.EditPDMObjResponse(payload);
             }
 
-            // Null for any other module command, including EditModule.
+            // Null for any other module command.
             return response;
         }
     }
