@@ -272,7 +272,7 @@ namespace EVLAZA
             UpdateSimulationUi(true);
 
             // Logging starts only if the logger panel is expanded. The firmware check runs on
-            // every transition into online, subject to the setting.
+            // each connect (entering online from a connection or a pull), subject to the setting.
             if (newState == WorkingOnlineState.Instance)
             {
                 // Start logging if the panel is open
