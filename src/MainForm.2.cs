@@ -258,6 +258,8 @@ namespace EVLAZA
             propertyGridWithThumbnail1?.Refresh();
         }
 
+        private IPDMState _lastCoordinatorState;
+
         private void OnCoordinatorStateChanged(IPDMState newState)
         {
             if (InvokeRequired)
@@ -270,7 +272,7 @@ namespace EVLAZA
             UpdateSimulationUi(true);
 
             // Logging starts only if the logger panel is expanded. The firmware check runs on
-            // every transition into online, subject to the setting.
+            // each connect (entering online from a connection or a pull), subject to the setting.
             if (newState == WorkingOnlineState.Instance)
             {
                 // Start logging if the panel is open
@@ -280,7 +282,9 @@ namespace EVLAZA
                 }
 
                 // Auto-check for firmware updates on connect if enabled
-                if (AppSettings.Instance.FirmwareNotifyUpdates)
+                // On connect only, not on the return from each object send's confirmation.
+                if (AppSettings.Instance.FirmwareNotifyUpdates &&
+                    (_lastCoordinatorState == PullingFromApexState.Instance || _lastCoordinatorState == AttemptingConnectionState.Instance))
                 {
                     CheckAndNotifyFirmwareUpdate();
                 }
@@ -292,6 +296,7 @@ namespace EVLAZA
                 cnVisualLogger1.StopRealTimeLogging();
             }
 
+            _lastCoordinatorState = newState;
             statusStrip1?.Refresh();
         }
 
