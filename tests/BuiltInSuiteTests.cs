@@ -2,6 +2,9 @@ using EVLAZA.Testing;
 using EVLAZA.Tests;
 using Xunit;
 
+// The tests share the program's single PDMApplicationCoordinator, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace EVLAZA.Tests.Xunit
 {
     /// <summary>
