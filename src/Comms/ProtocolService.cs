@@ -219,7 +219,7 @@ namespace EVLAZA.Comms
         public MessageFrameWrapper SendMessageFrame(MessageFrame msg)
         {
             AppLogger.LogInformation($"Sending {msg.Class} with command {msg.Command}");
-            return DeviceChannel.SendMessage(msg);
+            return DeviceChannel?.SendMessage(msg);
         }
 
         public List<MessageFrameWrapper> SendMessageFrames(List<MessageFrame> list)

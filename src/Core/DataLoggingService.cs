@@ -22,7 +22,7 @@ namespace EVLAZA.Core
         {
             var request = new GetLogsSummaryRequest();
             var response = PDMApplicationCoordinator.Instance.CommService.ProtocolService
-                .SendMessageFrame(request).AwaitResponse() as GetLogsSummaryResponse;
+                .SendMessageFrame(request)?.AwaitResponse() as GetLogsSummaryResponse;
             if (response != null && response.Status == (Enumeration)Status.MessageStatus.Success)
             {
                 var logs = new List<LogModel>();
@@ -40,7 +40,7 @@ namespace EVLAZA.Core
         {
             var request = new EraseLogRequest(logIdx);
             var response = PDMApplicationCoordinator.Instance.CommService.ProtocolService
-                .SendMessageFrame(request).AwaitResponse(10000) as EraseLogResponse;
+                .SendMessageFrame(request)?.AwaitResponse(10000) as EraseLogResponse;
             if (response != null && response.Status == (Enumeration)Status.MessageStatus.Success)
             {
                 return true;
@@ -52,7 +52,7 @@ namespace EVLAZA.Core
         {
             var request = new FormatMemoryRequest();
             var response = PDMApplicationCoordinator.Instance.CommService.ProtocolService
-                .SendMessageFrame(request).AwaitResponse(30000) as FormatMemoryResponse;
+                .SendMessageFrame(request)?.AwaitResponse(30000) as FormatMemoryResponse;
             if (response != null && response.Status == (Enumeration)Status.MessageStatus.Success)
             {
                 return true;
@@ -94,7 +94,7 @@ namespace EVLAZA.Core
 
                         var detailsRequest = new GetLogDetailRequest(log.Id);
                         var detailsResp = PDMApplicationCoordinator.Instance.CommService.ProtocolService
-                            .SendMessageFrame(detailsRequest).AwaitResponse(_cts.Token) as GetLogDetailResponse;
+                            .SendMessageFrame(detailsRequest)?.AwaitResponse(_cts.Token) as GetLogDetailResponse;
                         if (detailsResp == null || detailsResp.Status != (Enumeration)Status.MessageStatus.Success)
                         {
                             // Any failed or timed-out request ends the whole batch without
@@ -122,7 +122,7 @@ namespace EVLAZA.Core
                             uint requestCount = Math.Min(maxEntriesPerReadReq, remainingEntries);
                             var regionReq = new GetLogRegionRequest(log.Id, startEntry, requestCount);
                             var regionResp = PDMApplicationCoordinator.Instance.CommService.ProtocolService
-                                .SendMessageFrame(regionReq).AwaitResponse(_cts.Token) as GetLogRegionResponse;
+                                .SendMessageFrame(regionReq)?.AwaitResponse(_cts.Token) as GetLogRegionResponse;
 
                             if (regionResp == null || regionResp.Status != (Enumeration)Status.MessageStatus.Success)
                             {

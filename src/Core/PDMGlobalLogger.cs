@@ -97,6 +97,9 @@ namespace EVLAZA.Core
 
         public void SetSeparator(char separator)
         {
+            // The header is written with the separator in force at start, so a change while
+            // logging is refused; it applies from the next log.
+            if (_isLogging) return;
             _separator = separator;
         }
 
