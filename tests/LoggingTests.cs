@@ -284,6 +284,9 @@ namespace EVLAZA.Tests.Xunit
             {
                 StopDevice();
                 try { if (!socat.HasExited) { socat.Kill(); socat.WaitForExit(3000); } } catch (InvalidOperationException) { }
+                // A killed socat leaves its links behind, pointing at pty numbers others will reuse.
+                File.Delete(Port);
+                File.Delete(devEnd);
                 File.Delete(StateFile);
             }
         }
@@ -379,6 +382,13 @@ namespace EVLAZA.Tests.Xunit
                     Assert.All(lines.Skip(1), l => Assert.EndsWith(",3.5000", l));
                     var times = lines.Skip(1).Select(l => float.Parse(l.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture)).ToList();
                     Assert.Equal(times.OrderBy(t => t), times);
+
+                    // Download again from the same list row: the same file, not the entries twice.
+                    done = false;
+                    string again = Path.Combine(dir, "again.csv");
+                    service.DownloadLogs(new List<(LogModel, string)> { (log, again) });
+                    Assert.True(WaitFor(() => done || timedOut, 20000) && done, "the second download did not complete");
+                    Assert.Equal(lines, File.ReadAllLines(again));
 
                     Assert.True(service.EraseLog(log.Id));
                     Assert.Empty(service.GetLogsSummary());

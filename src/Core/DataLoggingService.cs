@@ -104,6 +104,9 @@ namespace EVLAZA.Core
                         }
 
                         log.UpdateChannels(detailsResp.ChanIds);
+                        // The model stays on the manager's list row, so a second download of the
+                        // same log starts from no entries instead of appending a second copy.
+                        log.Entries.Clear();
 
                         int entrySize = LogModel.Entry.GetEntrySize(log.NumChannels);
                         // Each read asks for as many entries as fit in 512 bytes. For example,
