@@ -242,6 +242,15 @@ namespace EVLAZA
             }
 
             UpdateSimulationUi(true);
+            // An open logger pane plots the simulated values while the simulation runs offline,
+            // as it plots the PDM's reports online.
+            if (!splitContainer_Vertical.Panel2Collapsed && _coordinator.CurrentState == WorkingOfflineState.Instance)
+            {
+                if (_coordinator.SimulationService.Enabled)
+                    cnVisualLogger1.StartRealTimeLoggingFromSystem();
+                else
+                    cnVisualLogger1.StopRealTimeLogging();
+            }
             propertyGridWithThumbnail1?.Refresh();
             statusStrip1?.Refresh();
         }

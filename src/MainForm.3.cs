@@ -394,7 +394,7 @@ namespace EVLAZA
                 viewLoggerToolStripMenuItem.Text = "Hide Logger";
                 cnVisualLogger1.LoadLayoutForUnit(ResolveCurrentUnitId());
                 _loggerLayoutLoadedThisSession = true;
-                if (_coordinator.CurrentState == WorkingOnlineState.Instance)
+                if (_coordinator.CurrentState == WorkingOnlineState.Instance || _coordinator.SimulationService.Enabled)
                 {
                     cnVisualLogger1.StartRealTimeLoggingFromSystem();
                 }
