@@ -272,7 +272,9 @@ namespace EVLAZA.Tests.Xunit
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
-                RedirectStandardError = true,
+                // Left to the console: the stand-in logs every frame there, and an unread pipe
+                // would fill and stop it.
+                RedirectStandardError = false,
             });
 
             public void StopDevice()
@@ -334,7 +336,10 @@ namespace EVLAZA.Tests.Xunit
                 app.AddObjectsToSystem(new List<PDMobjBaseClass> { on, pressure });
                 var datalogger = app.Repository.GetObjectsOfType<objOnboardDatalogger>().Single();
                 var service = app.DataLoggingService;
-                Assert.Empty(service.GetLogsSummary());
+                // MessageFrameWrapper.AwaitResponse() waits once: a pulse for another frame can end
+                // it without an answer (null), so list requests are asked again until answered.
+                List<LogModel> Summary() { List<LogModel> l = null; WaitFor(() => (l = service.GetLogsSummary()) != null, 10000); return l; }
+                Assert.Empty(Summary());
 
                 // Logger > Configure On-Board Logging, as MainForm opens it and sends it on close.
                 using (var form = new frmOnBoardLoggingSettings(datalogger))
@@ -359,7 +364,7 @@ namespace EVLAZA.Tests.Xunit
                 app.EditObjectToSystem(on);
                 Thread.Sleep(300);
 
-                var logs = service.GetLogsSummary();
+                var logs = Summary();
                 var log = Assert.Single(logs);
                 Assert.Equal(1, log.GroupId);
                 Assert.Equal(1, log.NumChannels);
@@ -391,14 +396,14 @@ namespace EVLAZA.Tests.Xunit
                     Assert.Equal(lines, File.ReadAllLines(again));
 
                     Assert.True(service.EraseLog(log.Id));
-                    Assert.Empty(service.GetLogsSummary());
+                    Assert.Empty(Summary());
                     on.ConstantValue = 1f;
                     app.EditObjectToSystem(on);
                     Assert.True(WaitFor(() => service.GetLogsSummary()?.Count == 1, 5000), "no second log");
                     on.ConstantValue = 0f;
                     app.EditObjectToSystem(on);
                     Assert.True(service.FormatMemory());
-                    Assert.Empty(service.GetLogsSummary());
+                    Assert.Empty(Summary());
 
                     // The PDM stops answering: the download ends by its timeout, without a file.
                     done = timedOut = false;
