@@ -53,9 +53,8 @@ namespace EVLAZA.Models.Firmware
                     len = br.ReadByte();
                     string FWSerialNumber = new string(br.ReadChars(len));
 
-                    // The writer stores no serial number, so reading a file this class wrote takes
-                    // the ComVersion-style fourth field from the comments length byte and shifts
-                    // every later field.
+                    // The third field is the definition version (an integer), the fourth the
+                    // firmware version, as the writer stores them.
                     FWInformation = new Comms.DeviceInformationModel(ProductName, ModelName, FWVersion, FWSerialNumber, "", "");
                     len = br.ReadUInt16();
                     Comments = new string(br.ReadChars(len));
@@ -109,15 +108,18 @@ namespace EVLAZA.Models.Firmware
             writer.Write(Convert.ToByte(fwInformation.ModelName.Length));
             writer.Write(Encoding.ASCII.GetBytes(fwInformation.ModelName));
 
+            writer.Write(Convert.ToByte(fwInformation.Version.ToString().Length));
+            writer.Write(Encoding.ASCII.GetBytes(fwInformation.Version.ToString()));
+
             writer.Write(Convert.ToByte(fwInformation.FWVersion.Length));
             writer.Write(Encoding.ASCII.GetBytes(fwInformation.FWVersion));
 
-            // BinaryWriter.Write(string) adds its own 7-bit length prefix before the text, so the
-            // comments take more bytes than this UInt16 length says.
+            // The comments are written as plain ASCII bytes, exactly as many as this UInt16 length
+            // says.
             writer.Write(Convert.ToUInt16(Comments.Length));
             if (Comments.Length > 0)
             {
-                writer.Write(Comments);
+                writer.Write(Encoding.ASCII.GetBytes(Comments));
             }
             //Eight bytes blank for padding
             writer.Write(new Byte[8]);
@@ -175,7 +177,7 @@ namespace EVLAZA.Models.Firmware
 
         /// <summary>
         /// Parses Intel HEX records; each record is ':' + length + 4-char address + type + data +
-        /// checksum, with the checksum read but not checked.
+        /// checksum; a record whose bytes and checksum do not sum to zero is refused.
         /// </summary>
         public FWImage(string HexFilename)
         {
@@ -211,6 +213,7 @@ namespace EVLAZA.Models.Firmware
 
                 streamReader.ReadBlock(buffer, 0, 4);
                 UInt64 addr = GetAddress(buffer, 4);
+                int sum = len + (int)(addr >> 8) + (int)(addr & 0xFF);
 
                 // highAddress comes from the most recent extended segment or linear address
                 // record.
@@ -218,6 +221,7 @@ namespace EVLAZA.Models.Firmware
                 streamReader.ReadBlock(buffer, 0, 2);
 
                 HexFileRecordType recordType = (HexFileRecordType)Convert.ToByte(new string(buffer).Substring(0, 2), 16);
+                sum += (byte)recordType;
 
                 switch (recordType)
                 {
@@ -259,9 +263,17 @@ namespace EVLAZA.Models.Firmware
                         break;
                 }
 
-                // Skips the two checksum chars; the line ending is skipped by the next scan for
-                // ':'.
+                // The checksum makes the record's bytes sum to zero; the line ending is skipped by
+                // the next scan for ':'.
+                for (int i = 0; i < len; i++)
+                {
+                    sum += Convert.ToByte(new string(buffer, i * 2, 2), 16);
+                }
                 streamReader.ReadBlock(buffer, 0, 2);
+                if (((sum + Convert.ToByte(new string(buffer, 0, 2), 16)) & 0xFF) != 0)
+                {
+                    throw new InvalidDataException($"Checksum error on line {lineCount}.");
+                }
             }
 
             // Merge regions with contiguous address.
