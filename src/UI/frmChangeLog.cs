@@ -82,6 +82,9 @@ namespace EVLAZA.UI
                 }
             };
 
+            // Mono leaves a cell style without font and colour unfilled (.NET fills it from the grid).
+            dgv.DefaultCellStyle.Font = dgv.Font;
+            dgv.DefaultCellStyle.ForeColor = dgv.ForeColor;
             dgv.CellPainting += Dgv_CellPainting;
             // LoadChangeLog indexes this map directly, so a grid not registered here would throw
             // KeyNotFoundException there.

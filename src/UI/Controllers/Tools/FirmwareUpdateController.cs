@@ -241,6 +241,8 @@ namespace EVLAZA.UI.Controllers.Tools
             // then declines.
             string calibFilePath = Path.Combine(Util.Config.Defaults.USER_CALIBS_FOLDER_PATH, PDMApplicationCoordinator.Instance.Repository.GetBackupCalibrationFileName());
 
+            // The calibs folder is made on first use; nothing else creates it.
+            Directory.CreateDirectory(Util.Config.Defaults.USER_CALIBS_FOLDER_PATH);
             // A failed backup aborts, so the update never starts without a saved calibration.
             if (PDMApplicationCoordinator.Instance.SaveConfiguration(calibFilePath))
             {
