@@ -371,7 +371,12 @@ namespace EVLAZA.Support
 
                 if (aHasPre && bHasPre)
                 {
-                    cmp = string.Compare(a.PreRelease, b.PreRelease, StringComparison.OrdinalIgnoreCase);
+                    // The tag's letters compare as text and its number as a number, so RC10 > RC9.
+                    char[] digits = "0123456789".ToCharArray();
+                    string aTag = a.PreRelease!.TrimEnd(digits), bTag = b.PreRelease!.TrimEnd(digits);
+                    cmp = string.Compare(aTag, bTag, StringComparison.OrdinalIgnoreCase);
+                    if (cmp != 0) return cmp;
+                    cmp = int.Parse("0" + a.PreRelease.Substring(aTag.Length)).CompareTo(int.Parse("0" + b.PreRelease.Substring(bTag.Length)));
                     if (cmp != 0) return cmp;
                 }
 
