@@ -564,6 +564,8 @@ public partial class frmWizCANKeyPad : Form
 
         // Clear comes first because adding a second binding to the same property throws, and this
         // method runs on every selection change.
+        // Mono keeps a cleared binding writing to its old button unless it is told not to.
+        foreach (Binding binding in cmbButtonType.DataBindings) binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
         cmbButtonType.DataBindings.Clear();                                         // BINDING  (replaces manual set + old handler)
         // DataSource is set before the binding so SelectedItem can match an enum value.
         cmbButtonType.DataSource = Enum.GetValues(typeof(objCANKeyPadButton.eCANButtonType));

@@ -1797,6 +1797,8 @@ namespace EVLAZA.UI.Wizards
         {
             foreach (Control control in grpVariableSettings.Controls)
             {
+                // Mono keeps a cleared binding writing to its old variable unless it is told not to.
+                foreach (Binding binding in control.DataBindings) binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
                 control.DataBindings.Clear();
             }
         }

@@ -24,8 +24,10 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			// The offset is glowThickness along the given angle, so the quad is the segment swept
 			// sideways by that distance.
 			float radians = (float)((double)angleDegrees * Math.PI / 180.0);
-			float offsetX = (float)Math.Cos(radians) * glowThickness;
-			float offsetY = (float)Math.Sin(radians) * glowThickness;
+			// Rounded so that 90 degrees gives an exact 0: Mono's GDI+ refuses a gradient whose
+			// direction is off the vertical by a rounding error (OutOfMemory in FillPath).
+			float offsetX = (float)Math.Round(Math.Cos(radians) * glowThickness, 4);
+			float offsetY = (float)Math.Round(Math.Sin(radians) * glowThickness, 4);
 			PointF startPoint = new PointF(start.X, start.Y);
 			PointF endPoint = new PointF(end.X, end.Y);
 			PointF offsetStart = new PointF(start.X + offsetX, start.Y + offsetY);
