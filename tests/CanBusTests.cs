@@ -13,6 +13,7 @@ namespace EVLAZA.Tests.Xunit
     /// CANBus menu: DBC import into CAN inputs, Generate Project DBC File, CAN output messages and
     /// keypads as the PDM receives them.
     /// </summary>
+    [Collection("WinForms")]
     public class CanBusTests
     {
         private const int ObjectVersion = 2;
@@ -164,8 +165,12 @@ CM_ BO_ 256 ""Engine frame"";
             keypad.Buttons[1].LEDColorState1 = objCANKeyPadButton.KeypadLEDColor.Green;
             keypad.Buttons[4].LEDColorOff = objCANKeyPadButton.KeypadLEDColor.Blue;
             keypad.BacklightColor = objCANKeyPad.BLColor.White;
+            // An ID no other keypad in the repository uses, so Finish does not stop at the duplicate check.
+            var canId = (TextBox)typeof(frmWizCANKeyPad).GetField("txtCanID", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+            canId.Text = "3C5";
             typeof(frmWizCANKeyPad).GetMethod("btnFinish_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard, new object[] { null, EventArgs.Empty });
             Assert.Equal(objCANKeyPad.eKeyPadType.Blink2300, keypad.KeyPadType);
+            Assert.Equal(0x3C5, keypad.CANID);
 
             var stream = new MemoryStream();
             keypad.SerializeToFirmwareBinary(new BinaryWriter(stream));
@@ -173,7 +178,7 @@ CM_ BO_ 256 ""Engine frame"";
             var onDevice = new objCANKeyPad(keypad.ObjectVersion);
             onDevice.DeserializeFromFirmwareBinary(new BinaryReader(stream));
 
-            Assert.Equal(6, onDevice.Buttons.Count);
+            Assert.Equal((6, 0x3C5), (onDevice.Buttons.Count, onDevice.CANID));
             Assert.Equal(objCANKeyPad.BLColor.White, onDevice.BacklightColor);
             Assert.Equal(objCANKeyPadButton.KeypadLEDColor.Green, onDevice.Buttons[1].LEDColorState1);
             Assert.Equal(objCANKeyPadButton.KeypadLEDColor.Blue, onDevice.Buttons[4].LEDColorOff);

@@ -24,6 +24,7 @@ namespace EVLAZA.Tests.Xunit
     /// PDM > Firmware Update (image file, compatibility, region transfer), the firmware cache sync
     /// at start, and Help > Check for Updates (manifest, version comparison, installer download).
     /// </summary>
+    [Collection("WinForms")]
     public class FirmwareAndUpdateTests
     {
         // ── Intel hex helpers ────────────────────────────────────────────────
@@ -166,10 +167,9 @@ namespace EVLAZA.Tests.Xunit
             channel.MessageFrameReceived += forwardHandler;
             var view = new TestView();
             var handler = new FirmwareUpdateProtocolMessageHandler(view) { FWImageFile = image };
-            // The success box is closed as soon as it shows.
+            // The success message box is closed as soon as it shows.
             using var closer = new System.Windows.Forms.Timer { Interval = 200 };
-            closer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
-            closer.Start();
+            closer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) f.Close(); };
             try
             {
                 handler.StartFirmwareUpdate();
@@ -200,6 +200,7 @@ namespace EVLAZA.Tests.Xunit
                 Assert.Equal(TableBytes, received[1]);
                 Assert.Equal((64, 64), (view.LastProgress, view.Total));
 
+                closer.Start();
                 channel.Receive(new StatusReportResponse(MessageStatus.Success));
                 Assert.True(view.Closed);
                 Assert.True(channel.Disconnected);
