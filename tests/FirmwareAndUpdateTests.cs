@@ -343,6 +343,22 @@ namespace EVLAZA.Tests.Xunit
         }
 
         [Fact]
+        public void CompatibilityReportFailsOtherProductsAndWarnsOtherDefinitions()
+        {
+            var device = new DeviceInformationModel("APEX-PDM", "APEX", "2", "1.1", "");
+            FirmwareUpdateCompatibilityReport Report(DeviceInformationModel image, bool ignoreChecks = false) =>
+                FirmwareUpdateCompatibilityReport.GetCompatibilityReport(image, device, ignoreChecks);
+
+            Assert.True(Report(new DeviceInformationModel("APEX-PDM", "APEX", "2", "1.3", "")).isSuccessful());
+            Assert.Equal(FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL, Report(new DeviceInformationModel("OTHER", "APEX", "2", "1.3", "")).Status);
+            Assert.Equal(FirmwareUpdateCompatibilityReport.ComatibilityStatus.WARNING_EXPERT_MODE, Report(new DeviceInformationModel("APEX-PDM", "MINI", "2", "1.3", ""), ignoreChecks: true).Status);
+            Assert.Equal(FirmwareUpdateCompatibilityReport.ComatibilityStatus.WARNING, Report(new DeviceInformationModel("APEX-PDM", "APEX", "3", "1.3", "")).Status);
+            Assert.Equal(FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL, Report(null).Status);
+            Assert.Equal(FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL_NO_ECU,
+                FirmwareUpdateCompatibilityReport.GetCompatibilityReport(device, null, false).Status);
+        }
+
+        [Fact]
         public void FirmwareVersionsOrderReleaseCandidatesBelowTheRelease()
         {
             // The minimum is 1.0-RC5.
