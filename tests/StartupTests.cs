@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using EVLAZA.Comms.Model.Devices;
@@ -278,6 +279,27 @@ namespace EVLAZA.Tests.Xunit
                 }
                 File.Delete(state);
             }
+        }
+
+        /// <summary>
+        /// The program's private font (CustomFontLoader, drawn on the canvas): under Mono it drew every
+        /// character as the same box, so two different letters came out alike.
+        /// </summary>
+        [Fact]
+        public void CustomFontDrawsGlyphsNotBoxes()
+        {
+            var font = CustomFontLoader.GetCustomFont(20);
+            string Draw(string text)
+            {
+                using (var bmp = new Bitmap(40, 40))
+                using (var g = Graphics.FromImage(bmp))
+                {
+                    g.Clear(Color.White);
+                    g.DrawString(text, font, Brushes.Black, 2, 2);
+                    return string.Concat(Enumerable.Range(0, 40 * 40).Select(i => bmp.GetPixel(i % 40, i / 40).R < 128 ? '#' : '.'));
+                }
+            }
+            Assert.NotEqual(Draw("O"), Draw("I"));
         }
     }
 }
