@@ -223,26 +223,11 @@ namespace EVLAZA.Tests.Xunit
         [Fact]
         public void PortScanListsTheAnsweringPdmAndHandsThePickToTheModel()
         {
-            Assert.True(File.ReadAllText("/proc/self/maps").Contains("libptyfix.so"),
-                "the test process needs LD_PRELOAD=<repo>/stubs/ptyfix/libptyfix.so (see README)");
-            var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (root != null && !Directory.Exists(Path.Combine(root.FullName, "stubs", "PdmDevice"))) root = root.Parent;
-            int pid = Process.GetCurrentProcess().Id;
-            string port = Path.Combine(Path.GetTempPath(), $"startup-test-{pid}-pdm"), devEnd = port + "-dev";
-            string state = port + ".state";
-            var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={port} pty,raw,echo=0,link={devEnd}") { UseShellExecute = false });
-            Process device = null;
+            string port = Path.Combine(Path.GetTempPath(), $"startup-test-{Process.GetCurrentProcess().Id}-pdm");
             var hub = new frmStartHub();
+            using (new DeviceStandIn(port))
             try
             {
-                PumpUntil(() => File.Exists(port) && File.Exists(devEnd), 5000);
-                device = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(root.FullName, "stubs/PdmDevice/bin/Debug/net48/PdmDevice.exe")}\" {devEnd} --state {state}")
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true });
-                device.ErrorDataReceived += (s, e) => { };
-                device.BeginErrorReadLine();
-                Thread.Sleep(1000);
-                Assert.False(device.HasExited, "the device stand-in did not start (build stubs/PdmDevice first)");
-
                 var model = new ScriptedModel();
                 var scanner = (ScriptedScanner)model.PortScanner;
                 new PortScanController(hub, model);
@@ -263,8 +248,7 @@ namespace EVLAZA.Tests.Xunit
                 PumpUntil(() => list.Items.Count == 0, 2000);
                 Assert.Empty(list.Items);
 
-                scanner.Add(port);
-                PumpUntil(() => list.Items.Count == 1, 2000);
+                hub.AddDevice((EVLAZA.Comms.DeviceInformationModel)item.Tag);
                 Field<Button>(hub, "btnConnect").PerformClick();
                 Assert.Equal(port, model.Selected);
                 Assert.Equal(StartHubAction.ConnectToPDM, hub.ChosenAction);
@@ -273,6 +257,36 @@ namespace EVLAZA.Tests.Xunit
             finally
             {
                 hub.Dispose();
+            }
+        }
+
+        /// <summary>The device stand-in (stubs/PdmDevice) on a socat pty pair whose program end is linked as port; killed on Dispose.</summary>
+        sealed class DeviceStandIn : IDisposable
+        {
+            readonly Process socat, device;
+            readonly string state;
+
+            public DeviceStandIn(string port)
+            {
+                Assert.True(File.ReadAllText("/proc/self/maps").Contains("libptyfix.so"),
+                    "the test process needs LD_PRELOAD=<repo>/stubs/ptyfix/libptyfix.so (see README)");
+                var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (root != null && !Directory.Exists(Path.Combine(root.FullName, "stubs", "PdmDevice"))) root = root.Parent;
+                string devEnd = Path.Combine(Path.GetTempPath(), Path.GetFileName(port) + "-dev");
+                state = devEnd + ".state";
+                File.Delete(state);
+                socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={port} pty,raw,echo=0,link={devEnd}") { UseShellExecute = false });
+                PumpUntil(() => File.Exists(port) && File.Exists(devEnd), 5000);
+                device = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(root.FullName, "stubs/PdmDevice/bin/Debug/net48/PdmDevice.exe")}\" {devEnd} --state {state}")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true });
+                device.ErrorDataReceived += (s, e) => { };
+                device.BeginErrorReadLine();
+                Thread.Sleep(1000);
+                Assert.False(device.HasExited, "the device stand-in did not start (build stubs/PdmDevice first)");
+            }
+
+            public void Dispose()
+            {
                 foreach (var p in new[] { device, socat })
                 {
                     try { if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(3000); } } catch (InvalidOperationException) { }

@@ -224,7 +224,7 @@ namespace EVLAZA.Core
             // An online session is disconnected before the hub opens, so any choice made in the
             // hub starts from a closed channel.
             if (CurrentState == EVLAZA.Core.StateMachine.WorkingOnlineState.Instance)
-            { AppLogger.LogInformation("Currently online. Disconnecting before showing StartHub."); CommService.DisconnectDevice(); }
+            { AppLogger.LogInformation("Currently online. Disconnecting before showing StartHub."); HandleStateEvent(EVLAZA.Core.StateMachine.PDMStateEvent.UserChosenToGoOffline); }
 
             var dlg = _mainFormView.CreateStartHubForm();
             var _ = new PortScanController(dlg, CommService.PortScanModel);
