@@ -87,8 +87,10 @@ namespace EVLAZA.NodeLibrary
                 int row = socket.Input ? inputRow++ : outputRow++;
                 socket.Width = rowHeight;
                 socket.Height = rowHeight;
-                // Input dots sit just outside the left edge, output dots just outside the right.
-                socket.X = socket.Input ? displayX - 20f * DpiScale : displayX + width - 10f * DpiScale;
+                // Input and output dots straddle the left and right edges (SocketVisual draws an
+                // input dot at X+7..X+20 and an output dot at X+10..X+23), so a link dropped on
+                // a dot lands inside the node and inside the socket's hit box.
+                socket.X = socket.Input ? displayX - 15f * DpiScale : displayX + width - 15f * DpiScale;
                 socket.Y = displayY + HeaderHeight + ComponentPadding + row * (rowHeight + ComponentPadding);
             }
             return sockets;

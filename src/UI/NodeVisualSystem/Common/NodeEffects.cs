@@ -96,7 +96,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			// the process lifetime.
 			if (EEImage == null)
 			{
-				EEImage = Image.FromFile("UI\\Images\\eea1.png");
+				EEImage = Image.FromFile(Path.Combine("UI", "Images", "eea1.png"));
 			}
 			// A fixed, unscaled offset places the image up and to the right of the given position.
 			position.Y -= 50f;
