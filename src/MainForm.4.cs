@@ -284,7 +284,7 @@ namespace EVLAZA
 
         private void locateObjectToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            var dlg = new frmPDMObjectsSelector();
+            var dlg = new frmPDMObjectsSelector(locatingMode: true);
 
             try
             {
