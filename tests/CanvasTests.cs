@@ -1,0 +1,291 @@
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using EVLAZA.Core;
+using EVLAZA.Core.StateMachine;
+using EVLAZA.NodeLibrary;
+using EVLAZA.PDMObjects;
+using EVLAZA.UI.NodeVisualSystem.Common;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace EVLAZA.Tests.Xunit
+{
+    /// <summary>
+    /// The design canvas (cnVisualDesigner) as MainForm hosts it: a blank offline design, objects
+    /// added through the coordinator as the wizards add them, and the canvas's own mouse handlers and
+    /// menu actions (called as their menu items call them).
+    /// </summary>
+    [Collection("PDMApplicationCoordinator")]
+    public class CanvasTests
+    {
+        private static Form host;
+
+        internal static readonly PDMApplicationCoordinator Coordinator = PDMApplicationCoordinator.Instance;
+
+        /// <summary>New blank offline design on a canvas filling a form, as MainForm builds it.</summary>
+        internal static cnVisualDesigner NewCanvas()
+        {
+            // The previous test's canvas goes, as MainForm's does on close (it unsubscribes).
+            host?.Dispose();
+            Coordinator.ResetRepoToBlank();
+            Coordinator.ChangeState(WorkingOfflineState.Instance);
+            host = new Form { Width = 1400, Height = 900 };
+            var canvas = new cnVisualDesigner { Dock = DockStyle.Fill };
+            host.Controls.Add(canvas);
+            canvas.CreateControl();
+            canvas.ReloadFromRepository();
+            return canvas;
+        }
+
+        internal static T Call<T>(object target, string method, params object[] args) =>
+            (T)target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+
+        internal static void Call(object target, string method, params object[] args) => Call<object>(target, method, args);
+
+        private static NodesGraph Graph(cnVisualDesigner c) =>
+            (NodesGraph)typeof(cnVisualDesigner).GetField("graph", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
+
+        /// <summary>The graph's links (NodesGraph.Connections and NodeConnection are internal).</summary>
+        private static System.Collections.IList Links(cnVisualDesigner c) =>
+            (System.Collections.IList)typeof(NodesGraph).GetField("Connections", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Graph(c));
+
+        private static PDMobjBaseClass SourceOf(object link) =>
+            ((NodeVisualBase)link.GetType().GetProperty("OutputNode").GetValue(link)).nodeObj;
+
+        private static NodeVisualBase Node(cnVisualDesigner c, PDMobjBaseClass o) => c.VisualNodes.Single(n => n.nodeObj.ObjectID == o.ObjectID);
+
+        private static PointF Centre(RectangleF r) => new PointF(r.X + r.Width / 2, r.Y + r.Height / 2);
+
+        private static PointF SocketPoint(cnVisualDesigner c, PDMobjBaseClass o, string socket) =>
+            Centre(Node(c, o).GetSockets().Single(s => s.Name == socket).GetBounds());
+
+        /// <summary>
+        /// The canvas at view (0,0) and zoom 1 has client = world. Hover is found while painting, so
+        /// each mouse event follows a paint with the mouse at that point, as on screen.
+        /// </summary>
+        private static void Mouse(cnVisualDesigner c, string handler, PointF at, MouseButtons button = MouseButtons.Left)
+        {
+            using (var bmp = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                Graph(c).Draw(g, Point.Round(at), MouseButtons.None);
+            }
+            Call(c, "cnVisualDesigner_" + handler, c, new MouseEventArgs(button, 1, (int)at.X, (int)at.Y, 0));
+        }
+
+        private static void Drag(cnVisualDesigner c, PointF from, PointF to)
+        {
+            Mouse(c, "MouseDown", from);
+            Mouse(c, "MouseMove", to);
+            Mouse(c, "MouseUp", to);
+        }
+
+        /// <summary>
+        /// Answers the next modal window (the input prompt or a message box) from a timer that
+        /// ticks inside its modal loop; returns what the window said.
+        /// </summary>
+        internal static ModalAnswer AnswerNextModal(Action<Form> answer)
+        {
+            var result = new ModalAnswer();
+            var timer = new Timer { Interval = 100 };
+            int ticks = 0;
+            Form answered = null;
+            timer.Tick += (_, _) =>
+            {
+                ticks++;
+                if (answered != null)
+                {
+                    // A window the answer did not close (a refused OK) is closed after 5 s, so a
+                    // failing test never blocks the run.
+                    if (!answered.Visible || ticks > 50) { timer.Stop(); if (answered.Visible) answered.Close(); }
+                    return;
+                }
+                var modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (modal == null)
+                {
+                    if (ticks > 100) timer.Stop();
+                    return;
+                }
+                answered = modal;
+                ticks = 0;
+                result.Caption = modal.Text;
+                result.Shown = true;
+                try { answer(modal); }
+                catch (Exception e) { result.Error = e.ToString(); }
+            };
+            timer.Start();
+            return result;
+        }
+
+        internal class ModalAnswer
+        {
+            public bool Shown;
+            public string Caption;
+            public string Error;
+        }
+
+        internal static IEnumerable<Control> AllControls(Control root) =>
+            root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+
+        internal static void Click(Form f, params string[] texts) =>
+            AllControls(f).OfType<Button>().First(b => texts.Contains(b.Text)).PerformClick();
+
+        [Fact]
+        public void AddConnectDuplicateGroupPageLocateDelete()
+        {
+            var canvas = NewCanvas();
+            int v = Coordinator.GetNewObjectVersion();
+            var constant = new objConstant(v) { Name = "Seven", ConstantValue = 7, X = 600, Y = 500 };
+            var output = new objPowerOutput(v) { Name = "Lamp", OutputPin = "A2", TriggerMode = TriggerMode.TriggerDriven, X = 1000, Y = 500 };
+            Coordinator.AddObjectToSystem(constant);
+            Coordinator.AddObjectToSystem(output);
+            Assert.Contains(canvas.VisualNodes, n => n.nodeObj == constant);
+            Assert.Contains(canvas.VisualNodes, n => n.nodeObj == output);
+
+            // Connect: drag from the constant's output socket onto the lamp's Trigger input.
+            Drag(canvas, SocketPoint(canvas, constant, constant.OutputLinks[0].OutputLinkName), SocketPoint(canvas, output, "Trigger"));
+            Assert.Equal(constant.ObjectID, output.Trigger.SourceObjectID);
+            Assert.Single(Links(canvas).Cast<object>());
+
+            // Move: drag the constant by its header; the drop is committed to the object.
+            var header = new PointF(constant.X + 20, constant.Y + 5);
+            Drag(canvas, header, new PointF(header.X + 40, header.Y + 60));
+            Assert.Equal(new PointF(640, 560), new PointF(constant.X, constant.Y));
+
+            // Duplicate the selected constant.
+            Call(canvas, "DuplicateSelectedObjects");
+            var copy = Coordinator.Repository.GetAll().Single(o => o.Name == "Seven_Copy");
+            Assert.Contains(canvas.VisualNodes, n => n.nodeObj == copy);
+
+            // Group the constant and the lamp under a name typed into the prompt, then ungroup.
+            foreach (var n in canvas.VisualNodes) n.IsSelected = n.nodeObj == constant || n.nodeObj == output;
+            var prompt = AnswerNextModal(f => { AllControls(f).OfType<TextBox>().Single().Text = "Pump"; Click(f, "OK"); });
+            Call(canvas, "GroupSelectedNodes");
+            Assert.True(prompt.Shown);
+            var group = Assert.Single(Call<List<NodeGroup>>(canvas, "GetDynamicGroups"));
+            Assert.Equal("Pump", group.Label);
+            Assert.Equal(2, group.Nodes.Count);
+            Call(canvas, "UngroupSelectedNodes");
+            Assert.Empty(Call<List<NodeGroup>>(canvas, "GetDynamicGroups"));
+
+            // Page switch: the copy moved to page 1 shows alone there; Locate brings the lamp back.
+            copy.OwnerTab = 1;
+            canvas.ShowTab(1);
+            Assert.Equal(new[] { copy }, Call<IEnumerable<NodeVisualBase>>(canvas, "GetVisibleNodes").Select(n => n.nodeObj));
+            Assert.True(canvas.FindObject(output.ObjectID));
+            Assert.Equal(0, canvas.CurrentTab);
+            Assert.True(Node(canvas, output).IsSelected);
+
+            // Delete the connection at the lamp's input, then the lamp itself.
+            var trigger = Node(canvas, output).GetSockets().Single(s => s.Name == "Trigger");
+            Call(canvas, "DeleteSocketConnection", Node(canvas, output), trigger);
+            Assert.Equal(0, output.Trigger.SourceObjectID);
+            Assert.Empty(Links(canvas).Cast<object>());
+            foreach (var n in canvas.VisualNodes) n.IsSelected = n.nodeObj == output;
+            Call(canvas, "DeleteSelectedObjects", new object[] { null });
+            Assert.DoesNotContain(Coordinator.Repository.GetAll(), o => o.ObjectID == output.ObjectID);
+            Assert.DoesNotContain(canvas.VisualNodes, n => n.nodeObj == output);
+        }
+
+        /// <summary>
+        /// Links go from an output to an input only, whichever end the drag starts at; a second
+        /// source on an input replaces the first.
+        /// </summary>
+        [Fact]
+        public void SocketsConnectOutputToInputOnly()
+        {
+            var canvas = NewCanvas();
+            int v = Coordinator.GetNewObjectVersion();
+            var a = new objConstant(v) { Name = "A", X = 600, Y = 100 };
+            var b = new objConstant(v) { Name = "B", X = 600, Y = 400 };
+            var lamp = new objPowerOutput(v) { Name = "Lamp", OutputPin = "A2", X = 1000, Y = 100 };
+            foreach (var o in new PDMobjBaseClass[] { a, b, lamp }) Coordinator.AddObjectToSystem(o);
+            string aOut = a.OutputLinks[0].OutputLinkName;
+            string lampOut = lamp.OutputLinks[0].OutputLinkName;
+
+            // Output onto output: nothing.
+            Drag(canvas, SocketPoint(canvas, a, aOut), SocketPoint(canvas, lamp, lampOut));
+            Assert.Empty(Links(canvas).Cast<object>());
+
+            // From the input back to an output: the output side is still the source.
+            Drag(canvas, SocketPoint(canvas, lamp, "Trigger"), SocketPoint(canvas, a, aOut));
+            var link = Assert.Single(Links(canvas).Cast<object>());
+            Assert.Same(a, SourceOf(link));
+            Assert.Equal(a.ObjectID, lamp.Trigger.SourceObjectID);
+
+            // A second source on the same input replaces the first.
+            Drag(canvas, SocketPoint(canvas, b, b.OutputLinks[0].OutputLinkName), SocketPoint(canvas, lamp, "Trigger"));
+            link = Assert.Single(Links(canvas).Cast<object>());
+            Assert.Same(b, SourceOf(link));
+            Assert.Equal(b.ObjectID, lamp.Trigger.SourceObjectID);
+        }
+
+        /// <summary>
+        /// Hit testing at the node's edges: the header (and only it) selects and drags; a link is
+        /// taken by a drop just inside the node's left edge over the input row and refused just
+        /// outside it; the socket dots straddle the edges.
+        /// </summary>
+        [Fact]
+        public void HitTestingAtTheNodeEdges()
+        {
+            var canvas = NewCanvas();
+            int v = Coordinator.GetNewObjectVersion();
+            var source = new objConstant(v) { Name = "Src", X = 100, Y = 100 };
+            var lamp = new objPowerOutput(v) { Name = "Lamp", OutputPin = "A2", X = 600, Y = 100 };
+            Coordinator.AddObjectToSystem(source);
+            Coordinator.AddObjectToSystem(lamp);
+            var node = Node(canvas, lamp);
+            float header = node.GetHeaderSize().Height;
+
+            Mouse(canvas, "MouseDown", new PointF(600 + 1, 100 + header - 1));
+            Mouse(canvas, "MouseUp", new PointF(600 + 1, 100 + header - 1));
+            Assert.True(node.IsSelected);
+            Mouse(canvas, "MouseDown", new PointF(600 + 1, 100 + header + 1));
+            Mouse(canvas, "MouseUp", new PointF(600 + 1, 100 + header + 1));
+            Assert.False(node.IsSelected);
+
+            var trigger = node.GetSockets().Single(s => s.Name == "Trigger");
+            var output = node.GetSockets().First(s => !s.Input);
+            float width = node.GetNodeBounds().Width;
+            Assert.True(trigger.X + 7 < 600 && trigger.X + 20 > 600, "input dot straddles the left edge");
+            Assert.True(output.X + 10 < 600 + width && output.X + 23 > 600 + width, "output dot straddles the right edge");
+
+            PointF from = SocketPoint(canvas, source, source.OutputLinks[0].OutputLinkName);
+            float rowY = trigger.Y + trigger.Height / 2;
+            Drag(canvas, from, new PointF(600 - 1, rowY));
+            Assert.Empty(Links(canvas).Cast<object>());
+            Drag(canvas, from, new PointF(600 + 1, rowY));
+            Assert.Single(Links(canvas).Cast<object>());
+        }
+
+        /// <summary>
+        /// Selection with groups: the marquee selects only nodes wholly inside it; dragging a
+        /// group's title moves every node of the group and only those.
+        /// </summary>
+        [Fact]
+        public void SelectionAndDraggingWithGroups()
+        {
+            var canvas = NewCanvas();
+            int v = Coordinator.GetNewObjectVersion();
+            var a = new objConstant(v) { Name = "A", X = 100, Y = 100, GroupName = "G" };
+            var b = new objConstant(v) { Name = "B", X = 100, Y = 300, GroupName = "G" };
+            var c = new objConstant(v) { Name = "C", X = 700, Y = 100 };
+            foreach (var o in new PDMobjBaseClass[] { a, b, c }) Coordinator.AddObjectToSystem(o);
+
+            // A marquee around A alone, and one that cuts through B.
+            var bBounds = Node(canvas, b).GetNodeBounds();
+            Drag(canvas, new PointF(50, 50), new PointF(100 + bBounds.Width + 10, 300 + bBounds.Height / 2));
+            Assert.Equal(new[] { "A" }, canvas.VisualNodes.Where(n => n.IsSelected).Select(n => n.nodeObj.Name));
+
+            var group = Assert.Single(Call<List<NodeGroup>>(canvas, "GetDynamicGroups"));
+            var title = Centre(group.GetTitleBounds());
+            Mouse(canvas, "MouseDown", title);
+            Mouse(canvas, "MouseMove", new PointF(title.X + 100, title.Y + 40));
+            Mouse(canvas, "MouseUp", new PointF(title.X + 100, title.Y + 40));
+            Assert.Equal(new PointF(200, 140), new PointF(a.X, a.Y));
+            Assert.Equal(new PointF(200, 340), new PointF(b.X, b.Y));
+            Assert.Equal(new PointF(700, 100), new PointF(c.X, c.Y));
+        }
+    }
+}
