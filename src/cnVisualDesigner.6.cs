@@ -347,7 +347,8 @@ namespace EVLAZA
             ClampView();
             ZoomChanged?.Invoke(zoom, e.Location);
 
-            ((HandledMouseEventArgs)e).Handled = true;
+            // Mono raises MouseWheel with a plain MouseEventArgs; .NET with HandledMouseEventArgs.
+            if (e is HandledMouseEventArgs handledArgs) handledArgs.Handled = true;
 
             OnStatusUpdate?.Invoke(this.PointToScreen(e.Location), zoom);
             Invalidate();

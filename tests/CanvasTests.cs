@@ -259,6 +259,20 @@ namespace EVLAZA.Tests.Xunit
             Assert.Single(Links(canvas).Cast<object>());
         }
 
+        /// <summary>Wheel zoom steps by 0.1 a notch and stays within 0.2 to 3.0 (Mono raises the wheel with a plain MouseEventArgs).</summary>
+        [Fact]
+        public void WheelZoomStepsAndStaysWithinLimits()
+        {
+            var canvas = NewCanvas();
+            MouseEventArgs Notch(int delta) => new MouseEventArgs(MouseButtons.None, 0, 400, 300, delta);
+            Call(canvas, "cnVisualDesigner_MouseWheel", canvas, Notch(120));
+            Assert.Equal(1.1f, canvas.Zoom, 3);
+            for (int i = 0; i < 40; i++) Call(canvas, "cnVisualDesigner_MouseWheel", canvas, Notch(-120));
+            Assert.Equal(0.2f, canvas.Zoom, 3);
+            for (int i = 0; i < 40; i++) Call(canvas, "cnVisualDesigner_MouseWheel", canvas, Notch(120));
+            Assert.Equal(3.0f, canvas.Zoom, 3);
+        }
+
         /// <summary>
         /// Selection with groups: the marquee selects only nodes wholly inside it; dragging a
         /// group's title moves every node of the group and only those.
