@@ -26,8 +26,10 @@ namespace EVLAZA.Tests.Xunit
         /// <summary>New blank offline design on a canvas filling a form, as MainForm builds it.</summary>
         internal static cnVisualDesigner NewCanvas()
         {
-            // The previous test's canvas goes, as MainForm's does on close (it unsubscribes).
+            // The previous test's canvas goes, as MainForm's does on close (it unsubscribes), and
+            // so do its unanswered modal timers.
             host?.Dispose();
+            StopModalTimers();
             Coordinator.ResetRepoToBlank();
             Coordinator.ChangeState(WorkingOfflineState.Instance);
             host = new Form { Width = 1400, Height = 900 };
@@ -89,6 +91,7 @@ namespace EVLAZA.Tests.Xunit
         {
             var result = new ModalAnswer();
             var timer = new Timer { Interval = 100 };
+            ModalTimers.Add(timer);
             int ticks = 0;
             Form answered = null;
             timer.Tick += (_, _) =>
@@ -116,6 +119,14 @@ namespace EVLAZA.Tests.Xunit
             };
             timer.Start();
             return result;
+        }
+
+        private static readonly List<Timer> ModalTimers = new List<Timer>();
+
+        internal static void StopModalTimers()
+        {
+            foreach (var t in ModalTimers) t.Dispose();
+            ModalTimers.Clear();
         }
 
         internal class ModalAnswer

@@ -69,6 +69,7 @@ namespace EVLAZA.Tests.Xunit
         [InlineData("ShowBlinkerWizard", typeof(objModuleBlinker))]
         [InlineData("ShowWiperWizard", typeof(objModuleWiper))]
         [InlineData("ShowLightingWizard", typeof(objModuleLighting))]
+        [InlineData("ShowCANPOTriggeringWizard", typeof(objCANPOTriggering))]
         [InlineData("ShowTransferFunctionWizard", typeof(objTransferFunction1D), true)]
         public void WizardOkAddsItsObject(string menuHandler, Type kind, bool asksName = false)
         {
@@ -86,6 +87,22 @@ namespace EVLAZA.Tests.Xunit
             var added = Assert.Single(Coordinator.Repository.GetAll().Skip(before));
             Assert.IsType(kind, added);
             Assert.Contains(canvas.VisualNodes, n => n.nodeObj == added);
+        }
+
+        /// <summary>The menu's quick adds (no wizard): AND/OR/NOT gates and ADD/SUB/MULTI/DIV blocks with their expressions, the state decoder and the toggle latch.</summary>
+        [Fact]
+        public void QuickAddsGatesAndMathsBlocks()
+        {
+            var canvas = NewCanvas();
+            Call(canvas, "AddLogicGate", "AND", Spawn);
+            Call(canvas, "AddMathBlock", "ADD", Spawn);
+            Call(canvas, "ShowStateDecoderAdder", Spawn, null);
+            Call(canvas, "ShowToggleLatchWizard", Spawn, null);
+            Assert.Equal("TL1", Added<objToggleLatch>().Name);
+            Assert.Equal("($A AND $B)", Added<objLogicBlock>().Expression);
+            Assert.Equal("$A + $B", Added<objMathsBlock>().Expression);
+            Assert.NotNull(Added<objDenumerator>());
+            Assert.Equal(3, canvas.VisualNodes.Count(n => n.nodeObj is objLogicBlock || n.nodeObj is objMathsBlock || n.nodeObj is objDenumerator));
         }
 
         /// <summary>A required field left empty: the wizard's message, then Cancel leaves the design.</summary>
@@ -166,6 +183,7 @@ namespace EVLAZA.Tests.Xunit
         [Fact]
         public void TransferFunctionTableRules()
         {
+            StopModalTimers();
             var curve = new TransferFunction(16, "X", "Y");
             for (int i = 0; i < 16; i++) { curve.InputArray[i] = i; curve.OutputArray[i] = 0; }
             curve.OutputArray[6] = 40;
