@@ -22,7 +22,7 @@ namespace EVLAZA.UI.VisualElements
         private VisualisorPDMConnectorDisplay()
         {
             // Load the connector image from disk
-            connectorImage = Image.FromFile(@"UI\Images\PDMApex24Pinout.png");
+            connectorImage = Image.FromFile(System.IO.Path.Combine("UI", "Images", "PDMApex24Pinout.png"));
         }
         public static VisualisorPDMConnectorDisplay Instance => lazyInstance.Value;
 
