@@ -480,8 +480,8 @@ namespace EVLAZA.Wizards
             // Both cells of the row are re-read, so a change to either one rewrites both model
             // entries for that row.
             if (e.RowIndex >= 0 &&
-                float.TryParse(dataGridView.Rows[e.RowIndex].Cells[0].Value.ToString(), out float inVal) &&
-                float.TryParse(dataGridView.Rows[e.RowIndex].Cells[1].Value.ToString(), out float outVal))
+                float.TryParse(dataGridView.Rows[e.RowIndex].Cells[0].Value?.ToString(), out float inVal) &&
+                float.TryParse(dataGridView.Rows[e.RowIndex].Cells[1].Value?.ToString(), out float outVal))
             {
                 editableTransferFunction.InputArray[e.RowIndex] = inVal;
                 editableTransferFunction.OutputArray[e.RowIndex] = outVal;
