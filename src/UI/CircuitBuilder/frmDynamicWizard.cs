@@ -348,7 +348,9 @@ namespace EVLAZA.UI.CircuitBuilder
                             // Skip controls that are currently hidden
                             if (!string.IsNullOrEmpty(ctrl.Id) && _uiControls.TryGetValue(ctrl.Id, out var uiElem))
                             {
-                                if (!uiElem.Visible) continue; 
+                                // A control on a step not being shown reports Visible false, so its own
+                                // condition decides.
+                                if (!WizardLogicEvaluator.EvaluateBool(ctrl.VisibleCondition, _currentContext)) continue;
                             }
                         
                             if (ctrl.TargetObjectKey == objDef.Key && !string.IsNullOrEmpty(ctrl.PropertyName))
