@@ -197,6 +197,7 @@ namespace EVLAZA
             menuStrip1.MenuActivate += (_, _) => TutorialMainMenuOpened?.Invoke(this, EventArgs.Empty);
             menuStrip1.MenuDeactivate += (_, _) => TutorialMainMenuClosed?.Invoke(this, EventArgs.Empty);
             FormClosing += MainFormVisualDesigner_FormClosing;
+            AddBasicTutorialMenuItem();
 
             // Captures the constructor thread's synchronization context, which is the UI thread.
             // Moving this off the UI thread would hand the dispatcher the wrong context.

@@ -48,6 +48,10 @@ namespace EVLAZA.HelperClasses
                 // HelpNavigator.TableOfContents opens the help at the default view
                 Help.ShowHelp(parent, chmPath, HelpNavigator.TableOfContents);
             }
+            else
+            {
+                MessageBox.Show($"Documentation not found at: {chmPath}", "Missing Help File", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
         }
     }
 }
