@@ -347,7 +347,8 @@ namespace EVLAZA
             ClampView();
             ZoomChanged?.Invoke(zoom, e.Location);
 
-            ((HandledMouseEventArgs)e).Handled = true;
+            // Mono raises MouseWheel with plain MouseEventArgs, so Handled is set only where it exists.
+            if (e is HandledMouseEventArgs handled) handled.Handled = true;
 
             OnStatusUpdate?.Invoke(this.PointToScreen(e.Location), zoom);
             Invalidate();
