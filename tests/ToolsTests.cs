@@ -9,6 +9,7 @@ using EVLAZA.PDMObjects;
 using EVLAZA.UI;
 using EVLAZA.UI.CircuitBuilder;
 using EVLAZA.UI.CircuitBuilder.Dynamic;
+using EVLAZA.UI.NodeVisualSystem.NodeObjects;
 using EVLAZA.UI.Tutorial;
 using Xunit;
 
@@ -541,10 +542,12 @@ namespace EVLAZA.Tests.Xunit
             try
             {
                 Assert.True(sim.Enabled);
-                sim.Stimuli.SetDigitalVoltage(a.ObjectID, 12f);
+                // "Set Input 1 High": HIGH on the node's SIM control (its right half).
+                ClickHigh(a);
                 sim.StepOnce();
+                Assert.True(TutorialValidation.IsDigitalStimulusHigh(sim.Stimuli, a));
                 Assert.False(TutorialValidation.IsSimulationSucceeded(sim.Stimuli, a, b, po));
-                sim.Stimuli.SetDigitalVoltage(b.ObjectID, 12f);
+                ClickHigh(b);
                 sim.StepOnce();
                 sim.StepOnce();
                 Assert.True(TutorialValidation.IsSimulationSucceeded(sim.Stimuli, a, b, po));
@@ -554,6 +557,25 @@ namespace EVLAZA.Tests.Xunit
                 sim.Stop();
                 sim.Reset();
             }
+        }
+
+        private static void ClickHigh(objDigitalInput input)
+        {
+            var node = new NodeVisualDigitalInput(input);
+            var bounds = new RectangleF(new PointF(node.displayX, node.displayY), node.GetNodeBounds());
+            var high = new PointF(bounds.Right - 12, bounds.Bottom - 20);
+            var target = node.HitTestSimulationControl(high);
+            Assert.NotNull(target);
+            target.Handle(high);
+        }
+
+        // ---------------- Help ----------------
+
+        [Fact]
+        public void HelpContentsWithoutTheManualSaysWhereItLooked()
+        {
+            var shown = Messages(() => CHMLauncher.OpenHelpToContents(null));
+            Assert.Equal(new[] { "Documentation not found at: " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Manual", "Apex PDM Documentation.chm") }, shown);
         }
 
         // ---------------- Thermistor calculator ----------------
