@@ -20,7 +20,10 @@ namespace EVLAZA.Tests.Xunit
     /// the dynamic wizard, the basic tutorial's checks and the thermistor calculator, through the
     /// forms and classes MainForm's handlers open.
     /// </summary>
-    [Collection("Repository")]
+    [CollectionDefinition("Tools", DisableParallelization = true)]
+    public class ToolsCollection { }
+
+    [Collection("Tools")]
     public class ToolsTests
     {
         private static readonly PDMApplicationCoordinator Coordinator = PDMApplicationCoordinator.Instance;
@@ -563,7 +566,7 @@ namespace EVLAZA.Tests.Xunit
         {
             var node = new NodeVisualDigitalInput(input);
             var bounds = new RectangleF(new PointF(node.displayX, node.displayY), node.GetNodeBounds());
-            var high = new PointF(bounds.Right - 12, bounds.Bottom - 20);
+            var high = new PointF(bounds.Right - 60, bounds.Bottom - 20);
             var target = node.HitTestSimulationControl(high);
             Assert.NotNull(target);
             target.Handle(high);

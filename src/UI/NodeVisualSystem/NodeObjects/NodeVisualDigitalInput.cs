@@ -1,23 +1,20 @@
 using EVLAZA.Core;
 using EVLAZA.NodeLibrary;
 using EVLAZA.PDMObjects;
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 {
     /// <summary>
-    /// Node card for a digital input, showing its source pin in the body and, while a simulation
-    /// runs, a LOW / HIGH control that drives the input's simulated voltage.
+    /// Node card for a digital input, showing its source pin in the body and, while simulation
+    /// runs, a SIM control with LOW (0 V) and HIGH (5 V) buttons at the bottom.
     /// </summary>
     public class NodeVisualDigitalInput : NodeVisualBase
     {
         private const float SimulationControlHeight = 38f;
-
-        /// <summary>
-        /// The voltage a HIGH click sets; above the default 2.5 V trip level.
-        /// </summary>
-        private const float HighVolts = 5.0f;
+        private const float HighVoltage = 5f;
 
         public NodeVisualDigitalInput(PDMobjBaseClass obj)
         {
@@ -36,7 +33,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             var input = (objDigitalInput)nodeObj;
             g.DrawString("PIN: " + input.GetFormattedSourcePin(), customFont12, NodeVisualTheme.NodeTextBrush, new PointF(displayX + 5, displayY + HeaderHeight + ComponentPadding));
         }
-    
+
         public override SizeF GetNodeBounds(bool isCompact = false)
         {
             SizeF bounds = base.GetNodeBounds(isCompact);
@@ -56,11 +53,29 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             }
 
             var input = (objDigitalInput)nodeObj;
-            bool high = PDMApplicationCoordinator.Instance.SimulationService.Stimuli.GetDigitalVoltage(input.ObjectID) >= input.TripLevel;
+            float volts = PDMApplicationCoordinator.Instance.SimulationService.Stimuli.GetDigitalVoltage(input.ObjectID);
             RectangleF bounds = GetSimulationControlBounds();
-            float half = bounds.Width / 2f;
-            DrawLevelButton(g, new RectangleF(bounds.Left, bounds.Top, half, bounds.Height), "LOW", !high);
-            DrawLevelButton(g, new RectangleF(bounds.Left + half, bounds.Top, half, bounds.Height), "HIGH", high);
+            float scale = DpiScale;
+            GetButtonRects(bounds, out RectangleF lowRect, out RectangleF highRect);
+            // HIGH is lit while the stimulus reaches the trip level, as the tutorial checks it.
+            bool high = volts >= input.TripLevel;
+
+            using (Font font = CustomFontLoader.GetCustomFont(8 * scale, FontStyle.Bold))
+            using (SolidBrush textBrush = new SolidBrush(NodeVisualTheme.NodeText))
+            using (SolidBrush activeBrush = new SolidBrush(NodeColor))
+            using (SolidBrush activeTextBrush = new SolidBrush(Color.Black))
+            using (Pen borderPen = new Pen(NodeVisualTheme.NodeBorder, 1 * scale))
+            using (StringFormat centre = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+            {
+                g.DrawString("SIM", font, textBrush, bounds.Left, bounds.Top + 5 * scale);
+                if (!high) g.FillRectangle(activeBrush, lowRect);
+                if (high) g.FillRectangle(activeBrush, highRect);
+                g.DrawRectangle(borderPen, lowRect.X, lowRect.Y, lowRect.Width, lowRect.Height);
+                g.DrawRectangle(borderPen, highRect.X, highRect.Y, highRect.Width, highRect.Height);
+                g.DrawString("LOW", font, high ? textBrush : activeTextBrush, lowRect, centre);
+                g.DrawString("HIGH", font, high ? activeTextBrush : textBrush, highRect, centre);
+                g.DrawString($"{volts:0.0}V", font, textBrush, bounds.Right - 34 * scale, bounds.Top + 5 * scale);
+            }
         }
 
         public override SimulationNodeHitTarget HitTestSimulationControl(PointF worldPoint)
@@ -76,20 +91,14 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
                 return null;
             }
 
-            // The left half sets LOW (0 V), the right half HIGH.
             return new SimulationNodeHitTarget
             {
                 Bounds = bounds,
                 Cursor = Cursors.Hand,
-                Handle = point => PDMApplicationCoordinator.Instance.SimulationService.Stimuli.SetDigitalVoltage(
-                    nodeObj.ObjectID, point.X >= bounds.Left + bounds.Width / 2f ? HighVolts : 0f)
+                Handle = SetVoltageFromPoint
             };
         }
 
-        /// <summary>
-        /// The strip is inset 8 on each side and is 24 tall, with its top 32 above the bottom, all
-        /// scaled, as on the analog input.
-        /// </summary>
         private RectangleF GetSimulationControlBounds()
         {
             float scale = DpiScale;
@@ -97,18 +106,29 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             return new RectangleF(rect.Left + 8 * scale, rect.Bottom - 32 * scale, rect.Width - 16 * scale, 24 * scale);
         }
 
-        private void DrawLevelButton(Graphics g, RectangleF box, string label, bool active)
+        /// <summary>
+        /// The two buttons sit side by side after the 30-unit label, leaving 38 on the right for
+        /// the voltage text.
+        /// </summary>
+        private void GetButtonRects(RectangleF bounds, out RectangleF lowRect, out RectangleF highRect)
         {
             float scale = DpiScale;
-            using (Font font = CustomFontLoader.GetCustomFont(8 * scale, FontStyle.Bold))
-            using (SolidBrush backBrush = new SolidBrush(active ? NodeColor : NodeVisualTheme.ContextBack))
-            using (SolidBrush textBrush = new SolidBrush(active ? Color.Black : NodeVisualTheme.NodeText))
-            using (Pen borderPen = new Pen(NodeVisualTheme.NodeBorder, 1 * scale))
-            using (StringFormat format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+            float width = Math.Max(1, (bounds.Width - 72 * scale) / 2f);
+            lowRect = new RectangleF(bounds.Left + 30 * scale, bounds.Top + 2 * scale, width, bounds.Height - 4 * scale);
+            highRect = new RectangleF(lowRect.Right + 4 * scale, lowRect.Top, width, lowRect.Height);
+        }
+
+        private void SetVoltageFromPoint(PointF point)
+        {
+            GetButtonRects(GetSimulationControlBounds(), out RectangleF lowRect, out RectangleF highRect);
+            var stimuli = PDMApplicationCoordinator.Instance.SimulationService.Stimuli;
+            if (lowRect.Contains(point))
             {
-                g.FillRectangle(backBrush, box);
-                g.DrawRectangle(borderPen, box.X, box.Y, box.Width, box.Height);
-                g.DrawString(label, font, textBrush, box, format);
+                stimuli.SetDigitalVoltage(nodeObj.ObjectID, 0f);
+            }
+            else if (highRect.Contains(point))
+            {
+                stimuli.SetDigitalVoltage(nodeObj.ObjectID, HighVoltage);
             }
         }
     }
