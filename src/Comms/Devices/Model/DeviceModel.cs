@@ -626,13 +626,13 @@ namespace EVLAZA.Comms.Devices.Model
                     frameBytesBuffer.Clear();
                 }
 
-                eventThread = new Thread(EventLoop);
+                eventThread = new Thread(EventLoop) { IsBackground = true };
                 eventThread.Start();
 
-                bufferThread = new Thread(BufferLoop);
+                bufferThread = new Thread(BufferLoop) { IsBackground = true };
                 bufferThread.Start();
 
-                readThread = new Thread(ReadLoop);
+                readThread = new Thread(ReadLoop) { IsBackground = true };
                 readThread.Start();
             }
         }
