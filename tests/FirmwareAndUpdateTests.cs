@@ -138,7 +138,7 @@ namespace EVLAZA.Tests.Xunit
             public DeviceInformationModel TargetModelInformation { set { } }
             public FirmwareUpdateCompatibilityReport CompatibilityReport { set { } }
             public string FilePath { set { } }
-            public MessageBoxDialog MessageBoxDialog { get; } = new MessageBoxDialog(new TaskDispatcher(new WindowsFormsSynchronizationContext(), 100));
+            public MessageBoxDialog MessageBoxDialog { get; } = new MessageBoxDialog(new TaskDispatcher(new SynchronizationContext(), 100));
             public event EventHandler<string> LoadFile { add { } remove { } }
             public event EventHandler Start { add { } remove { } }
             public event EventHandler Disposed { add { } remove { } }
@@ -167,9 +167,12 @@ namespace EVLAZA.Tests.Xunit
             channel.MessageFrameReceived += forwardHandler;
             var view = new TestView();
             var handler = new FirmwareUpdateProtocolMessageHandler(view) { FWImageFile = image };
-            // The success message box is closed as soon as it shows.
-            using var closer = new System.Windows.Forms.Timer { Interval = 200 };
-            closer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) f.Close(); };
+            // The success message box shows on the dispatcher's thread and is closed as soon as it shows.
+            using var closer = new System.Threading.Timer(_ =>
+            {
+                try { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) f.BeginInvoke(new Action(f.Close)); }
+                catch (InvalidOperationException) { }
+            }, null, Timeout.Infinite, 200);
             try
             {
                 handler.StartFirmwareUpdate();
@@ -200,7 +203,7 @@ namespace EVLAZA.Tests.Xunit
                 Assert.Equal(TableBytes, received[1]);
                 Assert.Equal((64, 64), (view.LastProgress, view.Total));
 
-                closer.Start();
+                closer.Change(200, 200);
                 channel.Receive(new StatusReportResponse(MessageStatus.Success));
                 Assert.True(view.Closed);
                 Assert.True(channel.Disconnected);

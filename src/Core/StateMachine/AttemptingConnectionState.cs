@@ -28,6 +28,8 @@ namespace EVLAZA.Core.StateMachine
             commService.ProtocolService.SetSelectedDevice(commService.ProtocolService.GetDefault());
 
             // Start 15-second timeout timer
+            // A timer left by an earlier entry would prompt on its own, so it goes first.
+            _timeoutTimer?.Dispose();
             _timeoutTimer = new System.Timers.Timer(15000); // 15 seconds
             // One-shot. After a "No" no further prompt appears until the state is entered again.
             _timeoutTimer.AutoReset = false;

@@ -23,6 +23,8 @@ namespace EVLAZA.Core.StateMachine
 
             // AutoReset is false, so the timeout fires at most once per entry. A new timer is
             // created on every Enter.
+            // A timer left by an earlier entry would prompt on its own, so it goes first.
+            _timeoutTimer?.Dispose();
             _timeoutTimer = new System.Timers.Timer(15000); // 15 seconds
             _timeoutTimer.AutoReset = false;
             // Elapsed runs on a thread-pool thread, so the prompt is marshalled to the first open
