@@ -220,7 +220,7 @@ namespace EVLAZA.Tests.Xunit
         /// device stand-in on a socat pty, and a port with nothing on it), lists what answers, drops it
         /// when its port goes, and hands the picked PDM's port to the model.
         /// </summary>
-        [Fact(Skip = "Hangs now and then under Mono while the controller probes the stand-in's port; to be found")]
+        [Fact]
         public void PortScanListsTheAnsweringPdmAndHandsThePickToTheModel()
         {
             string port = Path.Combine(Path.GetTempPath(), $"startup-test-{Process.GetCurrentProcess().Id}-pdm");

@@ -182,6 +182,10 @@ namespace EVLAZA.Comms.Devices.Model
             {
                 try
                 {
+                    // Monitor is not fair: taking the read lock again at once after a read would
+                    // starve a WriteMessage waiting for it (seen under Mono: the port probe's
+                    // GetPDMInfo request never sent), so the lock is left free for a moment.
+                    Thread.Sleep(readTimeoutForIdleMs);
                     ReadMessage();
                 }
                 catch (TimeoutException)
