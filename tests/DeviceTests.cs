@@ -13,6 +13,7 @@ using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
 using EVLAZA.UI;
+using EVLAZA.UI.Forms.Tools;
 using Xunit;
 
 namespace EVLAZA.Tests.Xunit
@@ -103,7 +104,7 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>Stands in for MainForm as the coordinator's view: records what it is told to show.</summary>
-        sealed class RecordingView : IMainFormView
+        sealed class RecordingView : Form, IMainFormView
         {
             public readonly List<string> Messages = new List<string>();
             public double LastMallocUse = -1;
@@ -243,6 +244,17 @@ namespace EVLAZA.Tests.Xunit
                     Assert.Equal("APEX-PDM", Find<TextBox>(comms, "productNameTB").Text);
                     comms.Close();
                 }
+                // Opened again (as each menu click does): the new form logs the frames, the closed
+                // one is no longer told of them.
+                using (var comms = new frmExpertCommunications())
+                {
+                    comms.Show();
+                    app.CommService.ProtocolService.SendMessageFrame(new GetPDMInfoRequest()).AwaitResponse();
+                    var output = Find<TextBox>(comms, "txtOutput");
+                    Assert.True(Pump(() => output.Text.Contains("Product: APEX-PDM"), 3000), "the reopened Comms Form logs no reply: " + output.Text);
+                    Assert.Contains("SENT: GetPDMInfoRequest", output.Text);
+                    comms.Close();
+                }
 
                 var viewer = new frmExpertRealTimeInspector();
                 viewer.Show();
@@ -269,6 +281,108 @@ namespace EVLAZA.Tests.Xunit
             {
                 GoOffline(app);
                 app._mainFormView = programView;
+            }
+        }
+
+        /// <summary>
+        /// PDM > Factory Reset, its form opened as MainForm's handler opens it: the PDM is erased, and
+        /// the design on the canvas (the repository) with it, without a reconnect.
+        /// </summary>
+        [Fact]
+        public void FactoryResetEmptiesThePdmAndTheDesign()
+        {
+            using var pdm = new DeviceStandIn();
+            var app = PDMApplicationCoordinator.Instance;
+            GoOffline(app);
+            var programView = app._mainFormView;
+            app.SetMainFormView(new RecordingView());
+            try
+            {
+                Connect(app, pdm);
+                app.AddObjectsToSystem(new List<PDMobjBaseClass> {
+                    new objConstant(app.GetNewObjectVersion()) { Name = "A", ConstantValue = 1f },
+                    new objConstant(app.GetNewObjectVersion()) { Name = "B", ConstantValue = 2f } });
+                Assert.Equal(2, pdm.ObjectsHeld());
+
+                using var reset = new FactoryResetForm();
+                reset.Show();
+                Find<Button>(reset, "resetButton").PerformClick();
+                Assert.True(Pump(() => Find<Label>(reset, "StatusLabel").Text == "Factory reset completed.", 5000),
+                    "no completion shown: " + Find<Label>(reset, "StatusLabel").Text);
+                Assert.Equal(0, pdm.ObjectsHeld());
+                Assert.True(WaitFor(() => !app.Repository.GetAll().Any(), 2000), "the design still shows the erased objects");
+                Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
+                reset.Close();
+            }
+            finally
+            {
+                GoOffline(app);
+                app._mainFormView = programView;
+            }
+        }
+
+        /// <summary>
+        /// File > Load Design while online. A blank PDM is asked to confirm it is blank (the state
+        /// AwaitingBlankConfirmation) and then gets the design, with no comparison. A PDM that holds
+        /// a design shows it beside the file's: Keep PDM leaves both as they are, Use File sends it.
+        /// </summary>
+        [Fact]
+        public void LoadingADesignOntoThePdm()
+        {
+            using var pdm = new DeviceStandIn();
+            var app = PDMApplicationCoordinator.Instance;
+            GoOffline(app);
+            var programView = app._mainFormView;
+            var view = new RecordingView();
+            _ = view.Handle;   // the comparison is shown through the view's thread, as MainForm's
+            app.SetMainFormView(view);
+            string file = Path.Combine(Path.GetTempPath(), $"apexpdm-test-{Process.GetCurrentProcess().Id}.pdmproj");
+            var states = new List<IPDMState>();
+            Action<IPDMState> record = states.Add;
+            app.StateChanged += record;
+            string compared = null;
+            var answer = DialogResult.No;
+            using var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<FormCompareObjects>().FirstOrDefault();
+                if (dialog == null) return;
+                compared = Find<Label>(dialog, "lblSummary").Text;
+                dialog.DialogResult = answer;
+            };
+            timer.Start();
+            try
+            {
+                Connect(app, pdm);
+                int version = app.GetNewObjectVersion();
+                PDMobjBaseClass Constant(float value) => new objConstant(version) { Name = "Supply", ObjectID = 11, ConstantValue = value };
+                Assert.True(app.SerializationService.SaveToJsonFile(file, new[] { Constant(12f), new objConstant(version) { Name = "Limit", ObjectID = 12, ConstantValue = 3f } }, version));
+
+                Assert.True(app.LoadConfiguration(file));
+                Assert.Contains(AwaitingBlankConfirmation.Instance, states);
+                Assert.Null(compared);
+                Assert.Equal(2, pdm.ObjectsHeld());
+
+                Assert.True(app.SerializationService.SaveToJsonFile(file, new[] { Constant(14f) }, version));
+                string held = File.ReadAllText(pdm.StateFile);
+                Assert.False(app.LoadConfiguration(file));
+                Assert.Equal("File: 1 objects. PDM: 2 objects. Differences: 2.", compared);
+                Assert.Equal(held, File.ReadAllText(pdm.StateFile));
+                Assert.Equal(2, app.Repository.GetAll().Count());
+
+                answer = DialogResult.Yes;
+                Assert.True(app.LoadConfiguration(file));
+                Assert.Equal(1, pdm.ObjectsHeld());
+                Assert.Equal(14f, app.Repository.GetObjectsOfType<objConstant>().Single().ConstantValue);
+                Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
+            }
+            finally
+            {
+                app.StateChanged -= record;
+                GoOffline(app);
+                app._mainFormView = programView;
+                view.Dispose();
+                File.Delete(file);
             }
         }
 

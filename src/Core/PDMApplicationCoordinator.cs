@@ -577,6 +577,10 @@ namespace EVLAZA.Core
                 AppLogger.LogInformation($"✅ Versions match: Apex version {apexVersion} and loaded file version {fileObjectVersion}.");
             }
 
+            // A PDM that holds a design shows it beside the file's first: keeping the PDM's leaves
+            // the PDM and the repository as they are.
+            if (_repo.GetAll().Any() && !ShowComparisonUI(loadedObjects)) return false;
+
             return PerformFactoryResetAndLoad(loadedObjects);
         }
 
@@ -674,10 +678,11 @@ namespace EVLAZA.Core
             return true;
         }
 
-        public void ShowComparisonUI(List<PDMobjBaseClass> fileObjects)
+        /// <summary>True when the user goes on with the file's objects (or nothing was shown).</summary>
+        public bool ShowComparisonUI(List<PDMobjBaseClass> fileObjects)
         {
             // Nothing is shown for an empty or null file list.
-            if (_repo == null || fileObjects == null || fileObjects.Count == 0) return;
+            if (_repo == null || fileObjects == null || fileObjects.Count == 0) return true;
 
             var liveObjects = _repo.GetAll().ToList();
 
@@ -686,20 +691,22 @@ namespace EVLAZA.Core
 
             if (uiControl != null)
             {
+                bool useFile = false;
                 // Invoke on the UI thread to open the dialog
                 uiControl.Invoke(new Action(() =>
                 {
                     using (var compareForm = new FormCompareObjects(fileObjects, liveObjects))
                     {
                         // ShowDialog() locks the thread here until the user confirms or cancels
-                        compareForm.ShowDialog(uiControl);
+                        useFile = compareForm.ShowDialog(uiControl) == DialogResult.Yes;
                     }
                 }));
-                return;
+                return useFile;
             }
 
             // This is reached when the view is not a Control, for example when it is null.
             AppLogger.LogInformation("❌ Cannot access UI thread to show modal comparison dialog.");
+            return true;
         }
 
         private PDMobjBaseClass AddObjectCore(PDMobjBaseClass obj)

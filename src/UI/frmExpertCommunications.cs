@@ -17,8 +17,8 @@ namespace EVLAZA.UI
         }
 
         /// <summary>
-        /// Takes the device list once, when the form loads. Handlers are attached here, so each
-        /// opening of the form adds another pair to the shared service.
+        /// Takes the device list once, when the form loads. Handlers are attached to the shared
+        /// service here and taken off when the form closes.
         /// </summary>
         private void frmCommunications_Load(object sender, EventArgs e)
         {
@@ -40,9 +40,14 @@ namespace EVLAZA.UI
             }
 
             ps.MessageFrameReceived += Ps_MessageFrameReceived;
-            ps.MessageFrameSent += (s, f) => Log("SENT: " + f.GetType().Name);
+            ps.MessageFrameSent += Ps_MessageFrameSent;
+            // A closed form's handlers would throw on each frame and keep the service's later
+            // handlers (a form opened again) from running.
+            FormClosed += (s, a) => { ps.MessageFrameReceived -= Ps_MessageFrameReceived; ps.MessageFrameSent -= Ps_MessageFrameSent; };
 
         }
+
+        private void Ps_MessageFrameSent(object sender, EVLAZA.Comms.Messages.MessageFrame f) => Log("SENT: " + f.GetType().Name);
 
         private void Ps_MessageFrameReceived(object sender, EVLAZA.Comms.Messages.MessageFrame frame)
         {

@@ -21,6 +21,8 @@ namespace EVLAZA.UI.Controllers.Tools
 
         private bool disposedValue;
 
+        private volatile bool resetSent;
+
         /// <summary>
         /// The subscription is on the app-wide comm service, so it lasts until Dispose. The view's
         /// Disposed event triggers that.
@@ -45,6 +47,18 @@ namespace EVLAZA.UI.Controllers.Tools
                 // Only a Success status counts as success. Any other status is reported as
                 // failure.
                 FactoryResetView.UpdateUIFinalizeStatus(msg.Status == (Enumeration)Status.MessageStatus.Success);
+
+                // The PDM now holds nothing: as after the reset of a design load, the repository
+                // (and the canvas with it), its object ids and the reported values start empty.
+                // Only this view's own reset does it here; a design load resets the PDM too.
+                bool ownReset = resetSent;
+                resetSent = false;
+                if (ownReset && msg.Status == (Enumeration)Status.MessageStatus.Success)
+                {
+                    PDMApplicationCoordinator.Instance.Repository.Clear();
+                    PDMApplicationCoordinator.Instance.Repository.ResetObjectIdCounter();
+                    PDMApplicationCoordinator.Instance.ReportingService.ClearObjects();
+                }
             }
         }
 
@@ -54,6 +68,7 @@ namespace EVLAZA.UI.Controllers.Tools
         private void View_Start(object sender, EventArgs e)
         {
             var factory_reset = new FactoryResetRequest(true);
+            resetSent = true;
             PDMApplicationCoordinator.Instance.CommService.ProtocolService.SendMessageFrame(factory_reset);
         }
 
