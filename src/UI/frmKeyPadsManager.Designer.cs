@@ -79,6 +79,7 @@ namespace EVLAZA.UI
             // 
             AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            Font = new System.Drawing.Font("Segoe UI", 9F);
             ClientSize = new System.Drawing.Size(350, 324);
             Controls.Add(btnClose);
             Controls.Add(btnConfigureKeypad);
