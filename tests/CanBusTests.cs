@@ -1,8 +1,12 @@
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using EVLAZA.Core;
 using EVLAZA.Core.Simulation;
+using EVLAZA.Core.StateMachine;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
+using EVLAZA.UI;
 using EVLAZA.UI.DBCHandling;
 using EVLAZA.UI.Wizards;
 using Xunit;
@@ -185,6 +189,41 @@ CM_ BO_ 256 ""Engine frame"";
             Assert.Equal(Enumerable.Range(1, 6), onDevice.Buttons.Select(b => b.ButtonNumber));
         }
 
+        [Fact]
+        public void KeypadManagerListsTheDesignsKeypadsUnderCaptionedButtons()
+        {
+            var app = PDMApplicationCoordinator.Instance;
+            if (app.CurrentState != WorkingOfflineState.Instance)
+                app.ChangeState(WorkingOfflineState.Instance);
+            app.ResetRepoToBlank();
+            var keypad = new objCANKeyPad(ObjectVersion) { Name = "DashPad", CANID = 0x15 };
+            app.AddObjectToSystem(keypad);
+            try
+            {
+                using var manager = new frmKeyPadsManager();
+                manager.Show();
+                var list = (ListBox)typeof(frmKeyPadsManager).GetField("lstKeypads", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                Assert.Same(keypad, list.SelectedItem);
+
+                foreach (var name in new[] { "btnAddKeypad", "btnRemoveKeypad", "btnConfigureKeypad", "btnClose" })
+                {
+                    var button = (Button)typeof(frmKeyPadsManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                    Assert.True(button.Enabled, name);
+                    // Mono draws a caption only when a whole line of the font fits the button, so a
+                    // button shrunk by Font autoscaling paints no dark text pixels inside its border.
+                    using var bitmap = new Bitmap(button.Width, button.Height);
+                    button.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                    bool caption = Enumerable.Range(3, button.Width - 6).Any(x =>
+                        Enumerable.Range(3, button.Height - 6).Any(y => bitmap.GetPixel(x, y).GetBrightness() < 0.5f));
+                    Assert.True(caption, name + " shows no caption");
+                }
+            }
+            finally
+            {
+                app.ResetRepoToBlank();
+            }
+        }
+
         // ── Rules ────────────────────────────────────────────────────────────
 
         [Fact]
@@ -255,10 +294,20 @@ CM_ BO_ 256 ""Engine frame"";
         }
 
         [Fact]
-        public void AMalformedDbcImportsNothing()
+        public void AMalformedDbcImportsOnlyWhatParses()
         {
+            // As with the library's default failure observer, nothing is thrown: the wizard then says
+            // that no messages were found.
             Assert.Empty(DBCImporter.GetDBCMessageInfos(WriteFile("junk.dbc", "this is not a DBC file\nBO_ x y\n SG_ : |@")));
             Assert.Throws<FileNotFoundException>(() => DBCImporter.GetDBCMessageInfos("/nonexistent/file.dbc"));
+
+            // A broken signal line is skipped; the message's later signals still import.
+            var message = ImportAll(WriteFile("partly.dbc", @"BO_ 768 Partly: 8 ECU
+ SG_ First : 0|8@1+ (1,0) [0|255] """" Vector__XXX
+ SG_ Broken : 8|@1+ (1,0
+ SG_ Last : 16|8@1+ (2,0) [0|510] """" Vector__XXX
+")).Single();
+            Assert.Equal(new[] { "First", "Last" }, message.Variables.Select(v => v.Name));
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the DbcParserLib NuGet package (namespace DbcParserLib): reads the text of a DBC file
-// into its messages and signals (BO_, SG_, CM_ BO_ comments, SIG_VALTYPE_).
+// into its messages and signals (BO_, SG_, CM_ BO_ comments, SIG_VALTYPE_). Like the library with its
+// default (silent) failure observer, it skips lines it cannot parse and throws no parse error.
 using System.Globalization;
 using System.Text.RegularExpressions;
 using DbcParserLib.Model;
@@ -69,8 +70,9 @@ namespace DbcParserLib
                     continue;
                 }
 
-                // Any other statement ends the signal list of the current message.
-                if (line.Trim().Length > 0)
+                // Any other statement ends the signal list of the current message; an SG_ line the
+                // pattern does not take is skipped, as the library skips a signal it cannot parse.
+                if (line.Trim().Length > 0 && !line.TrimStart().StartsWith("SG_"))
                     current = null;
             }
 
