@@ -376,8 +376,8 @@ namespace EVLAZA
 
         private void viewLoggerToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // Hiding the logger also stops real-time logging. Showing it reloads the layout for
-            // the current unit and restarts logging only when online.
+            // Hiding the logger also stops real-time logging. Showing it loads the layout for
+            // the current unit the first time in a session and restarts logging only when online.
             if (splitContainer_Vertical.Panel2Collapsed == false)
             {
                 // Hide the panel
@@ -392,7 +392,7 @@ namespace EVLAZA
                 splitContainer_Vertical.Panel2Collapsed = false;
                 cnVisualLogger1.Visible = true;
                 viewLoggerToolStripMenuItem.Text = "Hide Logger";
-                cnVisualLogger1.LoadLayoutForUnit(ResolveCurrentUnitId());
+                if (!_loggerLayoutLoadedThisSession) cnVisualLogger1.LoadLayoutForUnit(ResolveCurrentUnitId());
                 _loggerLayoutLoadedThisSession = true;
                 if (_coordinator.CurrentState == WorkingOnlineState.Instance || _coordinator.SimulationService.Enabled)
                 {

@@ -53,6 +53,7 @@ namespace EVLAZA.NodeLibrary
         private List<SocketVisual> sockets;
         private SizeF cachedSize;
         private float cachedSizeScale;
+        private float outputRowsBelowInputs;
 
         public float posX
         {
@@ -115,7 +116,10 @@ namespace EVLAZA.NodeLibrary
 
         /// <summary>
         /// Size of the card in display pixels. Compact is the header and socket rows only; the full
-        /// size adds the body area (subclasses add their simulation strip to the full size).
+        /// size adds the body area (subclasses add their simulation strip to the full size). The
+        /// body's extras are drawn on the left, under the inputs, so output rows running below the
+        /// last input already give part of its room: the System card (2 inputs, 12 outputs) then
+        /// ends with its tab above the Datalogger placed 300 below it in a new design.
         /// </summary>
         public virtual SizeF GetNodeBounds(bool isCompact = false)
         {
@@ -128,7 +132,7 @@ namespace EVLAZA.NodeLibrary
             SizeF size = cachedSize;
             if (!isCompact)
             {
-                size.Height += BodyHeight * DpiScale;
+                size.Height += Math.Max(0f, BodyHeight * DpiScale - outputRowsBelowInputs);
             }
             return size;
         }
@@ -350,6 +354,7 @@ namespace EVLAZA.NodeLibrary
                 Math.Max(titleWidth + 12f * DpiScale, widestInput + widestOutput + 40f * DpiScale));
             float height = HeaderHeight + ComponentPadding
                 + Math.Max(inputs, outputs) * (SocketVisual.SocketHeight + ComponentPadding);
+            outputRowsBelowInputs = Math.Max(0, outputs - inputs) * (SocketVisual.SocketHeight + ComponentPadding);
             return new SizeF(width, height);
         }
     }
