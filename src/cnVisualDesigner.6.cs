@@ -82,7 +82,16 @@ namespace EVLAZA
 
                         if (node == null)
                         {
-                            addObjectContextMenu.Show(this, e.Location);
+                            // A press on a group's title bar opens the group menu on that group,
+                            // selected as Delete Group expects; elsewhere the add menu opens.
+                            clickedGroupForContextMenu = GetDynamicGroups().FirstOrDefault(g => g.GetTitleBounds().Contains(loc));
+                            if (clickedGroupForContextMenu != null)
+                            {
+                                SelectGroup(clickedGroupForContextMenu.Label);
+                                groupContextMenu.Show(this, e.Location);
+                            }
+                            else
+                                addObjectContextMenu.Show(this, e.Location);
                         }
                         else
                         {
