@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using EVLAZA.Core;
@@ -142,6 +143,193 @@ namespace EVLAZA.Tests.Xunit
         internal static void Click(Form f, params string[] texts) =>
             AllControls(f).OfType<Button>().First(b => texts.Contains(b.Text)).PerformClick();
 
+        private static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+        /// <summary>The main window on a blank offline design, shown as Program.Main shows it after the hub.</summary>
+        private static MainForm ShowMainForm()
+        {
+            host?.Dispose();
+            StopModalTimers();
+            Coordinator.ChangeState(WorkingOfflineState.Instance);
+            Coordinator.StartHubAction = UI.StartHubAction.NewBlankOfflineMode;
+            var main = new MainForm(false);
+            bool shown = false;
+            main.Shown += (_, _) => shown = true;
+            main.Show();
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (!shown && sw.ElapsedMilliseconds < 10000) { Application.DoEvents(); Thread.Sleep(20); }
+            Assert.True(shown, "MainForm was not shown");
+            return main;
+        }
+
+        /// <summary>
+        /// Add Node(s) to Logger (Ctrl+L) on the main window: a node with one output reaches the
+        /// logger pane's list at once, under its group; a node with several outputs asks which
+        /// channels and adds only those picked. Hiding and showing the pane keeps them.
+        /// </summary>
+        [Fact]
+        public void AddNodesToLoggerReachesTheLoggerPane()
+        {
+            var main = ShowMainForm();
+            try
+            {
+                var canvas = Field<cnVisualDesigner>(main, "cnVisualDesigner1");
+                var logger = Field<UI.Logger.cnVisualLogger>(main, "cnVisualLogger1");
+                Call(main, "viewLoggerToolStripMenuItem_Click", main, EventArgs.Empty);
+                int v = Coordinator.GetNewObjectVersion();
+                var boost = new objConstant(v) { Name = "Boost", GroupName = "Engine", X = 600, Y = 300 };
+                var lamp = new objPowerOutput(v) { Name = "Lamp", OutputPin = "A2", X = 1000, Y = 300 };
+                Coordinator.AddObjectToSystem(boost);
+                Coordinator.AddObjectToSystem(lamp);
+
+                foreach (var n in canvas.VisualNodes) n.IsSelected = n.nodeObj == boost;
+                Call(canvas, "LogSelectedObjects");
+                var engine = Assert.Single(logger.GetChannelGroups());
+                Assert.Equal("Engine", engine.Name);
+                Assert.Same(boost, Assert.Single(engine.Channels).SourceObject);
+
+                foreach (var n in canvas.VisualNodes) n.IsSelected = n.nodeObj == lamp;
+                var picker = AnswerNextModal(f =>
+                {
+                    var list = AllControls(f).OfType<ListBox>().Single();
+                    list.SetSelected(0, true);
+                    list.SetSelected(2, true);
+                    Click(f, "OK");
+                });
+                Call(canvas, "LogSelectedObjects");
+                Assert.Equal("Select Channels to Add to Logger", picker.Caption);
+                var ungrouped = logger.GetChannelGroups().Single(g => g.Name == "Ungrouped");
+                var names = lamp.OutputLinks.Select(l => "Lamp:" + l.OutputLinkName).OrderBy(x => x).ToList();
+                Assert.Equal(new[] { names[0], names[2] }, ungrouped.Channels.Select(c => c.ChannelName));
+
+                Call(main, "viewLoggerToolStripMenuItem_Click", main, EventArgs.Empty);
+                Call(main, "viewLoggerToolStripMenuItem_Click", main, EventArgs.Empty);
+                Assert.Equal(3, logger.GetChannelGroups().Sum(g => g.Channels.Count));
+            }
+            finally { Coordinator.SetMainFormView(null); main.Dispose(); }
+        }
+
+        /// <summary>
+        /// View Property Grid on the main window: clicking a node shows its object in the grid;
+        /// a value typed into the grid changes the object and the node's title; an analog input
+        /// shows its transfer function's preview under the grid, a constant none.
+        /// </summary>
+        [Fact]
+        public void PropertyGridEditsTheSelectedNode()
+        {
+            var main = ShowMainForm();
+            try
+            {
+                var canvas = Field<cnVisualDesigner>(main, "cnVisualDesigner1");
+                var panel = Field<CustomEditors.PropertyGridWithThumbnail>(main, "propertyGridWithThumbnail1");
+                Call(main, "viewPropertyGridToolStripMenuItem_Click", main, EventArgs.Empty);
+                int v = Coordinator.GetNewObjectVersion();
+                var constant = new objConstant(v) { Name = "Seven", ConstantValue = 7, X = 600, Y = 300 };
+                var sensor = new objAnalogInput(v) { Name = "Oil", X = 600, Y = 600 };
+                Coordinator.AddObjectToSystem(constant);
+                Coordinator.AddObjectToSystem(sensor);
+                canvas.Zoom = 1f;
+                Call(canvas, "ShowTab", 0);
+
+                var grid = Field<PropertyGrid>(panel, "propertyGrid");
+                var split = Field<SplitContainer>(panel, "splitContainer");
+                var header = Node(canvas, constant).GetHeaderSize();
+                ClickAt(canvas, new PointF(constant.X * NodeVisualBase.DpiScale + 20, constant.Y * NodeVisualBase.DpiScale + header.Height / 2));
+                Assert.Same(constant, panel.SelectedObject);
+                Assert.True(split.Panel2Collapsed);
+
+                Assert.True(SetInGrid(grid, "ConstantValue", "9"));
+                Assert.Equal(9f, constant.ConstantValue);
+                Assert.True(SetInGrid(grid, "Name", "Nine"));
+                Assert.Equal("Nine", constant.Name);
+                Assert.Equal("Nine", Field<Label>(panel, "selectionLabel").Text);
+                Assert.False(SetInGrid(grid, "ConstantValue", "many"));
+                Assert.Equal(9f, constant.ConstantValue);
+
+                ClickAt(canvas, new PointF(sensor.X * NodeVisualBase.DpiScale + 20, sensor.Y * NodeVisualBase.DpiScale + header.Height / 2));
+                Assert.Same(sensor, panel.SelectedObject);
+                Assert.False(split.Panel2Collapsed);
+            }
+            finally { Coordinator.SetMainFormView(null); main.Dispose(); }
+        }
+
+        private static void ClickAt(cnVisualDesigner c, PointF at)
+        {
+            Mouse(c, "MouseDown", at);
+            Mouse(c, "MouseUp", at);
+        }
+
+        /// <summary>Sets a property's text as the grid's edit box does on Enter (Mono's GridEntry.SetValue).</summary>
+        private static bool SetInGrid(PropertyGrid grid, string property, string text)
+        {
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null) root = root.Parent;
+            IEnumerable<GridItem> All(GridItem g) => g.GridItems.Cast<GridItem>().SelectMany(x => new[] { x }.Concat(All(x)));
+            var entry = All(root).First(g => g.PropertyDescriptor?.Name == property);
+            var args = new object[] { text, null };
+            return (bool)entry.GetType().GetMethod("SetValue", new[] { typeof(object), typeof(string).MakeByRefType() }).Invoke(entry, args);
+        }
+
+        /// <summary>
+        /// Export Circuit from a group's title-bar menu writes a .pdmproj that Import A Circuit
+        /// reads back as new objects with new IDs, the link between them kept.
+        /// </summary>
+        [Fact]
+        public void ExportGroupCircuitIsImportedBack()
+        {
+            var canvas = NewCanvas();
+            int v = Coordinator.GetNewObjectVersion();
+            var constant = new objConstant(v) { Name = "Seven", ConstantValue = 7, GroupName = "Pump", X = 600, Y = 300 };
+            var output = new objPowerOutput(v) { Name = "Lamp", OutputPin = "A2", GroupName = "Pump", X = 1000, Y = 300 };
+            Coordinator.AddObjectToSystem(constant);
+            Coordinator.AddObjectToSystem(output);
+            Drag(canvas, SocketPoint(canvas, constant, constant.OutputLinks[0].OutputLinkName), SocketPoint(canvas, output, "Trigger"));
+            string file = Path.Combine(Path.GetTempPath(), $"pump-{Guid.NewGuid():N}.pdmproj");
+
+            var group = Assert.Single(Call<List<NodeGroup>>(canvas, "GetDynamicGroups"));
+            Mouse(canvas, "MouseDown", Centre(group.GetTitleBounds()), MouseButtons.Right);
+            var menu = Field<ContextMenuStrip>(canvas, "groupContextMenu");
+            Assert.True(menu.Visible);
+            Assert.True(canvas.VisualNodes.Where(n => n.nodeObj.GroupName == "Pump").All(n => n.IsSelected));
+            menu.Close();
+
+            var captions = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            ModalTimers.Add(timer);
+            timer.Tick += (_, _) =>
+            {
+                var modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (modal == null || captions.Contains(modal.Text)) return;
+                captions.Add(modal.Text);
+                var save = AllControls(modal).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Save");
+                if (save != null)
+                {
+                    AllControls(modal).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                    save.PerformClick();
+                }
+                else Click(modal, "OK");
+            };
+            timer.Start();
+            try
+            {
+                menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Export Circuit").PerformClick();
+                timer.Stop();
+                Assert.Contains("Export Complete", captions);
+
+                var manager = typeof(cnVisualDesigner).Assembly.GetType("EVLAZA.UI.CircuitBuilder.CircuitManager");
+                var imported = (List<PDMobjBaseClass>)manager.GetMethod("ImportPredefinedCircuit").Invoke(manager.GetField("Instance").GetValue(null), new object[] { file });
+                Assert.Equal(2, imported.Count);
+                var seven = imported.OfType<objConstant>().Single();
+                var lamp = imported.OfType<objPowerOutput>().Single();
+                Assert.NotEqual(constant.ObjectID, seven.ObjectID);
+                Assert.Equal((7f, "Pump"), (seven.ConstantValue, seven.GroupName));
+                Assert.Equal(seven.ObjectID, lamp.Trigger.SourceObjectID);
+                Assert.Same(seven, Coordinator.Repository.GetById(seven.ObjectID));
+            }
+            finally { File.Delete(file); }
+        }
+
         [Fact]
         public void AddConnectDuplicateGroupPageLocateDelete()
         {
@@ -268,6 +456,24 @@ namespace EVLAZA.Tests.Xunit
             Assert.Empty(Links(canvas).Cast<object>());
             Drag(canvas, from, new PointF(600 + 1, rowY));
             Assert.Single(Links(canvas).Cast<object>());
+        }
+
+        /// <summary>
+        /// A new design places the System card at y=100 and the Datalogger at y=400: the System
+        /// card and its Real-Time Status tab end above the Datalogger, with or without the body
+        /// room a node with few output rows gets.
+        /// </summary>
+        [Fact]
+        public void NewDesignSystemCardEndsAboveTheDatalogger()
+        {
+            var canvas = NewCanvas();
+            var system = canvas.VisualNodes.Single(n => n.nodeObj is objSystemStats);
+            var logger = canvas.VisualNodes.Single(n => n.nodeObj is objOnboardDatalogger);
+            Assert.True(system.displayY + system.GetNodeBounds().Height + NodeVisualBase.HeaderHeight < logger.displayY);
+            var constant = new objConstant(Coordinator.GetNewObjectVersion()) { Name = "C", X = 600, Y = 100 };
+            Coordinator.AddObjectToSystem(constant);
+            var node = Node(canvas, constant);
+            Assert.True(node.GetNodeBounds().Height > node.GetNodeBounds(true).Height, "a one-row node keeps room for its body");
         }
 
         /// <summary>Wheel zoom steps by 0.1 a notch and stays within 0.2 to 3.0 (Mono raises the wheel with a plain MouseEventArgs).</summary>
