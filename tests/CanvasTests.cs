@@ -212,8 +212,9 @@ namespace EVLAZA.Tests.Xunit
 
         /// <summary>
         /// View Property Grid on the main window: clicking a node shows its object in the grid;
-        /// a value typed into the grid changes the object and the node's title; an analog input
-        /// shows its transfer function's preview under the grid, a constant none.
+        /// a value typed into the grid changes the object and the header's name, a wrong one is
+        /// refused; an analog input shows its transfer function's preview under the grid, a
+        /// constant none; a trigger source is picked with the grid's object selector.
         /// </summary>
         [Fact]
         public void PropertyGridEditsTheSelectedNode()
@@ -250,6 +251,24 @@ namespace EVLAZA.Tests.Xunit
                 ClickAt(canvas, new PointF(sensor.X * NodeVisualBase.DpiScale + 20, sensor.Y * NodeVisualBase.DpiScale + header.Height / 2));
                 Assert.Same(sensor, panel.SelectedObject);
                 Assert.False(split.Panel2Collapsed);
+
+                // A trigger source edited with the grid's "..." button (PDMObjectsSelectorEditor):
+                // the source picked in the selector is set on the object.
+                var decoder = new objDenumerator(v) { Name = "Gear", X = 1000, Y = 300 };
+                Coordinator.AddObjectToSystem(decoder);
+                ClickAt(canvas, new PointF(decoder.X * NodeVisualBase.DpiScale + 20, decoder.Y * NodeVisualBase.DpiScale + header.Height / 2));
+                var selector = AnswerNextModal(f =>
+                {
+                    var tree = AllControls(f).OfType<TreeView>().Single();
+                    IEnumerable<TreeNode> Nodes(TreeNodeCollection c) => c.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+                    tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag != null && (int?)n.Tag.GetType().GetProperty("SourceObjectID")?.GetValue(n.Tag) == constant.ObjectID);
+                    Click(f, "Ok");
+                });
+                var stateInput = FindInGrid(grid, nameof(objDenumerator.StateInput));
+                var view = grid.GetType().GetField("property_grid_view", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(grid);
+                Assert.True((bool)stateInput.GetType().GetMethod("EditValue").Invoke(stateInput, new[] { view }));
+                Assert.Equal("Select Source", selector.Caption);
+                Assert.Equal(constant.ObjectID, decoder.StateInput.SourceObjectID);
             }
             finally { Coordinator.SetMainFormView(null); main.Dispose(); }
         }
@@ -260,13 +279,18 @@ namespace EVLAZA.Tests.Xunit
             Mouse(c, "MouseUp", at);
         }
 
-        /// <summary>Sets a property's text as the grid's edit box does on Enter (Mono's GridEntry.SetValue).</summary>
-        private static bool SetInGrid(PropertyGrid grid, string property, string text)
+        private static GridItem FindInGrid(PropertyGrid grid, string property)
         {
             GridItem root = grid.SelectedGridItem;
             while (root.Parent != null) root = root.Parent;
             IEnumerable<GridItem> All(GridItem g) => g.GridItems.Cast<GridItem>().SelectMany(x => new[] { x }.Concat(All(x)));
-            var entry = All(root).First(g => g.PropertyDescriptor?.Name == property);
+            return All(root).First(g => g.PropertyDescriptor?.Name == property);
+        }
+
+        /// <summary>Sets a property's text as the grid's edit box does on Enter (Mono's GridEntry.SetValue).</summary>
+        private static bool SetInGrid(PropertyGrid grid, string property, string text)
+        {
+            var entry = FindInGrid(grid, property);
             var args = new object[] { text, null };
             return (bool)entry.GetType().GetMethod("SetValue", new[] { typeof(object), typeof(string).MakeByRefType() }).Invoke(entry, args);
         }
