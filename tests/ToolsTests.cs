@@ -572,6 +572,60 @@ namespace EVLAZA.Tests.Xunit
             target.Handle(high);
         }
 
+        // ---------------- Expert Mode > PageManager ----------------
+
+        /// <summary>Runs <paramref name="action"/>, answering the window titled <paramref name="title"/> that it opens: text typed into an input box, or a button pressed.</summary>
+        private static void Answer(string title, string answer, Action action)
+        {
+            using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title);
+                if (box == null) return;
+                timer.Stop();
+                var all = box.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>().Prepend(c)).ToList();
+                var input = all.OfType<TextBox>().FirstOrDefault();
+                if (input != null) input.Text = answer;
+                all.OfType<Button>().First(b => b.Text.Replace("&", "") == (input != null ? "OK" : answer)).PerformClick();
+            };
+            timer.Start();
+            action();
+        }
+
+        [Fact]
+        public void PageManagerAddsRenamesAndDeletesPagesWithTheirNodes()
+        {
+            BlankDesign();
+            using var main = new MainForm(false);
+            var tabs = Field<TabControl>(main, "pageTabs");
+            var menu = Field<ToolStripMenuItem>(main, "pageManagerToolStripMenuItem");
+            var canvas = Field<cnVisualDesigner>(main, "cnVisualDesigner1");
+            canvas.ReloadFromRepository();
+            // As MainForm's Load builds it over the Expert Mode > PageManager menu and the page tabs.
+            var pages = new EVLAZA.UI.Helpers.PageManager(main, tabs, menu, canvas);
+            pages.RebuildAll();
+            ToolStripItem Item(string text) => menu.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == text);
+            string[] Tabs() => tabs.TabPages.Cast<TabPage>().Select(t => t.Text).ToArray();
+            Assert.Equal(new[] { "Main", "New page..." }, Tabs());
+
+            Answer("Add Page", "Lamps", () => Item("Add Page...").PerformClick());
+            Assert.Equal(new[] { "Main", "Lamps", "New page..." }, Tabs());
+            int page = canvas.CurrentTab;
+            Assert.NotEqual(0, page);
+            var constant = new objConstant(Coordinator.GetNewObjectVersion()) { Name = "On Lamps", OwnerTab = page };
+            Coordinator.AddObjectToSystem(constant);
+
+            Answer("Rename Page", "Lights", () => Item("Rename Current Page...").PerformClick());
+            Assert.Equal(new[] { "Main", "Lights", "New page..." }, Tabs());
+            Assert.True(((ToolStripMenuItem)Item("Lights")).Checked);
+
+            Assert.Equal(new[] { "Page 0 (Main) cannot be deleted." }, Messages(() => pages.DeletePage(0)));
+            Answer("Confirm", "Yes", () => Item("Delete Current Page...").PerformClick());
+            Assert.Equal(new[] { "Main", "New page..." }, Tabs());
+            Assert.Equal(0, canvas.CurrentTab);
+            Assert.Null(Coordinator.Repository.GetById(constant.ObjectID));
+        }
+
         // ---------------- Help ----------------
 
         [Fact]
