@@ -597,6 +597,7 @@ namespace EVLAZA.Tests.Xunit
         {
             BlankDesign();
             using var main = new MainForm(false);
+            Coordinator.SetMainFormView(null); // its constructor made it the coordinator's view; the other tests run with none
             var tabs = Field<TabControl>(main, "pageTabs");
             var menu = Field<ToolStripMenuItem>(main, "pageManagerToolStripMenuItem");
             var canvas = Field<cnVisualDesigner>(main, "cnVisualDesigner1");
