@@ -184,6 +184,7 @@ namespace EVLAZA.UI
             // 
             AutoScaleDimensions = new SizeF(7F, 15F);
             AutoScaleMode = AutoScaleMode.Font;
+            Font = new Font("Segoe UI", 9F);
             ClientSize = new Size(700, 319);
             Controls.Add(UUID_TB);
             Controls.Add(productNameTB);

@@ -85,6 +85,7 @@ namespace EVLAZA.UI
             // 
             AutoScaleDimensions = new SizeF(7F, 15F);
             AutoScaleMode = AutoScaleMode.Font;
+            Font = new Font("Segoe UI", 9F);
             ClientSize = new Size(520, 450);
             Controls.Add(btnClose);
             Controls.Add(lblValues);

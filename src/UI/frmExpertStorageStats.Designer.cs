@@ -54,6 +54,7 @@ namespace EVLAZA.UI
             // 
             AutoScaleDimensions = new SizeF(7F, 15F);
             AutoScaleMode = AutoScaleMode.Font;
+            Font = new Font("Segoe UI", 9F);
             ClientSize = new Size(800, 450);
             Controls.Add(textBox1);
             Controls.Add(button1);

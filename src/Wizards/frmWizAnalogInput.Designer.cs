@@ -232,6 +232,7 @@ namespace EVLAZA.Wizards
             // 
             AutoScaleDimensions = new SizeF(7F, 15F);
             AutoScaleMode = AutoScaleMode.Font;
+            Font = new Font("Segoe UI", 9F);
             ClientSize = new Size(688, 430);
             Controls.Add(btnCancel);
             Controls.Add(groupBox1);
