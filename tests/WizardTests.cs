@@ -3,6 +3,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
+using EVLAZA.PDMObjects.Pins;
+using EVLAZA.UI.VisualElements;
+using EVLAZA.UI.Wizards;
 using EVLAZA.Wizards;
 using Xunit;
 using static EVLAZA.Tests.Xunit.CanvasTests;
@@ -98,7 +101,9 @@ namespace EVLAZA.Tests.Xunit
             Call(canvas, "AddMathBlock", "ADD", Spawn);
             Call(canvas, "ShowStateDecoderAdder", Spawn, null);
             Call(canvas, "ShowToggleLatchWizard", Spawn, null);
+            Call(canvas, "ShowMultiplexerWizard", Spawn, null);
             Assert.Equal("TL1", Added<objToggleLatch>().Name);
+            Assert.Contains(canvas.VisualNodes, n => n.nodeObj == Added<objMultiplexer>());
             Assert.Equal("($A AND $B)", Added<objLogicBlock>().Expression);
             Assert.Equal("$A + $B", Added<objMathsBlock>().Expression);
             Assert.NotNull(Added<objDenumerator>());
@@ -122,6 +127,293 @@ namespace EVLAZA.Tests.Xunit
             Call(canvas, "ShowCounterWizard", Spawn, null);
             Assert.Equal("Validation Error", message.Caption);
             Assert.Equal(before, Coordinator.Repository.GetAll().Count());
+        }
+
+        private static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>Clicks a pin on the pin selector's connector picture, as the IO wizards' Select Pin opens it.</summary>
+        private static void ClickPin(Form selector, string pin)
+        {
+            var at = VisualisorPDMConnectorDisplay.Instance.GetPinPositionOnGraphical(pin);
+            Call(selector, "picPins_Click", Field<PictureBox>(selector, "picPins"), new MouseEventArgs(MouseButtons.Left, 1, (int)at.X, (int)at.Y, 0));
+        }
+
+        private static TreeNode Row(TreeView tree, params string[] path)
+        {
+            var nodes = tree.Nodes;
+            TreeNode node = null;
+            foreach (var text in path) { node = nodes.Cast<TreeNode>().Single(n => n.Text.StartsWith(text)); nodes = node.Nodes; }
+            return node;
+        }
+
+        private static void Header(cnVisualDesigner canvas, PDMobjBaseClass o) =>
+            Call(canvas, "cnVisualDesigner_MouseDoubleClick", canvas, new MouseEventArgs(MouseButtons.Left, 2, (int)o.X + 10, (int)o.Y + 5, 0));
+
+        /// <summary>The IO wizards' Select Pin, a pin clicked in the selector, then Create.</summary>
+        [Theory]
+        [InlineData("ShowAnalogWizard", typeof(objAnalogInput), "SourcePin", "A9")]
+        [InlineData("ShowDigitalInputWizard", typeof(objDigitalInput), "SourcePin", "A15")]
+        [InlineData("ShowFreqInputQuickForm", typeof(objFreqInput), "SourcePin", "A16")]
+        [InlineData("ShowPowerOutputWizard", typeof(objPowerOutput), "OutputPin", "B25")]
+        public void IoWizardTakesThePinChosenInThePinSelector(string menuHandler, Type kind, string pinProperty, string pin)
+        {
+            var canvas = NewCanvas();
+            PinsController.Instance.CreateApex24PinSet();
+            var answer = AnswerNextModal(f =>
+            {
+                AnswerNextModal(selector => ClickPin(selector, pin));
+                Call(f, "btnSelectPin_Click", null, EventArgs.Empty);
+                Click(f, "Create");
+            });
+            Call(canvas, menuHandler, Spawn, null);
+            Assert.Null(answer.Error);
+            var added = Coordinator.Repository.GetAll().Single(o => o.GetType() == kind);
+            Assert.Equal(pin, kind.GetProperty(pinProperty).GetValue(added));
+            Assert.Contains(canvas.VisualNodes, n => n.nodeObj == added);
+        }
+
+        /// <summary>The pin selector refuses a pin another object uses and one rated under the required current; Clear Pin answers OK with no pin.</summary>
+        [Fact]
+        public void PinSelectorRefusesUsedAndUnderratedPins()
+        {
+            NewCanvas();
+            PinsController.Instance.CreateApex24PinSet();
+            Coordinator.AddObjectToSystem(new objPowerOutput(Coordinator.GetNewObjectVersion()) { Name = "Fan", OutputPin = "B25" });
+            using var selector = new frmPinSelector(PDMPinsType.PowerOutput, null, null, false, 10);
+            selector.Show();
+
+            var used = AnswerNextModal(m => m.Close());
+            ClickPin(selector, "B25");
+            var weak = AnswerNextModal(m => m.Close());
+            ClickPin(selector, "B7");                                // PowerOut 6, 7 A
+            Assert.Equal(("Pin Unavailable", "Insufficient Current"), (used.Caption, weak.Caption));
+            Assert.Null(selector.SelectedPin);
+
+            ClickPin(selector, "B34");                               // PowerOut 1, 15 A, free
+            Assert.Equal((DialogResult.OK, "B34"), (selector.DialogResult, $"{selector.SelectedPin.ConnectorName}{selector.SelectedPin.PinNumber}"));
+        }
+
+        [Fact]
+        public void PowerOutputWithoutPinIsRefused()
+        {
+            var canvas = NewCanvas();
+            ModalAnswer message = null;
+            AnswerNextModal(f =>
+            {
+                message = AnswerNextModal(m => m.Close());
+                Click(f, "Create");
+                Click(f, "Cancel");
+            });
+            Call(canvas, "ShowPowerOutputWizard", Spawn, null);
+            Assert.Equal("Pin Not Selected", message.Caption);
+            Assert.Empty(Coordinator.Repository.GetAll().OfType<objPowerOutput>());
+        }
+
+        /// <summary>Add Variable picks an output link in the source tree; double-click re-picks it on the same variable.</summary>
+        [Fact]
+        public void VariableTakesTheChosenSourceAndDoubleClickRepicksIt()
+        {
+            var canvas = NewCanvas();
+            var system = Added<objSystemStats>();
+            AnswerNextModal(f =>
+            {
+                var tree = AllControls(f).OfType<TreeView>().Single();
+                tree.SelectedNode = Row(tree, "System Data", "System", "Main Supply Voltage");
+                Click(f, "Ok");
+            });
+            Call(canvas, "ShowVariableWizard", Spawn, null);
+            var variable = Added<objVariable>();
+            Assert.Equal((system.ObjectID, 0), (variable.ValueSource.SourceObjectID, variable.ValueSource.OutputLinkID));
+            Assert.StartsWith("V_System_Main", variable.Name);
+
+            AnswerNextModal(f =>
+            {
+                var tree = AllControls(f).OfType<TreeView>().Single();
+                Assert.Equal("Main Supply Voltage (ID: 0)", tree.SelectedNode.Text);   // the current source is preselected
+                tree.SelectedNode = Row(tree, "System Data", "System", "5V Rail Voltage");
+                Click(f, "Ok");
+            });
+            Header(canvas, variable);
+            Assert.Equal(1, variable.ValueSource.OutputLinkID);
+            Assert.Single(Coordinator.Repository.GetAll().OfType<objVariable>());
+        }
+
+        /// <summary>Add CAN Input lists the CAN messages' signals; the new variable reads the chosen one.</summary>
+        [Fact]
+        public void CanInputSelectorAddsAVariableReadingTheSignal()
+        {
+            var canvas = NewCanvas();
+            var message = new objCANInputMessage(Coordinator.GetNewObjectVersion(), 0x100, "ECU1");
+            var rpm = new objCANInputVariable(message.ObjectVersion) { Name = "EngRPM", BitLength = 16, Multiplier = 1, ObjectID = Coordinator.Repository.GetNextUserObjectID() };
+            message.Variables.Add(rpm);
+            Coordinator.AddObjectToSystem(message);
+            var answer = AnswerNextModal(f =>
+            {
+                var tree = AllControls(f).OfType<TreeView>().Single();
+                tree.SelectedNode = Row(tree, "ECU1", "EngRPM");
+                Click(f, "Ok");
+            });
+            Call(canvas, "ShowCanInputSelector", Spawn, null);
+            Assert.Equal("Select CAN Variable", answer.Caption);
+            var variable = Added<objVariable>();
+            Assert.Equal(("V_EngRPM", rpm.ObjectID, 1), (variable.Name, variable.ValueSource.SourceObjectID, variable.ValueSource.OutputLinkID));
+        }
+
+        /// <summary>
+        /// A keypad made in the keypad wizard (a LED colour chosen in the colour picker), then Add CAN
+        /// KeyPad Button: the button clicked in the selector's preview gives a variable on its ON state.
+        /// </summary>
+        [Fact]
+        public void KeypadButtonSelectorAddsAVariableOnTheClickedButton()
+        {
+            var canvas = NewCanvas();
+            objCANKeyPad keypad;
+            using (var wizard = new frmWizCANKeyPad(null, "DashPad"))
+            {
+                wizard.Show();
+                Field<ComboBox>(wizard, "cmbPartNumber").SelectedItem = "Blink PKP-2300-SI";
+                keypad = wizard.GetConfiguredKeyPad();
+                typeof(frmWizCANKeyPad).GetField("_selectedButton", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(wizard, keypad.Buttons[1]);
+                var green = objCANKeyPadButton.GetDrawingColor(objCANKeyPadButton.KeypadLEDColor.Green);
+                AnswerNextModal(picker => AllControls(picker).OfType<Button>().First(b => b.BackColor == green).PerformClick());
+                Call(wizard, "LblState1Color_DoubleClick", null, EventArgs.Empty);
+                Field<TextBox>(wizard, "txtCanID").Text = "3C5";
+                Call(wizard, "btnFinish_Click", null, EventArgs.Empty);
+            }
+            Assert.Equal(objCANKeyPadButton.KeypadLEDColor.Green, keypad.Buttons[1].LEDColorState1);
+            Coordinator.AddObjectToSystem(keypad);
+
+            // 2 rows of 3: the preview's centre is on button 5.
+            AnswerNextModal(f =>
+            {
+                var preview = Field<PictureBox>(f, "picPreview");
+                Call(f, "PicPreview_MouseClick", preview, new MouseEventArgs(MouseButtons.Left, 1, preview.Width / 2, preview.Height / 2, 0));
+                Click(f, "OK");
+            });
+            Call(canvas, "ShowKeypadInputSelector", Spawn, null);
+            var variable = Added<objVariable>();
+            Assert.Equal(("DashPad_B5", keypad.Buttons[4].ObjectID, 2), (variable.Name, variable.ValueSource.SourceObjectID, variable.ValueSource.OutputLinkID));
+        }
+
+        /// <summary>
+        /// Maths block: a variable, an expression, a name (a name in use is refused); the block is
+        /// added once. Double-click reopens it and Save keeps the new expression.
+        /// </summary>
+        [Fact]
+        public void MathsBlockCreatesAndDoubleClickEdits()
+        {
+            var canvas = NewCanvas();
+            ModalAnswer duplicate = null;
+            var answer = AnswerNextModal(f =>
+            {
+                AnswerNextModal(name => { AllControls(name).OfType<TextBox>().Single().Text = "Rpm"; Click(name, "OK"); });
+                Call(f, "btnAddVariable_Click", null, EventArgs.Empty);
+                AllControls(f).OfType<TextBox>().Single(t => t.Name == "txtExpression").Text = "$Rpm / 60";
+                AnswerNextModal(name =>
+                {
+                    AllControls(name).OfType<TextBox>().Single().Text = "System";
+                    duplicate = AnswerNextModal(m =>
+                    {
+                        AnswerNextModal(again => { AllControls(again).OfType<TextBox>().Single().Text = "RevsPerSec"; Click(again, "OK"); });
+                        m.Close();
+                    });
+                    Click(name, "OK");
+                });
+                Click(f, "OK / Save");
+            });
+            Call(canvas, "ShowMathsBlockWizard", Spawn, null);
+            Assert.Null(answer.Error);
+            Assert.Equal("Error", duplicate.Caption);
+            var block = Assert.Single(Coordinator.Repository.GetAll().OfType<objMathsBlock>());
+            Assert.Equal(("RevsPerSec", "$Rpm / 60"), (block.Name, block.Expression));
+            Assert.Equal(new[] { "Rpm" }, block.VariableMappings.Keys);
+            Assert.Equal(30, Maths(block.Expression, new Dictionary<string, double> { ["Rpm"] = 1800 }));
+
+            var edit = AnswerNextModal(f =>
+            {
+                AllControls(f).OfType<TextBox>().Single(t => t.Name == "txtExpression").Text = "$Rpm / 30";
+                AnswerNextModal(name => Click(name, "OK"));
+                Click(f, "OK / Save");
+            });
+            Header(canvas, block);
+            Assert.Equal("Edit Maths Block", edit.Caption);
+            Assert.Equal(("RevsPerSec", "$Rpm / 30"), (block.Name, block.Expression));
+        }
+
+        [Fact]
+        public void LogicBlockCreatesWithItsVariableAndName()
+        {
+            var canvas = NewCanvas();
+            var answer = AnswerNextModal(f =>
+            {
+                AnswerNextModal(name => { AllControls(name).OfType<TextBox>().Single().Text = "Door"; Click(name, "OK"); });
+                Call(f, "btnAddVariable_Click", null, EventArgs.Empty);
+                AllControls(f).OfType<TextBox>().Single(t => t.Name == "txtExpression").Text = "NOT $Door";
+                AnswerNextModal(name => { AllControls(name).OfType<TextBox>().First().Text = "DoorOpen"; Click(name, "OK"); });
+                Click(f, "OK / Save");
+            });
+            Call(canvas, "ShowLogicBlockWizard", Spawn, null);
+            Assert.Null(answer.Error);
+            var block = Assert.Single(Coordinator.Repository.GetAll().OfType<objLogicBlock>());
+            Assert.Equal(("DoorOpen", "NOT $Door"), (block.Name, block.Expression));
+            Assert.Equal(new[] { "Door" }, block.VariableMappings.Keys);
+            Assert.Contains(canvas.VisualNodes, n => n.nodeObj == block);
+        }
+
+        /// <summary>The connector's name prompt refuses a name with other than letters and digits and asks again.</summary>
+        [Fact]
+        public void ConnectorNameIsCheckedThenAdded()
+        {
+            var canvas = NewCanvas();
+            ModalAnswer refused = null;
+            AnswerNextModal(f =>
+            {
+                AllControls(f).OfType<TextBox>().Single().Text = "Bad Name!";
+                refused = AnswerNextModal(m =>
+                {
+                    AnswerNextModal(again => { AllControls(again).OfType<TextBox>().Single().Text = "Loom2"; Click(again, "OK"); });
+                    m.Close();
+                });
+                Click(f, "OK");
+            });
+            Call(canvas, "ShowConnectorWizard", Spawn, null);
+            Assert.Equal("Invalid Name", refused.Caption);
+            Assert.Equal("Loom2", Assert.Single(Coordinator.Repository.GetAll().OfType<objConnector>()).Name);
+        }
+
+        /// <summary>Double-click on the System node opens its settings: Save writes them to the node's object, Cancel does not.</summary>
+        [Fact]
+        public void SystemStatsSaveAndCancel()
+        {
+            var canvas = NewCanvas();
+            var system = Added<objSystemStats>();
+            int before = system.StatusLEDBrightness;
+            AnswerNextModal(f => { Field<NumericUpDown>(f, "numStatusLEDBrightness").Value = 55; Click(f, "Cancel"); });
+            Header(canvas, system);
+            Assert.Equal(before, system.StatusLEDBrightness);
+
+            var answer = AnswerNextModal(f => { Field<NumericUpDown>(f, "numStatusLEDBrightness").Value = 55; Click(f, "Save"); });
+            Header(canvas, system);
+            Assert.Equal("System Settings", answer.Caption);
+            Assert.Equal(55, system.StatusLEDBrightness);
+        }
+
+        /// <summary>The interactive header colours the pins the design's inputs and outputs use, over the always-on ones.</summary>
+        [Fact]
+        public void InteractiveHeaderShowsTheDesignsPins()
+        {
+            NewCanvas();
+            PinsController.Instance.CreateApex24PinSet();
+            Coordinator.AddObjectToSystem(new objPowerOutput(Coordinator.GetNewObjectVersion()) { Name = "Fan", OutputPin = "B25" });
+            Coordinator.AddObjectToSystem(new objAnalogInput(Coordinator.GetNewObjectVersion()) { Name = "OilTemp", SourcePin = "A9" });
+            using var header = new frmInteractiveHeader();
+            header.Show();
+            var categories = Field<Dictionary<string, HeaderPinCategory>>(header, "_pinCategories");
+            Assert.Equal(HeaderPinCategory.PowerOutput, categories["B25"]);
+            Assert.Equal(HeaderPinCategory.AnalogInput, categories["A9"]);
+            Assert.Equal(HeaderPinCategory.AlwaysActive_CAN, categories["B30"]);
+            Assert.Equal(HeaderPinCategory.Unused, categories["B34"]);
         }
 
         private static double Logic(string expression, Dictionary<string, double> values)
