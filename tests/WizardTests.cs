@@ -150,7 +150,7 @@ namespace EVLAZA.Tests.Xunit
         private static void Header(cnVisualDesigner canvas, PDMobjBaseClass o) =>
             Call(canvas, "cnVisualDesigner_MouseDoubleClick", canvas, new MouseEventArgs(MouseButtons.Left, 2, (int)o.X + 10, (int)o.Y + 5, 0));
 
-        /// <summary>The IO wizards' Select Pin, a pin clicked in the selector, then Create.</summary>
+        /// <summary>The IO wizards' Select Pin, a pin clicked in the selector; Select Pin again and Cancel keeps it; then Create.</summary>
         [Theory]
         [InlineData("ShowAnalogWizard", typeof(objAnalogInput), "SourcePin", "A9")]
         [InlineData("ShowDigitalInputWizard", typeof(objDigitalInput), "SourcePin", "A15")]
@@ -160,14 +160,19 @@ namespace EVLAZA.Tests.Xunit
         {
             var canvas = NewCanvas();
             PinsController.Instance.CreateApex24PinSet();
+            ModalAnswer refused = null;
             var answer = AnswerNextModal(f =>
             {
                 AnswerNextModal(selector => ClickPin(selector, pin));
                 Call(f, "btnSelectPin_Click", null, EventArgs.Empty);
+                AnswerNextModal(selector => Click(selector, "Cancel"));
+                Call(f, "btnSelectPin_Click", null, EventArgs.Empty);
+                refused = AnswerNextModal(m => m.Close());
                 Click(f, "Create");
             });
             Call(canvas, menuHandler, Spawn, null);
             Assert.Null(answer.Error);
+            Assert.False(refused.Shown, refused.Caption);
             var added = Coordinator.Repository.GetAll().Single(o => o.GetType() == kind);
             Assert.Equal(pin, kind.GetProperty(pinProperty).GetValue(added));
             Assert.Contains(canvas.VisualNodes, n => n.nodeObj == added);
@@ -192,6 +197,11 @@ namespace EVLAZA.Tests.Xunit
 
             ClickPin(selector, "B34");                               // PowerOut 1, 15 A, free
             Assert.Equal((DialogResult.OK, "B34"), (selector.DialogResult, $"{selector.SelectedPin.ConnectorName}{selector.SelectedPin.PinNumber}"));
+
+            using var clearing = new frmPinSelector(PDMPinsType.PowerOutput, "B34");
+            clearing.Show();
+            Click(clearing, "Clear Pin");
+            Assert.Equal((DialogResult.OK, null), (clearing.DialogResult, clearing.SelectedPin));
         }
 
         [Fact]

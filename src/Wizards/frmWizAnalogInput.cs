@@ -236,7 +236,7 @@ namespace EVLAZA.Wizards
             List<string> disallowedPins = null;
             using var pinSelector = new frmPinSelector(PDMPinsType.AnalogInput, currentPin, disallowedPins);
 
-            // Nothing changes when the dialog is cancelled with a pin still selected.
+            // Nothing changes when the dialog is cancelled; Clear Pin answers OK with no pin.
             if (pinSelector.ShowDialog() == DialogResult.OK && pinSelector.SelectedPin != null)
             {
                 var selectedPin = pinSelector.SelectedPin;
@@ -246,7 +246,7 @@ namespace EVLAZA.Wizards
                 editableCopy.SourcePin = $"{selectedPin.ConnectorName}{selectedPin.PinNumber}";
                 UpdatePinImage();
             }
-            else if (pinSelector.SelectedPin == null)
+            else if (pinSelector.DialogResult == DialogResult.OK)
             {
                 editableCopy.SourcePin = "0";
                 UpdateSelectedPinInfoLabel(pinSelector.SelectedPin);

@@ -109,10 +109,10 @@ namespace EVLAZA.Wizards
                     editableDigitalInput.SourcePin = $"{selectedPin.ConnectorName}{selectedPin.PinNumber}";
                     UpdatePinImage();
                 }
-                else if (selector.SelectedPin == null)
+                else if (selector.DialogResult == DialogResult.OK)
                 {
-                    // "0" is the no-pin marker that btnFinish_Click and UpdatePinImage check. Any
-                    // close that leaves SelectedPin null, Cancel included, resets the pin to it.
+                    // "0" is the no-pin marker that btnFinish_Click and UpdatePinImage check. Clear
+                    // Pin (OK with no SelectedPin) resets the pin to it; Cancel leaves it.
                     editableDigitalInput.SourcePin = "0";
                     UpdateSelectedPinInfoLabel(selector.SelectedPin);
                     UpdatePinImage();

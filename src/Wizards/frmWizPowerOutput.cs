@@ -331,7 +331,7 @@ namespace EVLAZA.Wizards
 
                     UpdatePinImage();
                 }
-                else if (pinSelector.SelectedPin == null)
+                else if (pinSelector.DialogResult == DialogResult.OK)
                 {
                     editablePowerOutput.OutputPin = "0"; // No pin selected
                     UpdateSelectedPinInfoLabel(pinSelector.SelectedPin, true);

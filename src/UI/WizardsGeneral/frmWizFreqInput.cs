@@ -123,10 +123,10 @@ namespace EVLAZA.UI.WizardsGeneral
                     editableFreqInput.SourcePin = $"{SelectedPin.ConnectorName}{SelectedPin.PinNumber}";
                     UpdatePinImage();
                 }
-                else if (frmPinSelector.SelectedPin == null)
+                else if (frmPinSelector.DialogResult == DialogResult.OK)
                 {
-                    // Any close without a SelectedPin, cancelled or not, resets the pin to "0",
-                    // the unset value used throughout this form.
+                    // Clear Pin (OK without a SelectedPin) resets the pin to "0", the unset value
+                    // used throughout this form; Cancel leaves it.
                     editableFreqInput.SourcePin = "0";
                     UpdateSelectedPinInfoLabel(frmPinSelector.SelectedPin);
                     UpdatePinImage();
