@@ -86,7 +86,7 @@ namespace EVLAZA
                     GroupName = MouseGroupName,
                     OwnerTab = CurrentTab
                 };
-                PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
+                if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
                 {
                 }
             }
@@ -129,7 +129,7 @@ namespace EVLAZA
                         created.Threshold = dlg.SelectedThreshold;
 
                         
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
                         {
                         }
                     }
@@ -173,7 +173,7 @@ namespace EVLAZA
                         created.GroupName = MouseGroupName;
                         created.OwnerTab = CurrentTab;
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
                         {
                         }
                     }
@@ -217,7 +217,7 @@ namespace EVLAZA
             newVar.GroupName = MouseGroupName;
             newVar.OwnerTab = CurrentTab;
 
-            PDMApplicationCoordinator.Instance!.AddObjectToSystem(newVar);
+            if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(newVar))
             {
             }
         }
@@ -238,7 +238,7 @@ namespace EVLAZA
             // present this one is named "StateDecoder2".
             created.Name = "StateDecoder" + PDMApplicationCoordinator.Instance!.Repository.GetObjectsOfType<objDenumerator>().Count.ToString();
 
-            PDMApplicationCoordinator.Instance!.AddObjectToSystem(created);
+            if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(created))
             {
             }
         }
@@ -273,7 +273,7 @@ namespace EVLAZA
                 var (createdVar, kp, btn) = KeyPadSelectorHelper.PromptAndCreateLinkedVariable(spawnPoint, MouseGroupName, CurrentTab);
                 if (createdVar != null)
                 {
-                    PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVar);
+                    if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVar))
                     {
 
                     }
@@ -433,7 +433,7 @@ namespace EVLAZA
                         createdTimer.OwnerTab = CurrentTab;
                         createdTimer.GroupName = MouseGroupName;
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdTimer);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdTimer))
                         {
 
                         }
@@ -528,7 +528,7 @@ namespace EVLAZA
                         newTfr.OwnerTab = CurrentTab;
                         newTfr.GroupName = MouseGroupName;
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(newTfr);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(newTfr))
                         {
 
                         }
@@ -716,7 +716,7 @@ namespace EVLAZA
                         obj.GroupName = MouseGroupName;
                         obj.OwnerTab = CurrentTab;
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(obj);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(obj))
                         {
 
                         }
@@ -842,7 +842,7 @@ namespace EVLAZA
                 newCon.GroupName = MouseGroupName;
                 newCon.OwnerTab = CurrentTab;
 
-                PDMApplicationCoordinator.Instance!.AddObjectToSystem(newCon);
+                if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(newCon))
                 {
                    
                 }
@@ -876,7 +876,7 @@ namespace EVLAZA
                             OwnerTab = CurrentTab
                         };
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVariable);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdVariable))
                         {
                           
                         }
@@ -921,7 +921,7 @@ namespace EVLAZA
                         createdObject.GroupName = MouseGroupName;
                         createdObject.OwnerTab = CurrentTab;
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject))
                         {
                         }
                     }
@@ -967,7 +967,7 @@ namespace EVLAZA
                         createdObject.GroupName = MouseGroupName;
                         createdObject.OwnerTab = CurrentTab;
 
-                        PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject);
+                        if (PDMApplicationCoordinator.Instance!.AddObjectToSystem(createdObject))
                         {
                         }
                     }

@@ -8,7 +8,10 @@ using System.Text.Json.Serialization;
 using System.Windows.Forms;
 using EVLAZA.NodeLibrary;
 using EVLAZA.PDMObjects;
+using EVLAZA.PDMObjects.Database;
 using EVLAZA.UI.NodeVisualSystem.Common;
+using EVLAZA.UI.NodeVisualSystem.NodeExtender;
+using EVLAZA.UI.NodeVisualSystem.Placement;
 using Microsoft.Win32;
 using static EVLAZA.NodeLibrary.NodeVisualBase;
 
@@ -25,9 +28,9 @@ namespace EVLAZA;
 public partial class cnVisualDesigner : UserControl
 {
     public bool FindTrace(int objectId, bool autoZoomToFit = true, float fitPaddingPx = 100f)
-        => WithViewportBusy(() => FindTraceObject(objectId, autoZoomToFit, fitPaddingPx));
+        => WithViewportBusy(() => FindObject(objectId, autoZoomToFit, fitPaddingPx));
 
-    private bool FindTraceObject(int objectId, bool autoZoomToFit, float fitPaddingPx)
+    private bool FindObject(int objectId, bool autoZoomToFit, float fitPaddingPx)
     {
         NodeVisualBase node = tabs[CurrentTab].Nodes.FirstOrDefault(n => n.nodeObj?.ObjectID == objectId);
         if (node == null)

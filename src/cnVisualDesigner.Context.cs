@@ -57,8 +57,8 @@ namespace EVLAZA
 
             // Set the start coordinate so the TOP-LEFT of the new block is near the viewport center.
             // This guarantees the entirety of the new block will appear on the screen!
-            float startOriginX = Math.Min(Math.Max(viewportWorldCenter.X - blockSize.Width / 2f, 0f), maxOriginX);
-            float startOriginY = Math.Min(Math.Max(viewportWorldCenter.Y - blockSize.Height / 2f, 0f), maxOriginY);
+            float startOriginX = Math.Clamp(viewportWorldCenter.X - blockSize.Width / 2f, 0f, maxOriginX);
+            float startOriginY = Math.Clamp(viewportWorldCenter.Y - blockSize.Height / 2f, 0f, maxOriginY);
 
             // 1. Create a HashSet of IDs to ignore
             HashSet<int> excludedIds = excludeObjects?

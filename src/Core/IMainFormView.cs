@@ -1,4 +1,7 @@
+using LANBERALib;
+using LANBERARuntime;
 using EVLAZA.UI.Helpers;
+using cnControls;
 using System.Collections.Generic;
 
 

@@ -750,9 +750,11 @@ namespace EVLAZA.Core
         /// 1) adding directly to repo when Offline
         /// 2) Sending to PDM device then adding to repo when online
         /// </summary>
-        public void AddObjectToSystem(PDMobjBaseClass obj)
+        public bool AddObjectToSystem(PDMobjBaseClass obj)
         {
             AddObjectsToSystem(new List<PDMobjBaseClass> { obj }); // pass new list containing the single object.
+            // True once the object is in the repository: at once offline, after the PDM's confirmation online.
+            return _repo.GetById(obj.ObjectID) != null;
         }
 
         /// <summary>

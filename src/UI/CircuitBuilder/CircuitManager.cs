@@ -5,7 +5,6 @@ using System.Text.Json;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
-using EVLAZA.Core.StateMachine;
 
 namespace EVLAZA.UI.CircuitBuilder
 {

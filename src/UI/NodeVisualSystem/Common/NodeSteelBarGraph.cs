@@ -90,9 +90,9 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 				{
 					range = 1f;
 				}
-				float fraction = (Math.Min(Math.Max(bar.Current, bar.Min), bar.Max) - bar.Min) / range;
+				float fraction = (Math.Clamp(bar.Current, bar.Min, bar.Max) - bar.Min) / range;
 				float warnFraction = (bar.Warn - bar.Min) / range;
-				float barHeight = Math.Min(Math.Max(fraction, 0f), 1f) * maxBarHeight;
+				float barHeight = Math.Clamp(fraction, 0f, 1f) * maxBarHeight;
 				// Bars never vanish: the height is at least 1 px at zero and 2 px for any positive
 				// value.
 				if (barHeight < 2f)

@@ -102,7 +102,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 				float warnFraction = (bar.Warn - bar.Min) / (bar.Max - bar.Min);
 				// For example, Min 0, Max 100, Current 50 and an area 120 high give a bar (120 -
 				// 20) * 0.5 = 50 tall.
-				float barHeight = Math.Min(Math.Max(fraction, 0f), 1f) * maxBarHeight;
+				float barHeight = Math.Clamp(fraction, 0f, 1f) * maxBarHeight;
 				RectangleF barRect = new RectangleF(x, area.Bottom - barHeight - 10f, slotWidth - 6f, barHeight);
 				RectangleF trackRect = new RectangleF(x, area.Top + 10f, slotWidth - 6f, maxBarHeight);
 				// The warn colour applies once the value reaches or passes Warn, and the track
