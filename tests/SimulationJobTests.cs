@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using EVLAZA.Core;
 using EVLAZA.Core.Simulation;
 using EVLAZA.PDMObjects;
+using EVLAZA.UI.Forms;
 using Xunit;
 
 namespace EVLAZA.Tests.Xunit
@@ -17,7 +20,7 @@ namespace EVLAZA.Tests.Xunit
     public class SimulationJobTests
     {
         private const int Version = 2;
-        private const int SwitchId = 100, GateId = 101, LampId = 102, TimerId = 103, CounterId = 104, MessageId = 105, RpmId = 106;
+        private const int SwitchId = 100, GateId = 101, LampId = 102, TimerId = 103, CounterId = 104, MessageId = 105, RpmId = 106, ControllerId = 107;
 
         private static PDMApplicationCoordinator LoadDesign()
         {
@@ -46,10 +49,12 @@ namespace EVLAZA.Tests.Xunit
                 DataFormat = objCANInputMessage.CANDataInputFormats.UnsignedInt
             });
 
+            var controller = new objCANPOTriggering(Version) { ObjectID = ControllerId, Name = "PO CAN", CANBus = CANBus.CAN1, BaseAddress = 0x300, EnabledOutputsMask = 0x7 };
+
             string path = Path.Combine(Path.GetTempPath(), "simjob-" + Guid.NewGuid().ToString("N") + ".pdmproj");
             try
             {
-                Assert.True(new PDMSerializationService().SaveToJsonFile(path, new PDMobjBaseClass[] { sw, gate, lamp, timer, counter, message }, Version));
+                Assert.True(new PDMSerializationService().SaveToJsonFile(path, new PDMobjBaseClass[] { sw, gate, lamp, timer, counter, message, controller }, Version));
                 var coordinator = PDMApplicationCoordinator.Instance;
                 Assert.True(coordinator.LoadConfiguration(path));
                 return coordinator;
@@ -158,6 +163,33 @@ namespace EVLAZA.Tests.Xunit
             finally
             {
                 sim.Stop();
+            }
+        }
+
+        [Fact]
+        public void InjectorFrameAtAPOCANControllersAddressReachesIt()
+        {
+            var c = LoadDesign();
+            c.SimulationService.Start();
+            using var injector = new CANSimulationInjectorForm(c);
+            T Field<T>(string name) => (T)typeof(CANSimulationInjectorForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(injector);
+            try
+            {
+                injector.Show();
+                foreach (var (id, data, mask) in new[] { ("300", "05 00 00 00 00 00 00 00", 5f), ("300", "02", 2f), ("301", "07", 2f) })
+                {
+                    Field<TextBox>("txtCanId").Text = id;
+                    Field<TextBox>("txtData").Text = data;
+                    Field<Button>("btnInject").PerformClick();
+                    Assert.Equal(id == "300", Field<Label>("lblStatus").Text.StartsWith("Frame injected"));
+                    c.SimulationService.StepOnce();
+                    Assert.Equal(mask, Out(c, ControllerId, (int)objCANPOTriggering.OutputIndex.LiveBitmask));
+                }
+                Assert.Equal(1f, Out(c, ControllerId, (int)objCANPOTriggering.OutputIndex.StreamValid));
+            }
+            finally
+            {
+                c.SimulationService.Stop();
             }
         }
     }

@@ -126,8 +126,9 @@ public sealed class PDMSimulationService : IDisposable
         SimulationTicked?.Invoke(this, EventArgs.Empty);
     }
     /// <summary>
-    /// Copies the frame to every CAN input message that matches bus, ID and extended flag. It
-    /// returns how many matched; on 0, nothing changes.
+    /// Copies the frame to every CAN input message that matches bus, ID and extended flag, and to
+    /// every PO CAN controller whose bus and base address match. It returns how many matched; on
+    /// 0, nothing changes.
     /// </summary>
     public int InjectCANFrame(CANBus bus, int canId, bool isExtended, IReadOnlyList<byte> data)
     {
@@ -136,6 +137,9 @@ public sealed class PDMSimulationService : IDisposable
             .Where(message => message.CANBus == bus &&
                               message.CANID == canId &&
                               message.IsExtended == isExtended)
+            .Cast<PDMobjBaseClass>()
+            .Concat(_repository.GetObjectsOfType<objCANPOTriggering>()
+                .Where(controller => controller.CANBus == bus && controller.BaseAddress == canId))
             .ToList();
 
         foreach (var message in matchingMessages)
