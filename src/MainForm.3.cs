@@ -152,6 +152,14 @@ namespace EVLAZA
             }
         }
 
+        private void pinsEditorToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            using (var pinsEditor = new Wizards.frmExpertPinsEditor())
+            {
+                pinsEditor.ShowDialog();
+            }
+        }
+
         private void realTimeViewerToolStripMenuItem_Click(object sender, EventArgs e)
         {
             frmExpertRealTimeInspector rtInspector = new frmExpertRealTimeInspector();

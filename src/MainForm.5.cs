@@ -103,6 +103,7 @@ namespace EVLAZA
             this.newDCBtestToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.runUnitTestsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.pageManagerToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.pinsEditorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.generateSetupSheetToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.openManualToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -690,7 +691,8 @@ namespace EVLAZA
             this.storageStatsToolStripMenuItem,
             this.newDCBtestToolStripMenuItem,
             this.runUnitTestsToolStripMenuItem,
-            this.pageManagerToolStripMenuItem});
+            this.pageManagerToolStripMenuItem,
+            this.pinsEditorToolStripMenuItem});
             this.expertModeToolStripMenuItem.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Italic);
             this.expertModeToolStripMenuItem.Name = "expertModeToolStripMenuItem";
             this.expertModeToolStripMenuItem.Size = new System.Drawing.Size(83, 20);
@@ -757,6 +759,13 @@ namespace EVLAZA
             this.pageManagerToolStripMenuItem.Name = "pageManagerToolStripMenuItem";
             this.pageManagerToolStripMenuItem.Size = new System.Drawing.Size(193, 22);
             this.pageManagerToolStripMenuItem.Text = "PageManager";
+            // 
+            // pinsEditorToolStripMenuItem
+            // 
+            this.pinsEditorToolStripMenuItem.Name = "pinsEditorToolStripMenuItem";
+            this.pinsEditorToolStripMenuItem.Size = new System.Drawing.Size(193, 22);
+            this.pinsEditorToolStripMenuItem.Text = "Pins Editor";
+            this.pinsEditorToolStripMenuItem.Click += new System.EventHandler(this.pinsEditorToolStripMenuItem_Click);
             // 
             // generateSetupSheetToolStripMenuItem
             // 

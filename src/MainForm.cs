@@ -176,6 +176,7 @@ namespace EVLAZA
         private ToolStripMenuItem checkForUpdatesToolStripMenuItem;
         private ToolStripMenuItem generateProjectDBCFileToolStripMenuItem;
         private ToolStripMenuItem showInteractiveHeaderToolStripMenuItem;
+        private ToolStripMenuItem pinsEditorToolStripMenuItem;
 
         public cnVisualDesigner TutorialDesigner => cnVisualDesigner1;
         public event EventHandler TutorialMainMenuOpened;

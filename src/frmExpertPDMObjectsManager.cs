@@ -1,4 +1,5 @@
 using EVLAZA.Core;
+using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
 using System.Text.Json;
 using static EVLAZA.PDMObjects.objAnalogInput;
@@ -115,7 +116,19 @@ namespace EVLAZA
 
         private void exportJSONToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            using (SaveFileDialog dialog = new SaveFileDialog())
+            {
+                dialog.Filter = "JSON Files (*.json)|*.json";
+                dialog.Title = "Export JSON";
+                dialog.DefaultExt = "json";
+                ProjectFolderHelper.ApplyDefaultStartFolder(dialog);
 
+                // The repository's objects are written as the design file writes them.
+                if (dialog.ShowDialog() == DialogResult.OK && !PDMApplicationCoordinator.Instance.SaveConfiguration(dialog.FileName))
+                {
+                    MessageBox.Show("Failed to export JSON.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
         }
 
         private void importJSONToolStripMenuItem_Click(object sender, EventArgs e)
@@ -126,7 +139,18 @@ namespace EVLAZA
 
         public void ShowOpenFileDialogAndImport()
         {
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = "JSON Files (*.json)|*.json";
+                dialog.Title = "Import JSON";
+                ProjectFolderHelper.ApplyDefaultStartFolder(dialog);
 
+                // Read back as a design file is loaded: the file's objects replace the repository's.
+                if (dialog.ShowDialog() == DialogResult.OK && !PDMApplicationCoordinator.Instance.LoadConfiguration(dialog.FileName))
+                {
+                    MessageBox.Show("Error importing JSON.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
         }
 
         private void digitalInputToolStripMenuItem_Click(object sender, EventArgs e)

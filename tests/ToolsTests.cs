@@ -6,6 +6,7 @@ using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
+using EVLAZA.PDMObjects.Pins;
 using EVLAZA.UI;
 using EVLAZA.UI.CircuitBuilder;
 using EVLAZA.UI.CircuitBuilder.Dynamic;
@@ -625,6 +626,83 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(new[] { "Main", "New page..." }, Tabs());
             Assert.Equal(0, canvas.CurrentTab);
             Assert.Null(Coordinator.Repository.GetById(constant.ObjectID));
+        }
+
+        // ---------------- Expert Mode > PDM Objects Manager, Pins Editor ----------------
+
+        /// <summary>Runs <paramref name="action"/>, and once the window titled <paramref name="title"/> that it opens is up, does <paramref name="act"/> on it.</summary>
+        private static void OnWindow(string title, Action<Form> act, Action action)
+        {
+            using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var window = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title && f.Visible);
+                if (window == null) return;
+                timer.Stop();
+                act(window);
+            };
+            timer.Start();
+            action();
+        }
+
+        /// <summary>Types <paramref name="path"/> into a file dialog's file name box and presses Open or Save; a null path presses Cancel.</summary>
+        private static void PickFile(Form dialog, string path)
+        {
+            var all = dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>().Prepend(c)).ToList();
+            if (path != null) all.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            all.OfType<Button>().First(b => path == null ? b.Text == "Cancel" : b.Text.Replace("&", "") is "Open" or "Save").PerformClick();
+        }
+
+        [Fact]
+        public void ObjectsManagerExportsJsonAndImportsItBackIntoItsTree()
+        {
+            BlankDesign();
+            int v = Coordinator.GetNewObjectVersion();
+            Coordinator.AddObjectToSystem(new objDigitalInput(v) { Name = "Horn Switch", SourcePin = "A9" });
+            Coordinator.AddObjectToSystem(new objPowerOutput(v) { Name = "Horn", OutputPin = "A20" });
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".json");
+            using var manager = Shown(new frmExpertPDMObjectsManager());
+            string[] Tree() => Field<TreeView>(manager, "treeView1").Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Select(n => n.Text).ToArray();
+            var import = Field<ToolStripMenuItem>(manager, "importJSONToolStripMenuItem");
+            OnWindow("Export JSON", d => PickFile(d, file), () => Field<ToolStripMenuItem>(manager, "exportJSONToolStripMenuItem").PerformClick());
+
+            BlankDesign();
+            OnWindow("Import JSON", d => PickFile(d, null), () => import.PerformClick());
+            Assert.DoesNotContain("Horn", Tree());
+            OnWindow("Import JSON", d => PickFile(d, file), () => import.PerformClick());
+            File.Delete(file);
+            Assert.Contains("Horn Switch", Tree());
+            Assert.Equal("A20", Coordinator.Repository.GetAll().OfType<objPowerOutput>().Single(o => o.Name == "Horn").OutputPin);
+        }
+
+        [Fact]
+        public void PinsEditorFromTheExpertMenuKeepsTitleAndDescription()
+        {
+            Coordinator.CreateApex24PinList();
+            using var main = new MainForm(false);
+            Coordinator.SetMainFormView(null); // its constructor made it the coordinator's view; the other tests run with none
+            var item = Field<ToolStripMenuItem>(main, "expertModeToolStripMenuItem").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Pins Editor");
+            DataGridViewRow B5(Form editor) => editor.Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Single(r => r.DataBoundItem.ToString() == "B5");
+            try
+            {
+                OnWindow("Pins Editor", editor =>
+                {
+                    var row = B5(editor);
+                    row.Cells[1].Value = "Horn";
+                    row.Cells[2].Value = "Horn relay feed";
+                    editor.Controls.OfType<Button>().Single(b => b.Text == "Save and Close").PerformClick();
+                }, () => item.PerformClick());
+
+                var pin = PinsController.Instance.GetPins().Single(p => p.ToString() == "B5");
+                Assert.Equal(("Horn", "Horn relay feed"), (pin.UserTitle, pin.UserDescription));
+                string seen = null;
+                OnWindow("Pins Editor", editor => { seen = (string)B5(editor).Cells[2].Value; editor.Close(); }, () => item.PerformClick());
+                Assert.Equal("Horn relay feed", seen);
+            }
+            finally
+            {
+                Coordinator.CreateApex24PinList();
+            }
         }
 
         // ---------------- Help ----------------

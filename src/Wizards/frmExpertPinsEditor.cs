@@ -26,8 +26,8 @@ namespace EVLAZA.Wizards
         }
 
         /// <summary>
-        /// Builds fresh objRWPin instances so grid edits never touch the controller's objects. Only
-        /// these five properties are carried over.
+        /// Builds fresh objRWPin instances so grid edits never touch the controller's objects. Every
+        /// property is carried over, as SetPins replaces the controller's pins with these.
         /// </summary>
         private void frmPinsEditor_Load(object sender, EventArgs e)
         {
@@ -42,7 +42,11 @@ namespace EVLAZA.Wizards
                     MENaming = p.MENaming,
                     UserTitle = p.UserTitle,
                     UserDescription = p.UserDescription,
-                    pinType = p.pinType
+                    pinType = p.pinType,
+                    ConnectorName = p.ConnectorName,
+                    MaxCurrent = p.MaxCurrent,
+                    isAvailOn16Channel = p.isAvailOn16Channel,
+                    isBraked = p.isBraked
                 }).ToList()
             );
 
