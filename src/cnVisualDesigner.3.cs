@@ -892,6 +892,7 @@ namespace EVLAZA
                         // Only the value source changes on edit. The name built at creation is
                         // kept even if the source is different.
                         passedVariable.ValueSource = form.SelectedTriggerSource;
+                        passedVariable.InvalidateInputLinkCache();
                         RefreshObjectsVisualNode(passedVariable);
                     }
                 }

@@ -254,7 +254,7 @@ namespace EVLAZA
                 // variables before the expression is parsed against them.
                 _existingMathsBlock.ClearVariableMappings();
                 foreach (var kv in createdVariables) _existingMathsBlock.SetVariableMapping(kv.Key, kv.Value);
-                _existingMathsBlock.ParseExpression(txt);
+                _existingMathsBlock.ParsedExpressionJson = _existingMathsBlock.ParseExpression(txt);
                 // Parse failures are reported as text starting with "Error:" rather than as an
                 // exception.
                 if (_existingMathsBlock.ParsedExpressionJson.StartsWith("Error:"))

@@ -9,6 +9,7 @@ using EVLAZA.PDMObjects;
 using EVLAZA.UI;
 using EVLAZA.UI.DBCHandling;
 using EVLAZA.UI.Wizards;
+using EVLAZA.Wizards;
 using Xunit;
 
 namespace EVLAZA.Tests.Xunit
@@ -222,6 +223,29 @@ CM_ BO_ 256 ""Engine frame"";
             {
                 app.ResetRepoToBlank();
             }
+        }
+
+        /// <summary>Manage CAN Inputs: two messages added, Ctrl+Z takes the last one away and Ctrl+Y brings it back.</summary>
+        [Fact]
+        public void CanInputManagerUndoesAndRedoesAnAddedMessage()
+        {
+            var app = PDMApplicationCoordinator.Instance;
+            if (app.CurrentState != WorkingOfflineState.Instance)
+                app.ChangeState(WorkingOfflineState.Instance);
+            app.ResetRepoToBlank();
+            using var manager = new frmWizCANInput(null);
+            manager.Show();
+            foreach (var id in new[] { "101", "102" })
+            {
+                CanvasTests.AnswerNextModal(box => { CanvasTests.AllControls(box).OfType<TextBox>().Single().Text = id; CanvasTests.Click(box, "OK"); });
+                CanvasTests.Click(manager, "Add Message");
+            }
+            var messages = typeof(frmWizCANInput).GetField("PDMCANMessages", BindingFlags.NonPublic | BindingFlags.Instance);
+            var keyDown = typeof(frmWizCANInput).GetMethod("frmWizCANInput_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+            keyDown.Invoke(manager, new object[] { manager, new KeyEventArgs(Keys.Control | Keys.Z) });
+            Assert.Equal(new[] { 0x101 }, ((List<objCANInputMessage>)messages.GetValue(manager)).Select(m => m.CANID));
+            keyDown.Invoke(manager, new object[] { manager, new KeyEventArgs(Keys.Control | Keys.Y) });
+            Assert.Equal(new[] { 0x101, 0x102 }, ((List<objCANInputMessage>)messages.GetValue(manager)).Select(m => m.CANID));
         }
 
         // ── Rules ────────────────────────────────────────────────────────────

@@ -92,6 +92,41 @@ namespace EVLAZA.Tests.Xunit
             Assert.Contains(canvas.VisualNodes, n => n.nodeObj == added);
         }
 
+        /// <summary>
+        /// The wizards' drop-down lists: the item picked reaches the object on Create and again on a
+        /// double-click's Save; the keypad wizard's backlight colour and button type too.
+        /// </summary>
+        [Fact]
+        public void DropDownChoicesReachTheObject()
+        {
+            foreach (var (menuHandler, list, property, made, edited) in new (string, string, string, object, object)[]
+            {
+                ("ShowTimerWizard", "cmbMode", "Mode", objTimer.TimerMode.CountDownLooping, objTimer.TimerMode.CountDown),
+                ("ShowPidWizard", "cmbDirection", "Direction", objPidRegulator.ControlDirection.Reverse, objPidRegulator.ControlDirection.Normal),
+                ("ShowBiDirMotorWizard", "cmbPolarity", "RelayPolarity", objBiDirMotor.DirectionPolarity.RelayOffIsReverse, objBiDirMotor.DirectionPolarity.RelayOffIsForward),
+                ("ShowCANPOTriggeringWizard", "cmbCANBus", "CANBus", CANBus.CAN2, CANBus.CAN1),
+                ("ShowCANPOTriggeringWizard", "cmbTimeoutMode", "TimeoutMode", CANPOTimeoutMode.ForceOff, CANPOTimeoutMode.HoldLastState),
+            })
+            {
+                var canvas = NewCanvas();
+                int before = Coordinator.Repository.GetAll().Count();
+                AnswerNextModal(f => { Field<ComboBox>(f, list).SelectedItem = made; Click(f, "Create"); });
+                Call(canvas, menuHandler, Spawn, null);
+                var added = Coordinator.Repository.GetAll().Skip(before).Single();
+                AnswerNextModal(f => { Field<ComboBox>(f, list).SelectedItem = edited; Click(f, "Save"); });
+                object madeValue = added.GetType().GetProperty(property).GetValue(added);
+                Header(canvas, added);
+                Assert.Equal((made, edited), (madeValue, added.GetType().GetProperty(property).GetValue(added)));
+            }
+
+            using var keypadWizard = new frmWizCANKeyPad(null, "DashPad");
+            keypadWizard.Show();
+            Field<ComboBox>(keypadWizard, "cmbBLColour").SelectedItem = objCANKeyPad.BLColor.Blue;
+            Field<ComboBox>(keypadWizard, "cmbButtonType").SelectedItem = objCANKeyPadButton.eCANButtonType.Latching;
+            var keypad = keypadWizard.GetConfiguredKeyPad();
+            Assert.Equal((objCANKeyPad.BLColor.Blue, objCANKeyPadButton.eCANButtonType.Latching), (keypad.BacklightColor, keypad.Buttons[0].ButtonType));
+        }
+
         /// <summary>The menu's quick adds (no wizard): AND/OR/NOT gates and ADD/SUB/MULTI/DIV blocks with their expressions, the state decoder and the toggle latch.</summary>
         [Fact]
         public void QuickAddsGatesAndMathsBlocks()
@@ -246,7 +281,21 @@ namespace EVLAZA.Tests.Xunit
             });
             Header(canvas, variable);
             Assert.Equal(1, variable.ValueSource.OutputLinkID);
+            Assert.Equal(1, variable.getInputLinks().Single().triggerSource.OutputLinkID);   // the canvas's wire comes from the new source
             Assert.Single(Coordinator.Repository.GetAll().OfType<objVariable>());
+        }
+
+        /// <summary>Double-click on an analog input, another unit: the node's second output is named with it.</summary>
+        [Fact]
+        public void AnalogInputEditNamesItsOutputWithTheNewUnit()
+        {
+            var canvas = NewCanvas();
+            var input = new objAnalogInput(Coordinator.GetNewObjectVersion()) { Name = "OilPressure", SourcePin = "A9", X = Spawn.X, Y = Spawn.Y };
+            Coordinator.AddObjectToSystem(input);
+            AnswerNextModal(f => { ((frmWizAnalogInput)f).txtUnit.Text = "kPa"; Click(f, "Save"); });
+            Header(canvas, input);
+            Assert.Equal("kPa", input.ReportingUnit);
+            Assert.Equal("After TfrFnc (kPa)", canvas.VisualNodes.Single(n => n.nodeObj == input).GetSockets().Last().Name);
         }
 
         /// <summary>Add CAN Input lists the CAN messages' signals; the new variable reads the chosen one.</summary>
@@ -349,6 +398,31 @@ namespace EVLAZA.Tests.Xunit
             Header(canvas, block);
             Assert.Equal("Edit Maths Block", edit.Caption);
             Assert.Equal(("RevsPerSec", "$Rpm / 30"), (block.Name, block.Expression));
+
+            // An expression that does not parse is refused with the parser's message.
+            ModalAnswer refused = null;
+            AnswerNextModal(f =>
+            {
+                AllControls(f).OfType<TextBox>().Single(t => t.Name == "txtExpression").Text = "$Rpm /";
+                AnswerNextModal(name => { refused = AnswerNextModal(m => m.Close()); Click(name, "OK"); });
+                Click(f, "OK / Save");
+                Click(f, "Cancel");
+            });
+            Header(canvas, block);
+            Assert.Equal("Parsing Error", refused.Caption);
+
+            // An ADD block from the menu (made with an empty expression) takes an edit.
+            Call(canvas, "AddMathBlock", "ADD", new PointF(600, 400));
+            var add = Coordinator.Repository.GetAll().OfType<objMathsBlock>().Single(b => b.Name == "ADD Block");
+            AnswerNextModal(f =>
+            {
+                AllControls(f).OfType<TextBox>().Single(t => t.Name == "txtExpression").Text = "$A - $B";
+                AnswerNextModal(name => Click(name, "OK"));
+                Click(f, "OK / Save");
+            });
+            Header(canvas, add);
+            Assert.Equal("$A - $B", add.Expression);
+            Assert.DoesNotContain("Error", add.ParsedExpressionJson);
         }
 
         [Fact]

@@ -366,6 +366,7 @@ namespace EVLAZA.Wizards
             target.Name = source.Name;
             target.SourcePin = source.SourcePin;
             target.ReportingUnit = source.ReportingUnit;
+            target.OutputLinks[1].OutputLinkName = source.OutputLinks[1].OutputLinkName;
             target.Pullup = source.Pullup;
             target.FilterLevel = source.FilterLevel;
             // This assigns by reference, so the original takes over the copy's transfer function

@@ -599,6 +599,7 @@ namespace EVLAZA.Wizards
 
         private void PushUndo()
         {
+            undoManager.PushState(PDMCANMessages.DeepCloneList());
             hasUnsavedChanges = true;
         }
 

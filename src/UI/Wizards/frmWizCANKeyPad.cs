@@ -146,6 +146,8 @@ public partial class frmWizCANKeyPad : Form
         cmbBLColour.DataBindings.Clear();
         cmbBLColour.DataBindings.Add("SelectedItem", _keyPad, "BacklightColor", true, DataSourceUpdateMode.OnPropertyChanged);
         cmbBLColour.DataSource = Enum.GetValues(typeof(objCANKeyPad.BLColor));
+        // Mono raises no change event for SelectedItem, so the pick is written on SelectedIndexChanged.
+        cmbBLColour.SelectedIndexChanged += (_, __) => cmbBLColour.DataBindings["SelectedItem"].WriteValue();
 
         radioCan1.CheckedChanged += (s, h) =>
         {
@@ -1148,6 +1150,9 @@ public partial class frmWizCANKeyPad : Form
 
     private void cmbButtonType_SelectedIndexChanged(object sender, EventArgs e)
     {
+        // Mono raises no change event for SelectedItem, so the pick is written here; the binding
+        // is absent while BindSelectedButtonControls rebinds.
+        cmbButtonType.DataBindings["SelectedItem"]?.WriteValue();
         // Index 2 follows the order of eCANButtonType as returned by Enum.GetValues, so reordering
         // the enum changes which action shows the on-state controls. Every type change resets the
         // on-state count to 1.

@@ -199,6 +199,8 @@ namespace EVLAZA.UI.Wizards
             numBitCount.DataBindings.Add("Value", _editableObject, "BitCount", false, DataSourceUpdateMode.OnPropertyChanged);
             numTimeoutMs.DataBindings.Add("Value", _editableObject, "TimeoutMs", false, DataSourceUpdateMode.OnPropertyChanged);
             cmbTimeoutMode.DataBindings.Add("SelectedItem", _editableObject, "TimeoutMode", false, DataSourceUpdateMode.OnPropertyChanged);
+            // Mono raises no change event for SelectedItem, so the picks are written on SelectedIndexChanged.
+            foreach (var cmb in new[] { cmbCANBus, cmbTimeoutMode }) cmb.SelectedIndexChanged += (_, _) => cmb.DataBindings["SelectedItem"].WriteValue();
         }
 
         /// <summary>

@@ -60,6 +60,8 @@ namespace EVLAZA.UI.Wizards
             txtCustomTerm.DataBindings.Add("Text", _editablePid, nameof(_editablePid.CustomCompensation), true, DataSourceUpdateMode.OnPropertyChanged);
             cmbDirection.DataSource = Enum.GetValues(typeof(objPidRegulator.ControlDirection));
             cmbDirection.DataBindings.Add("SelectedItem", _editablePid, nameof(_editablePid.Direction), true, DataSourceUpdateMode.OnPropertyChanged);
+            // Mono raises no change event for SelectedItem, so the pick is written on SelectedIndexChanged.
+            cmbDirection.SelectedIndexChanged += (_, _) => cmbDirection.DataBindings["SelectedItem"].WriteValue();
 
             // The gain and limit boxes accept only digits, one leading '-' and one '.'. The time
             // step box uses an integer-only filter.

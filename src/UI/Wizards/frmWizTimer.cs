@@ -66,6 +66,8 @@ namespace EVLAZA.UI.Wizards
             // on focus loss.
             txtName.DataBindings.Add("Text", _editableTimer, nameof(_editableTimer.Name), false, DataSourceUpdateMode.OnPropertyChanged);
             cmbMode.DataBindings.Add("SelectedItem", _editableTimer, nameof(_editableTimer.Mode), false, DataSourceUpdateMode.OnPropertyChanged);
+            // Mono raises no change event for SelectedItem, so the pick is written on SelectedIndexChanged.
+            cmbMode.SelectedIndexChanged += (_, _) => cmbMode.DataBindings["SelectedItem"].WriteValue();
             resetTimeMsIn.DataBindings.Add("Value", _editableTimer, nameof(_editableTimer.ResetTimeMs), false, DataSourceUpdateMode.OnPropertyChanged);
         }
 

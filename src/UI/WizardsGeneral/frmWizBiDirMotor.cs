@@ -64,6 +64,8 @@ namespace EVLAZA.UI.WizardsGeneral
 
             txtName.DataBindings.Add("Text", _editableMotor, nameof(_editableMotor.Name), false, DataSourceUpdateMode.OnPropertyChanged);
             cmbPolarity.DataBindings.Add("SelectedItem", _editableMotor, nameof(_editableMotor.RelayPolarity), false, DataSourceUpdateMode.OnPropertyChanged);
+            // Mono raises no change event for SelectedItem, so the pick is written on SelectedIndexChanged.
+            cmbPolarity.SelectedIndexChanged += (_, _) => cmbPolarity.DataBindings["SelectedItem"].WriteValue();
             numMaxRunTimeMs.DataBindings.Add("Value", _editableMotor, nameof(_editableMotor.MaxRunTimeMs), false, DataSourceUpdateMode.OnPropertyChanged);
             numDeadtimeMs.DataBindings.Add("Value", _editableMotor, nameof(_editableMotor.DirectionChangeDeadtimeMs), false, DataSourceUpdateMode.OnPropertyChanged);
             chkAllowReverseWhileRunning.DataBindings.Add("Checked", _editableMotor, nameof(_editableMotor.AllowReverseWhileRunning), false, DataSourceUpdateMode.OnPropertyChanged);
