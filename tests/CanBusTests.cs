@@ -241,10 +241,9 @@ CM_ BO_ 256 ""Engine frame"";
                 CanvasTests.Click(manager, "Add Message");
             }
             var messages = typeof(frmWizCANInput).GetField("PDMCANMessages", BindingFlags.NonPublic | BindingFlags.Instance);
-            var keyDown = typeof(frmWizCANInput).GetMethod("frmWizCANInput_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
-            keyDown.Invoke(manager, new object[] { manager, new KeyEventArgs(Keys.Control | Keys.Z) });
+            CanvasTests.Call(manager, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Z));
             Assert.Equal(new[] { 0x101 }, ((List<objCANInputMessage>)messages.GetValue(manager)).Select(m => m.CANID));
-            keyDown.Invoke(manager, new object[] { manager, new KeyEventArgs(Keys.Control | Keys.Y) });
+            CanvasTests.Call(manager, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Y));
             Assert.Equal(new[] { 0x101, 0x102 }, ((List<objCANInputMessage>)messages.GetValue(manager)).Select(m => m.CANID));
         }
 

@@ -2432,6 +2432,7 @@ namespace EVLAZA.Wizards
             StartPosition = FormStartPosition.CenterParent;
             Text = "CAN Inputs Manager";
             Load += frmWizCANInput_Load;
+            KeyDown += frmWizCANInput_KeyDown;
             grpMsgSettings.ResumeLayout(false);
             grpMsgSettings.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)picCANMessageArea).EndInit();
