@@ -599,6 +599,7 @@ namespace EVLAZA.Wizards
 
         private void PushUndo()
         {
+            undoManager.PushState(PDMCANMessages.DeepCloneList());
             hasUnsavedChanges = true;
         }
 
@@ -2431,6 +2432,7 @@ namespace EVLAZA.Wizards
             StartPosition = FormStartPosition.CenterParent;
             Text = "CAN Inputs Manager";
             Load += frmWizCANInput_Load;
+            KeyDown += frmWizCANInput_KeyDown;
             grpMsgSettings.ResumeLayout(false);
             grpMsgSettings.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)picCANMessageArea).EndInit();
