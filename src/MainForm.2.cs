@@ -614,6 +614,7 @@ namespace EVLAZA
 
                         // Update status label and window title
                         UpdateLoadedFileStatusText();
+                        isDesignDirty = false;
                         UpdateWindowTitle();
 
                         MessageBox.Show("Graph and PDM objects loaded successfully!", "Success",

@@ -57,6 +57,7 @@ namespace EVLAZA
 							_currentProjectFilePath = dialog.FileName; 
 							ProjectFolderHelper.RememberFrom(dialog.FileName);
 							UpdateLoadedFileStatusText();
+							isDesignDirty = false;
 							UpdateWindowTitle();
 						}
 						else
@@ -289,6 +290,21 @@ namespace EVLAZA
         private void launchStartHubToolStripMenuItem_Click(object sender, EventArgs e)
         {
             PDMApplicationCoordinator.Instance.ShowStartHub();
+
+            // The hub's choice taken as at start (Shown): an opened file becomes the current
+            // file; a new blank design, or one pulled from a PDM, has none; a closed hub changes
+            // nothing.
+            if (_coordinator.StartHubAction == StartHubAction.None)
+                return;
+            _currentProjectFilePath = _coordinator.StartHubPath;
+            if (_currentProjectFilePath != null)
+            {
+                AddToRecentFiles(_currentProjectFilePath);
+                ProjectFolderHelper.RememberFrom(_currentProjectFilePath);
+            }
+            isDesignDirty = false;
+            UpdateLoadedFileStatusText();
+            UpdateWindowTitle();
         }
 
         private void beginBasicTutorialToolStripMenuItem_Click(object sender, EventArgs e)

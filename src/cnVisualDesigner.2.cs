@@ -373,6 +373,9 @@ namespace EVLAZA
             // Objects without a visual representation get no node and no PropertyChanged
             // subscription.
             if (!obj.hasVisualRepresentation) return;
+            // An object added off the UI thread is in the repository before this runs, so a
+            // repository sync in between (the Load handler's) may have drawn it already.
+            if (graph.Nodes.Any(n => n.nodeObj.ObjectID == obj.ObjectID)) return;
 
             // Add to nodes.
             CreateVisualNodeOfObject(obj, new PointF(obj.X, obj.Y));

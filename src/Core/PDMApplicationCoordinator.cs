@@ -230,6 +230,9 @@ namespace EVLAZA.Core
             var dlg = _mainFormView.CreateStartHubForm();
             var _ = new PortScanController(dlg, CommService.PortScanModel);
             dlg.ShowDialog(); // yields until the user picks or cancels
+            // Kept as Program.Main keeps the first hub's choice, for the main window to take up.
+            StartHubAction = dlg.ChosenAction;
+            StartHubPath = dlg.SelectedPath;
 
             switch (dlg.ChosenAction)
             {
