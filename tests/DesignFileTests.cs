@@ -1,10 +1,13 @@
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Text.Json;
+using System.Windows.Forms;
 using EVLAZA.Core;
 using EVLAZA.Core.StateMachine;
 using EVLAZA.PDMObjects;
+using EVLAZA.UI;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 namespace EVLAZA.Tests.Xunit
 {
@@ -74,6 +77,32 @@ namespace EVLAZA.Tests.Xunit
 
             Assert.Equal(9, saved.Count);
             Assert.Equal(saved, Describe(Coordinator.Repository.GetAll()));
+
+            // File > Load Design, then File > Recent Designs (its success message closed), in the
+            // main window: the same objects, and the title names the file with no unsaved-change mark.
+            Coordinator.CreateApex24PinList();
+            var programView = Coordinator._mainFormView;
+            var mainForm = StartupTests.RunMainFormAfterHub(new MainForm(false), new frmStartHub());
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Success")?.Close();
+            try
+            {
+                StartupTests.PickInFileDialog("Load Existing Project", file);
+                StartupTests.Field<ToolStripMenuItem>(mainForm, "loadDesignToolStripMenuItem").PerformClick();
+                Assert.Equal(saved, Describe(Coordinator.Repository.GetAll()));
+                Assert.EndsWith(Path.GetFileName(file), mainForm.Text);
+
+                closer.Start();
+                StartupTests.Field<ToolStripMenuItem>(mainForm, "recentFIlesToolStripMenuItem").DropDownItems.Cast<ToolStripItem>().First(i => (string)i.Tag == file).PerformClick();
+                Assert.Equal(saved, Describe(Coordinator.Repository.GetAll()));
+                Assert.EndsWith(Path.GetFileName(file), mainForm.Text);
+            }
+            finally
+            {
+                closer.Dispose();
+                mainForm.Dispose();
+                Coordinator._mainFormView = programView;
+            }
         }
 
         [Fact]

@@ -286,7 +286,9 @@ namespace EVLAZA.Tests.Xunit
 
         /// <summary>
         /// PDM > Factory Reset, its form opened as MainForm's handler opens it: the PDM is erased, and
-        /// the design on the canvas (the repository) with it, without a reconnect.
+        /// the design on the canvas (the repository) with it, without a reconnect. The design was
+        /// pulled as at a start with the hub's Connect: while the canvas's Load still had its
+        /// repository sync queued, each pulled object waiting for the canvas's UI thread.
         /// </summary>
         [Fact]
         public void FactoryResetEmptiesThePdmAndTheDesign()
@@ -304,6 +306,18 @@ namespace EVLAZA.Tests.Xunit
                     new objConstant(app.GetNewObjectVersion()) { Name = "B", ConstantValue = 2f } });
                 Assert.Equal(2, pdm.ObjectsHeld());
 
+                // The program started again: nothing in the design yet, the main window's canvas shown.
+                GoOffline(app);
+                app.Repository.Clear();
+                using var host = new Form();
+                var canvas = new cnVisualDesigner { Dock = DockStyle.Fill };
+                host.Controls.Add(canvas);
+                host.Show();
+                app.HandleStateEvent(PDMStateEvent.UserChosenToGoOnline);
+                Assert.True(WaitFor(() => app.Repository.GetAll().Any(), 10000), "nothing pulled");
+                Assert.True(Pump(() => app.CurrentState == WorkingOnlineState.Instance && app.Repository.GetAll().Count() == 2, 10000), "the design was not pulled");
+                Assert.Equal(new[] { "A", "B" }, canvas.VisualNodes.Select(n => n.nodeObj.Name).OrderBy(n => n));
+
                 using var reset = new FactoryResetForm();
                 reset.Show();
                 Find<Button>(reset, "resetButton").PerformClick();
@@ -311,6 +325,7 @@ namespace EVLAZA.Tests.Xunit
                     "no completion shown: " + Find<Label>(reset, "StatusLabel").Text);
                 Assert.Equal(0, pdm.ObjectsHeld());
                 Assert.True(WaitFor(() => !app.Repository.GetAll().Any(), 2000), "the design still shows the erased objects");
+                Assert.True(Pump(() => !canvas.VisualNodes.Any(), 2000), "the canvas still shows " + string.Join(", ", canvas.VisualNodes.Select(n => n.nodeObj.Name)));
                 Assert.Equal(WorkingOnlineState.Instance, app.CurrentState);
                 reset.Close();
             }

@@ -28,7 +28,7 @@ namespace EVLAZA.Tests.Xunit
     {
         static PDMApplicationCoordinator Coordinator => PDMApplicationCoordinator.Instance;
 
-        static T Field<T>(object owner, string name) =>
+        internal static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
         static void PumpUntil(Func<bool> condition, int ms)
@@ -42,7 +42,7 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>Program.Main after the hub closes: its choice handed to the coordinator, then the main window shown.</summary>
-        static MainForm RunMainFormAfterHub(MainForm mainForm, frmStartHub hub)
+        internal static MainForm RunMainFormAfterHub(MainForm mainForm, frmStartHub hub)
         {
             Coordinator.StartHubAction = hub.ChosenAction;
             Coordinator.StartHubPath = hub.SelectedPath;
@@ -57,7 +57,7 @@ namespace EVLAZA.Tests.Xunit
         static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
         /// <summary>Once the file dialog titled so opens, types the path in its file name box and presses Open.</summary>
-        static void PickInFileDialog(string title, string path)
+        internal static void PickInFileDialog(string title, string path)
         {
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
@@ -161,38 +161,67 @@ namespace EVLAZA.Tests.Xunit
             }
         }
 
-        /// <summary>File > Launch Start Hub: the same hub, modal over the main window; its choice acts at once.</summary>
+        /// <summary>
+        /// File > Launch Start Hub: the same hub, modal over the main window; its choice acts at once,
+        /// and the main window takes it as at start: an opened design is the file Ctrl-S writes, a new
+        /// blank design has none.
+        /// </summary>
         [Fact]
         public void LaunchStartHubShowsTheHubAgainAndActsOnItsChoice()
         {
             Coordinator.CreateApex24PinList();
+            string design1 = Path.Combine(Path.GetTempPath(), $"startup-test-{Process.GetCurrentProcess().Id}-1.pdmproj");
+            string design2 = Path.ChangeExtension(design1, ".2.pdmproj");
+            Coordinator.BuildEmptyDBase();
+            Assert.True(Coordinator.SaveConfiguration(design1));
+            Coordinator.AddObjectToSystem(new objConstant(Coordinator.GetNewObjectVersion()) { Name = "Two" });
+            Assert.True(Coordinator.SaveConfiguration(design2));
+            string saved1 = File.ReadAllText(design1);
             var mainForm = new MainForm(false);
             try
             {
                 RunMainFormAfterHub(mainForm, new frmStartHub());
                 frmStartHub shownHub = null;
                 bool modal = false;
-                var timer = new Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
+                void LaunchHub(string button, string open = null)
                 {
-                    shownHub = Application.OpenForms.OfType<frmStartHub>().FirstOrDefault();
-                    if (shownHub == null) return;
-                    timer.Stop();
-                    modal = shownHub.Modal;
-                    Field<Button>(shownHub, "btnNewBlank").PerformClick();
-                };
-                timer.Start();
+                    if (open != null)
+                        PickInFileDialog("Load Existing Project", open);
+                    var timer = new Timer { Interval = 200 };
+                    timer.Tick += (s, e) =>
+                    {
+                        shownHub = Application.OpenForms.OfType<frmStartHub>().FirstOrDefault();
+                        if (shownHub == null) return;
+                        timer.Stop();
+                        modal = shownHub.Modal;
+                        Field<Button>(shownHub, button).PerformClick();
+                    };
+                    timer.Start();
+                    Field<ToolStripMenuItem>(mainForm, "launchStartHubToolStripMenuItem").PerformClick();
+                }
 
-                Field<ToolStripMenuItem>(mainForm, "launchStartHubToolStripMenuItem").PerformClick();
+                LaunchHub("btnOpenExisting", design1);
+                LaunchHub("btnOpenExisting", design2);
+                Assert.EndsWith(Path.GetFileName(design2), mainForm.Text);
+                Assert.Equal(Path.GetFileName(design2), Field<ToolStripStatusLabel>(mainForm, "toolStripStatusLabel1").Text);
+                File.Delete(design2);
+                Field<ToolStripMenuItem>(mainForm, "saveDesignToolStripMenuItem").PerformClick();
+                Assert.Equal(saved1, File.ReadAllText(design1));
+                Assert.Contains("\"Two\"", File.ReadAllText(design2));
 
+                LaunchHub("btnNewBlank");
                 Assert.NotNull(shownHub);
                 Assert.True(modal);
                 Assert.Same(WorkingOfflineState.Instance, Coordinator.CurrentState);
                 Assert.NotNull(Coordinator.Repository.FindByName("System"));
+                Assert.False(mainForm.Text.Contains("—"), mainForm.Text);
+                Assert.Equal("No File Loaded", Field<ToolStripStatusLabel>(mainForm, "toolStripStatusLabel1").Text);
             }
             finally
             {
                 mainForm.Dispose();
+                File.Delete(design1);
+                File.Delete(design2);
             }
         }
 
