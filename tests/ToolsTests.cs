@@ -576,22 +576,13 @@ namespace EVLAZA.Tests.Xunit
         // ---------------- Expert Mode > PageManager ----------------
 
         /// <summary>Runs <paramref name="action"/>, answering the window titled <paramref name="title"/> that it opens: text typed into an input box, or a button pressed.</summary>
-        private static void Answer(string title, string answer, Action action)
+        private static void Answer(string title, string answer, Action action) => OnWindow(title, box =>
         {
-            using var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title);
-                if (box == null) return;
-                timer.Stop();
-                var all = box.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>().Prepend(c)).ToList();
-                var input = all.OfType<TextBox>().FirstOrDefault();
-                if (input != null) input.Text = answer;
-                all.OfType<Button>().First(b => b.Text.Replace("&", "") == (input != null ? "OK" : answer)).PerformClick();
-            };
-            timer.Start();
-            action();
-        }
+            var all = box.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>().Prepend(c)).ToList();
+            var input = all.OfType<TextBox>().FirstOrDefault();
+            if (input != null) input.Text = answer;
+            all.OfType<Button>().First(b => b.Text.Replace("&", "") == (input != null ? "OK" : answer)).PerformClick();
+        }, action);
 
         [Fact]
         public void PageManagerAddsRenamesAndDeletesPagesWithTheirNodes()
