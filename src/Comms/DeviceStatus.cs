@@ -29,14 +29,17 @@ namespace EVLAZA.Comms
 
         public static bool operator ==(DeviceStatus obj1, DeviceStatus obj2)
         {
-            // Both operands are dereferenced, so comparing with null throws NullReferenceException
-            // instead of returning false.
+            // A null operand is equal only to another null operand.
+            if (ReferenceEquals(obj1, null) || ReferenceEquals(obj2, null))
+            {
+                return ReferenceEquals(obj1, obj2);
+            }
             return obj1.DeviceCommsStatus == obj2.DeviceCommsStatus;
         }
 
         public static bool operator !=(DeviceStatus obj1, DeviceStatus obj2)
         {
-            return obj1.DeviceCommsStatus != obj2.DeviceCommsStatus;
+            return !(obj1 == obj2);
         }
 
         public override bool Equals(object obj)
