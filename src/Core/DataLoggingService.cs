@@ -157,6 +157,12 @@ namespace EVLAZA.Core
                 {
                     // Cancelled
                 }
+                catch (Exception)
+                {
+                    // Any other failure, such as a save error, also ends the batch without
+                    // DownloadComplete.
+                    DownloadTimeout?.Invoke(this, EventArgs.Empty);
+                }
                 finally
                 {
                     // Runs on every exit path, including the early returns, so a later download
