@@ -715,9 +715,9 @@ namespace EVLAZA.Core
                 {
                     AppLogger.LogInformation($"Response received for object '{obj.Name}'. Status: {response.Status}");
 
-                    // Any MessageResponse returns true whatever its Status, so a rejected removal
-                    // still reports success here.
-                    return true;
+                    // Any MessageResponse counts as a reply. Only a Success status reports the
+                    // removal as done.
+                    return response.Status == Status.MessageStatus.Success;
                 }
                 else
                 {
