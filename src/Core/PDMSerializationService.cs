@@ -53,9 +53,10 @@ namespace EVLAZA.Core
         {
             try
             {
-                // On export failure ExportToJsonString returns "{}", and that text is still
-                // written, so the file holds an empty object and this method returns true.
+                // On export failure ExportToJsonString returns "{}". That text is not written,
+                // the existing file is kept, and this method returns false.
                 string json = ExportToJsonString(objects, objectVersion);
+                if (objects != null && json == "{}") { AppLogger.LogInformation($"❌ ERROR: export failed, file '{filePath}' not written."); return false; }
                 AppLogger.LogInformation($"Saving JSON to file: {filePath}");
                 File.WriteAllText(filePath, json);
                 AppLogger.LogInformation("File save successful.");
