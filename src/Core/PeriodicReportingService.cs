@@ -61,6 +61,11 @@ namespace EVLAZA.Core
         /// </summary>
         private readonly object _listLock = new object();
 
+        /// <summary>
+        /// IDs sent in the most recent report request; replies are matched against this list. Guarded by _listLock.
+        /// </summary>
+        private List<int> _lastRequestedIds = new List<int>();
+
 
         public PeriodicReportingService(PDMCommunicationService communicationService)
         {
@@ -210,20 +215,26 @@ namespace EVLAZA.Core
         /// </summary>
         private void HandleReportResponseMessage(object? sender, SendReportResponse reportResponse)
         {
+            List<int> requestedIds;
+            lock (_listLock)
+            {
+                requestedIds = _lastRequestedIds;
+            }
+
             // Validate data integrity before sending to repository
-            if (reportResponse.reportedEntities.Count != _reportingObjectIds.Count)
+            if (reportResponse.reportedEntities.Count != requestedIds.Count)
             {
                 return;
             }
 
             // Map raw float values to typed containers
-            // The reportedEntities list corresponds index-for-index with the _reportingObjectIds list
-            for (int i = 0; i < _reportingObjectIds.Count; i++)
+            // The reportedEntities list corresponds index-for-index with the requested ID list
+            for (int i = 0; i < requestedIds.Count; i++)
             {
 
                 // Each reported ID is split into a parent block ID and a channel. The value goes
                 // to that block's channel.
-                var (blockId, channel) = PDMobjBaseClass.FWToLinkid(_reportingObjectIds[i]);
+                var (blockId, channel) = PDMobjBaseClass.FWToLinkid(requestedIds[i]);
 
                 var value = reportResponse.reportedEntities[i];
 
@@ -233,6 +244,8 @@ namespace EVLAZA.Core
                 var pdmObject = PDMApplicationCoordinator.Instance.Repository.GetById(blockId);
                 // IDs with no object in the repository, for example after Clear, are skipped.
                 pdmObject?.UpdateRealTimeValue(channel, value);
+
+                ReportReceived?.Invoke(this, new ReportDataEventArgs(requestedIds[i], value));
             }
 
             PDMGlobalLogger.Instance.LogCurrentValues();
@@ -260,6 +273,7 @@ namespace EVLAZA.Core
             {
                 // Copies the list so the request is built without holding the lock while sending.
                 currentIds = _reportingObjectIds.ToList(); // Thread-safe snapshot
+                _lastRequestedIds = currentIds;
             }
 
             if (!currentIds.Any())
