@@ -30,6 +30,7 @@ namespace EVLAZA.Core.Simulation.SimObjects
             bool selSwitch = FirmwareSimulationHelpers.IsNonZero(context.ReadTriggerValue(obj.SelectableModeTriggerSource));
 
             // --- Selectable mode button (SM_PORT) state machine ---
+            bool selWasLow = state.SelMode == 0;
             if (selSwitch)
             {
                 // Press time accumulates only while the button is held and is cleared on release,
@@ -59,14 +60,14 @@ namespace EVLAZA.Core.Simulation.SimObjects
             bool selInter = state.SelMode == 2;
             // One-tick pulse on the tick the long press is handled in mode 0, so holding the
             // button starts a wash cycle exactly once instead of retriggering every tick.
-            bool selLowPulse = state.SelPressHandled && !state.PrevSelPressHandled && state.SelMode == 0;
+            bool selLowPulse = state.SelPressHandled && !state.PrevSelPressHandled && selWasLow;
             // This must be stored after selLowPulse is computed, otherwise the edge is never seen.
             state.PrevSelPressHandled = state.SelPressHandled;
 
             // --- Combine triggers (TIN_STATE_MSG conversion → same as switch) ---
-            bool speedFast = fast || selInter;
-            bool speedSlow = slow || selHigh;
-            bool interm = intermittent;
+            bool speedFast = fast || selHigh;
+            bool speedSlow = slow;
+            bool interm = intermittent || selInter;
             // Single swipe and wash react only to rising edges, so a held input starts one cycle
             // instead of restarting it every tick.
             bool swipeRising = singleTrig && !state.PrevSingleSwipe;
@@ -81,6 +82,7 @@ namespace EVLAZA.Core.Simulation.SimObjects
             bool pwmFast = obj.FastModeControlType == WiperHighSpeedType.HighbyPWM;
             PowerState desiredPower = PowerState.Idle;
             float washerPctLive = 0f;
+            var stateAtEntry = state.State;
 
             switch (state.State)
             {
@@ -243,6 +245,11 @@ namespace EVLAZA.Core.Simulation.SimObjects
                         else if (state.IntermittentActive)
                         {
                             state.State = objModuleWiper.OutputStates.IntermittentWait;
+                            state.StateTimerS = 0f;
+                        }
+                        else if (state.DripWipeRemaining > 0)
+                        {
+                            state.State = objModuleWiper.OutputStates.PostWashWait;
                             state.StateTimerS = 0f;
                         }
                         else
@@ -485,9 +492,9 @@ namespace EVLAZA.Core.Simulation.SimObjects
 
             // Index 0 reports the state machine state for display.
             obj.UpdateRealTimeValue(0, (int)state.State);
-            // When fast mode uses PWM, the outputs were already written in the switch, so the
-            // sequencer must not overwrite them.
-            if (!pwmFast)
+            // When fast mode uses PWM, the running states already wrote the outputs in the switch,
+            // so the sequencer must not overwrite them.
+            if (!pwmFast || (stateAtEntry != objModuleWiper.OutputStates.RunningFast && stateAtEntry != objModuleWiper.OutputStates.RunningSlow))
                 ApplyPowerState(obj, state, desiredPower);
             obj.UpdateRealTimeValue(4, washerPctLive);
         }
