@@ -285,7 +285,7 @@ internal sealed class SimPidRegulator : SimulationObjectBehavior<objPidRegulator
             // from 0.01 s to 0.02 s doubles TauR and halves AccError and TauD.
             TauR *= intervalSec / TSample;
             AccError *= TSample / intervalSec;
-            TauD *= intervalSec / TSample;
+            TauD *= TSample / intervalSec;
             TSample = intervalSec;
         }
 
@@ -313,12 +313,12 @@ internal sealed class SimPidRegulator : SimulationObjectBehavior<objPidRegulator
                     AccError += error;
 
             // The derivative acts on the process value rather than on the error, so setpoint steps
-            // cause no kick, and the sign is folded into the gain.
-            var dPv = (pvNorm - PrevProcessVariable) / TSample;
+            // cause no kick, and its term is subtracted.
+            var dPv = pvNorm - PrevProcessVariable;
 
-            ControllerOutput = KcInternal * (error + TauR * AccError + TauD * dPv);
+            ControllerOutput = KcInternal * (error + TauR * AccError - TauD * dPv);
             ControllerOutput = Math.Max(0f, Math.Min(1f, ControllerOutput));
-            DComp = KcInternal * TauD * dPv;
+            DComp = -KcInternal * TauD * dPv;
 
             PrevControllerOutput = ControllerOutput;
             PrevProcessVariable = pvNorm;
