@@ -27,6 +27,7 @@ namespace EVLAZA.Core.StateMachine
             _timeoutTimer?.Dispose();
             _timeoutTimer = new System.Timers.Timer(15000); // 15 seconds
             _timeoutTimer.AutoReset = false;
+            var timer = _timeoutTimer;
             // Elapsed runs on a thread-pool thread, so the prompt is marshalled to the first open
             // form with BeginInvoke rather than shown directly.
             _timeoutTimer.Elapsed += (s, e) =>
@@ -49,7 +50,7 @@ namespace EVLAZA.Core.StateMachine
 
                     // Choosing No leaves the state as it is, so a later ConnectionEstablished can
                     // still move on to pulling objects.
-                    if (result == System.Windows.Forms.DialogResult.Yes)
+                    if (result == System.Windows.Forms.DialogResult.Yes && _timeoutTimer == timer)
                     {
                         AppLogger.LogInformation("🛑 User chose to go offline after reconnect timeout.");
                         PDMApplicationCoordinator.Instance.HandleStateEvent(PDMStateEvent.UserChosenToGoOffline);
