@@ -16,7 +16,7 @@ namespace EVLAZA.CustomEditors
         protected override void UpdateEditText()
         {
             // Format the text as a hexadecimal string
-            this.Text = $"0x{this.Value:X2}";
+            this.Text = $"0x{(int)this.Value:X2}";
         }
 
         protected override void ValidateEditText()
