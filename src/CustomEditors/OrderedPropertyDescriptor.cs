@@ -39,7 +39,7 @@ namespace EVLAZA.CustomEditors
         {
             get
             {
-                return ((IEnumerable)_basePropertyDescriptor.Attributes).OfType<DisplayAttribute>().FirstOrDefault()?.Order ?? int.MaxValue;
+                return ((IEnumerable)_basePropertyDescriptor.Attributes).OfType<DisplayAttribute>().FirstOrDefault()?.GetOrder() ?? int.MaxValue;
             }
         }
     }
