@@ -39,7 +39,7 @@ public class CustomFontLoader
             IntPtr fontPtr = Marshal.AllocCoTaskMem(fontData.Length);
             Marshal.Copy(fontData, 0, fontPtr, fontData.Length);
             privateFonts.AddMemoryFont(fontPtr, fontData.Length);
-            Marshal.FreeCoTaskMem(fontPtr);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Marshal.FreeCoTaskMem(fontPtr);
             // Mono's libgdiplus gives the collection's Pango font map its FcConfig before the font is added,
             // so Pango keeps the empty font list and draws boxes: tell the map (third field) its config changed.
             if (Type.GetType("Mono.Runtime") != null)
