@@ -223,8 +223,8 @@ public static class DBCExporter
 
     private static void WriteDBC(string filepath, List<DbcMessageEntry> messages)
     {
-        // Encoding.ASCII writes any character outside ASCII as '?'. SanitizeName keeps non-ASCII
-        // letters, so those reach this writer.
+        // Encoding.ASCII writes any character outside ASCII as '?'. SanitizeName drops non-ASCII
+        // letters, so names reach this writer as ASCII only.
         using var writer = new StreamWriter(filepath, false, Encoding.ASCII);
         WriteHeader(writer);
 
@@ -400,7 +400,7 @@ public static class DBCExporter
         var sb = new StringBuilder();
         foreach (var c in trimmed)
         {
-            if (char.IsLetterOrDigit(c) || c == '_')
+            if ((c < 128 && char.IsLetterOrDigit(c)) || c == '_')
                 sb.Append(c);
         }
 
