@@ -208,7 +208,8 @@ public static class DBCImporter
         var signals = msg.Signals.Where(include).ToList();
         // A single multi-byte big-endian signal among the included ones switches the whole message
         // to big-endian, so the input message takes one byte order for all its variables.
-        bool motorola = signals.Any(s => s.ByteOrder == 0
+        bool motorola = (inputMessage.Variables.Count > 0 && !inputMessage.LittleEndian)
+                        || signals.Any(s => s.ByteOrder == 0
                                          && DbcBitLayout.IsMultiByteMotorola(s.StartBit, s.Length));
         // The input message carries one byte order, set from the signals actually imported rather
         // than from the whole DBC message.
