@@ -58,23 +58,23 @@ namespace EVLAZA.HelperClasses
 			Pow = 0x35,
 		}
 		/// <summary>
-		/// Comparisons bind loosest and "^" binds tightest. Because of this, "$a + 1 &gt; 2" groups
-		/// as "($a + 1) &gt; 2", and equal ranks fold left to right.
+		/// Logic operators bind loosest, comparisons bind above them and "^" binds tightest. Because
+		/// of this, "$a + 1 &gt; 2" groups as "($a + 1) &gt; 2", and equal ranks fold left to right.
 		/// </summary>
 		private static readonly Dictionary<string, int> OperatorPrecedence = new()
 		{
-			{ ">", 0 },
-			{ "<", 0 },
-			{ ">=", 0 },
-			{ "<=", 0 },
-			{ "==", 0 },
-			{ "!=", 0 },
-			{ "OR", 1 },
-			{ "XOR", 2 },
-			{ "AND", 3 },
-			{ "NAND", 3 },
-			{ "NOR", 3 },
-			{ "NOT", 4 },
+			{ ">", 4 },
+			{ "<", 4 },
+			{ ">=", 4 },
+			{ "<=", 4 },
+			{ "==", 4 },
+			{ "!=", 4 },
+			{ "OR", 0 },
+			{ "XOR", 1 },
+			{ "AND", 2 },
+			{ "NAND", 2 },
+			{ "NOR", 2 },
+			{ "NOT", 3 },
 			{ "+", 5 },
 			{ "-", 5 },
 			{ "*", 6 },
