@@ -94,6 +94,13 @@ namespace EVLAZA.HelperClasses
 					// Operators
 					else if (OperatorPrecedence.ContainsKey(token[0]))
 					{
+						// A sign directly after another operator becomes a multiplication by -1 or 1.
+						if (isStart && operators.Count > 0 && operators.Peek() != '(' && (token[0] == '-' || token[0] == '+'))
+						{
+							values.Push(new MathNode { Type = "Constant", Value = token[0] == '-' ? "-1" : "1" });
+							operators.Push('*');
+							continue;
+						}
 						//this case should only happend at start
 						if (isStart && (token[0] == '-' || token[0] == '+')) values.Push(new MathNode { Type = "Constant", Value = "0" } );
 
@@ -141,8 +148,9 @@ namespace EVLAZA.HelperClasses
 					if (!result.Success) return result;
 				}
 
-				// Extra operands are ignored, and an empty expression throws and is reported as a
+				// Extra operands are reported as an error, and an empty expression throws and is reported as a
 				// parsing error.
+				if (values.Count > 1) return new MathParseResult { ErrorMessage = "Invalid expression: Missing operator" };
 				return new MathParseResult { ParsedTree = values.Pop() };
 			}
 			catch (Exception ex)
