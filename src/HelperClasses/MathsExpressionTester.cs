@@ -75,7 +75,7 @@ namespace EVLAZA.HelperClasses
                 return null;
 
             if (node.Type == "Constant")
-                return double.Parse(node.Value);
+                return double.Parse(node.Value, System.Globalization.CultureInfo.InvariantCulture);
             if (node.Type == "Reference")
             {
                 if (variableValues.TryGetValue(node.Value, out double val))
