@@ -70,9 +70,6 @@ namespace EVLAZA
 						MessageBox.Show("Error loading project: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 
-					// The dirty flag is cleared on every path past the prompt, including a failed
-					// or throwing load, so a failed load leaves the old design marked as saved.
-					isDesignDirty = false;
 				}
 			}
 		}
@@ -119,9 +116,13 @@ namespace EVLAZA
                 {
                     DialogResult dr = MessageBox.Show("You have unsaved changes. If you go online, these will be discarded.\n\nDo you want to save before continuing?",
                                                       "Unsaved Changes", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
-                    // Going online here goes ahead even when the save was cancelled or failed;
-                    // only Cancel on this prompt stops it.
-                    if (dr == DialogResult.Yes) saveDesignToolStripMenuItem_Click(sender, e);
+                    // Going online stops when this prompt is cancelled or when the save was
+                    // cancelled or failed.
+                    if (dr == DialogResult.Yes)
+                    {
+                        saveDesignToolStripMenuItem_Click(sender, e);
+                        if (isDesignDirty) return;
+                    }
                     else if (dr == DialogResult.Cancel) return;
                 }
 
