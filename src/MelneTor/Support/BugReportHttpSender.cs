@@ -254,13 +254,12 @@ namespace MelneTor.Support
                 try
                 {
                     // An empty or non-JSON body throws JsonException, which is logged here and
-                    // ignored. A ticketId that is not a JSON string makes GetString throw
-                    // InvalidOperationException, which reaches the outer general catch and is
-                    // rethrown.
+                    // ignored. A root that is not an object is skipped. A numeric ticketId is kept
+                    // as its raw text, and any other kind leaves TicketId null.
                     using var doc = JsonDocument.Parse(text);
-                    if (doc.RootElement.TryGetProperty("ticketId", out var tid))
+                    if (doc.RootElement.ValueKind == JsonValueKind.Object && doc.RootElement.TryGetProperty("ticketId", out var tid))
                     {
-                        result.TicketId = tid.GetString();
+                        result.TicketId = tid.ValueKind == JsonValueKind.String ? tid.GetString() : tid.ValueKind == JsonValueKind.Number ? tid.GetRawText() : null;
                         AppLogger.LogInformation($"BugReport ticket ID received: {result.TicketId}");
                     }
                 }
