@@ -21,7 +21,7 @@ namespace EVLAZA.Models.Firmware
         /// <returns>A memory stream containing the extracted firmware bytestream.</returns>
         public override Stream Open()
         {
-            using var fs = new FileStream(Path, FileMode.Open);
+            using var fs = new FileStream(Path, FileMode.Open, FileAccess.Read);
 
             using var br = new BinaryReader(fs);
             if (!br.ReadChars(FWImageFile.MagicStart.Length)
