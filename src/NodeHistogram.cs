@@ -206,7 +206,7 @@ public class NodeHistogram
                 // Older samples fade toward alpha 50 and the newest reaches 255; the brushes below
                 // use only the first and last factors, so the fade runs linearly across the width
                 // rather than per point.
-                fadeFactors[i] = 50f + 205f * normalizedAge; // Alpha between 50 and 255
+                fadeFactors[i] = 50f + 205f * Math.Clamp(normalizedAge, 0f, 1f); // Alpha between 50 and 255
             }
             lastPoint = points[data.Count - 1];
             float lastValue = data[data.Count - 1].Value;
