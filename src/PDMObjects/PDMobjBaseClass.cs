@@ -794,10 +794,10 @@ public abstract class PDMobjBaseClass : INotifyPropertyChanged
         // Create a new instance of the same derived type with the new version
         T newObject = (T)Activator.CreateInstance(this.GetType(), newVersion);
 
-        // Copy all relevant properties, excluding ObjectVersion
+        // Copy all relevant properties, excluding ObjectVersion and OutputLinks
         foreach (var prop in this.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
-            if (prop.Name == "ObjectVersion")
+            if (prop.Name == "ObjectVersion" || prop.Name == "OutputLinks")
                 continue;
 
             // Copies values by reference, so TriggerSource and other reference-typed properties
