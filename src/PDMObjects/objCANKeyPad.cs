@@ -78,6 +78,7 @@ namespace EVLAZA.PDMObjects
                 {
                     _keyPadButtonsCount = value;
                     OnPropertyChanged(nameof(KeyPadButtonsCount));
+                    UpdateButtonList();
                 }
             }
         }

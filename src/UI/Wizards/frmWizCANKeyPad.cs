@@ -462,7 +462,6 @@ public partial class frmWizCANKeyPad : Form
         {
             KeyPadRows = dims.rows;
             KeyPadCols = dims.cols;
-            _keyPad.KeyPadButtonsCount = KeyPadRows * KeyPadCols;
         }
         else
         {
@@ -502,6 +501,8 @@ public partial class frmWizCANKeyPad : Form
                 _keyPad.Buttons.Add(btn);
             }
         }
+        // Set once the buttons are in, so the count setter finds the list already at that size.
+        _keyPad.KeyPadButtonsCount = KeyPadRows * KeyPadCols;
 
         _selectedButton = _keyPad.Buttons[0];
         BindSelectedButtonControls();
