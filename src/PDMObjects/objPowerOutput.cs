@@ -721,6 +721,7 @@ namespace EVLAZA.PDMObjects
 
 
             // Write Link IDs
+            if (OutputLinks != null)
             foreach (var link in OutputLinks)
             {
                 // Each link is written as a 16-bit firmware link ID built from this object's ID
@@ -799,10 +800,9 @@ namespace EVLAZA.PDMObjects
                         writer.Write((float)RetryIntervalMs);
                         break;
                     case ConfigIndex.SoftStart:
-                        // The SoftStart flag is derived from the duration, not from the SoftStart
-                        // property. For example, a duration of 250 writes 1.0 and a duration of 0
-                        // writes 0.0, whatever the checkbox shows.
-                        writer.Write(SoftStartDurationMs > 0 ? 1.0f : 0.0f);
+                        // The SoftStart flag is taken from the SoftStart property, independent of
+                        // the duration.
+                        writer.Write(SoftStart ? 1.0f : 0.0f);
                         break;
                     case ConfigIndex.SoftStartDurationMs:
                         writer.Write((float)SoftStartDurationMs);

@@ -50,6 +50,7 @@ namespace EVLAZA.Wizards
                 MinCurrent = source.MinCurrent,
                 RetryAttempts = source.RetryAttempts,
                 RetryIntervalMs = source.RetryIntervalMs,
+                SoftStart = source.SoftStart,
                 SoftStartDurationMs = source.SoftStartDurationMs,
                 PWMMaxScale = source.PWMMaxScale,
                 PWMDutyFixed = source.PWMDutyFixed,
@@ -360,6 +361,8 @@ namespace EVLAZA.Wizards
             editablePowerOutput.MinCurrent = (float)numMinCurrent.Value;
             editablePowerOutput.RetryAttempts = (int)numRetryAttempts.Value;
             editablePowerOutput.RetryIntervalMs = (int)numRetryInterval.Value;
+            // The wizard has no soft start checkbox: a soft start time turns soft start on.
+            editablePowerOutput.SoftStart = numSoftStartTime.Value > 0;
             editablePowerOutput.SoftStartDurationMs = (int)numSoftStartTime.Value;
             editablePowerOutput.PWMDutyFixed = (float)numFixedPWMDuty.Value;
             editablePowerOutput.PWMMaxScale = (float)numPWMMaxScale.Value;
@@ -400,6 +403,7 @@ namespace EVLAZA.Wizards
             target.MinCurrent = source.MinCurrent;
             target.RetryAttempts = source.RetryAttempts;
             target.RetryIntervalMs = source.RetryIntervalMs;
+            target.SoftStart = source.SoftStart;
             target.SoftStartDurationMs = source.SoftStartDurationMs;
             target.PWMDutyFixed = source.PWMDutyFixed;
             target.PWMMaxScale = source.PWMMaxScale;
