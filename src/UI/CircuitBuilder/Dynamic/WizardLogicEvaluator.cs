@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace EVLAZA.UI.CircuitBuilder.Dynamic
@@ -21,7 +22,7 @@ namespace EVLAZA.UI.CircuitBuilder.Dynamic
             foreach (var kv in context)
             {
                 // A null context value is substituted as "0" so arithmetic still parses.
-                string val = kv.Value?.ToString() ?? "0";
+                string val = kv.Value == null ? "0" : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 // Booleans become lowercase "true"/"false" so the boolean branch detection below
                 // matches them.
                 if (kv.Value is bool b) val = b.ToString().ToLower();
