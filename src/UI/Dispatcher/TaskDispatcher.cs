@@ -165,7 +165,11 @@ namespace EVLAZA.UI.Dispatcher
 					// in Send.
 					lock (this.Lock)
 					{
-						actionWrapper = this.RefreshActions.First();
+						actionWrapper = this.RefreshActions.FirstOrDefault();
+						if (actionWrapper == null)
+						{
+							continue;
+						}
 						this.RefreshActions.Remove(actionWrapper);
 
 						if (actionWrapper.Recurrent)
@@ -228,6 +232,10 @@ namespace EVLAZA.UI.Dispatcher
 			lock (this.Lock)
 			{
 				var actionWrapper = new SendOrPostCallbackWrapper(this, callback, action, recurrent);
+				if (recurrent)
+				{
+					this.recurrent.Remove(actionWrapper);
+				}
 				var idx = this.RefreshActions.IndexOf(actionWrapper);
 				if (idx >= 0)
 				{
