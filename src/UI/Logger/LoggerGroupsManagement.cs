@@ -70,7 +70,8 @@ namespace EVLAZA.UI.Logger
             if (channelGroups.Count == 1)
                 lstGroups.SelectedIndex = 0;
 
-            lstAvailChannels.Items.AddRange(allChannels.ToArray());
+            if (lstGroups.SelectedIndex == -1)
+                lstAvailChannels.Items.AddRange(allChannels.ToArray());
             UpdateScaleControlsEnabledState();
         }
 
@@ -186,7 +187,7 @@ namespace EVLAZA.UI.Logger
             // A channel is offered if no group holds it yet, or if the selected group holds it. So
             // a channel held by another group is hidden here.
             var available = allChannels
-                .Where(c => !assignedObjects.Contains(c) || assigned.Contains(c))
+                .Where(c => !assignedObjects.Contains(c.Replace('.', ':')) || assigned.Contains(c.Replace('.', ':')))
                 .OrderBy(c => c)
                 .ToArray();
 
