@@ -38,6 +38,7 @@ namespace EVLAZA.UI.Model.PortScan
                         // the search.
                         Settings.Default.LastPortName = port;
                         Settings.Default.Save();
+                        PortSelected?.Invoke(this, port);
                         return;
                     }
 
