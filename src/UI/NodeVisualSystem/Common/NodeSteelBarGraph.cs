@@ -90,7 +90,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 				{
 					range = 1f;
 				}
-				float fraction = (Math.Clamp(bar.Current, bar.Min, bar.Max) - bar.Min) / range;
+				float fraction = (Math.Clamp(bar.Current, bar.Min, Math.Max(bar.Min, bar.Max)) - bar.Min) / range;
 				float warnFraction = (bar.Warn - bar.Min) / range;
 				float barHeight = Math.Clamp(fraction, 0f, 1f) * maxBarHeight;
 				// Bars never vanish: the height is at least 1 px at zero and 2 px for any positive
