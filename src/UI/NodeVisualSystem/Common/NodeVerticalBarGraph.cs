@@ -129,13 +129,13 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 				float labelY = area.Top + area.Height / 2f;
 				// Labels are rotated to read bottom-to-top, centred in the slot. The black copy
 				// drawn 1 px off acts as a drop shadow.
+				GraphicsState labelState = g.Save();
 				g.TranslateTransform(labelX, labelY);
 				g.RotateTransform(-90f);
 				g.DrawString(bar.Label, font, Brushes.Black, 1f, 1f, stringFormat);
 				g.DrawString(bar.Label, font, Brushes.White, 0f, 0f, stringFormat);
-				// ResetTransform clears any transform the caller had set, not only the one applied
-				// here.
-				g.ResetTransform();
+				// Restore brings back the caller's transform, undoing only the one applied here.
+				g.Restore(labelState);
 			}
 		}
 
