@@ -218,7 +218,8 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
                 {
 
                     using var txtBrushRed = new SolidBrush(Color.Red);
-                    g.DrawString("SOURCE NOT SET", CustomFontLoader.GetCustomFont(8f, FontStyle.Bold), txtBrushRed, stateTileRect, sf);
+                    using var font = CustomFontLoader.GetCustomFont(8f, FontStyle.Bold);
+                    g.DrawString("SOURCE NOT SET", font, txtBrushRed, stateTileRect, sf);
                     return;
                 }
 
@@ -245,11 +246,12 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
         private void DrawPlainBody(Graphics g, objVariable v, RectangleF stateTileRect, StringFormat sf, Brush textBrush)
         {
             var (srcObj, link) = v.GetValueSourceObjectAndLink();
+            using var font = CustomFontLoader.GetCustomFont(8f, FontStyle.Bold);
             if (srcObj != null && link != null)
             {
                 g.DrawString(
                     link.OutputLinkName,
-                    CustomFontLoader.GetCustomFont(8f, FontStyle.Bold),
+                    font,
                     textBrush,
                     stateTileRect,
                     sf
@@ -259,7 +261,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             {
                 g.DrawString(
                     "No Source",
-                    CustomFontLoader.GetCustomFont(8f, FontStyle.Bold),
+                    font,
                     textBrush,
                     stateTileRect,
                     sf
@@ -282,9 +284,10 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
                 displayText = link?.OutputLinkName ?? "CAN Source";
             }
 
+            using var font = CustomFontLoader.GetCustomFont(8f, FontStyle.Bold);
             g.DrawString(
                 displayText,
-                CustomFontLoader.GetCustomFont(8f, FontStyle.Bold),
+                font,
                 textBrush,
                 stateTileRect,
                 sf
@@ -293,9 +296,10 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
         private void DrawKeypadBody(Graphics g, objVariable v, RectangleF stateTileRect, StringFormat sf, Brush textBrush)
         {
+            using var font = CustomFontLoader.GetCustomFont(8f, FontStyle.Bold);
             g.DrawString(
                 StateModeText,
-                CustomFontLoader.GetCustomFont(8f, FontStyle.Bold),
+                font,
                 textBrush,
                 stateTileRect,
                 sf
