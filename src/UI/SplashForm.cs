@@ -145,7 +145,16 @@ namespace EVLAZA.UI
             }
 
             // normal critical‑update path (network assumed up)
-            var html = FetchHtmlAsync().GetAwaiter().GetResult();
+            string html;
+            try
+            {
+                html = FetchHtmlAsync().GetAwaiter().GetResult();
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is OperationCanceledException)
+            {
+                // Boot page could not be fetched – no notices are shown, as when offline.
+                return;
+            }
             HandleCriticals(html);
         }
 
