@@ -45,6 +45,8 @@ namespace EVLAZA.UI.Themes
             public override Color ButtonPressedGradientMiddle => VisualDesignerTheme.AccentSelected;
             public override Color ButtonPressedGradientEnd => VisualDesignerTheme.AccentSelected;
             public override Color MenuItemSelected => VisualDesignerTheme.PanelHeaderBack;
+            public override Color MenuItemSelectedGradientBegin => VisualDesignerTheme.PanelHeaderBack;
+            public override Color MenuItemSelectedGradientEnd => VisualDesignerTheme.PanelHeaderBack;
             public override Color MenuItemBorder => VisualDesignerTheme.Accent;
             public override Color MenuItemPressedGradientBegin => VisualDesignerTheme.PanelHeaderBack;
             public override Color MenuItemPressedGradientMiddle => VisualDesignerTheme.PanelHeaderBack;
