@@ -277,6 +277,9 @@ namespace EVLAZA.UI
             {
                 _items.RemoveAt(idx);
                 _selected.Remove(idx);
+                var shifted = _selected.Select(s => s > idx ? s - 1 : s).ToList();
+                _selected.Clear();
+                foreach (var s in shifted) _selected.Add(s);
                 Invalidate();
                 return true;
             }
@@ -308,7 +311,7 @@ namespace EVLAZA.UI
             using (var glow = new Pen(_accent, 2)) g.DrawLine(glow, headerRect.Left, headerRect.Bottom - 1, headerRect.Right, headerRect.Bottom - 1);
 
             // Header columns
-            var headerFont = GetHeaderFont();
+            using var headerFont = GetHeaderFont();
             int x = _leftPadding;
             for (int c = 0; c < _columns.Count; c++)
             {
@@ -331,7 +334,7 @@ namespace EVLAZA.UI
                 x += _columns[c].Width;
             }
 
-            var rowFont = GetRowFont();
+            using var rowFont = GetRowFont();
 
             // Clip body for rows
             var oldClip = g.Clip;
@@ -476,11 +479,13 @@ namespace EVLAZA.UI
         {
             base.OnMouseMove(e);
             var hit = HitTest(e.Location);
+            int oldHot = _hotRow;
             _hotRow = hit.row;
             Cursor = hit.onDivider ? Cursors.VSplit : Cursors.Default;
-            // Only the strip around the hot row is repainted, with 2 px of margin above and below.
-            // The previously hot row is not included in this rectangle.
+            // The strip around the hot row is repainted, with 2 px of margin above and below.
             Invalidate(new Rectangle(0, _headerHeight + (hit.row - _scrollOffset) * _rowHeight - 2, Width, _rowHeight + 4));
+            if (oldHot >= 0 && oldHot != hit.row)
+                Invalidate(new Rectangle(0, _headerHeight + (oldHot - _scrollOffset) * _rowHeight - 2, Width, _rowHeight + 4));
         }
 
         protected override void OnMouseLeave(EventArgs e)
@@ -691,6 +696,7 @@ namespace EVLAZA.UI
         private void SortBy(int column, SortOrder order)
         {
             if (order == SortOrder.None) return;
+            var selItems = _selected.Select(i => _items[i]).ToList();
             _items.Sort((a,b) =>
             {
                 var sa = a.GetSubItem(column);
@@ -701,6 +707,8 @@ namespace EVLAZA.UI
                 else res = string.Compare(sa, sb, StringComparison.CurrentCultureIgnoreCase);
                 return order == SortOrder.Ascending ? res : -res;
             });
+            _selected.Clear();
+            foreach (var item in selItems) _selected.Add(_items.IndexOf(item));
         }
 
         private (bool inHeader, int col, bool onDivider, int row, Rectangle checkboxRect) HitTest(Point p)
