@@ -231,9 +231,9 @@ namespace EVLAZA.UI
 			// The fill area sits a further 6 px inside the border.
 			var bar = Rectangle.Inflate(inner, -6, -6);
 
-			if (_inWaitState)
+			if (bar.Width > 0 && bar.Height > 0 && _inWaitState)
 				DrawWaitAnimation(g, bar);
-			else
+			else if (bar.Width > 0 && bar.Height > 0)
 				DrawValueBar(g, bar);
 
 			// Text is drawn last so it stays readable over the fill or the stripes.
