@@ -21,6 +21,7 @@ namespace EVLAZA.UI
         private int _leftOverhangPx = 4;
         private float _angleDegrees = 30;
         private bool _autoSizeHeight = true;
+        private int _refusedHeight = -1; // a height layout reverted, not asked for again
         /// <summary>
         /// Offset added to the bottom of the angled stroke. The setter keeps it at -30 or more.
         /// </summary>
@@ -191,12 +192,13 @@ namespace EVLAZA.UI
             {
                 // Text height plus vertical padding plus 8 px of margin.
                 int neededH = (int)Math.Ceiling(measured.Height + Padding.Vertical + 8);
-                if (Height != neededH)
+                if (Height != neededH && neededH != _refusedHeight)
                 {
                     // Changing Height repaints the control because ResizeRedraw is set. Returning
-                    // here avoids drawing at the old size.
+                    // here avoids drawing at the old size, unless layout kept the old height.
                     Height = neededH;
-                    return;
+                    if (Height == neededH) return;
+                    _refusedHeight = neededH;
                 }
             }
 
