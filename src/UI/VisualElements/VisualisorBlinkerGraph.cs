@@ -46,8 +46,8 @@ namespace EVLAZA.UI.VisualElements
         /// </summary>
         public void SetBlinkParameters(float onTime, float offTime, int cycles)
         {
-            // Zero times are allowed, but onTime and offTime both 0 give a zero period and tMax,
-            // making xScale infinite.
+            // Zero times are allowed; onTime and offTime both 0 give a zero period and tMax,
+            // in which case the paint uses an xScale of 0.
             if (onTime < 0 || offTime < 0 || cycles <= 0)
                 throw new ArgumentException("Times must be non-negative and cycles must be positive.");
 
@@ -78,7 +78,7 @@ namespace EVLAZA.UI.VisualElements
             // Example: onTime 0.5, offTime 0.3, cycles 3 gives period 0.8 and tMax 2.4.
             tMax = cycles * period;
 
-            xScale = plotRect.Width / (tMax - tMin);
+            xScale = tMax > tMin ? plotRect.Width / (tMax - tMin) : 0f;
             yScale = plotRect.Height / (vMax - vMin);
 
             // Draw grid
