@@ -187,6 +187,8 @@ namespace EVLAZA.UI.VisualElements
                         string left = expr.Substring(0, i);
                         string right = expr.Substring(i + 1);
 
+                        int nodeCount = _nodes.Count;
+                        int wireCount = _wires.Count;
                         MathNode? n1 = BuildNodeFromExpression(left);
                         MathNode? n2 = BuildNodeFromExpression(right);
 
@@ -202,6 +204,8 @@ namespace EVLAZA.UI.VisualElements
                             _wires.Add(new MathWire(n2.Output, resultNode.Inputs[1]));
                             return true;
                         }
+                        _nodes.RemoveRange(nodeCount, _nodes.Count - nodeCount);
+                        _wires.RemoveRange(wireCount, _wires.Count - wireCount);
                     }
                 }
             }
@@ -647,7 +651,7 @@ namespace EVLAZA.UI.VisualElements
                 foreach (var n in _nodes) foreach (var inp in n.Inputs) if (Dist(inp.Position, e.Location) < MinRowSpacing) foundTarget = inp;
                 // A node cannot wire to itself. A drop that misses a valid pin puts the detached
                 // wire back where it was.
-                if (foundTarget != null && _connectingStart != null && foundTarget.Owner != _connectingStart.Owner)
+                if (foundTarget != null && _connectingStart != null && foundTarget.Owner != _connectingStart.Owner && !IsUpstream(foundTarget.Owner, _connectingStart.Owner))
                 {
                     // Each input pin holds at most one wire, so any wire already on the target is
                     // replaced.
@@ -704,6 +708,21 @@ namespace EVLAZA.UI.VisualElements
         }
 
         private float Dist(PointF p1, PointF p2) { return (float)Math.Sqrt(Math.Pow(p1.X - p2.X, 2) + Math.Pow(p1.Y - p2.Y, 2)); }
+
+        private bool IsUpstream(MathNode candidate, MathNode node)
+        {
+            var stack = new Stack<MathNode>();
+            var seen = new HashSet<MathNode>();
+            stack.Push(node);
+            while (stack.Count > 0)
+            {
+                var cur = stack.Pop();
+                if (cur == candidate) return true;
+                if (!seen.Add(cur)) continue;
+                foreach (var w in _wires) if (w.Target.Owner == cur) stack.Push(w.Source.Owner);
+            }
+            return false;
+        }
 
         public string GetMathString()
         {
