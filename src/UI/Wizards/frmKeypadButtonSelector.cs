@@ -153,7 +153,7 @@ namespace EVLAZA.UI.Wizards
             {
                 MessageBox.Show("No Keypads found in the project.", "No Keypads", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 DialogResult = DialogResult.Cancel;
-                Close();
+                Load += (s, e) => { DialogResult = DialogResult.Cancel; Close(); };
                 return;
             }
 
