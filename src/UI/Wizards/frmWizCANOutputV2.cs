@@ -1429,6 +1429,8 @@ namespace EVLAZA.UI.Wizards
                 {
                     // Compare the properties to decide if an update is required.
                     if (localMsg.Name != msgFromParser.Name ||
+                        localMsg.MessageID != msgFromParser.MessageID ||
+                        localMsg.Changed ||
                         localMsg.IDFormat != msgFromParser.IDFormat ||
                         localMsg.SendFrequencyHz != msgFromParser.SendFrequencyHz ||
                         localMsg.SendMode != msgFromParser.SendMode ||
@@ -1661,7 +1663,13 @@ namespace EVLAZA.UI.Wizards
 
             if (CANIDParser.TryParse(input, out int newCanID))
             {
+                if (PDMCANOutputMessages.Any(m => m != currentCANOutputMessage && m.MessageID == newCanID))
+                {
+                    MessageBox.Show("CAN ID is already in use. Please enter a different ID.");
+                    return;
+                }
                 currentCANOutputMessage.MessageID = newCanID;
+                currentCANOutputMessage.Changed = true;
                 // The format follows the new ID the same way as in Add Message: anything above
                 // 0x7FF is extended.
                 var fmt = newCanID > 2047 ? objCANOutputMessage.IDFormatType.Extended : objCANOutputMessage.IDFormatType.Standard;
