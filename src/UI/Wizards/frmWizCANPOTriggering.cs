@@ -300,11 +300,11 @@ namespace EVLAZA.UI.Wizards
                 13, 10, 6,
                 btnHelp, btnFinish, btnCancel);
 
-            // These controls still show their bound values, but they cannot be changed. The object
+            // In edit mode these controls still show their bound values, but they cannot be changed. The object
             // keeps its existing name, start bit and bit count.
-            txtName.Enabled = false;
-            numStartBit.Enabled = false;
-            numBitCount.Enabled = false;
+            txtName.Enabled = originalObject == null;
+            numStartBit.Enabled = originalObject == null;
+            numBitCount.Enabled = originalObject == null;
         }
 
         private void chkPO24Enabled_CheckedChanged(object sender, EventArgs e)
