@@ -72,11 +72,10 @@ namespace EVLAZA.UI.Wizards
         }
 
         /// <summary>
-        /// Only builds the controls: no timer is bound and the mode list stays empty.
+        /// Opens the wizard to create a new timer.
         /// </summary>
-        public frmWizTimer()
+        public frmWizTimer() : this(null)
         {
-            InitializeComponent();
         }
 
         private void frmWizTimer_Load(object sender, EventArgs e)
