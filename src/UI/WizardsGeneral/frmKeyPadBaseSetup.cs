@@ -15,6 +15,7 @@ namespace EVLAZA.UI.WizardsGeneral
     {
         private objSystemStats systemObj = null;
         private objCANKeyPad selectedKeypad = null;
+        private bool updateInProgress = false;
 
         private IContainer components = null;
         private Label label1;
@@ -44,6 +45,8 @@ namespace EVLAZA.UI.WizardsGeneral
             InitializeComponent();
             txtKeypadNewID.KeyPress += TextBoxInputValidator.HexadecimalOnly_KeyPress;
             txtKPCurrentID.KeyPress += TextBoxInputValidator.HexadecimalOnly_KeyPress;
+            // The form stays open until the background update reports its outcome.
+            FormClosing += (s, e) => { if (updateInProgress) e.Cancel = true; };
         }
 
         private void frmKeyPadBaseSetup_Load(object sender, EventArgs e)
@@ -211,6 +214,7 @@ namespace EVLAZA.UI.WizardsGeneral
 
             // Run multiple steps in background; keep UI responsive
             Cursor = Cursors.WaitCursor;
+            updateInProgress = true;
             _ = Task.Run(() =>
             {
                 bool result = false;
@@ -227,6 +231,7 @@ namespace EVLAZA.UI.WizardsGeneral
                 this.Invoke(() =>
                 {
                     Cursor = Cursors.Default;
+                    updateInProgress = false;
                     if (t.Result)
                     {
                         // The design is written only after the module reports success, so a failed
