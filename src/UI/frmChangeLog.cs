@@ -15,11 +15,11 @@ namespace EVLAZA.UI
         private DataGridView dgvSoftware;
         private DataGridView dgvFirmware;
         /// <summary>
-        /// Per-grid map from row index to the change items in that row. The painter reads it to
+        /// Per-grid map from row to the change items in that row. The painter reads it to
         /// draw each item in its own font, because the cell value only holds the joined plain text.
         /// </summary>
-        private Dictionary<DataGridView, Dictionary<int, List<ChangeItem>>> _rowChangeItems =
-            new Dictionary<DataGridView, Dictionary<int, List<ChangeItem>>>();
+        private Dictionary<DataGridView, Dictionary<DataGridViewRow, List<ChangeItem>>> _rowChangeItems =
+            new Dictionary<DataGridView, Dictionary<DataGridViewRow, List<ChangeItem>>>();
 
         public frmChangeLog()
         {
@@ -88,7 +88,7 @@ namespace EVLAZA.UI
             dgv.CellPainting += Dgv_CellPainting;
             // LoadChangeLog indexes this map directly, so a grid not registered here would throw
             // KeyNotFoundException there.
-            _rowChangeItems[dgv] = new Dictionary<int, List<ChangeItem>>();
+            _rowChangeItems[dgv] = new Dictionary<DataGridViewRow, List<ChangeItem>>();
             return dgv;
         }
 
@@ -156,9 +156,9 @@ namespace EVLAZA.UI
                             : "";
 
                         int rowIndex = dgv.Rows.Add(entry.Date.ToString("yyyy-MM-dd"), entry.Version, changesText);
-                        // The key is the index returned by Rows.Add, which is what CellPainting
-                        // later receives as e.RowIndex.
-                        rowMap[rowIndex] = changeItems;
+                        // The key is the row itself, so the items stay with it when a column sort
+                        // reorders the rows.
+                        rowMap[dgv.Rows[rowIndex]] = changeItems;
 
                         // Row height is the sum of the measured change lines
                         float totalHeight = 4; 
@@ -195,7 +195,7 @@ namespace EVLAZA.UI
 
             if (!_rowChangeItems.TryGetValue(dgv, out var rowMap)) return;
             // Rows with no items fall through to default painting of their empty text.
-            if (!rowMap.TryGetValue(e.RowIndex, out List<ChangeItem> items) || items.Count == 0) return;
+            if (!rowMap.TryGetValue(dgv.Rows[e.RowIndex], out List<ChangeItem> items) || items.Count == 0) return;
 
             // Only the background is painted here. The default content is suppressed by setting
             // e.Handled below.
