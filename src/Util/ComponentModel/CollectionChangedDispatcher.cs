@@ -55,21 +55,21 @@ namespace EVLAZA.Util.ComponentModel
             {
                 // Only the first new item is registered, so multi-item adds are handled for one
                 // item only.
+                for (int index = List.Count - 2; index >= e.NewStartingIndex; index--)
+                {
+                    MovePropertyDispatcher(index, index + 1);
+                }
                 RegisterPropertyDispatcher(e.NewItems[0], PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 UnregisterPropertyDispatcher(PropertyName + "[" + e.OldStartingIndex.ToString() + "]");
 
-                int index = e.OldStartingIndex;
-                PropertyChangedDispatcher<T> propertyDispatcher;
                 // After a removal, later keys shift down one slot so names match the new indices;
                 // e.g. removing [1] moves [2] to [1], [3] to [2].
-                while (PropertyDispatchers.TryGetValue(PropertyName + "[" + (index + 1).ToString() + "]", out propertyDispatcher))
+                for (int index = e.OldStartingIndex; index < List.Count; index++)
                 {
-                    PropertyDispatchers[PropertyName + "[" + index.ToString() + "]"] = propertyDispatcher;
-                    propertyDispatcher.ParentPropertyName = PropertyName + "[" + index.ToString() + "]";
-                    index++;
+                    MovePropertyDispatcher(index + 1, index);
                 }
             }
             else if (e.Action == NotifyCollectionChangedAction.Replace)
@@ -79,16 +79,33 @@ namespace EVLAZA.Util.ComponentModel
             }
             else if (e.Action == NotifyCollectionChangedAction.Move)
             {
-                // Move swaps the two dispatchers and renames them; both indices must already have
-                // a dispatcher or the indexer throws.
-                PropertyChangedDispatcher<T> oldPropertyDispatcher = PropertyDispatchers[PropertyName + "[" + e.OldStartingIndex.ToString() + "]"];
-                PropertyChangedDispatcher<T> newPropertyDispatcher = PropertyDispatchers[PropertyName + "[" + e.NewStartingIndex.ToString() + "]"];
+                // Move takes the dispatcher out of the old index, shifts those in between by one
+                // slot and puts it at the new index, renaming all of them.
+                string oldName = PropertyName + "[" + e.OldStartingIndex.ToString() + "]";
+                string newName = PropertyName + "[" + e.NewStartingIndex.ToString() + "]";
+                PropertyDispatchers.TryGetValue(oldName, out PropertyChangedDispatcher<T> movedPropertyDispatcher);
+                PropertyDispatchers.Remove(oldName);
 
-                PropertyDispatchers[PropertyName + "[" + e.OldStartingIndex.ToString() + "]"] = newPropertyDispatcher;
-                PropertyDispatchers[PropertyName + "[" + e.NewStartingIndex.ToString() + "]"] = oldPropertyDispatcher;
+                if (e.OldStartingIndex < e.NewStartingIndex)
+                {
+                    for (int index = e.OldStartingIndex; index < e.NewStartingIndex; index++)
+                    {
+                        MovePropertyDispatcher(index + 1, index);
+                    }
+                }
+                else
+                {
+                    for (int index = e.OldStartingIndex; index > e.NewStartingIndex; index--)
+                    {
+                        MovePropertyDispatcher(index - 1, index);
+                    }
+                }
 
-                newPropertyDispatcher.ParentPropertyName = (PropertyName + "[" + e.OldStartingIndex.ToString() + "]");
-                oldPropertyDispatcher.ParentPropertyName = (PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
+                if (movedPropertyDispatcher != null)
+                {
+                    PropertyDispatchers[newName] = movedPropertyDispatcher;
+                    movedPropertyDispatcher.ParentPropertyName = newName;
+                }
             }
             else if (e.Action == NotifyCollectionChangedAction.Reset)
             {
@@ -119,6 +136,22 @@ namespace EVLAZA.Util.ComponentModel
                     // Overwrites any dispatcher already under this name without disposing it.
                     PropertyDispatchers[propertyName] = propertyDispatcher;
                 }
+            }
+        }
+
+        private void MovePropertyDispatcher(int fromIndex, int toIndex)
+        {
+            string fromName = PropertyName + "[" + fromIndex.ToString() + "]";
+            string toName = PropertyName + "[" + toIndex.ToString() + "]";
+            if (PropertyDispatchers.TryGetValue(fromName, out PropertyChangedDispatcher<T> propertyDispatcher))
+            {
+                PropertyDispatchers.Remove(fromName);
+                PropertyDispatchers[toName] = propertyDispatcher;
+                propertyDispatcher.ParentPropertyName = toName;
+            }
+            else
+            {
+                PropertyDispatchers.Remove(toName);
             }
         }
 
