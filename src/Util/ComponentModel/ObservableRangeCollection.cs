@@ -115,9 +115,9 @@ namespace EVLAZA.Util.ComponentModel
             var list = new List<T>();
             foreach (var value in range)
             {
-                list.Add(value);
-                // Items not present are still listed in the event, and the event carries no index.
-                this.Items.Remove(value);
+                // Only items actually removed are listed in the event, and the event carries no index.
+                if (this.Items.Remove(value))
+                    list.Add(value);
             }
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
             OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
