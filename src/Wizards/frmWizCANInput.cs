@@ -224,10 +224,12 @@ namespace EVLAZA.Wizards
             if (wasBase)
             {
                 foreach (var msg in PDMCANMessages.Where(m =>
-                    m.PartofMPMessage && m.CANID == oldCANID && m.MPSubFrameID > 0))
+                    m.PartofMPMessage && m.CANID == oldCANID && m.MPSubFrameID > 0
+                    && m.CANBus == currentCANmessage.CANBus))
                 {
                     msg.CANID = newCANID;
                     msg.IsExtended = isExt;
+                    msg.Name = $"{(msg.CANBus == CANBus.CAN1 ? "CB1" : "CB2")}:0x{newCANID:X3}:Frame {msg.MPSubFrameID}";
                 }
             }
 
@@ -260,7 +262,8 @@ namespace EVLAZA.Wizards
             if (isBase)
             {
                 foreach (var msg in PDMCANMessages.Where(m =>
-                    m.PartofMPMessage && m.CANID == currentCANmessage.CANID && m.MPSubFrameID > 0))
+                    m.PartofMPMessage && m.CANID == currentCANmessage.CANID && m.MPSubFrameID > 0
+                    && m.CANBus == currentCANmessage.CANBus))
                 {
                     msg.LittleEndian = currentCANmessage.LittleEndian;
                 }
@@ -383,7 +386,7 @@ namespace EVLAZA.Wizards
             }
 
             // Case C: MUX base (ID==0) → delete entire set
-            var family = PDMCANMessages.Where(m => m.PartofMPMessage && m.CANID == sel.CANID).ToList();
+            var family = PDMCANMessages.Where(m => m.PartofMPMessage && m.CANID == sel.CANID && m.CANBus == sel.CANBus).ToList();
             // A base delete removes every multiplex message sharing its CAN ID. The list shows
             // them first, e.g. "[Base], Frame 1, Frame 2".
             string list = string.Join(", ", family.Select(m => m.MPSubFrameID == 0 ? "[Base]" : $"Frame {m.MPSubFrameID}"));
@@ -716,7 +719,14 @@ namespace EVLAZA.Wizards
                 int length = maxBit - minBit + 1;
 
                 // Check overlap
-                if (!OverlapsWithExisting(minBit, maxBit))
+                bool hitsFrameId = currentCANmessage.PartofMPMessage &&
+                    Math.Max(minBit, currentCANmessage.MPFrameIDBitStart) <=
+                    Math.Min(maxBit, currentCANmessage.MPFrameIDBitStart + currentCANmessage.MPFrameIDBitLength - 1);
+                if (hitsFrameId)
+                {
+                    MessageBox.Show(this, "This bit range is reserved for the multiplex Frame ID and cannot be edited.", "Protected Range", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                else if (!OverlapsWithExisting(minBit, maxBit))
                 {
                     // Generate default name
                     string defaultName = $"NewVar{new Random().Next(1000, 9999)}";
