@@ -286,12 +286,14 @@ namespace EVLAZA.Wizards
         }
 
         /// <summary>
-        /// While a cell is being edited, the TextBox receives the keys. Forwarding them lets the
-        /// same nudge and prompt commands act on the selected cells.
+        /// While a cell is being edited, the TextBox receives the keys. Forwarding all but the
+        /// text editing keys lets the remaining commands act on the selected cells.
         /// </summary>
         private void EditingTextBox_KeyDown(object sender, KeyEventArgs e)
         {
             // Forward to main handler
+            if (e.KeyCode == Keys.Back || e.KeyCode == Keys.Return || e.KeyCode == Keys.OemPeriod)
+                return;
             dataGridView_KeyDown_1(sender, e);
         }
 
