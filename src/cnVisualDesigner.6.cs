@@ -115,7 +115,7 @@ namespace EVLAZA
 
                         // Only the header area starts a selection or drag. Presses on a node body
                         // fall through to the socket, group title and marquee checks below.
-                        NodeVisualBase s = GetVisibleNodes().OrderBy(x => x.Order)
+                        NodeVisualBase s = GetVisibleNodes().OrderByDescending(x => x.Order)
                             .FirstOrDefault(x => new RectangleF(new PointF(x.displayX, x.displayY), x.GetHeaderSize()).Contains(loc));
                         if (s != null)
                         {
