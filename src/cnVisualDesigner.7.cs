@@ -338,7 +338,7 @@ public partial class cnVisualDesigner : UserControl
                 groupNodeIds.Contains(conn.OutputNode.nodeObj.ObjectID) ||
                 groupNodeIds.Contains(conn.InputNode.nodeObj.ObjectID));
 
-            tabs[CurrentTab].Groups.RemoveAll(g => g.OwnerTab == tabs[CurrentTab].TabNumber && groupNodeIds.Contains(g.HandleID));
+            tabs[CurrentTab].Groups.RemoveAll(g => g.OwnerTab == tabs[CurrentTab].TabNumber && selectedGroups.Contains(g));
 
             PDMUITrace.User($"Deleted {selectedGroups.Count} selected group(s), {nodesUnderSelectedGroups} nested node(s), and affected connections.");
             PDMUITrace.DrawCommand($"Group delete counts: groups={selectedGroups.Count}, affectedNodes={nodesUnderSelectedGroups}");
