@@ -1,6 +1,7 @@
 using EVLAZA.Core;
 using EVLAZA.HelperClasses;
 using EVLAZA.PDMObjects;
+using System.ComponentModel;
 using System.Text.Json;
 using static EVLAZA.PDMObjects.objAnalogInput;
 using static EVLAZA.PDMObjects.objDigitalInput;
@@ -12,6 +13,26 @@ namespace EVLAZA
         public frmExpertPDMObjectsManager()
         {
             InitializeComponent();
+            FormClosed += (s, e) => UnhookTreeObjects();
+        }
+
+        /// <summary>Detaches the rename handler from every object the tree was built from.</summary>
+        private void UnhookTreeObjects()
+        {
+            foreach (TreeNode parentNode in treeView1.Nodes)
+                foreach (TreeNode childNode in parentNode.Nodes)
+                    if (childNode.Tag is PDMobjBaseClass obj)
+                        obj.PropertyChanged -= Obj_PropertyChanged;
+        }
+
+        private void Obj_PropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            // nameof yields the plain string "Name", so this matches a rename on any
+            // object type, not only analog inputs.
+            if (args.PropertyName == nameof(objAnalogInput.Name))
+            {
+                UpdateTreeNodeForObject((PDMobjBaseClass)sender);
+            }
         }
 
 
@@ -31,6 +52,7 @@ namespace EVLAZA
         /// </summary>
         private void LoadTreeView()
         {
+            UnhookTreeObjects();
             treeView1.Nodes.Clear();
 
             var objects = PDMApplicationCoordinator.Instance.Repository.GetAll();
@@ -61,18 +83,10 @@ namespace EVLAZA
 
                     parentNode.Nodes.Add(childNode);
 
-                    // Each rebuild attaches a new handler to every object. The handler only
-                    // renames the existing node, so a renamed object stays under the group it was
-                    // placed in when the tree was built.
-                    obj.PropertyChanged += (sender, args) =>
-                    {
-                        // nameof yields the plain string "Name", so this matches a rename on any
-                        // object type, not only analog inputs.
-                        if (args.PropertyName == nameof(objAnalogInput.Name))
-                        {
-                            UpdateTreeNodeForObject((PDMobjBaseClass)sender);
-                        }
-                    };
+                    // The previous tree's objects were unhooked above, so each object in the tree
+                    // holds one handler. The handler only renames the existing node, so a renamed
+                    // object stays under the group it was placed in when the tree was built.
+                    obj.PropertyChanged += Obj_PropertyChanged;
                 }
 
                 treeView1.Nodes.Add(parentNode);
