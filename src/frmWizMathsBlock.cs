@@ -215,6 +215,7 @@ namespace EVLAZA
                     _visualEditor.RefreshVariables(createdVariables.Keys.ToList());
                     _visualEditor.LoadMathString(cur);
                 }
+                catch { }
                 finally
                 {
                     _isUpdating = false;
@@ -232,8 +233,11 @@ namespace EVLAZA
                     // TopMost is dropped so the input box can appear above this window, then set
                     // again after it closes.
                     this.TopMost = false;
-                    nm = Microsoft.VisualBasic.Interaction.InputBox("Enter a name for the Maths Block:", "Set Maths Block Name", nm, Left + Width / 2, Top + Height / 2).Trim();
+                    string input = Microsoft.VisualBasic.Interaction.InputBox("Enter a name for the Maths Block:", "Set Maths Block Name", nm, Left + Width / 2, Top + Height / 2);
                     this.TopMost = true;
+                    // If the user clicks Cancel, leave the dialog open without saving
+                    if (string.IsNullOrEmpty(input)) return;
+                    nm = input.Trim();
                     // Keeps only letters, digits and spaces, so "Rate_2!" becomes "Rate2"; a name
                     // left empty is rejected below.
                     nm = new string(nm.Where(c => char.IsLetterOrDigit(c) || c == ' ').ToArray()).Trim();
@@ -248,6 +252,10 @@ namespace EVLAZA
                 }
 
                 string txt = txtExpression.Text;
+                string oldName = _existingMathsBlock.Name;
+                string oldExpression = _existingMathsBlock.Expression;
+                string oldJson = _existingMathsBlock.ParsedExpressionJson;
+                var oldMappings = new Dictionary<string, TriggerSource>(_existingMathsBlock.VariableMappings);
                 _existingMathsBlock.Name = nm;
                 _existingMathsBlock.Expression = txt;
                 // Mappings are cleared first so the block ends up with exactly the dialog's
@@ -260,6 +268,11 @@ namespace EVLAZA
                 if (_existingMathsBlock.ParsedExpressionJson.StartsWith("Error:"))
                 {
                     MessageBox.Show(_existingMathsBlock.ParsedExpressionJson, "Parsing Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    _existingMathsBlock.Name = oldName;
+                    _existingMathsBlock.Expression = oldExpression;
+                    _existingMathsBlock.ClearVariableMappings();
+                    foreach (var kv in oldMappings) _existingMathsBlock.SetVariableMapping(kv.Key, kv.Value);
+                    _existingMathsBlock.ParsedExpressionJson = oldJson;
                     return;
                 }
                 CreatedMathsBlock = _existingMathsBlock;
@@ -272,8 +285,11 @@ namespace EVLAZA
                 while (true)
                 {
                     this.TopMost = false;
-                    name = Microsoft.VisualBasic.Interaction.InputBox("Enter a name for the new Maths Block:", "Set Maths Block Name", "", Left + Width / 2, Top + Height / 2).Trim();
+                    string input = Microsoft.VisualBasic.Interaction.InputBox("Enter a name for the new Maths Block:", "Set Maths Block Name", "", Left + Width / 2, Top + Height / 2);
                     this.TopMost = true;
+                    // If the user clicks Cancel, leave the dialog open without saving
+                    if (string.IsNullOrEmpty(input)) return;
+                    name = input.Trim();
                     name = new string(name.Where(c => char.IsLetterOrDigit(c) || c == ' ').ToArray()).Trim();
                     // A new block is compared against every object in the repository, ignoring
                     // case.
