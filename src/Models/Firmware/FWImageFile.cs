@@ -26,7 +26,7 @@ namespace EVLAZA.Models.Firmware
             try
             {
                 AssociatedDEFSource = new FirmwareImageSource(filename);
-                using (FileStream fs = new FileStream(filename, FileMode.Open))
+                using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 using (BinaryReader br = new BinaryReader(fs))
                 {
                     //Check if file is valid.
@@ -87,7 +87,7 @@ namespace EVLAZA.Models.Firmware
             this.Comments = Comments;
             this.FWInformation = fwInformation;
             FileStream fs = new FileStream(OutFilename, System.IO.FileMode.Create);
-            FileStream DEF_fs = new FileStream(DEFFilename, System.IO.FileMode.Open);
+            FileStream DEF_fs = new FileStream(DEFFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             BinaryWriter writer = new BinaryWriter(fs);
             var image = new FWImage(HexFilename);
 
@@ -182,7 +182,7 @@ namespace EVLAZA.Models.Firmware
         public FWImage(string HexFilename)
         {
             Int32 lineCount = 0;
-            StreamReader streamReader = new StreamReader(new FileStream(HexFilename, FileMode.Open));
+            StreamReader streamReader = new StreamReader(new FileStream(HexFilename, FileMode.Open, FileAccess.Read));
             Regions = new List<FWImageRegion>();
 
             UInt64 highAddress = 0;
