@@ -222,6 +222,8 @@ namespace EVLAZA.Tests.Xunit
         {
             private readonly HttpListener _listener = new HttpListener();
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+            /// <summary>Paths that answer a HEAD but fail a GET with 503, as an overloaded server may.</summary>
+            public readonly HashSet<string> HeadOnly = new HashSet<string>();
             public string BaseUrl { get; }
 
             public LoopbackSite()
@@ -242,7 +244,11 @@ namespace EVLAZA.Tests.Xunit
                 {
                     HttpListenerContext ctx;
                     try { ctx = await _listener.GetContextAsync(); } catch { return; }
-                    if (Files.TryGetValue(ctx.Request.Url.AbsolutePath, out var body))
+                    if (HeadOnly.Contains(ctx.Request.Url.AbsolutePath))
+                    {
+                        if (ctx.Request.HttpMethod != "HEAD") ctx.Response.StatusCode = 503;
+                    }
+                    else if (Files.TryGetValue(ctx.Request.Url.AbsolutePath, out var body))
                     {
                         ctx.Response.ContentLength64 = body.Length;
                         ctx.Response.OutputStream.Write(body, 0, body.Length);
@@ -284,6 +290,26 @@ namespace EVLAZA.Tests.Xunit
             string saveTo = Path.Combine(NewTempDir(), "setup.exe");
             await new UpdateHttpService("1.9.0").DownloadInstallerAsync(older.LatestRelease.DownloadUrl, saveTo);
             Assert.Equal(installer, File.ReadAllBytes(saveTo));
+        }
+
+        /// <summary>
+        /// The boot-page check at start (Program.Main calls SplashForm.ShowIfNeeded): the site answers
+        /// the HEAD probe but the page's GET fails; start-up goes on without notices.
+        /// </summary>
+        [Fact]
+        public void StartupBootPageCheckGoesOnWhenThePageCannotBeFetched()
+        {
+            using var site = new LoopbackSite();
+            site.HeadOnly.Add("/pdm-boot/");
+            var settings = (SettingsBase)typeof(FWImageFile).Assembly.GetType("EVLAZA.Properties.Settings")
+                .GetProperty("Default").GetValue(null);
+            var previous = settings["SplashBootPageUrl"];
+            settings["SplashBootPageUrl"] = site.BaseUrl + "pdm-boot/";
+            try
+            {
+                Assert.Null(global::Xunit.Record.Exception(() => EVLAZA.UI.SplashForm.ShowIfNeeded()));
+            }
+            finally { settings["SplashBootPageUrl"] = previous; }
         }
 
         private static void SetFirmwareManifestUrl(string url)
