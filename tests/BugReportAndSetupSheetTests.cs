@@ -206,6 +206,38 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>
+        /// A server that accepts the upload and numbers its tickets ({"ticketId": 42}): the upload
+        /// is reported as done, with that ticket, not as failed.
+        /// </summary>
+        [Fact]
+        public async Task BugReportSenderKeepsANumericTicket()
+        {
+            string zip = Path.Combine(Path.GetTempPath(), $"bugtest-{Guid.NewGuid():N}.zip");
+            using (var z = ZipFile.Open(zip, ZipArchiveMode.Create)) z.CreateEntry("report.json");
+            var listener = new HttpListener();
+            string url = $"http://127.0.0.1:{FreePort()}/bugreport/bugreport_upload.php";
+            listener.Prefixes.Add(url.Substring(0, url.LastIndexOf('/') + 1));
+            listener.Start();
+            var serve = Task.Run(() =>
+            {
+                var ctx = listener.GetContext();
+                ctx.Request.InputStream.CopyTo(Stream.Null);
+                var body = System.Text.Encoding.UTF8.GetBytes("{\"ticketId\": 42}");
+                ctx.Response.ContentType = "application/json";
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            });
+            try
+            {
+                var res = await new BugReportHttpSender(url, "").SendAsync(zip, new BugReportData { Summary = "x", Severity = "Low" }, "1.0");
+                Assert.True(res.Success, res.ResponseText);
+                Assert.Equal("42", res.TicketId);
+                await serve;
+            }
+            finally { listener.Close(); File.Delete(zip); }
+        }
+
+        /// <summary>
         /// A failed upload: a server answering with an error status gives an unsuccessful result
         /// (MainForm then offers the e-mail fallback); no server at all throws, which MainForm shows
         /// as "Failed to send bug report".
