@@ -108,7 +108,7 @@ namespace EVLAZA.HelperClasses
                     return 1;
                 if (node.Value == "FALSE")
                     return 0;
-                return double.Parse(node.Value);
+                return double.Parse(node.Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (node.Type == "Reference" && !string.IsNullOrEmpty(node.Value))
             {
