@@ -551,6 +551,18 @@ namespace EVLAZA.Tests.Xunit
             Assert.False(MathsExpressionParser.Parse("$RPM + $Oil", map).Success);
         }
 
+        /// <summary>A sign right after an operator belongs to the next operand.</summary>
+        [Fact]
+        public void MathsSignAfterAnOperator()
+        {
+            var v = new Dictionary<string, double> { ["Temp"] = 90 };
+            Assert.Equal(-180, Maths("$Temp * -2", v));
+            Assert.Equal(0.5, Maths("2 ^ -1", v));
+            Assert.Equal(92, Maths("$Temp - -2", v));
+            Assert.Equal(-1, Maths("-3 + 2", v));
+            Assert.Equal(-3, Maths("(-3)", v));
+        }
+
         /// <summary>
         /// The 1D table: interpolating between the first and last selected rows rewrites the rows
         /// between; one row is refused; Finish writes the table back to the caller's curve, Cancel
