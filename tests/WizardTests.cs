@@ -536,6 +536,16 @@ namespace EVLAZA.Tests.Xunit
             Assert.StartsWith("Unexpected token", LogicExpressionParser.Parse("$A AND $Missing", map).ErrorMessage);
         }
 
+        /// <summary>AND, OR and NOT join comparisons; they do not bind into them.</summary>
+        [Fact]
+        public void LogicJoinsComparisons()
+        {
+            var v = new Dictionary<string, double> { ["B"] = 0, ["Speed"] = 30 };
+            Assert.Equal(1, Logic("$Speed > 20 AND $B == 0", v));
+            Assert.Equal(1, Logic("$Speed < 20 OR $B == 0", v));
+            Assert.Equal(1, Logic("NOT $Speed > 50", v));
+        }
+
         [Fact]
         public void MathsExpressionsParseAndEvaluate()
         {
