@@ -425,6 +425,36 @@ namespace EVLAZA.Tests.Xunit
             Assert.DoesNotContain("Error", add.ParsedExpressionJson);
         }
 
+        /// <summary>A refused edit (new name, new variable, expression that does not parse) leaves the block as it was.</summary>
+        [Fact]
+        public void MathsBlockRefusedEditLeavesTheBlock()
+        {
+            var canvas = NewCanvas();
+            var block = new objMathsBlock(Coordinator.GetNewObjectVersion(), "$Rpm / 60", new Dictionary<string, TriggerSource> { ["Rpm"] = new TriggerSource() }) { Name = "RevsPerSec" };
+            Coordinator.AddObjectToSystem(block);
+            string json = block.ParsedExpressionJson;
+
+            ModalAnswer refused = null;
+            AnswerNextModal(f =>
+            {
+                AnswerNextModal(name => { AllControls(name).OfType<TextBox>().Single().Text = "Oil"; Click(name, "OK"); });
+                Call(f, "btnAddVariable_Click", null, EventArgs.Empty);
+                AllControls(f).OfType<TextBox>().Single(t => t.Name == "txtExpression").Text = "$Oil /";
+                AnswerNextModal(name =>
+                {
+                    AllControls(name).OfType<TextBox>().Single().Text = "OilRate";
+                    refused = AnswerNextModal(m => m.Close());
+                    Click(name, "OK");
+                });
+                Click(f, "OK / Save");
+                Click(f, "Cancel");
+            });
+            Header(canvas, block);
+            Assert.Equal("Parsing Error", refused.Caption);
+            Assert.Equal(("RevsPerSec", "$Rpm / 60", json), (block.Name, block.Expression, block.ParsedExpressionJson));
+            Assert.Equal(new[] { "Rpm" }, block.VariableMappings.Keys);
+        }
+
         [Fact]
         public void LogicBlockCreatesWithItsVariableAndName()
         {
