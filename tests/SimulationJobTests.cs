@@ -345,6 +345,31 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(0f, SimulationExpressionEvaluator.EvaluateMathExpression("$A / 0", map, read));
         }
 
+        /// <summary>The derivative acts on the process value against its rise, per second of tick.</summary>
+        [Fact]
+        public void PidDerivativeDampsARisingProcessValue()
+        {
+            var rig = new Rig();
+            var sp = rig.Add(new objConstant(1) { ObjectID = 11, ConstantValue = 60f });
+            var pv = rig.Add(new objConstant(1) { ObjectID = 12, ConstantValue = 20f });
+            var on = rig.Add(new objConstant(1) { ObjectID = 13 });
+            var pid = rig.Add(new objPidRegulator(1)
+            {
+                ObjectID = 14, ProportionalGain = 1f, IntegralGain = 0f, DerivativeGain = 0.05f,
+                IntegratorMin = 0f, IntegratorMax = 100f, OutputMin = 0f, OutputMax = 100f,
+                SetPointSource = From(sp), ProcessValueSource = From(pv), ActivationSource = From(on)
+            });
+
+            rig.Tick();
+            on.ConstantValue = 1f;
+            rig.Tick();
+            Assert.Equal(40f, pid.CurrentOutput, 3);
+            // Error 0.3 less 0.05 s⁻¹ / 0.05 s × 0.1 rise: 0.2 of the span.
+            pv.ConstantValue = 30f;
+            rig.Tick();
+            Assert.Equal(20f, pid.CurrentOutput, 3);
+        }
+
         [Fact]
         public void DelayHysteresisAndToggleLatchTiming()
         {
