@@ -345,6 +345,29 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(0f, SimulationExpressionEvaluator.EvaluateMathExpression("$A / 0", map, read));
         }
 
+        /// <summary>A PWM wiper drives its duty while running and lets go of it once it is off.</summary>
+        [Fact]
+        public void PwmWiperStopsDrivingWhenSwitchedOff()
+        {
+            var rig = new Rig();
+            var slow = rig.Add(new objConstant(1) { ObjectID = 11, ConstantValue = 1f });
+            var wiper = rig.Add(new objModuleWiper(1)
+            {
+                ObjectID = 12, RunTillPark = false, FastModeControlType = WiperHighSpeedType.HighbyPWM, SlowModeDriveDuty = 40f,
+                SlowModeTriggerSource = From(slow)
+            });
+            float Fast() => wiper.GetOutputValue((int)objModuleWiper.OutputIndex.FastWiperOut);
+
+            rig.Tick();
+            rig.Tick();
+            Assert.Equal(0.4f, Fast(), 3);
+            slow.ConstantValue = 0f;
+            rig.Tick();
+            rig.Tick();
+            Assert.Equal(0f, wiper.GetOutputValue((int)objModuleWiper.OutputIndex.Status));
+            Assert.Equal(0f, Fast());
+        }
+
         /// <summary>The derivative acts on the process value against its rise, per second of tick.</summary>
         [Fact]
         public void PidDerivativeDampsARisingProcessValue()
