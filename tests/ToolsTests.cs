@@ -338,6 +338,25 @@ namespace EVLAZA.Tests.Xunit
         }
 
         [Fact]
+        public void FuelPumpWithoutSoftStartSendsItOffToThePdm()
+        {
+            // Soft start unticked, its time left at 500 ms: the PDM gets soft start off, and the
+            // output read back from it keeps it off.
+            BlankDesign();
+            using var builder = Shown(new frmCBFuelPump(new PointF(50, 50)));
+            SetPin(builder, "pinTrigger", "A12");
+            SetPin(builder, "pinOP1", "A20");
+            Field<CheckBox>(builder, "chkSoftStart").Checked = false;
+            Field<Button>(builder, "btnCreate").PerformClick();
+
+            var pump = Assert.IsType<objPowerOutput>(builder.CreatedObjects.Single(o => o is objPowerOutput));
+            using var ms = new MemoryStream();
+            pump.SerializeToFirmwareBinary(new BinaryWriter(ms));
+            var back = (objPowerOutput)Coordinator.CommService.DeserializeFromFirmwareBinary(ms.ToArray(), pump.ObjectVersion);
+            Assert.Equal((false, 500), (back.SoftStart, back.SoftStartDurationMs));
+        }
+
+        [Fact]
         public void WipersCircuitWithoutSlowOutputRunsFastOutputOnPwm()
         {
             BlankDesign();
