@@ -127,6 +127,27 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((objCANKeyPad.BLColor.Blue, objCANKeyPadButton.eCANButtonType.Latching), (keypad.BacklightColor, keypad.Buttons[0].ButtonType));
         }
 
+        /// <summary>A new CAN PO trigger takes the name, start bit and bit count typed in its wizard.</summary>
+        [Fact]
+        public void CanPoTriggerTakesTheTypedNameAndBits()
+        {
+            var canvas = NewCanvas();
+            int before = Coordinator.Repository.GetAll().Count();
+            var answer = AnswerNextModal(f =>
+            {
+                var name = ((frmWizCANPOTriggering)f).txtName;
+                Assert.True(name.Enabled && Field<NumericUpDown>(f, "numStartBit").Enabled && Field<NumericUpDown>(f, "numBitCount").Enabled);
+                name.Text = "Rear PO";
+                Field<NumericUpDown>(f, "numStartBit").Value = 8;
+                Field<NumericUpDown>(f, "numBitCount").Value = 16;
+                Click(f, "Create");
+            });
+            Call(canvas, "ShowCANPOTriggeringWizard", Spawn, null);
+            Assert.Null(answer.Error);
+            var added = Assert.IsType<objCANPOTriggering>(Coordinator.Repository.GetAll().Skip(before).Single());
+            Assert.Equal(("Rear PO", 8, 16), (added.Name, added.StartBit, added.BitCount));
+        }
+
         /// <summary>The menu's quick adds (no wizard): AND/OR/NOT gates and ADD/SUB/MULTI/DIV blocks with their expressions, the state decoder and the toggle latch.</summary>
         [Fact]
         public void QuickAddsGatesAndMathsBlocks()
