@@ -210,6 +210,42 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>
+        /// CANBus > Manage CAN Outputs while online: the CAN ID of a message changed with Change CAN ID,
+        /// then Finish, reaches the PDM.
+        /// </summary>
+        [Fact]
+        public void CanOutputIdChangedInItsWizardReachesThePdm()
+        {
+            using var pdm = new DeviceStandIn();
+            var app = PDMApplicationCoordinator.Instance;
+            GoOffline(app);
+            var view = new RecordingView();
+            var programView = app._mainFormView;
+            app.SetMainFormView(view);
+            try
+            {
+                Connect(app, pdm);
+                var message = new objCANOutputMessage(app.GetNewObjectVersion()) { Name = "Tx", MessageID = 0x100 };
+                app.AddObjectToSystem(message);
+                using var wizard = new UI.Wizards.frmWizCANOutputV2();
+                wizard.Show();
+                CanvasTests.AnswerNextModal(box => { CanvasTests.AllControls(box).OfType<TextBox>().Single().Text = "200"; CanvasTests.Click(box, "OK"); });
+                CanvasTests.Call(wizard, "btnChangeCANID_Click", null, EventArgs.Empty);
+                CanvasTests.Call(wizard, "btnFinish_Click", null, EventArgs.Empty);
+
+                using var sent = new MemoryStream();
+                message.SerializeToFirmwareBinary(new BinaryWriter(sent));
+                Assert.Equal(0x200, message.MessageID);
+                Assert.Contains($"object\t{message.ObjectID}\t{BitConverter.ToString(sent.ToArray()).Replace("-", "")}", File.ReadAllText(pdm.StateFile));
+            }
+            finally
+            {
+                GoOffline(app);
+                app._mainFormView = programView;
+            }
+        }
+
+        /// <summary>
         /// Expert Mode's tools, each opened as MainForm's menu handler opens it (the menu itself
         /// stays behind the expert password): Storage Stats asks the PDM for its pools, Comms Form
         /// shows the PDM's identity, Real Time Viewer lists the PDM's objects and follows a live value,
