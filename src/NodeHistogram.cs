@@ -210,7 +210,7 @@ public class NodeHistogram
             }
             lastPoint = points[data.Count - 1];
             float lastValue = data[data.Count - 1].Value;
-            var valueFont = CustomFontLoader.GetCustomFont(10f, FontStyle.Bold);
+            using var valueFont = CustomFontLoader.GetCustomFont(10f, FontStyle.Bold);
             string valueText = lastValue.ToString("F1");
             var textSize = g.MeasureString(valueText, valueFont);
 
