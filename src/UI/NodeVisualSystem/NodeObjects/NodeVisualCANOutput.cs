@@ -24,7 +24,8 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
         protected override void DrawBodyExtras(Graphics g, RectangleF rect)
         {
             var message = (objCANOutputMessage)nodeObj;
-            g.DrawString("ID: 0x" + message.MessageID.ToString("X3"), CustomFontLoader.GetCustomFont(8f, FontStyle.Bold), NodeVisualTheme.NodeTextBrush, rect.X + 5, rect.Bottom - 20);
+            using var font = CustomFontLoader.GetCustomFont(8f, FontStyle.Bold);
+            g.DrawString("ID: 0x" + message.MessageID.ToString("X3"), font, NodeVisualTheme.NodeTextBrush, rect.X + 5, rect.Bottom - 20);
         }
     }
 }
