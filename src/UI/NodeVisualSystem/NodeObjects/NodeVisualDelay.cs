@@ -24,7 +24,8 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
         protected override void DrawBodyExtras(Graphics g, RectangleF rect)
         {
             var delay = (objDelay)nodeObj;
-            g.DrawString("Delay: " + delay.DelayTimeMs + " ms", CustomFontLoader.GetCustomFont(8f, FontStyle.Bold), NodeVisualTheme.NodeTextBrush, rect.X + 5, rect.Bottom - 20);
+            using var font = CustomFontLoader.GetCustomFont(8f, FontStyle.Bold);
+            g.DrawString("Delay: " + delay.DelayTimeMs + " ms", font, NodeVisualTheme.NodeTextBrush, rect.X + 5, rect.Bottom - 20);
         }
     }
 }
