@@ -30,7 +30,8 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 			if (hysNode != null)
 			{
 				string info = $"Falling: {hysNode.FallingThreshold} Rising: {hysNode.RisingThreshold}";
-				g.DrawString(info, CustomFontLoader.GetCustomFont(8f, System.Drawing.FontStyle.Bold), NodeVisualTheme.NodeTextBrush, rect.X + 15, rect.Y + 40);
+				using var font = CustomFontLoader.GetCustomFont(8f, System.Drawing.FontStyle.Bold);
+				g.DrawString(info, font, NodeVisualTheme.NodeTextBrush, rect.X + 15, rect.Y + 40);
 			}
 		}
 	}
