@@ -94,7 +94,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
         protected override void DrawBodyExtras(Graphics g, RectangleF rect)
         {
             Brush statusBrush = new SolidBrush(NodeVisualTheme.NodeText);
-            Font font = CustomFontLoader.GetCustomFont(10, FontStyle.Bold);
+            using Font font = CustomFontLoader.GetCustomFont(10, FontStyle.Bold);
 
             var outputNode = (objPowerOutput)nodeObj;
 
@@ -111,7 +111,8 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             float statusBottom = rect.Bottom - statusBottomReserve;
 
             RectangleF titleRect = new RectangleF(rect.Left - 10, statusBottom - 50 * scale, rect.Width / 2.75f, 20 * scale);
-            g.DrawString("STATUS", CustomFontLoader.GetCustomFont(8, FontStyle.Bold), statusBrush, titleRect, format);
+            using (Font statusFont = CustomFontLoader.GetCustomFont(8, FontStyle.Bold))
+                g.DrawString("STATUS", statusFont, statusBrush, titleRect, format);
             
             RectangleF outputRect = new RectangleF(titleRect.Left, statusBottom - 30 * scale, rect.Width / 1.5f, HeaderHeight);
 
