@@ -105,8 +105,8 @@ namespace EVLAZA.UI
 				g.DrawPath(border, innerPath);
 			}
 
-			Font titleFont = GetFont(_titleFontSizePx, FontStyle.Bold);
-			Font subFont = GetFont(_subtitleFontSizePx, FontStyle.Regular);
+			using Font titleFont = GetFont(_titleFontSizePx, FontStyle.Bold);
+			using Font subFont = GetFont(_subtitleFontSizePx, FontStyle.Regular);
 			SizeF titleSize = g.MeasureString(_title, titleFont);
 			SizeF subSize = _subtitle.Length > 0 ? g.MeasureString(_subtitle, subFont) : SizeF.Empty;
 
