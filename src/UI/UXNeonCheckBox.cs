@@ -106,7 +106,8 @@ namespace EVLAZA.UI
 			}
 
 			var textRect = new Rectangle(box.Right + 8, 0, Width - box.Right - 8, Height);
-			TextRenderer.DrawText(g, Text, GetTextFont(), textRect, textColor,
+			using Font font = GetTextFont();
+			TextRenderer.DrawText(g, Text, font, textRect, textColor,
 				TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
 		}
 
