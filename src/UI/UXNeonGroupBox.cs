@@ -73,7 +73,7 @@ namespace EVLAZA.UI
 			if (string.IsNullOrWhiteSpace(Text)) return;
 
 			// The header sits just inside the top edge, past the chamfer, with an accent underline.
-			Font font = GetHeaderFont();
+			using Font font = GetHeaderFont();
 			SizeF measured = g.MeasureString(Text, font);
 			float x = inner.Left + _innerCorner + 2;
 			float y = inner.Top + 4;
