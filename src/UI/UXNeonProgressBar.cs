@@ -330,7 +330,7 @@ namespace EVLAZA.UI
 				text = string.Format(_textFormat, pct);
 			}
 
-			Font font = GetTextFont(_textSizePx, _textStyle);
+			using Font font = GetTextFont(_textSizePx, _textStyle);
 			using var brush = new SolidBrush(_textColor);
 			// EllipsisWord shortens text that is too long for the bar instead of spilling past it.
 			using var sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisWord };
