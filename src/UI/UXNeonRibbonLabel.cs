@@ -177,7 +177,7 @@ namespace EVLAZA.UI
             // Blank text draws nothing, not even the accent line.
             if (string.IsNullOrWhiteSpace(txt)) return;
 
-            var font = GetEffectiveFont();
+            using var font = GetEffectiveFont();
             SizeF measured = g.MeasureString(txt, font);
             // If measuring fails, use a 60 px width and a height of at least 12 px.
             if (measured.Width <= 0 || float.IsNaN(measured.Width))
