@@ -330,7 +330,7 @@ namespace EVLAZA.UI.VisualElements
             Brush highlightBrush = Brushes.Orange;
 
             // Define custom font
-            Font listFont = CustomFontLoader.GetCustomFont(10, FontStyle.Bold);
+            using Font listFont = CustomFontLoader.GetCustomFont(10, FontStyle.Bold);
 
             // Clear the list area first
             g.FillRectangle(brush1, listArea);
