@@ -294,7 +294,7 @@ namespace EVLAZA
             using (Brush brDark = new SolidBrush(rowDark))
             using (Brush brHover = new SolidBrush(rowHover))
             {
-                Font font = CustomFontLoader.GetCustomFont(10f, FontStyle.Bold);
+                using Font font = CustomFontLoader.GetCustomFont(10f, FontStyle.Bold);
 
                 // The string "Ay" measures a line with both an ascender and a descender.
                 float lineH = g!.MeasureString("Ay", font).Height;
