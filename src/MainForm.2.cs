@@ -624,8 +624,7 @@ namespace EVLAZA
                     {
                         MessageBox.Show("Error loading file.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
-                    // The dirty flag is cleared after both a successful and a failed load.
-                    isDesignDirty = false;                }
+                }
                 else
                 {
                     MessageBox.Show($"File not found: {filePath ?? "Unknown"}");
