@@ -548,7 +548,7 @@ namespace EVLAZA
             PointF mousePos = loc;
 
             // Try click a node
-            var selectedNode = GetVisibleNodes().OrderBy(x => x.Order).FirstOrDefault(x => new RectangleF(new PointF(x.displayX, x.displayY), x.GetHeaderSize()).Contains(loc));
+            var selectedNode = GetVisibleNodes().OrderByDescending(x => x.Order).FirstOrDefault(x => new RectangleF(new PointF(x.displayX, x.displayY), x.GetHeaderSize()).Contains(loc));
             if (selectedNode != null)
             {
                 // Each case compares the exact runtime type, so subclasses do not match. Types
