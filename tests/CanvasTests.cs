@@ -483,6 +483,32 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>
+        /// Where two node headers overlap, a press takes the node drawn on top (the higher Order):
+        /// it is the one selected and dragged.
+        /// </summary>
+        [Fact]
+        public void OverlappingHeadersTakeTheNodeOnTop()
+        {
+            var canvas = NewCanvas();
+            int v = Coordinator.GetNewObjectVersion();
+            var under = new objConstant(v) { Name = "Under", X = 100, Y = 100 };
+            var top = new objConstant(v) { Name = "Top", X = 120, Y = 105 };
+            Coordinator.AddObjectToSystem(under);
+            Coordinator.AddObjectToSystem(top);
+            Node(canvas, under).Order = 0;
+            Node(canvas, top).Order = 1;
+
+            var at = new PointF(130, 108);
+            Mouse(canvas, "MouseDown", at);
+            Mouse(canvas, "MouseMove", new PointF(at.X + 50, at.Y + 200));
+            Mouse(canvas, "MouseUp", new PointF(at.X + 50, at.Y + 200));
+            Assert.True(Node(canvas, top).IsSelected);
+            Assert.False(Node(canvas, under).IsSelected);
+            Assert.Equal(new PointF(170, 305), new PointF(top.X, top.Y));
+            Assert.Equal(new PointF(100, 100), new PointF(under.X, under.Y));
+        }
+
+        /// <summary>
         /// A new design places the System card at y=100 and the Datalogger at y=400: the System
         /// card and its Real-Time Status tab end above the Datalogger, with or without the body
         /// room a node with few output rows gets.
