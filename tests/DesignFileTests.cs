@@ -105,6 +105,50 @@ namespace EVLAZA.Tests.Xunit
             }
         }
 
+        /// <summary>
+        /// File > Load Design on an edited design, the save declined, and the file refused: the
+        /// edits are still unsaved, so the next load asks again whether to save them.
+        /// </summary>
+        [Fact]
+        public void FailedLoadKeepsTheEditsUnsaved()
+        {
+            BuildMixedDesign();
+            string file = TempFile();
+            File.WriteAllText(file, "");
+            Coordinator.CreateApex24PinList();
+            var programView = Coordinator._mainFormView;
+            var mainForm = StartupTests.RunMainFormAfterHub(new MainForm(false), new frmStartHub());
+            var seen = new List<string>();
+            var answered = new HashSet<Form>();
+            var answerer = new Timer { Interval = 100 };
+            answerer.Tick += (s, e) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                {
+                    if (!answered.Add(box)) continue;
+                    seen.Add(box.Text);
+                    if (box.Text == "Save Changes") CanvasTests.Click(box, "No", "&No"); else box.Close();
+                }
+            };
+            try
+            {
+                PDMApplicationCoordinator.NotifyDesignChanged();
+                answerer.Start();
+                for (int i = 0; i < 2; i++)
+                {
+                    StartupTests.PickInFileDialog("Load Existing Project", file);
+                    StartupTests.Field<ToolStripMenuItem>(mainForm, "loadDesignToolStripMenuItem").PerformClick();
+                }
+                Assert.Equal(new[] { "Save Changes", "Error", "Save Changes", "Error" }, seen);
+            }
+            finally
+            {
+                answerer.Dispose();
+                mainForm.Dispose();
+                Coordinator._mainFormView = programView;
+            }
+        }
+
         [Fact]
         public void ImportACircuitAddsItsObjectsUnderFreshIdsWithTheirLinks()
         {
