@@ -669,5 +669,33 @@ namespace EVLAZA.Tests.Xunit
             }
             Assert.Equal(10, curve.OutputArray[3]);
         }
+
+        /// <summary>
+        /// Typing in a table cell being edited: '.' and Backspace edit the text and open no Apply
+        /// Formula or Set Value prompt.
+        /// </summary>
+        [Fact]
+        public void TypingInATableCellOpensNoPrompt()
+        {
+            StopModalTimers();
+            using (var editor = new frmWizTransferFunctionEditor(new TransferFunction(16, "X", "Y")))
+            {
+                editor.Show();
+                var grid = AllControls(editor).OfType<DataGridView>().Single();
+                grid.CurrentCell = grid.Rows[3].Cells[1];
+                Assert.True(grid.BeginEdit(true));
+                var box = Assert.IsAssignableFrom<TextBox>(grid.EditingControl);
+                try
+                {
+                    foreach (var key in new[] { Keys.OemPeriod, Keys.Back })
+                    {
+                        var prompt = AnswerNextModal(m => m.Close());
+                        Call(box, "OnKeyDown", new KeyEventArgs(key));
+                        Assert.False(prompt.Shown, $"{key} opened {prompt.Caption}");
+                    }
+                }
+                finally { StopModalTimers(); }
+            }
+        }
     }
 }
