@@ -263,7 +263,7 @@ namespace EVLAZA.NodeLibrary
         /// Draws the context tab hanging below the node; filled with the node colour while the
         /// pop-out is open.
         /// </summary>
-        protected virtual void DrawContextMenu(Graphics g, RectangleF nu, bool contextBoxActive)
+        protected virtual void DrawContextMenu(Graphics g, RectangleF contextMenuRect, bool contextBoxActive)
         {
             RectangleF nodeRect = new RectangleF(new PointF(displayX, displayY), GetNodeBounds());
             PointF[] corners = new PointF[]

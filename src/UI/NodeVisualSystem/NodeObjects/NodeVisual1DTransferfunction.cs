@@ -30,7 +30,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
 
         }
-        protected override void DrawContextMenu(Graphics g, RectangleF nu, bool contextBoxActive)
+        protected override void DrawContextMenu(Graphics g, RectangleF contextMenuRect, bool contextBoxActive)
         {
             // The tab sits directly below the node bounds and is one header height tall.
             RectangleF NodeRect = new RectangleF(new PointF(displayX,displayY), GetNodeBounds()); 

@@ -102,7 +102,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             }
         }
 
-        protected override void DrawContextMenu(Graphics g, RectangleF nu, bool contextBoxActive)
+        protected override void DrawContextMenu(Graphics g, RectangleF contextMenuRect, bool contextBoxActive)
         {
             // The tab hangs below the node, so it uses the current bounds, which include the
             // simulation row while simulation is active.

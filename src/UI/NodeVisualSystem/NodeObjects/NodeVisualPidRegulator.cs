@@ -61,7 +61,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
         {
         }
 
-        protected override void DrawContextMenu(Graphics g, RectangleF nu, bool contextBoxActive)
+        protected override void DrawContextMenu(Graphics g, RectangleF contextMenuRect, bool contextBoxActive)
         {
             var nodeRect = new RectangleF(new PointF(displayX, displayY), GetNodeBounds());
 

@@ -182,7 +182,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
             g.DrawString(text, font, textBrush, rect, format);
         }
 
-        protected override void DrawContextMenu(Graphics g, RectangleF nu, bool contextBoxActive)
+        protected override void DrawContextMenu(Graphics g, RectangleF contextMenuRect, bool contextBoxActive)
         {
             // The tab hangs below the node body, one header height tall, and slants in from the
             // left edge.
