@@ -48,10 +48,10 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
             // The fill switches to the node colour while the tab is active and uses the theme
             // background otherwise.
-            using (Brush contextBrr_ = new SolidBrush(contextBoxActive ? NodeColor : NodeVisualTheme.ContextBack))
-                g.FillPolygon(contextBrr_, corners);
+            using (Brush backBrush = new SolidBrush(contextBoxActive ? NodeColor : NodeVisualTheme.ContextBack))
+                g.FillPolygon(backBrush, corners);
 
-            using (Brush contextBrr_ = new SolidBrush(NodeVisualTheme.NodeText))
+            using (Brush textBrush = new SolidBrush(NodeVisualTheme.NodeText))
             using (Font font = CustomFontLoader.GetCustomFont(10f, FontStyle.Bold))
             {
                 RectangleF textRect = new RectangleF(NodeRect.Left, NodeRect.Bottom, NodeRect.Width, HeaderHeight);
@@ -61,7 +61,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
                     LineAlignment = StringAlignment.Near
 
                 };
-                g.DrawString("Real-Time Data", font, contextBrr_, textRect, format);
+                g.DrawString("Real-Time Data", font, textBrush, textRect, format);
             }
 
 
