@@ -58,12 +58,12 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 					// The text is measured so it can be centred in the body below the header.
 					SizeF symSize = g.MeasureString(symbol, bigFont);
 
-					float tnih = NodeVisualBase.HeaderHeight;
+					float headerHeight = NodeVisualBase.HeaderHeight;
 					float width = rect.Width;
-					float height = rect.Height - tnih;
+					float height = rect.Height - headerHeight;
 
 					float x = displayX + (width - symSize.Width) / 2;
-					float y = displayY + tnih + (height - symSize.Height) / 2;
+					float y = displayY + headerHeight + (height - symSize.Height) / 2;
 
 					g.DrawString(symbol, bigFont, NodeVisualTheme.NodeTextBrush, x, y);
 				}
