@@ -647,12 +647,12 @@ namespace EVLAZA
             if (passedVariable == null)
             {
                 // Create Mode
-                using (var selectorDln = new UI.frmPDMObjectsSelector(null, PDMObjectType.CANInputVariable))
+                using (var selector = new UI.frmPDMObjectsSelector(null, PDMObjectType.CANInputVariable))
                 {
-                    if (selectorDln.ShowDialog() == DialogResult.OK)
+                    if (selector.ShowDialog() == DialogResult.OK)
                     {
                         // No selection yields 0, and only positive IDs are treated as a choice.
-                        int selectedID = selectorDln.SelectedTriggerSource?.SourceObjectID ?? 0;
+                        int selectedID = selector.SelectedTriggerSource?.SourceObjectID ?? 0;
                         if (selectedID > 0)
                         {
                             // The chosen ID is looked up among the variables of every CAN input
@@ -686,12 +686,12 @@ namespace EVLAZA
             }
             else
             {
-                using (var selectorDln = new UI.frmPDMObjectsSelector(passedVariable, PDMObjectType.CANInputVariable))
+                using (var selector = new UI.frmPDMObjectsSelector(passedVariable, PDMObjectType.CANInputVariable))
                 {
-                    if (selectorDln.ShowDialog() == DialogResult.OK)
+                    if (selector.ShowDialog() == DialogResult.OK)
                     {
                         // Edit mode keeps the object and only swaps its value source.
-                        passedVariable.ValueSource = selectorDln.SelectedTriggerSource;
+                        passedVariable.ValueSource = selector.SelectedTriggerSource;
                         RefreshObjectsVisualNode(passedVariable);
                     }
                 }
