@@ -212,8 +212,8 @@ namespace EVLAZA
             newVar.ValueSource = ts;
             // numVarsOfThisType is 0 and is never changed here, so every variable created this way
             // lands at (100, 100), not at the mouse position.
-            newVar.X = (int)((100 + numVarsOfThisType));
-            newVar.Y = (int)((100 + numVarsOfThisType));
+            newVar.X = 100 + numVarsOfThisType;
+            newVar.Y = 100 + numVarsOfThisType;
             newVar.GroupName = MouseGroupName;
             newVar.OwnerTab = CurrentTab;
 
@@ -411,7 +411,7 @@ namespace EVLAZA
             if (passedObject == null)
             {
                 // Create New
-                using (var form = new UI.Wizards.frmWizTimer((objTimer?)null))
+                using (var form = new UI.Wizards.frmWizTimer(null))
                 {
                     if (form.ShowDialog() == DialogResult.OK)
                     {

@@ -154,7 +154,7 @@ namespace EVLAZA
             {
                 if (_paintCallsInCurrentSecond > 0 && _paintExecutionTimes.Count > 0)
                 {
-                    double avgPaintTimeMs = _paintExecutionTimes.Average() / (double)TimeSpan.TicksPerMillisecond; // convert ticks to ms
+                    double avgPaintTimeMs = _paintExecutionTimes.Average() / TimeSpan.TicksPerMillisecond; // convert ticks to ms
                 }
 
                 // The counters are reset on every tick, whether or not any paints happened.

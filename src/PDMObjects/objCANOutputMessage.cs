@@ -247,7 +247,7 @@ namespace EVLAZA.PDMObjects
             var count = Math.Min(Variables.Count, data.Length);
             for (var i = 0; i < count; i++)
             {
-                var unused = (float)data[i] * Variables[i].Multiplier;
+                var unused = data[i] * Variables[i].Multiplier;
             }
         }
 

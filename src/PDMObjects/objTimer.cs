@@ -326,7 +326,7 @@ namespace EVLAZA.PDMObjects
 				// We assume the Firmware sent data in the same order as 'expectedCfgs'
 				if (i < expectedCfgs.Count)
 				{
-					var enumKey = (ConfigIndex)expectedCfgs[i];
+					var enumKey = expectedCfgs[i];
 					readValues[enumKey] = fwValue;
 				}
 			}

@@ -57,7 +57,7 @@ namespace EVLAZA.UI
                           $"Version: {resp.version}, FW: {resp.PDMFwVersion}";
 
                 // Invoke blocks the raising thread until the UI thread has appended the line.
-                Invoke((Delegate)(() => txtOutput.AppendText(line + Environment.NewLine)));
+                Invoke(() => txtOutput.AppendText(line + Environment.NewLine));
             }
             
         }
@@ -70,8 +70,8 @@ namespace EVLAZA.UI
         {
             if (txtOutput.InvokeRequired)
             {
-                txtOutput.Invoke((Delegate)(() =>
-                    txtOutput.AppendText("[LOG] " + message + Environment.NewLine)));
+                txtOutput.Invoke(() =>
+                    txtOutput.AppendText("[LOG] " + message + Environment.NewLine));
             }
             else
             {

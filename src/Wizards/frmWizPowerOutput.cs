@@ -107,11 +107,11 @@ namespace EVLAZA.Wizards
             // Populate Numeric Inputs
             SetValueClamped(numFuseCurrent, (decimal)editablePowerOutput.FuseCurrent);
             SetValueClamped(numInrushCurrent, (decimal)editablePowerOutput.InrushLimit);
-            SetValueClamped(numInrushTime, (decimal)editablePowerOutput.InrushTimerMs);
+            SetValueClamped(numInrushTime, editablePowerOutput.InrushTimerMs);
             SetValueClamped(numMinCurrent, (decimal)editablePowerOutput.MinCurrent);
-            SetValueClamped(numRetryAttempts, (decimal)editablePowerOutput.RetryAttempts);
-            SetValueClamped(numRetryInterval, (decimal)editablePowerOutput.RetryIntervalMs);
-            SetValueClamped(numSoftStartTime, (decimal)editablePowerOutput.SoftStartDurationMs);
+            SetValueClamped(numRetryAttempts, editablePowerOutput.RetryAttempts);
+            SetValueClamped(numRetryInterval, editablePowerOutput.RetryIntervalMs);
+            SetValueClamped(numSoftStartTime, editablePowerOutput.SoftStartDurationMs);
             SetValueClamped(numFixedPWMDuty, (decimal)editablePowerOutput.PWMDutyFixed);
             SetValueClamped(numPWMMaxScale, (decimal)editablePowerOutput.PWMMaxScale);
             SetValueClamped(numPWMFreq, (decimal)editablePowerOutput.PWMFreq);

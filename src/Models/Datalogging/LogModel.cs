@@ -59,7 +59,7 @@ namespace EVLAZA.Models.Datalogging
                 {
                     // Name falls back in order: "Chan_id" if the object is unknown,
                     // "Object.Chan_output" if the output is unknown.
-                    string name = ResolveChannelName(repo, (ushort)fwLinkId);
+                    string name = ResolveChannelName(repo, fwLinkId);
                     header.Append(',');
                     header.Append(name);
                 }

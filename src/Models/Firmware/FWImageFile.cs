@@ -228,33 +228,33 @@ namespace EVLAZA.Models.Firmware
                     case HexFileRecordType.Data:
                         // Record length is at most 255, so 510 hex chars fit in the 1024-char
                         // buffer.
-                        streamReader.ReadBlock(buffer, 0, (int)len * 2);
+                        streamReader.ReadBlock(buffer, 0, len * 2);
                         for (int i = 0; i < len; i++)
                         {
                             data[i] = Convert.ToByte(new string(buffer).Substring(i * 2, 2), 16);
                         }
                         // FWImageRegion copies the shared data buffer, so reusing it for the next
                         // record is fine.
-                        Regions.Add(new FWImageRegion(addr, data, (int)len));
+                        Regions.Add(new FWImageRegion(addr, data, len));
                         break;
                     case HexFileRecordType.EoF:
-                        streamReader.ReadBlock(buffer, 0, (int)len * 2);
+                        streamReader.ReadBlock(buffer, 0, len * 2);
                         // An EoF record before any data record throws ArgumentOutOfRangeException
                         // here.
                         Regions[Regions.Count - 1].Last = true;
                         break;
                     case HexFileRecordType.ExtendedSegmentAddress:
-                        streamReader.ReadBlock(buffer, 0, (int)len * 2);
+                        streamReader.ReadBlock(buffer, 0, len * 2);
                         // Segment base: value times 16, e.g. 0x1000 gives 0x10000.
-                        highAddress = GetAddress(buffer, (int)len * 2) * 16;
+                        highAddress = GetAddress(buffer, len * 2) * 16;
                         break;
                     case HexFileRecordType.StartSegmentAddress:
-                        streamReader.ReadBlock(buffer, 0, (int)len * 2);
+                        streamReader.ReadBlock(buffer, 0, len * 2);
                         break;
                     case HexFileRecordType.ExtLinearAddress:
-                        streamReader.ReadBlock(buffer, 0, (int)len * 2);
+                        streamReader.ReadBlock(buffer, 0, len * 2);
                         // Linear base: value shifted up 16 bits, e.g. 0x0800 gives 0x08000000.
-                        highAddress = GetAddress(buffer, (int)len * 2) << 16;
+                        highAddress = GetAddress(buffer, len * 2) << 16;
                         break;
                     case HexFileRecordType.StartLinearAddress:
                         streamReader.ReadBlock(buffer, 0, len * 2);

@@ -65,8 +65,8 @@ namespace EVLAZA.UI.Wizards
             // -100000 to 100000 for thresholds, 0 to 600000 for delays.
             numRise.Value = (decimal)_editable.RisingThreshold;
             numFall.Value = (decimal)_editable.FallingThreshold;
-            numRiseDelay.Value = (decimal)_editable.RisingDelayMs;
-            numFallDelay.Value = (decimal)_editable.FallingDelayMs;
+            numRiseDelay.Value = _editable.RisingDelayMs;
+            numFallDelay.Value = _editable.FallingDelayMs;
             chkInvert.Checked = _editable.InvertOutput;
             chkInitialState.Checked = _editable.InitialState;
         }

@@ -51,7 +51,7 @@ namespace EVLAZA.UI.Wizards
             // interval range is 0.05 to 10 seconds. The count range is 1 to the NumericUpDown
             // default maximum of 100.
             numFlashInterval.Value = (decimal)_editable.PassFlashInterval;
-            numFlashCount.Value = (decimal)_editable.PassFlashCount;
+            numFlashCount.Value = _editable.PassFlashCount;
 
             UpdateUIState();
         }

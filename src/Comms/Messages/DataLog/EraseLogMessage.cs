@@ -6,7 +6,7 @@ namespace EVLAZA.Comms.Messages.DataLog
 {
     public class EraseLogRequest : MessageRequest
     {
-        public EraseLogRequest( byte LogIdx) : base(MessageType.REQ, MessageClass.DataLog, (MessageCommand)Enumerations.Commands.DataLogCommand.EraseLog)
+        public EraseLogRequest( byte LogIdx) : base(MessageType.REQ, MessageClass.DataLog, Enumerations.Commands.DataLogCommand.EraseLog)
         {
             Payload.Add(LogIdx);
         }
@@ -15,7 +15,7 @@ namespace EVLAZA.Comms.Messages.DataLog
     public class EraseLogResponse : MessageResponse
     {
         public byte LogId { get; protected set; }
-        public EraseLogResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.EraseLog, payload)
+        public EraseLogResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, DataLogCommand.EraseLog, payload)
         {
             LogId = payload[1];
         }

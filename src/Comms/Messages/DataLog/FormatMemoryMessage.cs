@@ -6,14 +6,14 @@ namespace EVLAZA.Comms.Messages.DataLog
 {
     public class FormatMemoryRequest : MessageRequest
     {
-        public FormatMemoryRequest() : base(MessageType.REQ, MessageClass.DataLog, (MessageCommand)Enumerations.Commands.DataLogCommand.FormatMemory)
+        public FormatMemoryRequest() : base(MessageType.REQ, MessageClass.DataLog, Enumerations.Commands.DataLogCommand.FormatMemory)
         {
         }
     }
 
     public class FormatMemoryResponse : MessageResponse
     {
-        public FormatMemoryResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.FormatMemory, payload)
+        public FormatMemoryResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, DataLogCommand.FormatMemory, payload)
         {
         }
     }

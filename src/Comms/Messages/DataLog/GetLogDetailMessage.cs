@@ -9,7 +9,7 @@ namespace EVLAZA.Comms.Messages.DataLog
 {
     public class GetLogDetailRequest : MessageRequest
     {
-        public GetLogDetailRequest(UInt16 idx) : base(MessageType.REQ, MessageClass.DataLog, (MessageCommand)Enumerations.Commands.DataLogCommand.GetLogDetail)
+        public GetLogDetailRequest(UInt16 idx) : base(MessageType.REQ, MessageClass.DataLog, Enumerations.Commands.DataLogCommand.GetLogDetail)
         {
             Payload.AddRange(BitConverter.GetBytes(idx));
         }
@@ -19,7 +19,7 @@ namespace EVLAZA.Comms.Messages.DataLog
     {
         public LogInfo Summary { get; protected set; }
         public List<UInt16> ChanIds { get; protected set; }
-        public GetLogDetailResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.GetLogDetail, payload)
+        public GetLogDetailResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, DataLogCommand.GetLogDetail, payload)
         {
             if (!Status.IsSuccessful()) return;
             Summary = new LogInfo(payload, 1);

@@ -12,7 +12,7 @@ namespace EVLAZA.Comms.Messages.DataLog
 {
     public class GetLogRegionRequest : MessageRequest
     {
-        public GetLogRegionRequest(byte LogIdx, uint StartEntry, uint NumEntries) : base(MessageType.REQ, MessageClass.DataLog, (MessageCommand)Enumerations.Commands.DataLogCommand.GetLogRegion)
+        public GetLogRegionRequest(byte LogIdx, uint StartEntry, uint NumEntries) : base(MessageType.REQ, MessageClass.DataLog, Enumerations.Commands.DataLogCommand.GetLogRegion)
         {
             Payload.Add(LogIdx);
             Payload.AddRange(BitConverter.GetBytes(StartEntry));
@@ -27,7 +27,7 @@ namespace EVLAZA.Comms.Messages.DataLog
         public UInt32 StartEntry { get; protected set; }
         public UInt32 NumEntries { get; protected set; }
         public List<LogModel.Entry> Entries { get; protected set; }
-        public GetLogRegionResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.GetLogRegion, payload)
+        public GetLogRegionResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, DataLogCommand.GetLogRegion, payload)
         {
             int off = 0;
             off++;

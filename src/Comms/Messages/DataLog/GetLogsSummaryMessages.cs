@@ -8,7 +8,7 @@ namespace EVLAZA.Comms.Messages.DataLog
 {
     public class GetLogsSummaryRequest : MessageRequest
     {
-        public GetLogsSummaryRequest() : base(MessageType.REQ, MessageClass.DataLog, (MessageCommand)Enumerations.Commands.DataLogCommand.GetLogsSummary)
+        public GetLogsSummaryRequest() : base(MessageType.REQ, MessageClass.DataLog, Enumerations.Commands.DataLogCommand.GetLogsSummary)
         {
         }
     }
@@ -17,7 +17,7 @@ namespace EVLAZA.Comms.Messages.DataLog
     {
         public UInt16 NumLogs { get; protected set; }
         public List<LogInfo> LogsSummaries{ get; protected set; }
-        public GetLogsSummaryResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.GetLogsSummary, payload)
+        public GetLogsSummaryResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, DataLogCommand.GetLogsSummary, payload)
         {
             NumLogs = BitConverter.ToUInt16(payload, 1);
             LogsSummaries = new List<LogInfo>(NumLogs);

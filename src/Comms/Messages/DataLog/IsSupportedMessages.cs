@@ -7,7 +7,7 @@ namespace EVLAZA.Comms.Messages.DataLog
 {
     public class IsSupportedRequest : MessageRequest
     {
-        public IsSupportedRequest() : base(MessageType.REQ, MessageClass.DataLog, (MessageCommand)Enumerations.Commands.DataLogCommand.IsSupported)
+        public IsSupportedRequest() : base(MessageType.REQ, MessageClass.DataLog, Enumerations.Commands.DataLogCommand.IsSupported)
         {
         }
     }
@@ -16,7 +16,7 @@ namespace EVLAZA.Comms.Messages.DataLog
     {
         public UInt16 MaxFrequency { get; private set; }
         public UInt16 MaxNumChans { get; private set; }
-        public IsSupportedResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, (MessageCommand)DataLogCommand.IsSupported, payload)
+        public IsSupportedResponse(byte[] payload) : base(MessageType.RSP, MessageClass.DataLog, DataLogCommand.IsSupported, payload)
         {
             MaxFrequency = BitConverter.ToUInt16(payload, 1);
             MaxNumChans = BitConverter.ToUInt16(payload, 3);

@@ -16,17 +16,17 @@ namespace EVLAZA.Comms.Messages.DataLog
         {
             Id = serialized[off];
             off++;
-            int day = (int)serialized[off];
+            int day = serialized[off];
             off++;
-            int month = (int)serialized[off];
+            int month = serialized[off];
             off++;
 
-            int year = (int)BitConverter.ToUInt16(serialized, off);
+            int year = BitConverter.ToUInt16(serialized, off);
             off += 2;
 
-            int hour = (int)serialized[off];
+            int hour = serialized[off];
             off++;
-            int minute = (int)serialized[off];
+            int minute = serialized[off];
             off++;
 
             DurationSeconds = BitConverter.ToSingle(serialized, off);

@@ -32,7 +32,7 @@ namespace EVLAZA.Comms.Messages.Sys
             Ids = new ushort[NumDataEntities];
             for (int i = 0; i < NumDataEntities; i++)
             {
-                Ids[i] = (ushort)BitConverter.ToUInt16(payload, index);
+                Ids[i] = BitConverter.ToUInt16(payload, index);
                 index += 2;
             }
         }

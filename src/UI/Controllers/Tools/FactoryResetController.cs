@@ -46,14 +46,14 @@ namespace EVLAZA.UI.Controllers.Tools
             {
                 // Only a Success status counts as success. Any other status is reported as
                 // failure.
-                FactoryResetView.UpdateUIFinalizeStatus(msg.Status == (Enumeration)Status.MessageStatus.Success);
+                FactoryResetView.UpdateUIFinalizeStatus(msg.Status == Status.MessageStatus.Success);
 
                 // The PDM now holds nothing: as after the reset of a design load, the repository
                 // (and the canvas with it), its object ids and the reported values start empty.
                 // Only this view's own reset does it here; a design load resets the PDM too.
                 bool ownReset = resetSent;
                 resetSent = false;
-                if (ownReset && msg.Status == (Enumeration)Status.MessageStatus.Success)
+                if (ownReset && msg.Status == Status.MessageStatus.Success)
                 {
                     PDMApplicationCoordinator.Instance.Repository.Clear();
                     PDMApplicationCoordinator.Instance.Repository.ResetObjectIdCounter();

@@ -96,8 +96,8 @@ namespace EVLAZA.UI.Controllers.Tools
 
                 // Widened to long so offset + length cannot overflow. For example, offset 4096
                 // with length 256 needs at least 4352 bytes of data.
-                long offset = (long)req.Offset;
-                long length = (long)req.Length;
+                long offset = req.Offset;
+                long length = req.Length;
                 // A missing region or an out-of-range slice gets no reply.
                 if (region?.data == null || offset < 0 || length < 0 || offset + length > region.data.Length)
                 {

@@ -132,13 +132,13 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 			float gap = 4f * scale;
 			// With four lamps there are three gaps. For example, with a panel 200 wide and a scale
 			// of 1, each lamp is (200 - 12) / 4 = 47 wide.
-			float lampWidth = (panel.Width - gap * (float)(lamps.Length - 1)) / (float)lamps.Length;
+			float lampWidth = (panel.Width - gap * (lamps.Length - 1)) / lamps.Length;
 			// The lamps start 20 px down, below the 16 px header, leaving a 4 px gap.
 			float lampTop = panel.Top + 20f * scale;
 			float lampHeight = panel.Bottom - lampTop;
 			for (int i = 0; i < lamps.Length; i++)
 			{
-				RectangleF lampRect = new RectangleF(panel.Left + (float)i * (lampWidth + gap), lampTop, lampWidth, lampHeight);
+				RectangleF lampRect = new RectangleF(panel.Left + i * (lampWidth + gap), lampTop, lampWidth, lampHeight);
 				UI.NodeVisualSystem.Common.SimStatusGlyphs.DrawLamp(g, lampRect, lamps[i].Label, lamps[i].Lit, lampFont, scale);
 			}
 		}
