@@ -492,7 +492,7 @@ namespace EVLAZA
                             // Length is checked before the pattern, so an over-long name gets the
                             // length message first. A 17-character name such as
                             // "TransferFunction1" is accepted.
-                            if (input.Length > 17)
+                            if (input.Length > PDMobjBaseClass.MaximumNameLen)
                             {
                                 MessageBox.Show("Name must be 17 characters or fewer.", "Invalid Name", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 continue;
@@ -812,7 +812,7 @@ namespace EVLAZA
                     // Inner spaces still fail the pattern.
                     conName = conName.Trim();
 
-                    if (conName.Length > 17)
+                    if (conName.Length > PDMobjBaseClass.MaximumNameLen)
                     {
                         MessageBox.Show("Connector name must be 17 characters or fewer.",
                                         "Invalid Name", MessageBoxButtons.OK, MessageBoxIcon.Warning);

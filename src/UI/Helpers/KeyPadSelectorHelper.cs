@@ -66,7 +66,7 @@ namespace EVLAZA.UI.Helpers
                 string buttonSuffix = $"_B{sb.ButtonNumber}";
                 // Example: button 12 with state 2 gives "_B12" and "_S1", leaving 17 - 4 - 3 = 10
                 // characters for the keypad name.
-                int maxBaseLength = 17 - buttonSuffix.Length - stateSuffix.Length;
+                int maxBaseLength = PDMobjBaseClass.MaximumNameLen - buttonSuffix.Length - stateSuffix.Length;
                 // Math.Max guards against a negative length if the suffixes alone exceed 17
                 // characters.
                 string sk_baseName = sk.Name.Length > maxBaseLength ? sk.Name.Substring(0, System.Math.Max(0, maxBaseLength)) : sk.Name;

@@ -489,7 +489,7 @@ public partial class frmWizCANKeyPad : Form
                 // txtButtonName.MaxLength, by truncating the keypad name before the suffix.
                 // Example: keypad "FrontPanelKeypadA" and button 12 give suffix "_B12", maxBase 13
                 // and the name "FrontPanelKey_B12".
-                var maxBase = 17 - suffix.Length;
+                var maxBase = PDMobjBaseClass.MaximumNameLen - suffix.Length;
                 var baseName = _keyPad.Name.Length > maxBase ? _keyPad.Name.Substring(0, maxBase) : _keyPad.Name;
                 var btn = new objCANKeyPadButton(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
                 {
