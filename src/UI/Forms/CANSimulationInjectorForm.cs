@@ -119,7 +119,7 @@ namespace EVLAZA.UI.Forms
         private void btnInject_Click(object sender, EventArgs e)
         {
             if (!int.TryParse(txtCanId.Text.Trim().Replace("0x", "").Replace("0X", ""), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int canId)
-                || canId < 0 || canId > (chkExtended.Checked ? 0x1FFFFFFF : 0x7FF))
+                || canId < 0 || canId > (chkExtended.Checked ? HelperClasses.CANIDParser.MaxCANID : 0x7FF))
             {
                 lblStatus.Text = chkExtended.Checked
                     ? "CAN ID must be hexadecimal, 0 to 1FFFFFFF for an extended frame."
