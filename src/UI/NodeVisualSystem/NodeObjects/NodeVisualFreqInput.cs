@@ -69,8 +69,7 @@ namespace EVLAZA.UI.NodeVisualSystem.NodeObjects
 
 			string Pinstring = "SET PIN!";
 
-			var ssign = _freq.GetFormattedSourcePin();
-			Pinstring = "PIN: " + ssign;
+			Pinstring = "PIN: " + _freq.GetFormattedSourcePin();
 
 			menaming = GetMENaming();
 
