@@ -215,8 +215,7 @@ namespace EVLAZA
         private static string? NormalizePin(string? pinName)
         {
             if (string.IsNullOrWhiteSpace(pinName)) return null;
-            string trimmed = pinName.Trim();
-            return trimmed;
+            return pinName.Trim();
         }
 
         private static bool IsRealPin(string? pinName)

@@ -347,8 +347,7 @@ namespace EVLAZA.PDMObjects
                         {
                             Enum enumValue = (Enum)Enum.ToObject(enumType, intValue);
                             var description = GetEnumDescription(enumValue);
-                            var ret = $"{description} [{link.CurrentValue:F0}]";
-                            return ret;
+                            return $"{description} [{link.CurrentValue:F0}]";
                         }
                         return $"Unknown State ({intValue})";
 
@@ -365,8 +364,7 @@ namespace EVLAZA.PDMObjects
                         {
                             SimpleOutputStates enumValue = (SimpleOutputStates)Enum.ToObject(enumType, intValue);
                             var description = GetEnumDescription(enumValue);
-                            var ret = $"{description} [{link.CurrentValue:F0}]";
-                            return ret;
+                            return $"{description} [{link.CurrentValue:F0}]";
                         }
                         return $"Unknown State ({intValue})";
 

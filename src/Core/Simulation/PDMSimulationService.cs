@@ -233,8 +233,7 @@ public sealed class PDMSimulationService : IDisposable
 
         // A new unsupported behavior, carrying the requested type, is built on every lookup of an
         // unlisted type.
-        ISimulationObjectBehavior unsupported = new UnsupportedSimulationObjectBehavior(objectType);
-        return unsupported;
+        return new UnsupportedSimulationObjectBehavior(objectType);
     }
 
     public static bool IsSupported(PDMObjectType objectType) =>
