@@ -510,10 +510,10 @@ namespace EVLAZA
             // Save the recent files list
             SaveRecentFilesList();
 
-            var coordintator = EVLAZA.Core.PDMApplicationCoordinator.Instance;
+            var coordinator = EVLAZA.Core.PDMApplicationCoordinator.Instance;
 
             // The logger layout is saved per device, keyed by the repository's current UUID.
-            var UUI = coordintator.Repository.DeviceInfo.UUID;
+            var UUI = coordinator.Repository.DeviceInfo.UUID;
 
             this.cnVisualLogger1.SaveLayoutForUnit(UUI);
         }
