@@ -513,9 +513,9 @@ namespace EVLAZA
             var coordinator = EVLAZA.Core.PDMApplicationCoordinator.Instance;
 
             // The logger layout is saved per device, keyed by the repository's current UUID.
-            var UUI = coordinator.Repository.DeviceInfo.UUID;
+            var uuid = coordinator.Repository.DeviceInfo.UUID;
 
-            this.cnVisualLogger1.SaveLayoutForUnit(UUI);
+            this.cnVisualLogger1.SaveLayoutForUnit(uuid);
         }
 
         private void cnVisualDesigner1_Load(object sender, EventArgs e)
