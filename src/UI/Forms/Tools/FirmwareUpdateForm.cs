@@ -94,9 +94,9 @@ namespace EVLAZA.UI.Forms.Tools
 
         public static void ShowFirmwareUpdateDialog(String file)
         {
-            FirmwareUpdateForm firwareUpdateForm = new FirmwareUpdateForm(file);
+            FirmwareUpdateForm firmwareUpdateForm = new FirmwareUpdateForm(file);
 
-            firwareUpdateForm.ShowDialog();
+            firmwareUpdateForm.ShowDialog();
         }
 
         private void StartUpdateButton_Click(object sender, EventArgs e)
