@@ -144,10 +144,10 @@ namespace EVLAZA.Wizards
         /// <summary>
         /// An explicit pin takes precedence. Otherwise OutputPin is matched, ignoring case, against
         /// ConnectorName followed by PinNumber, so connector "A" pin 12 matches "a12". An empty
-        /// value or "0" means no pin. When overriteName is true, the name follows the pin's
+        /// value or "0" means no pin. When overwriteName is true, the name follows the pin's
         /// MENaming or resets to the placeholder.
         /// </summary>
-        private void UpdateSelectedPinInfoLabel(objRWPin explicitPin = null, bool overriteName = false)
+        private void UpdateSelectedPinInfoLabel(objRWPin explicitPin = null, bool overwriteName = false)
         {
             // Prefer the explicit pin chosen from the selector
             objRWPin pinToShow = explicitPin;
@@ -160,7 +160,7 @@ namespace EVLAZA.Wizards
                 if (string.IsNullOrWhiteSpace(sourcePin) || sourcePin == "0")
                 {
                     lblSelectedPinInfo.Text = "PIN NOT SET";
-                    if (overriteName)
+                    if (overwriteName)
                     {
                         editablePowerOutput.Name = "POutPINNOTSET";
                         txtName.Text = editablePowerOutput.Name;
@@ -181,7 +181,7 @@ namespace EVLAZA.Wizards
             if (pinToShow != null)
             {
                 lblSelectedPinInfo.Text = $"{pinToShow.ConnectorName}{pinToShow.PinNumber} | {pinToShow.MENaming}";
-                if (overriteName)
+                if (overwriteName)
                 {
                     editablePowerOutput.Name = pinToShow.MENaming;
                     txtName.Text = editablePowerOutput.Name;
@@ -191,7 +191,7 @@ namespace EVLAZA.Wizards
             {
                 // With no matching pin, the raw stored string is shown as is.
                 lblSelectedPinInfo.Text = editablePowerOutput.OutputPin ?? "PIN NOT SET";
-                if (overriteName)
+                if (overwriteName)
                 {
                     editablePowerOutput.Name = "POutPINNOTSET";
                     txtName.Text = editablePowerOutput.Name;
