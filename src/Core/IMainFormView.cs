@@ -1,38 +1,35 @@
-using LANBERALib;
-using LANBERARuntime;
-using EVLAZA.UI.Helpers;
-using cnControls;
-using System.Collections.Generic;
-
+using EVLAZA.UI;
+using EVLAZA.UI.Component.PortScan;
 
 namespace EVLAZA.Core
 {
+    public enum MessageType { Info, Error, Warning }
+
     /// <summary>
-    /// Lets presenters drive the UI without referencing the Form directly.
+    /// Operations the main form exposes to the rest of the application.
     /// </summary>
     public interface IMainFormView
     {
-        // Encapsulate page switching to keep MainForm internals private
-        void SwitchToPage(uint pageId);
-        /// <summary>
-        /// Pages can be selected by numeric id or by name; both forms must stay in the view
-        /// contract.
-        /// </summary>
-        void SwitchPageTo(string pageName);
+        void RefreshDisplay();
+        PortScanForm CreatePortScanForm();
 
-        // Tree building / refresh
-        void PopulateCircuitTreeForCurrentPage(
-            bool expandFolders,
-            ComponentTreeFolder.SortMode sortMode,
-            cnVisualDesigner designer,
-            global::EVLAZA.UI.Helpers.CategorizedObjectPropertyGrid propertyGrid,
-            Dictionary<uint, (dynamic Instance, Dictionary<string, object> Props)> map);
+        frmStartHub CreateStartHubForm();
 
-        // Project path hooks
-        void SetDesignPath(string path);
         /// <summary>
-        /// The HTTP port is 8080 unless the caller passes another one.
+        /// Both values are percentages of the respective memory pool in use.
         /// </summary>
-        void InitCloudFS(string deviceIp, int httpPort = 8080);
+        void UpdateMemoryUse(double percUsedUtaskerMemory, double percUsedMallocMemory);
+
+        void UpdateRefreshRate(double fps);
+
+        void ShowMessage(string title, string message, MessageType type = MessageType.Info);
+
+        /// <summary>Shows a progress bar with a title, a message and the given range and value</summary>
+        void ShowProgressBar(string title, string message, int min, int max, int val);
+
+        /// <summary>
+        /// Hides the bar shown by ShowProgressBar.
+        /// </summary>
+        void HideProgressBar();
     }
 }
