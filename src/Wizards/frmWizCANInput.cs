@@ -1133,7 +1133,7 @@ namespace EVLAZA.Wizards
             }
         }
 
-        private void DrawHighlightBox(Graphics g, string text, float poxX, float poxY, float width, float height, bool gradVertical)
+        private void DrawHighlightBox(Graphics g, string text, float posX, float posY, float width, float height, bool gradVertical)
         {
             Color endColor = DarkenColor(Color.FromArgb(255, 204, 0), 0.5f);
             float barThickness = 7f;
@@ -1142,7 +1142,7 @@ namespace EVLAZA.Wizards
             RectangleF barRect = new RectangleF();
             if (gradVertical)
             {
-                gradientRect = new RectangleF(poxX + 3f, poxY, width - 15f, height);
+                gradientRect = new RectangleF(posX + 3f, posY, width - 15f, height);
                 using (LinearGradientBrush brush = new LinearGradientBrush(gradientRect, Color.Transparent, endColor, LinearGradientMode.Vertical))
                     g.FillRectangle(brush, gradientRect);
 
@@ -1153,7 +1153,7 @@ namespace EVLAZA.Wizards
             }
             else
             {
-                gradientRect = new RectangleF(poxX, poxY + 3f, width, height - 15f);
+                gradientRect = new RectangleF(posX, posY + 3f, width, height - 15f);
                 using (LinearGradientBrush brush = new LinearGradientBrush(gradientRect, Color.Transparent, endColor, LinearGradientMode.Horizontal))
                     g.FillRectangle(brush, gradientRect);
 
@@ -1164,9 +1164,9 @@ namespace EVLAZA.Wizards
             }
             g.FillRectangle(new SolidBrush(Color.Yellow), barRect);
             if (gradVertical)
-                g.DrawString(text, Font, new SolidBrush(textColor), poxX + 10f, poxY + height / 2f);
+                g.DrawString(text, Font, new SolidBrush(textColor), posX + 10f, posY + height / 2f);
             else
-                g.DrawString(text, Font, new SolidBrush(textColor), poxX + 10f, poxY + (height / 2f) - 14f);
+                g.DrawString(text, Font, new SolidBrush(textColor), posX + 10f, posY + (height / 2f) - 14f);
         }
 
         private Color DarkenColor(Color color, float factor)

@@ -29,12 +29,12 @@ namespace EVLAZA.UI.Dispatcher
 
 		#region Constructor / Destructor
 
-		public SendOrPostCallbackWrapper(TaskDispatcher dispatcher, SendOrPostCallback callback, object target, bool recurent)
+		public SendOrPostCallbackWrapper(TaskDispatcher dispatcher, SendOrPostCallback callback, object target, bool recurrent)
 		{
 			this.Dispatcher = dispatcher;
 			this.Callback = callback;
 			this.Target = target;
-			this.Recurrent = recurent;
+			this.Recurrent = recurrent;
 		}
 
 		#endregion // Constructor / Destructor

@@ -606,13 +606,13 @@ namespace EVLAZA.UI.Wizards
             {
                 for (int byteIdx = 0; byteIdx < Rows; byteIdx++)
                 {
-                    draw_HighlightBoxx(g, $"Byte {byteIdx}", 0, (float)((byteIdx + 1) * cellHeight + 5), cellWidth, cellHeight, false);
+                    DrawHighlightBox(g, $"Byte {byteIdx}", 0, (float)((byteIdx + 1) * cellHeight + 5), cellWidth, cellHeight, false);
                 }
                 for (int bitIdx = 0; bitIdx < Cols; bitIdx++)
                 {
                     // Columns are labelled bit 7 down to bit 0, so the most significant bit of
                     // each byte sits on the left.
-                    draw_HighlightBoxx(g, $"bit {7 - bitIdx}", (float)((bitIdx + 1) * cellWidth + 5), 0, cellWidth, cellHeight, true);
+                    DrawHighlightBox(g, $"bit {7 - bitIdx}", (float)((bitIdx + 1) * cellWidth + 5), 0, cellWidth, cellHeight, true);
                 }
             }
 
@@ -859,7 +859,7 @@ namespace EVLAZA.UI.Wizards
         }
 
         // Draw a highlighted header cell with a shaded block and text.
-        private void draw_HighlightBoxx(Graphics g, string text, float poxX, float poxY, float width, float height, bool gradVertical)
+        private void DrawHighlightBox(Graphics g, string text, float posX, float posY, float width, float height, bool gradVertical)
         {
             // Create a semi-darkened yellow (as HSL might lighten).
             Color boxAccentColor = DarkenColor(Color.FromArgb(255, 204, 0), 0.5f);
@@ -870,7 +870,7 @@ namespace EVLAZA.UI.Wizards
             // edge. Row headers get a left-to-right gradient with the bar on the right edge.
             if (gradVertical == true)
             {
-                tempBounds = new RectangleF(poxX + 3, poxY, width - 15, height);
+                tempBounds = new RectangleF(posX + 3, posY, width - 15, height);
                 using (LinearGradientBrush gradientBrush = new LinearGradientBrush(tempBounds, Color.Transparent, boxAccentColor, LinearGradientMode.Vertical))
                 {
                     g.FillRectangle(gradientBrush, tempBounds);
@@ -882,7 +882,7 @@ namespace EVLAZA.UI.Wizards
             }
             else
             {
-                tempBounds = new RectangleF(poxX, poxY + 3, width, height - 15);
+                tempBounds = new RectangleF(posX, posY + 3, width, height - 15);
                 using (LinearGradientBrush gradientBrush = new LinearGradientBrush(tempBounds, Color.Transparent, boxAccentColor, LinearGradientMode.Horizontal))
                 {
                     g.FillRectangle(gradientBrush, tempBounds);
@@ -901,11 +901,11 @@ namespace EVLAZA.UI.Wizards
 
             if (gradVertical == true)
             {
-                g.DrawString(text, Font, new SolidBrush(textColor), poxX + 10, poxY + height / 2);
+                g.DrawString(text, Font, new SolidBrush(textColor), posX + 10, posY + height / 2);
             }
             else
             {
-                g.DrawString(text, Font, new SolidBrush(textColor), poxX + 10, poxY + height / 2 - 14);
+                g.DrawString(text, Font, new SolidBrush(textColor), posX + 10, posY + height / 2 - 14);
             }
 
             
