@@ -419,7 +419,7 @@ namespace EVLAZA
 
             var newObj = new objSystemStats(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
             {
-                ObjectID = 1,  // always singleton ID
+                ObjectID = InternalObjectIDs.SystemStats,  // always singleton ID
                 Name = "System Stats",
                 Description = "System statistics and fault reporting object"
             };

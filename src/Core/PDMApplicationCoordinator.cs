@@ -994,7 +994,7 @@ namespace EVLAZA.Core
             system.Name = "System";
             // The datalogger and status reporting objects depend on these fixed IDs for their
             // default triggers, so the IDs are set by hand, not taken from the counter.
-            system.ObjectID = 1; // System object should always have ID 1
+            system.ObjectID = InternalObjectIDs.SystemStats; // System object should always have ID 1
             system.X = 100;
             system.Y = 100;
             AddObjectCore(system);
@@ -1002,7 +1002,7 @@ namespace EVLAZA.Core
             // create datalogger
             var datalogger = new objOnboardDatalogger(GetNewObjectVersion());
             datalogger.Name = "Datalogger";
-            datalogger.ObjectID = 2; // Datalogger uses default triggers that are defined by ID 02
+            datalogger.ObjectID = InternalObjectIDs.OnboardDatalogger; // Datalogger uses default triggers that are defined by ID 02
             datalogger.X = 100;
             datalogger.Y = 400;
             AddObjectCore(datalogger);
@@ -1010,7 +1010,7 @@ namespace EVLAZA.Core
             // create statreporting
             var statReporting = new objStatusReporting(Instance.GetNewObjectVersion());
             statReporting.Name = "Status Reporting";
-            statReporting.ObjectID = 3; // Status reporting uses default triggers that are defined by ID 03
+            statReporting.ObjectID = InternalObjectIDs.StatusReporting; // Status reporting uses default triggers that are defined by ID 03
             statReporting.X = 100;
             statReporting.Y = 180;
             AddObjectCore(statReporting);
@@ -1038,13 +1038,13 @@ namespace EVLAZA.Core
             {
                 _repo.ResetObjectIdCounter();
 
-                var system = new objSystemStats(GetNewObjectVersion()) { Name = "System", ObjectID = 1, X = 100, Y = 100 };
+                var system = new objSystemStats(GetNewObjectVersion()) { Name = "System", ObjectID = InternalObjectIDs.SystemStats, X = 100, Y = 100 };
                 AddObjectToSystem(system);
 
-                var datalogger = new objOnboardDatalogger(GetNewObjectVersion()) { Name = "Datalogger", ObjectID = 2, X = 100, Y = 400 };
+                var datalogger = new objOnboardDatalogger(GetNewObjectVersion()) { Name = "Datalogger", ObjectID = InternalObjectIDs.OnboardDatalogger, X = 100, Y = 400 };
                 AddObjectToSystem(datalogger);
 
-                var statReporting = new objStatusReporting(GetNewObjectVersion()) { Name = "Status Reporting", ObjectID = 3, X = 100, Y = 180 };
+                var statReporting = new objStatusReporting(GetNewObjectVersion()) { Name = "Status Reporting", ObjectID = InternalObjectIDs.StatusReporting, X = 100, Y = 180 };
                 AddObjectToSystem(statReporting);
 
                 RefreshUI();
@@ -1061,13 +1061,13 @@ namespace EVLAZA.Core
                 // For the reset button, always recreate the System object after a wipe
                 var system = new objSystemStats(GetNewObjectVersion());
                 system.Name = "System";
-                system.ObjectID = 1;
+                system.ObjectID = InternalObjectIDs.SystemStats;
                 AddObjectToSystem(system);
 
-                var datalogger = new objOnboardDatalogger(GetNewObjectVersion()) { Name = "Datalogger", ObjectID = 2, X = 100, Y = 400 };
+                var datalogger = new objOnboardDatalogger(GetNewObjectVersion()) { Name = "Datalogger", ObjectID = InternalObjectIDs.OnboardDatalogger, X = 100, Y = 400 };
                 AddObjectToSystem(datalogger);
 
-                var statReporting = new objStatusReporting(GetNewObjectVersion()) { Name = "Status Reporting", ObjectID = 3, X = 100, Y = 180 };
+                var statReporting = new objStatusReporting(GetNewObjectVersion()) { Name = "Status Reporting", ObjectID = InternalObjectIDs.StatusReporting, X = 100, Y = 180 };
                 AddObjectToSystem(statReporting);
             }
         }

@@ -894,7 +894,7 @@ namespace EVLAZA.Core
         {
             // An object counts as unplaced only when both X and Y are exactly 0. A real position
             // of (0,0) is therefore indistinguishable from "unset" and gets overwritten.
-            if (obj.ObjectID > 10) return;                                                        // user objects keep the PDM value
+            if (obj.ObjectID > InternalObjectIDs.ReservedRangeEnd) return;                        // user objects keep the PDM value
             if (obj.X != 0f || obj.Y != 0f) return;                                               // already placed
             (obj.X, obj.Y) = obj.ObjectID switch
             {
