@@ -23,7 +23,7 @@ namespace EVLAZA.Core
             var request = new GetLogsSummaryRequest();
             var response = PDMApplicationCoordinator.Instance.CommService.ProtocolService
                 .SendMessageFrame(request)?.AwaitResponse() as GetLogsSummaryResponse;
-            if (response != null && response.Status == (Enumeration)Status.MessageStatus.Success)
+            if (response != null && response.Status == Status.MessageStatus.Success)
             {
                 var logs = new List<LogModel>();
                 foreach (var logInfo in response.LogsSummaries)
@@ -41,7 +41,7 @@ namespace EVLAZA.Core
             var request = new EraseLogRequest(logIdx);
             var response = PDMApplicationCoordinator.Instance.CommService.ProtocolService
                 .SendMessageFrame(request)?.AwaitResponse(10000) as EraseLogResponse;
-            if (response != null && response.Status == (Enumeration)Status.MessageStatus.Success)
+            if (response != null && response.Status == Status.MessageStatus.Success)
             {
                 return true;
             }
@@ -53,7 +53,7 @@ namespace EVLAZA.Core
             var request = new FormatMemoryRequest();
             var response = PDMApplicationCoordinator.Instance.CommService.ProtocolService
                 .SendMessageFrame(request)?.AwaitResponse(30000) as FormatMemoryResponse;
-            if (response != null && response.Status == (Enumeration)Status.MessageStatus.Success)
+            if (response != null && response.Status == Status.MessageStatus.Success)
             {
                 return true;
             }
@@ -95,7 +95,7 @@ namespace EVLAZA.Core
                         var detailsRequest = new GetLogDetailRequest(log.Id);
                         var detailsResp = PDMApplicationCoordinator.Instance.CommService.ProtocolService
                             .SendMessageFrame(detailsRequest)?.AwaitResponse(_cts.Token) as GetLogDetailResponse;
-                        if (detailsResp == null || detailsResp.Status != (Enumeration)Status.MessageStatus.Success)
+                        if (detailsResp == null || detailsResp.Status != Status.MessageStatus.Success)
                         {
                             // Any failed or timed-out request ends the whole batch without
                             // DownloadComplete. Files already saved are kept.
@@ -127,7 +127,7 @@ namespace EVLAZA.Core
                             var regionResp = PDMApplicationCoordinator.Instance.CommService.ProtocolService
                                 .SendMessageFrame(regionReq)?.AwaitResponse(_cts.Token) as GetLogRegionResponse;
 
-                            if (regionResp == null || regionResp.Status != (Enumeration)Status.MessageStatus.Success)
+                            if (regionResp == null || regionResp.Status != Status.MessageStatus.Success)
                             {
                                 DownloadTimeout?.Invoke(this, EventArgs.Empty);
                                 return;

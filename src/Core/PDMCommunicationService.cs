@@ -569,13 +569,13 @@ namespace EVLAZA.Core
                 else
                 {
                     AppLogger.LogInformation($"Deserialization returned null for module ID {getModuleResponse.Id}.");
-                    DeserializationErrorOccurred?.Invoke((int)getModuleResponse.Id, $"Deserialization returned null for module ID {getModuleResponse.Id}.");
+                    DeserializationErrorOccurred?.Invoke(getModuleResponse.Id, $"Deserialization returned null for module ID {getModuleResponse.Id}.");
                 }
             }
             catch (Exception ex)
             {
                 AppLogger.LogError($"ERROR during firmware deserialization for ID {getModuleResponse.Id}: {ex.Message}{Environment.NewLine}{ex.StackTrace}");
-                DeserializationErrorOccurred?.Invoke((int)getModuleResponse.Id, ex.Message);
+                DeserializationErrorOccurred?.Invoke(getModuleResponse.Id, ex.Message);
             }
             // Memory usage is updated even when deserialization failed or returned null. The
             // empty-payload path returns earlier and does not update it.
@@ -605,7 +605,7 @@ namespace EVLAZA.Core
             AppLogger.LogInformation($"Handling RemovePDMObjResponse for ID: {removePDMObjResponse.Id}");
             // Removal is announced to subscribers only from this received frame, not from
             // RemovePDMObject's return value.
-            PDMObjectRemoved?.Invoke(this, (int)removePDMObjResponse.Id);
+            PDMObjectRemoved?.Invoke(this, removePDMObjResponse.Id);
         }
         #endregion
 

@@ -39,7 +39,7 @@ namespace EVLAZA.CustomEditors
         {
             get
             {
-                return ((IEnumerable)_basePropertyDescriptor.Attributes).OfType<DisplayAttribute>().FirstOrDefault()?.GetOrder() ?? int.MaxValue;
+                return _basePropertyDescriptor.Attributes.OfType<DisplayAttribute>().FirstOrDefault()?.GetOrder() ?? int.MaxValue;
             }
         }
     }

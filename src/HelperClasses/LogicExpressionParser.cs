@@ -107,8 +107,8 @@ namespace EVLAZA.HelperClasses
 						{
 							Type = "Reference",
 							Value = varKey,
-							SourceObjectID = (int)info.SourceObjectID,
-							OutputLinkID = (int)info.OutputLinkID
+							SourceObjectID = info.SourceObjectID,
+							OutputLinkID = info.OutputLinkID
 						});
 					}
 					else if (double.TryParse(token, out _))
@@ -363,8 +363,8 @@ namespace EVLAZA.HelperClasses
 							{
 								Type = "Reference",
 								Value = name,
-								SourceObjectID = (int)info.SourceObjectID,
-								OutputLinkID = (int)info.OutputLinkID
+								SourceObjectID = info.SourceObjectID,
+								OutputLinkID = info.OutputLinkID
 							});
 							break;
 						}

@@ -86,8 +86,8 @@ namespace EVLAZA.HelperClasses
 						{
 							Type = "Reference",
 							Value = varName,
-							SourceObjectID = (int)mapping.SourceObjectID,
-							OutputLinkID = (int)mapping.OutputLinkID
+							SourceObjectID = mapping.SourceObjectID,
+							OutputLinkID = mapping.OutputLinkID
 						});
 						isStart = false;
 					}
@@ -294,8 +294,8 @@ namespace EVLAZA.HelperClasses
 					{
 						Type = "Reference",
 						Value = name,
-						SourceObjectID = (int)mapping.SourceObjectID,
-						OutputLinkID = (int)mapping.OutputLinkID,
+						SourceObjectID = mapping.SourceObjectID,
+						OutputLinkID = mapping.OutputLinkID,
 						Left = null,
 						Right = null
 					};

@@ -552,7 +552,7 @@ namespace EVLAZA.PDMObjects
                 // The ID is rebuilt from the two float halves. If CANIDHigh is absent (its range
                 // differs from CANID), the high byte is taken as 0, so the ID keeps only its low
                 // 24 bits.
-                int low24 = (int)canId & unchecked((int)0x00FFFFFF);
+                int low24 = (int)canId & 0x00FFFFFF;
                 int high8 = cfgValues.TryGetValue(ConfigIndex.CANIDHigh, out float highF) ? ((int)highF & 0xFF) : 0;
 
                 // For example, a low value of 16716340 and a high value of 24 give (24 << 24) |

@@ -47,7 +47,7 @@ namespace EVLAZA.UI.Wizards
         private void InitializeComponent()
         {
             // --- Responsive Scaling ---
-            float scale = (float)this.DeviceDpi / 96f;
+            float scale = this.DeviceDpi / 96f;
             // ----------------------------
 
             this.cmbKeypads = new ComboBox();

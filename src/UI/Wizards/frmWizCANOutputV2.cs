@@ -539,7 +539,7 @@ namespace EVLAZA.UI.Wizards
                 radioCAN1.Checked = CANmsg.CANBus == CANBus.CAN1;
                 radioCAN2.Checked = CANmsg.CANBus == CANBus.CAN2;
                 // The value must lie within the control's 1–50 range, or the assignment throws.
-                numSendFreq.Value = (decimal)CANmsg.SendFrequencyHz;
+                numSendFreq.Value = CANmsg.SendFrequencyHz;
                 cmbSendMode.SelectedIndex = (int)CANmsg.SendMode;
                 lblBroadcastTrigger.Text = GetTriggerSourceRepresentation(CANmsg.BroadCastTriggerSource);
                 SetupSendTypeDisplays();
@@ -606,13 +606,13 @@ namespace EVLAZA.UI.Wizards
             {
                 for (int byteIdx = 0; byteIdx < Rows; byteIdx++)
                 {
-                    DrawHighlightBox(g, $"Byte {byteIdx}", 0, (float)((byteIdx + 1) * cellHeight + 5), cellWidth, cellHeight, false);
+                    DrawHighlightBox(g, $"Byte {byteIdx}", 0, (byteIdx + 1) * cellHeight + 5, cellWidth, cellHeight, false);
                 }
                 for (int bitIdx = 0; bitIdx < Cols; bitIdx++)
                 {
                     // Columns are labelled bit 7 down to bit 0, so the most significant bit of
                     // each byte sits on the left.
-                    DrawHighlightBox(g, $"bit {7 - bitIdx}", (float)((bitIdx + 1) * cellWidth + 5), 0, cellWidth, cellHeight, true);
+                    DrawHighlightBox(g, $"bit {7 - bitIdx}", (bitIdx + 1) * cellWidth + 5, 0, cellWidth, cellHeight, true);
                 }
             }
 

@@ -72,7 +72,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			}
 			g.SmoothingMode = SmoothingMode.AntiAlias;
 			g.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
-			float slotWidth = area.Width / (float)bars.Count;
+			float slotWidth = area.Width / bars.Count;
 			using Font font = CustomFontLoader.GetCustomFont(10f, FontStyle.Bold);
 			using StringFormat stringFormat = new StringFormat();
 			stringFormat.Alignment = StringAlignment.Center;
@@ -81,7 +81,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			for (int i = 0; i < bars.Count; i++)
 			{
 				BarGraphValue bar = bars[i];
-				float x = area.Left + (float)i * slotWidth + 2f;
+				float x = area.Left + i * slotWidth + 2f;
 				float maxBarHeight = area.Height - 20f;
 				float range = bar.Max - bar.Min;
 				// A zero or inverted range is replaced by 1 so the division cannot fail. The clamp

@@ -78,7 +78,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			g.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
 			// Each bar gets an equal slot. Six units per slot form the gap, with 2 on the left and
 			// 4 on the right.
-			float slotWidth = area.Width / (float)bars.Count;
+			float slotWidth = area.Width / bars.Count;
 			using Font font = new Font("Segoe UI Semibold", 10f, FontStyle.Bold);
 			using StringFormat stringFormat = new StringFormat();
 			stringFormat.Alignment = StringAlignment.Center;
@@ -93,7 +93,7 @@ namespace EVLAZA.UI.NodeVisualSystem.Common
 			for (int i = 0; i < bars.Count; i++)
 			{
 				BarGraphValue bar = bars[i];
-				float x = area.Left + (float)i * slotWidth + 2f;
+				float x = area.Left + i * slotWidth + 2f;
 				// 10 px is reserved at the top and bottom of the area.
 				float maxBarHeight = area.Height - 20f;
 				// There is no guard for Max == Min. That gives an infinite or NaN fraction, and
