@@ -72,7 +72,7 @@ namespace EVLAZA.HelperClasses
 				foreach (string token in tokens)
 				{
 					// Startup Minus/Plus Handling & Numbers
-					if (double.TryParse(token, out _) || isStart && token.Length > 1 && double.TryParse(token, out _))
+					if (double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out _) || isStart && token.Length > 1 && double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
 					{
 						values.Push(new MathNode { Type = "Constant", Value = token });
 						isStart = false;
