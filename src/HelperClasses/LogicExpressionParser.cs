@@ -111,7 +111,7 @@ namespace EVLAZA.HelperClasses
 							OutputLinkID = info.OutputLinkID
 						});
 					}
-					else if (double.TryParse(token, out _))
+					else if (double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
 						values.Push(new LogicNode { Type = "Constant", Value = token });
 					else if (IsReference(token))
 					{
