@@ -207,7 +207,8 @@ public static class DBCImporter
     {
         var signals = msg.Signals.Where(include).ToList();
         // A single multi-byte big-endian signal among the included ones switches the whole message
-        // to big-endian, so the input message takes one byte order for all its variables.
+        // to big-endian, and a message that already holds big-endian variables stays so, so the
+        // input message takes one byte order for all its variables.
         bool motorola = (inputMessage.Variables.Count > 0 && !inputMessage.LittleEndian)
                         || signals.Any(s => s.ByteOrder == 0
                                          && DbcBitLayout.IsMultiByteMotorola(s.StartBit, s.Length));

@@ -39,8 +39,7 @@ namespace EVLAZA
 
 					try
 					{
-						// The file can disappear between the dialog closing and this point; this
-						// early return skips the dirty reset below.
+						// The file can disappear between the dialog closing and this point.
 						if (!System.IO.File.Exists(dialog.FileName))
 						{
 							MessageBox.Show("File not found.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
