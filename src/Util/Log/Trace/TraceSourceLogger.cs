@@ -168,7 +168,7 @@ namespace EVLAZA.Util.Log.Trace
         }
 
         /// <summary>
-        /// Verbose output is gated on Debug and written as debug entries.
+        /// Verbose output is gated on Verbose and written as debug entries.
         /// </summary>
         public virtual void LogVerbose(string message)
         {
