@@ -536,6 +536,28 @@ namespace EVLAZA.Tests.Xunit
             Assert.True(wrapper.CancellationTokenSource.IsCancellationRequested);
         }
 
+        /// <summary>As a port is probed: a DeviceModel whose first open fails (the port still held); the retry opens it.</summary>
+        sealed class FirstOpenFails : Comms.Devices.Model.DeviceModel
+        {
+            bool failed;
+            public FirstOpenFails(Comms.Devices.IDevice device) : base(device) { }
+            public override void Open()
+            {
+                if (!failed) { failed = true; throw new IOException("port busy"); }
+                base.Open();
+            }
+        }
+
+        [Fact]
+        public void ProbeAnswersWhenTheFirstOpenFails()
+        {
+            using var pdm = new DeviceStandIn();
+            var controller = new Comms.Devices.Controller.DeviceController(new FirstOpenFails(new Comms.Devices.Serial.SerialDevice(pdm.Port)));
+            var info = controller.Connect();
+            controller.Disconnect();
+            Assert.Equal("APEX-PDM", info?.ProductName);
+        }
+
         [Fact]
         public void StateMachineTransitions()
         {

@@ -642,8 +642,8 @@ namespace EVLAZA.Comms.Devices.Model
         }
 
         /// <summary>
-        /// On failure only the device is reopened; the worker threads and decoder reset in Open are
-        /// not run again.
+        /// On failure Open is run once more, so the retry also resets the decoder and starts the
+        /// worker threads; a second failure reaches the caller.
         /// </summary>
         public virtual void OpenForced()
         {
@@ -661,7 +661,7 @@ namespace EVLAZA.Comms.Devices.Model
                                     $"Waiting for {tryAgainTimeMs} milliseconds and trying to open again!");
 
                     Thread.Sleep(tryAgainTimeMs);
-                    Device.Open();
+                    Open();
                 }
             }
         }
