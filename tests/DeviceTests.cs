@@ -558,6 +558,35 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal("APEX-PDM", info?.ProductName);
         }
 
+        /// <summary>
+        /// A received-message handler sends a request while another request is under way: the
+        /// other's reply is queued while the handler waits for the link.
+        /// </summary>
+        [Fact]
+        public void ReceivedHandlerSendsWhileAnotherRequestIsUnderWay()
+        {
+            using var pdm = new DeviceStandIn();
+            var model = new Comms.Devices.Model.DeviceModel(new Comms.Devices.Serial.SerialDevice(pdm.Port));
+            var inHandler = new ManualResetEventSlim();
+            IMessageFrame fromHandler = null;
+            model.MessageReceived += (s, frame) =>
+            {
+                if (inHandler.IsSet) return;
+                inHandler.Set();
+                Thread.Sleep(300);   // the second request below is written meanwhile
+                fromHandler = model.WriteMessage(new GetPDMInfoRequest());
+            };
+            model.Open();
+            model.WriteMessage(new GetPDMInfoRequest());
+            Assert.True(inHandler.Wait(5000));
+            var second = Task.Run(() => model.WriteMessage(new GetPDMInfoRequest()));
+            Assert.True(second.Wait(5000), "the second request never completed");
+            Assert.True(WaitFor(() => fromHandler != null, 5000), "the handler's request never completed");
+            model.Close();
+            Assert.IsType<GetPDMInfoResponse>(second.Result);
+            Assert.IsType<GetPDMInfoResponse>(fromHandler);
+        }
+
         [Fact]
         public void StateMachineTransitions()
         {

@@ -203,8 +203,9 @@ namespace EVLAZA.Comms.Devices.Model
         }
 
         /// <summary>
-        /// Events are raised while _eventBufferLock is held, so a handler that calls AddEvent on
-        /// this thread re-enters the lock and is queued for the same drain.
+        /// Events are raised with _eventBufferLock released, so a handler may send: WriteMessage
+        /// waits for the read lock, whose holder may be waiting in AddEvent. What handlers queue is
+        /// raised in the same drain.
         /// </summary>
         private void EventLoop()
         {
@@ -216,6 +217,7 @@ namespace EVLAZA.Comms.Devices.Model
                     while (EventBuffer.Count > 0)
                     {
                         MessageEvent messageEvent = EventBuffer.Dequeue();
+                        Monitor.Exit(_eventBufferLock);
 
                         if (messageEvent.Type == MessageEvent.EventType.Sent)
                         {
@@ -229,10 +231,16 @@ namespace EVLAZA.Comms.Devices.Model
                         {
                             this.InvokeSafe(Timeout, this, EventArgs.Empty);
                         }
+
+                        Monitor.Enter(_eventBufferLock);
                     }
                     // Close pulses this lock after the device is closed so the loop can leave the
-                    // wait and see IsOpen false.
-                    Monitor.Wait(_eventBufferLock);
+                    // wait and see IsOpen false; a pulse given while a handler ran is missed, so a
+                    // closed device is not waited on.
+                    if (Device.IsOpen)
+                    {
+                        Monitor.Wait(_eventBufferLock);
+                    }
                 }
             } while (Device.IsOpen);
             Logger.LogInfo($"{nameof(DeviceModel)}:{nameof(EventLoop)}: Stop.");
