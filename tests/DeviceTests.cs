@@ -587,6 +587,22 @@ namespace EVLAZA.Tests.Xunit
             Assert.IsType<GetPDMInfoResponse>(fromHandler);
         }
 
+        /// <summary>The link open with nothing said for a while is no timeout; a request then is answered.</summary>
+        [Fact]
+        public void QuietLinkRaisesNoTimeout()
+        {
+            using var pdm = new DeviceStandIn();
+            var model = new Comms.Devices.Model.DeviceModel(new Comms.Devices.Serial.SerialDevice(pdm.Port));
+            int timeouts = 0;
+            model.Timeout += (s, e) => Interlocked.Increment(ref timeouts);
+            model.Open();
+            Thread.Sleep(1500);
+            var reply = model.WriteMessage(new GetPDMInfoRequest());
+            model.Close();
+            Assert.IsType<GetPDMInfoResponse>(reply);
+            Assert.Equal(0, timeouts);
+        }
+
         [Fact]
         public void StateMachineTransitions()
         {

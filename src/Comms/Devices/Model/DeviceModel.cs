@@ -186,7 +186,7 @@ namespace EVLAZA.Comms.Devices.Model
                     // starve a WriteMessage waiting for it (seen under Mono: the port probe's
                     // GetPDMInfo request never sent), so the lock is left free for a moment.
                     Thread.Sleep(readTimeoutForIdleMs);
-                    ReadMessage();
+                    ReadMessageInternal();
                 }
                 catch (TimeoutException)
                 {
@@ -495,9 +495,9 @@ namespace EVLAZA.Comms.Devices.Model
         }
 
         /// <summary>
-        /// Blocks until a whole frame is decoded. When called with the idle timeout and no frame
-        /// started, the first miss raises the timeout to readTimeoutMs minus idle (500 - 100 =
-        /// 400), so with defaults a frame must begin within about 500 ms overall.
+        /// Blocks until a whole frame is decoded. When called with the idle timeout (ReadLoop), a
+        /// miss between frames is rethrown with no report, so ReadLoop frees the read lock and
+        /// calls again; only misses on the full wait raise Timeout.
         /// </summary>
         protected virtual IMessageFrame ReadMessageInternal(int timeout = readTimeoutForIdleMs)
         {
@@ -518,14 +518,14 @@ namespace EVLAZA.Comms.Devices.Model
                         if (timeout == readTimeoutForIdleMs)
                         {
                             // Part of a frame is in hand: release the read lock briefly and keep
-                            // waiting for the rest.
-                            if (decodingState != DecodingSate.READ_FRAME_START_CH0)
+                            // waiting for the rest while the device is open.
+                            if (decodingState != DecodingSate.READ_FRAME_START_CH0 && Device.IsOpen)
                             {
                                 Monitor.Wait(_readLock, readTimeoutForIdleMs);
                             }
                             else
                             {
-                                timeout = readTimeoutMs - readTimeoutForIdleMs; // Max idle time
+                                throw; // Idle between frames, or closed: ReadLoop goes on or stops
                             }
                         }
                         else
@@ -697,8 +697,8 @@ namespace EVLAZA.Comms.Devices.Model
         }
 
         /// <summary>
-        /// Must exceed the idle timeout, or the idle-to-full step in ReadMessageInternal would give
-        /// zero or a negative wait.
+        /// Must exceed the idle timeout, or ReadMessageInternal would take a full read for an idle
+        /// one and never report its timeout.
         /// </summary>
         public virtual void SetReadTimeout(int timeout)
         {
