@@ -346,6 +346,22 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(cached, check.CachedFilePath);
         }
 
+        private static FirmwareUpdateCoordinator.FirmwareCheckResult CheckCachedFirmware(string deviceVersion, string manifestJson, params string[] cachedImages)
+        {
+            string folder = Path.Combine(Defaults.FIRMWARE_CACHE_FOLDER_PATH, "TEST-PDM", "T");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(Defaults.FIRMWARE_CACHE_FOLDER_PATH, "firmware-manifest.json"), manifestJson);
+            foreach (string image in cachedImages) File.WriteAllBytes(Path.Combine(folder, image), new byte[] { 1 });
+            return new FirmwareUpdateCoordinator().CheckDeviceFirmware(new DeviceInformationModel("TEST-PDM", "T", "2", deviceVersion, ""));
+        }
+
+        [Fact]
+        public void FirmwareCheckOffersNothingWhenTheManifestWritesTheDevicesReleaseWithABuildPart()
+        {
+            var check = CheckCachedFirmware("1.2", FirmwareManifest("http://127.0.0.1/", "1.2.0"), "TEST-PDM_T_v1.2.0.mefw");
+            Assert.False(check.UpdateAvailable);
+        }
+
         // ── Rules ────────────────────────────────────────────────────────────
 
         [Fact]

@@ -292,6 +292,8 @@ namespace EVLAZA.Support
 
             if (!Version.TryParse(match.Groups[1].Value, out var baseVer))
                 return null;
+            // A missing build part reads as 0, so "1.1" and "1.1.0" are the same release.
+            baseVer = new Version(baseVer.Major, baseVer.Minor, Math.Max(baseVer.Build, 0));
 
             string? preRelease = match.Groups[2].Success ? match.Groups[2].Value : null;
             int commitCount = match.Groups[3].Success ? int.Parse(match.Groups[3].Value) : 0;
