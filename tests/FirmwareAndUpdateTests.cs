@@ -362,6 +362,15 @@ namespace EVLAZA.Tests.Xunit
             Assert.False(check.UpdateAvailable);
         }
 
+        [Fact]
+        public void FirmwareCheckSkipsANewerReleaseWithNoDownloadUrl()
+        {
+            string manifest = FirmwareManifest("http://127.0.0.1/", "1.2").Replace("] }",
+                @", { ""version"": ""1.3"", ""productName"": ""TEST-PDM"", ""modelName"": ""T"" } ] }");
+            var check = CheckCachedFirmware("1.1", manifest, "TEST-PDM_T_v1.2.mefw");
+            Assert.Equal("1.2", check.LatestRelease.Version);
+        }
+
         // ── Rules ────────────────────────────────────────────────────────────
 
         [Fact]

@@ -82,7 +82,7 @@ namespace EVLAZA.Support
             var newerParsed = matchingReleases
                 .Select(r => (Release: r, Parsed: ParseFirmwareVersion(r.Version)))
                 .Where(x => x.Parsed != null && CompareFirmwareVersions(x.Parsed, currentParsed) > 0)
-                .Where(x => File.Exists(GetCachedFilePath(x.Release)))
+                .Where(x => !string.IsNullOrEmpty(x.Release.DownloadUrl) && File.Exists(GetCachedFilePath(x.Release)))
                 .OrderByDescending(x => x.Parsed, new FirmwareVersionComparer())
                 .ToList();
 
