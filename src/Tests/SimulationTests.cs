@@ -805,10 +805,15 @@ public class SimulationTests
         var engine = new SimulationEngine(repo, new SimulationStimulusStore(), new SimulationEnvironment());
 
         engine.Tick(TimeSpan.FromMilliseconds(10));
-        // Proportional only: error 50 * gain 2 = 100 would be expected, yet 50 is asserted. The
-        // asserted value therefore depends on the regulator's own scaling or filtering in the
-        // engine. OutputMax is 100, so clamping alone does not explain it.
+        // Proportional only. The regulator scales its inputs over IntegratorMin..IntegratorMax
+        // (-100..100) and its output over OutputMin..OutputMax (0..100), so the error is
+        // 0.75 - 0.5 = 0.25 and gain 2 gives half the output span: 50.
         Assert.AreEqual(50f, pid.GetOutputValue((int)objPidRegulator.OutputIndex.PidOutput));
+
+        // A process value of -100 makes the error 0.75; gain 2 asks for 150, clamped to OutputMax.
+        processValue.ConstantValue = -100f;
+        engine.Tick(TimeSpan.FromMilliseconds(10));
+        Assert.AreEqual(100f, pid.GetOutputValue((int)objPidRegulator.OutputIndex.PidOutput));
 
         // Disabling resets and outputs zero.
         enable.ConstantValue = 0f;
