@@ -224,6 +224,8 @@ namespace EVLAZA.Tests.Xunit
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
             /// <summary>Paths that answer a HEAD but fail a GET with 503, as an overloaded server may.</summary>
             public readonly HashSet<string> HeadOnly = new HashSet<string>();
+            /// <summary>Paths whose body breaks off halfway, as a dropped connection does.</summary>
+            public readonly HashSet<string> CutOff = new HashSet<string>();
             public string BaseUrl { get; }
 
             public LoopbackSite()
@@ -251,6 +253,12 @@ namespace EVLAZA.Tests.Xunit
                     else if (Files.TryGetValue(ctx.Request.Url.AbsolutePath, out var body))
                     {
                         ctx.Response.ContentLength64 = body.Length;
+                        if (CutOff.Contains(ctx.Request.Url.AbsolutePath))
+                        {
+                            ctx.Response.OutputStream.Write(body, 0, body.Length / 2);
+                            ctx.Response.Abort();
+                            continue;
+                        }
                         ctx.Response.OutputStream.Write(body, 0, body.Length);
                     }
                     else ctx.Response.StatusCode = 404;
@@ -369,6 +377,21 @@ namespace EVLAZA.Tests.Xunit
                 @", { ""version"": ""1.3"", ""productName"": ""TEST-PDM"", ""modelName"": ""T"" } ] }");
             var check = CheckCachedFirmware("1.1", manifest, "TEST-PDM_T_v1.2.mefw");
             Assert.Equal("1.2", check.LatestRelease.Version);
+        }
+
+        [Fact]
+        public async Task FirmwareCacheSyncKeepsNoImageWhoseDownloadBrokeOff()
+        {
+            using var site = new LoopbackSite();
+            site.Files["/firmware-manifest.json"] = System.Text.Encoding.UTF8.GetBytes(FirmwareManifest(site.BaseUrl, "1.4"));
+            site.Files["/firmware/TEST-PDM_T_v1.4.mefw"] = new byte[200000];
+            site.CutOff.Add("/firmware/TEST-PDM_T_v1.4.mefw");
+            SetFirmwareManifestUrl(site.BaseUrl + "firmware-manifest.json");
+            string cached = Path.Combine(Defaults.FIRMWARE_CACHE_FOLDER_PATH, "TEST-PDM", "T", "TEST-PDM_T_v1.4.mefw");
+            if (File.Exists(cached)) File.Delete(cached);
+
+            await Assert.ThrowsAnyAsync<Exception>(() => new FirmwareUpdateCoordinator().SyncFirmwareCacheAsync());
+            Assert.False(File.Exists(cached));
         }
 
         // ── Rules ────────────────────────────────────────────────────────────

@@ -176,9 +176,11 @@ namespace EVLAZA.Support
 
                 await service.DownloadInstallerAsync(
                     release.DownloadUrl!,
-                    cachedPath,
+                    cachedPath + ".part",
                     relativeProgress,
                     ct).ConfigureAwait(continueOnCapturedContext: false);
+                // The image takes its cached name only when whole, so a download that broke off is fetched again.
+                File.Move(cachedPath + ".part", cachedPath);
 
                 AppLogger.LogInformation($"Firmware sync: cached {fileName}");
             }
