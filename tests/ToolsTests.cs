@@ -514,6 +514,20 @@ namespace EVLAZA.Tests.Xunit
         }
 
         [Fact]
+        public void DynamicWizardWithABrokenDefinitionClosesOnLoad()
+        {
+            BlankDesign();
+            frmDynamicWizard wizard = null;
+            var shown = Messages(() => wizard = Shown(new frmDynamicWizard("{ \"Title\": ")));
+            using (wizard)
+            {
+                Assert.Contains("Error loading wizard definition", Assert.Single(shown));
+                Assert.False(wizard.Visible);
+                Assert.Equal(DialogResult.Cancel, wizard.DialogResult);
+            }
+        }
+
+        [Fact]
         public void WizardLogicEvaluatorRules()
         {
             var ctx = new Dictionary<string, object> { ["a"] = 4.0, ["on"] = true, ["mode"] = "Fast", ["none"] = null };

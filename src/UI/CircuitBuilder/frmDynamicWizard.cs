@@ -63,6 +63,8 @@ namespace EVLAZA.UI.CircuitBuilder
             catch (Exception ex)
             {
                 MessageBox.Show($"Error loading wizard definition: {ex.Message}", "JSON Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                // The form closes as soon as it loads, so Next never runs on a broken definition.
+                Load += (s, e) => { DialogResult = DialogResult.Cancel; Close(); };
             }
         }
 
@@ -138,7 +140,7 @@ namespace EVLAZA.UI.CircuitBuilder
                     var nud = new NumericUpDown { Width = def.Width, DecimalPlaces = 1, Maximum = 1000, Minimum = 0 };
                     // The default is assigned before ValueChanged is attached, so building the UI
                     // never calls UpdateContext. A default outside 0 to 1000 makes the setter
-                    // throw, which ends LoadWizard at its catch with the remaining tabs unbuilt.
+                    // throw, which ends LoadWizard at its catch, and the form closes on load.
                     if(decimal.TryParse(def.DefaultValue, out decimal val)) nud.Value = val;
                     nud.ValueChanged += (s, e) => UpdateContext(def.Id, (double)nud.Value);
                     ctrl = nud;
