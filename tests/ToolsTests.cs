@@ -528,6 +528,22 @@ namespace EVLAZA.Tests.Xunit
         }
 
         [Fact]
+        public void DynamicWizardWithAnUnknownObjectTypeReportsItAndAddsNothing()
+        {
+            BlankDesign();
+            int before = Coordinator.Repository.GetAll().Count;
+            using var wizard = Shown(new frmDynamicWizard(WizardJson.Replace(@"""TypeName"": ""objPowerOutput"", ""DefaultName"": ""Fan""", @"""TypeName"": ""objNoSuchOutput"", ""DefaultName"": ""Fan""")));
+            var next = Field<Button>(wizard, "btnNext");
+            next.PerformClick();
+            var shown = Messages(next.PerformClick);
+
+            Assert.Contains("Error building wizard objects", Assert.Single(shown));
+            Assert.NotEqual(DialogResult.OK, wizard.DialogResult);
+            Assert.Empty(wizard.FinalObjects);
+            Assert.Equal(before, Coordinator.Repository.GetAll().Count); // the switch made first is taken out again
+        }
+
+        [Fact]
         public void WizardLogicEvaluatorRules()
         {
             var ctx = new Dictionary<string, object> { ["a"] = 4.0, ["on"] = true, ["mode"] = "Fast", ["none"] = null };

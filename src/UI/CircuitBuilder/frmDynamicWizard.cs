@@ -291,7 +291,17 @@ namespace EVLAZA.UI.CircuitBuilder
                 tabControlWizard.SelectedIndex++;
                 return;
             }
-            FinishWizard();
+            try
+            {
+                FinishWizard();
+            }
+            catch (Exception ex)
+            {
+                // Objects this finish already added to the system are taken out again.
+                FinalObjects.ForEach(PDMApplicationCoordinator.Instance.RemoveObjectFromSystem);
+                FinalObjects.Clear();
+                MessageBox.Show($"Error building wizard objects: {ex.Message}", "Wizard Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void btnBack_Click(object sender, EventArgs e)
