@@ -247,6 +247,31 @@ CM_ BO_ 256 ""Engine frame"";
             Assert.Equal(new[] { 0x101, 0x102 }, ((List<objCANInputMessage>)messages.GetValue(manager)).Select(m => m.CANID));
         }
 
+        /// <summary>Manage CAN Inputs, offline: a byte-order change undone with Ctrl+Z, then a variable deleted, both reach the design at Save + Close.</summary>
+        [Fact]
+        public void CanInputManagerSavesAnUndoAndTheEditsAfterIt()
+        {
+            var app = PDMApplicationCoordinator.Instance;
+            if (app.CurrentState != WorkingOfflineState.Instance)
+                app.ChangeState(WorkingOfflineState.Instance);
+            app.ResetRepoToBlank();
+            var message = new objCANInputMessage(ObjectVersion) { Name = "CB1:0x101", CANID = 0x101 };
+            message.Variables.Add(new objCANInputVariable(ObjectVersion) { ObjectID = app.Repository.GetNextUserObjectID(), Name = "Speed", StartBit = 0, BitLength = 8 });
+            app.AddObjectToSystem(message);
+            using var manager = new frmWizCANInput(null);
+            manager.Show();
+            ((CheckBox)typeof(frmWizCANInput).GetField("chkLittleEnd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager)).Checked = false;
+            CanvasTests.Call(manager, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Z));
+            var messages = (List<objCANInputMessage>)typeof(frmWizCANInput).GetField("PDMCANMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            manager.selectedVariable = messages.Single().Variables.Single();
+            CanvasTests.Call(manager, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+            CanvasTests.Click(manager, "Save + Close");
+
+            var saved = app.Repository.GetObjectsOfType<objCANInputMessage>().Single();
+            Assert.True(saved.LittleEndian);
+            Assert.Empty(saved.Variables);
+        }
+
         // ── Rules ────────────────────────────────────────────────────────────
 
         [Fact]

@@ -1260,6 +1260,10 @@ namespace EVLAZA.Wizards
                         }
                     }
                     PDMApplicationCoordinator.Instance.EditObjectToSystem(m);
+                    // Offline, EditObjectToSystem keeps the repository's own object, and after an
+                    // undo m is a copy of it, so the copy takes its place as the PDM's echo does online.
+                    if (PDMApplicationCoordinator.Instance.CurrentState == WorkingOfflineState.Instance)
+                        PDMApplicationCoordinator.Instance.Repository.UpdateObject(m);
                 }
             }
 
