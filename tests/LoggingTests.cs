@@ -96,6 +96,37 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>
+        /// Two markers on a logger pane with two groups of one channel: each row's difference box
+        /// holds ΔTime and its own channel, so the second row's box is as tall as the first's.
+        /// </summary>
+        [Fact]
+        public void MarkerDifferenceBoxShowsOnlyItsRowsChannels()
+        {
+            var app = BlankDesign();
+            var rpm = Constant(app, "Rpm", 3000f);
+            var oil = Constant(app, "OilPressure", 4.5f);
+            using var logger = new cnVisualLogger { Size = new System.Drawing.Size(400, 400) };
+            logger.AddObjectOutputToLogger(rpm, rpm.OutputLinks[0].OutputLinkName, "Engine");
+            logger.AddObjectOutputToLogger(oil, oil.OutputLinks[0].OutputLinkName, "Oil");
+            var end = DateTime.UtcNow;
+            var start = end.AddSeconds(-30);
+            foreach (var chan in logger.GetChannelGroups().SelectMany(g => g.Channels))
+                for (int s = 0; s <= 30; s += 15) chan.AddData(start.AddSeconds(s), s);
+
+            using var bmp = new System.Drawing.Bitmap(400, 400);
+            using (var g = System.Drawing.Graphics.FromImage(bmp))
+            {
+                g.Clear(System.Drawing.Color.Black);
+                typeof(cnVisualLogger).GetMethod("DrawMarkerDifferences", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(logger, new object[] { g, 100f, 300f, start, end });
+            }
+            // The box's height down the middle column, from its top 5 px below the row's top.
+            int BoxHeight(int top) { int y = top + 5; while (bmp.GetPixel(200, y).R != 0) y++; return y - top - 5; }
+            Assert.True(BoxHeight(0) > 0);
+            Assert.Equal(BoxHeight(0), BoxHeight(200));
+        }
+
+        /// <summary>
         /// Start Diagnostic Log / Stop with Use Comma and with Use Semicolon: the file has a header
         /// of the design's outputs and one row per report, split by the chosen separator, with '.'
         /// decimals.

@@ -969,14 +969,14 @@ namespace EVLAZA.UI.Logger
             using (var brush = new SolidBrush(System.Drawing.Color.White))
             using (var backgroundBrush = new SolidBrush(Color.FromArgb(150, 50, 50, 50)))
             {
-                // Collect labels for all channels
-                var labels = new List<string> { $"ΔTime: {deltaTime:F2}s" };
                 int rowHeight = Height / channelGroups.Count;
 
                 for (int rowIndex = 0; rowIndex < channelGroups.Count; rowIndex++)
                 {
                     var group = channelGroups[rowIndex];
                     var rect = new System.Drawing.Rectangle(0, rowIndex * rowHeight, Width, rowHeight);
+                    // Collect labels for this row's channels
+                    var labels = new List<string> { $"ΔTime: {deltaTime:F2}s" };
 
                     foreach (var chan in group.Channels)
                     {
