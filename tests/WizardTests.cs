@@ -127,6 +127,20 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((objCANKeyPad.BLColor.Blue, objCANKeyPadButton.eCANButtonType.Latching), (keypad.BacklightColor, keypad.Buttons[0].ButtonType));
         }
 
+        /// <summary>A ribbon heading given a font with SetCustomFont paints its text in that font (its height follows the text's).</summary>
+        [Fact]
+        public void RibbonLabelPaintsInTheFontSetOnIt()
+        {
+            using var label = new UI.UXNeonRibbonLabel { Text = "Outputs" };
+            using var font = new Font(FontFamily.GenericSansSerif, 40f, FontStyle.Regular, GraphicsUnit.Pixel);
+            label.SetCustomFont(font);
+            using var bmp = new Bitmap(label.Width, label.Height);
+            using var g = Graphics.FromImage(bmp);
+            typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(label, new object[] { new PaintEventArgs(g, label.ClientRectangle) });
+            Assert.Equal((int)Math.Ceiling(g.MeasureString("Outputs", font).Height + 8), label.Height);
+        }
+
         /// <summary>A new CAN PO trigger takes the name, start bit and bit count typed in its wizard.</summary>
         [Fact]
         public void CanPoTriggerTakesTheTypedNameAndBits()

@@ -28,6 +28,7 @@ namespace EVLAZA.UI
         private int _angLineOffset = -10;
         private float _fontSizePx = 20f;
         private FontStyle _fontStyle = FontStyle.Bold;
+        private bool _useFont; // set by SetCustomFont: paint with Font, not the loader's font
 
         public UXNeonRibbonLabel()
         {
@@ -135,6 +136,8 @@ namespace EVLAZA.UI
 
         private Font GetEffectiveFont()
         {
+            // A copy, as OnPaint disposes the font it is given.
+            if (_useFont) return (Font)Font.Clone();
             try
             {
                 var f = CustomFontLoader.GetCustomFont(_fontSizePx, _fontStyle);
@@ -239,7 +242,7 @@ namespace EVLAZA.UI
         public void SetCustomFont(Font f)
         {
             // A null font is ignored, and the current font is kept.
-            if (f != null) Font = f;
+            if (f != null) { Font = f; _useFont = true; }
         }
     }
 }
