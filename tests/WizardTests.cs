@@ -127,6 +127,20 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((objCANKeyPad.BLColor.Blue, objCANKeyPadButton.eCANButtonType.Latching), (keypad.BacklightColor, keypad.Buttons[0].ButtonType));
         }
 
+        /// <summary>The frequency input wizard's pull-up list shows the input's mode, and Save keeps the mode picked.</summary>
+        [Fact]
+        public void FreqInputWizardKeepsThePullupMode()
+        {
+            var input = new objFreqInput(Coordinator.GetNewObjectVersion()) { SourcePin = "A16", Pullup = PullupMode.PullDown };
+            using var wizard = new UI.WizardsGeneral.frmWizFreqInput(input);
+            wizard.Show();
+            var list = Field<ComboBox>(wizard, "cmbPullupMode");
+            Assert.Equal(PullupMode.PullDown, list.SelectedItem);
+            list.SelectedItem = PullupMode.NoPullup;
+            Click(wizard, "Save");
+            Assert.Equal(PullupMode.NoPullup, input.Pullup);
+        }
+
         /// <summary>A ribbon heading given a font with SetCustomFont paints its text in that font (its height follows the text's).</summary>
         [Fact]
         public void RibbonLabelPaintsInTheFontSetOnIt()

@@ -65,6 +65,7 @@ namespace EVLAZA.UI.WizardsGeneral
             txtName.Text = editableFreqInput.Name;
             UpdateSelectedPinInfoLabel();
 
+            cmbPullupMode.SelectedItem = editableFreqInput.Pullup;
             numFilterLevel.Value = (decimal)editableFreqInput.FilterLevel;
             // NumericUpDown throws if the stored value lies outside the designer range (0 to 5
             // here, 0 to 10 for the filter). These assignments also fire ValueChanged before
@@ -87,6 +88,7 @@ namespace EVLAZA.UI.WizardsGeneral
                 ObjectID = source.ObjectID,
                 Name = source.Name,
                 SourcePin = source.SourcePin,
+                Pullup = source.Pullup,
                 FilterLevel = source.FilterLevel,
                 TriggerLevelVoltage = source.TriggerLevelVoltage,
                 TriggerEdge = source.TriggerEdge
@@ -146,6 +148,7 @@ namespace EVLAZA.UI.WizardsGeneral
             // Values are reread from the controls because some, like the filter level, have no
             // change handler.
             editableFreqInput.Name = txtName.Text;
+            editableFreqInput.Pullup = (PullupMode)cmbPullupMode.SelectedItem;
             editableFreqInput.FilterLevel = (int)numFilterLevel.Value;
             editableFreqInput.TriggerLevelVoltage = (float)numTripVoltage.Value;
             editableFreqInput.TriggerEdge = (objFreqInput.EdgeMode)cmbTrigDir.SelectedItem;
@@ -170,6 +173,7 @@ namespace EVLAZA.UI.WizardsGeneral
         {
             target.Name = source.Name;
             target.SourcePin = source.SourcePin;
+            target.Pullup = source.Pullup;
             target.FilterLevel = source.FilterLevel;
             target.TriggerLevelVoltage = source.TriggerLevelVoltage;
             target.TriggerEdge = source.TriggerEdge;
