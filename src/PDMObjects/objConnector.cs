@@ -24,12 +24,9 @@ namespace EVLAZA.PDMObjects
         private ConnectorMode _mode;
 
         /// <summary>
-        /// These attributes are on the field. The InputTrigger property itself has none of them.
+        /// The description stays here: on the property it would name the canvas socket.
         /// </summary>
-        [Category("Triggering")]
-        [Display(Order = 7)]
         [Description("Input Link - The value from this source will be passed through to the connector output")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _inputTrigger = new TriggerSource();
 
         [JsonConstructor]
@@ -50,6 +47,9 @@ namespace EVLAZA.PDMObjects
 
         public override Type GetOutputStatesEnumType() => typeof(OutputStates);
 
+        [Category("Triggering")]
+        [Display(Order = 7)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource InputTrigger
         {
             get => _inputTrigger;
