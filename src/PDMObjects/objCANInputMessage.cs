@@ -21,13 +21,9 @@ namespace EVLAZA.PDMObjects
             Other
         }
 
-        [Category("CAN MultiPlex Settings")]
         private bool _partofMPMessage;
-        [Category("CAN MultiPlex Settings")]
         private int _MPSubFrameID;
         private int _MPFrameIDBitStart;
-        [Category("CAN Settings")]
-        [Description("CAN Bus for Keypad Communication")]
         private CANBus _canBus = 0;
         private bool _isExtended = false;
         private bool _requiresOutputLinkRebuild = false;
@@ -77,6 +73,7 @@ namespace EVLAZA.PDMObjects
         }
         [JsonIgnore]
         public bool IsMPBase => PartofMPMessage && MPSubFrameID == 0;
+        [Category("CAN MultiPlex Settings")]
         public bool PartofMPMessage
         {
             get => _partofMPMessage;
@@ -89,6 +86,7 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        [Category("CAN MultiPlex Settings")]
         public int MPSubFrameID
         {
             get => _MPSubFrameID;
@@ -134,6 +132,8 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        [Category("CAN Settings")]
+        [Description("CAN Bus for Keypad Communication")]
         public CANBus CANBus
         {
             get => _canBus;
