@@ -16,9 +16,9 @@ namespace EVLAZA.PDMObjects
         [JsonIgnore]
         public override PDMObjectType ObjectType => PDMObjectType.CANKeyPad;
 
+        private eKeyPadType _keyPadType = eKeyPadType.BlinkKeys;
         [Category("KeyPad Settings")]
         [Description("KeyPad Type")]
-        private eKeyPadType _keyPadType = eKeyPadType.BlinkKeys;
         public eKeyPadType KeyPadType
         {
             get => _keyPadType;
@@ -32,10 +32,10 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("CAN Settings")]
-        [Description("CAN Bus for Keypad Communication")]
         private CANBus _canBus;
 
+        [Category("CAN Settings")]
+        [Description("CAN Bus for Keypad Communication")]
         public CANBus CANBus
         {
             get => _canBus;
@@ -49,9 +49,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private bool _isRotated ;
         [Category("KeyPad Settings")]
         [Description("KeyPad Rotated by 90 degrees.")]
-        private bool _isRotated ;
         public bool IsRotated
         {
             get => _isRotated;
@@ -65,9 +65,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _keyPadButtonsCount = 4;
         [Category("KeyPad Settings")]
         [Description("KeyPad Button Count")]
-        private int _keyPadButtonsCount = 4;
         public int KeyPadButtonsCount
         {
             get => _keyPadButtonsCount;
@@ -83,9 +83,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _CANID = 0x15;
         [Category("CAN Settings")]
         [Description("Base ID of this KeyPad (in Hex)")]
-        private int _CANID = 0x15;
         public int CANID
         {
             get => _CANID;
@@ -99,9 +99,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _buttonBrightness = 100;
         [Category("KeyPad Settings")]
         [Description("Button Brightness (0-100%)")]
-        private int _buttonBrightness = 100;
         public int ButtonBrightness
         {
             get => _buttonBrightness;
@@ -116,9 +116,9 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        private bool _storeButtonStates = false;
         [Category("KeyPad Settings")]
         [Description("Store Button States")]
-        private bool _storeButtonStates = false;
         public bool StoreButtonStates
         {
             get => _storeButtonStates;
@@ -132,9 +132,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private BLColor _backlightColor = BLColor.Amber;
         [Category("KeyPad Settings")]
         [Description("Backlight Color")]
-        private BLColor _backlightColor = BLColor.Amber;
         public BLColor BacklightColor
         {
             get => _backlightColor;
@@ -148,9 +148,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _backlightBrightness = 100;
         [Category("KeyPad Settings")]
         [Description("Backlight Brightness (0-100%)")]
-        private int _backlightBrightness = 100;
         public int BacklightBrightness
         {
             get => _backlightBrightness;
@@ -164,10 +164,10 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("KeyPad Settings")]
         [Description("Dimming Source (If it is 0 (or not set) then the lights will not dim. Any other number, it will dim by the percentage given in 'Dimmed percentage'.)")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _dimmingSource = new TriggerSource();
+        [Category("KeyPad Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource DimmingSource
         {
             get => _dimmingSource;
@@ -181,9 +181,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _dimmedPercentage = 50;
         [Category("KeyPad Settings")]
         [Description("Dimmed Percentage (0-100%)")]
-        private int _dimmedPercentage = 50;
         public int DimmedPercentage
         {
             get => _dimmedPercentage;
@@ -197,10 +197,10 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("KeyPad Settings")]
         [Description(" Button LEDs Brightness Variability Source. If not set they are mirror backlightbrightness.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _centralLEDSource = new TriggerSource();
+        [Category("KeyPad Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource CentralLEDSource
         {
             get => _centralLEDSource;
@@ -214,9 +214,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private List<objCANKeyPadButton> _buttons = new();
         [Category("Button Configuration")]
         [Description("List of Buttons on the Keypad")]
-        private List<objCANKeyPadButton> _buttons = new();
         public List<objCANKeyPadButton> Buttons
         {
             get => _buttons;
