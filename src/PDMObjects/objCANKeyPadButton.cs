@@ -17,28 +17,16 @@ namespace EVLAZA.PDMObjects
     {
         public enum eCANButtonType { Momentary, Latching, StateBased }
 
-        [Category("Button Settings")]
-        [Description("Button Type")]
         private eCANButtonType _buttonType = eCANButtonType.Momentary;
 
-        [Category("Button Settings")]
-        [Description("The number of the button on the keypad")]
         private int _buttonNumber = 1;
 
-        [Category("Button Settings")]
-        [Description("The Icon code of the button on the keypad")]
         private int _buttonIcon = 0;
 
-        [Category("Button Settings")]
-        [Description("Possible ON States count (1-3). Thisis how many states it can be in (besides 0=OFF). Most On/Off buttonswould have 1 ON State for example (0=OFF, 1=ON)")]
         private int _states = 1;
 
-        [Category("Button Settings")]
-        [Description("Use external source for button light.")]
         private bool _extSrcLEDFeedback = false;
 
-        [Category("Button Settings")]
-        [Description("When held, the button will reset to State 0.")]
         private bool _holdToReset = false;
 
         // LED Color 
@@ -54,49 +42,29 @@ namespace EVLAZA.PDMObjects
             [Description("White")] White = 7
         }
 
-        [Category("Button Settings")]
-        [Description("LED Color (State 0 (OFF))")]
         private KeypadLEDColor _ledColorOff = KeypadLEDColor.Off;
 
-        [Category("Button Settings")]
-        [Description("LED Color (State 1 (ON))")]
         private KeypadLEDColor _ledColorState1 = KeypadLEDColor.Green;
 
-        [Category("Button Settings")]
-        [Description("LED Color (State 2)")]
         private KeypadLEDColor _ledColorState2 = KeypadLEDColor.Yellow;
 
-        [Category("Button Settings")]
-        [Description("LED Color (State 3)")]
         private KeypadLEDColor _ledColorState3 = KeypadLEDColor.Red;
 
-        [Category("Button Settings")]
-        [Description("LED Color (Fault State)")]
         private KeypadLEDColor _ledColorFault = KeypadLEDColor.Red;
 
-        [Category("Button Settings")]
         [Description("LED Condition (Off State)")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _ledConditionOff = new TriggerSource();
 
-        [Category("Button Settings")]
         [Description("LED Condition (State 1)")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _ledConditionState1 = new TriggerSource();
 
-        [Category("Button Settings")]
         [Description("LED Condition (State 2)")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _ledConditionState2 = new TriggerSource();
 
-        [Category("Button Settings")]
         [Description("LED Condition (State 3)")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _ledConditionState3 = new TriggerSource();
 
-        [Category("Button Settings")]
         [Description("LED Condition (Fault State)")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _ledConditionFault = new TriggerSource();
 
         [Category("UI Testing State")]
@@ -126,6 +94,8 @@ namespace EVLAZA.PDMObjects
         protected override string DefaultBaseName => "KPBtn";
 
         // Properties
+        [Category("Button Settings")]
+        [Description("Button Type")]
         public eCANButtonType ButtonType
         {
             get => _buttonType;
@@ -139,6 +109,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("The number of the button on the keypad")]
         public int ButtonNumber
         {
             get => _buttonNumber;
@@ -152,6 +124,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("The Icon code of the button on the keypad")]
         public int ButtonIcon
         {
             get => _buttonIcon;
@@ -165,6 +139,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("Possible ON States count (1-3). Thisis how many states it can be in (besides 0=OFF). Most On/Off buttonswould have 1 ON State for example (0=OFF, 1=ON)")]
         public int NumStates
         {
             get => _states;
@@ -181,6 +157,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("Use external source for button light.")]
         public bool ExtSrcLEDFeedback
         {
             get => _extSrcLEDFeedback;
@@ -194,6 +172,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("When held, the button will reset to State 0.")]
         public bool HoldToReset
         {
             get => _holdToReset;
@@ -207,6 +187,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("LED Color (State 0 (OFF))")]
         public KeypadLEDColor LEDColorOff
         {
             get => _ledColorOff;
@@ -220,6 +202,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("LED Color (State 1 (ON))")]
         public KeypadLEDColor LEDColorState1
         {
             get => _ledColorState1;
@@ -233,6 +217,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("LED Color (State 2)")]
         public KeypadLEDColor LEDColorState2
         {
             get => _ledColorState2;
@@ -246,6 +232,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("LED Color (State 3)")]
         public KeypadLEDColor LEDColorState3
         {
             get => _ledColorState3;
@@ -259,6 +247,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Description("LED Color (Fault State)")]
         public KeypadLEDColor LEDColorFault
         {
             get => _ledColorFault;
@@ -272,6 +262,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource LEDConditionOff
         {
             get => _ledConditionOff;
@@ -285,6 +277,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource LEDConditionState1
         {
             get => _ledConditionState1;
@@ -298,6 +292,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource LEDConditionState2
         {
             get => _ledConditionState2;
@@ -311,6 +307,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource LEDConditionState3
         {
             get => _ledConditionState3;
@@ -324,6 +322,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Button Settings")]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource LEDConditionFault
         {
             get => _ledConditionFault;
