@@ -13,17 +13,10 @@ namespace EVLAZA.PDMObjects
     /// </summary>
     public class objCANOutputMessage : PDMobjBaseClass
     {
-        /// <summary>
-        /// These attributes sit on private fields, so the property grid, which reads the public
-        /// properties, does not show them.
-        /// </summary>
-        [Category("CAN Settings")]
         private CANBus _cANBus;
 
-        [Category("CAN Settings")]
         private IDFormatType _iDFormat;
 
-        [Category("CAN Settings")]
         private int _MessageID;
 
         [JsonIgnore] public override PDMObjectType ObjectType => PDMObjectType.CANOutputMessage;
@@ -31,6 +24,7 @@ namespace EVLAZA.PDMObjects
 
         [JsonIgnore] protected override string DefaultBaseName => "CANOutput";
 
+        [Category("CAN Settings")]
         public CANBus CANBus
         {
             get => _cANBus;
@@ -46,6 +40,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("CAN Settings")]
         public IDFormatType IDFormat
         {
             get => _iDFormat;
@@ -59,6 +54,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("CAN Settings")]
         public int MessageID
         {
             get => _MessageID;
@@ -76,10 +72,10 @@ namespace EVLAZA.PDMObjects
         /// Any value outside the three modes survives a cast from firmware data and then matches no
         /// named mode.
         /// </summary>
+        private SendModeType _sendMode;
         [Category("Broadcasting")]
         [Display(Order = 2)]
         [Description("Periodic means it will always send at the Send Frequency. Triggered means it will only send when the trigger source value is not zero. Note this depends on the OneShot setting.")]
-        private SendModeType _sendMode;
         public SendModeType SendMode
         {
             get => _sendMode;
@@ -97,10 +93,10 @@ namespace EVLAZA.PDMObjects
         /// Sent as a float and read back truncated toward zero, so only whole hertz survive a
         /// firmware round trip.
         /// </summary>
+        private int _sendFrequencyHz = 1;
         [Category("Broadcasting")]
         [Display(Order = 2)]
         [Description("How often we broadcast.")]
-        private int _sendFrequencyHz = 1;
         public int SendFrequencyHz
         {
             get => _sendFrequencyHz;
@@ -114,11 +110,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private TriggerSource _broadCastTriggerSource = new TriggerSource();
         [Category("Broadcasting")]
         [Display(Order = 2)]
         [Description("If this is !0 then the message will be constantly broadcasted at the b/c rate.")]
         [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
-        private TriggerSource _broadCastTriggerSource = new TriggerSource();
         public TriggerSource BroadCastTriggerSource
         {
             get => _broadCastTriggerSource;
@@ -136,8 +132,8 @@ namespace EVLAZA.PDMObjects
         /// Order matters: a variable's position sets its "ChN Data" input name and its slot in
         /// real-time data.
         /// </summary>
-        [Category("Message Data Composition")]
         private List<objCANOutputVariable> _variables = new List<objCANOutputVariable>();
+        [Category("Message Data Composition")]
         public List<objCANOutputVariable> Variables
         {
             get => _variables;
