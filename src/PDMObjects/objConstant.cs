@@ -11,12 +11,6 @@ namespace EVLAZA.PDMObjects
     public class objConstant : PDMobjBaseClass
     {
         #region Properties
-        /// <summary>
-        /// These attributes are on the field. The ConstantValue property itself has none of them.
-        /// </summary>
-        [Category("Value")]
-        [Display(Order = 1)]
-        [Description("The value ofthis constant. 1=TRUE, 0=FALSE but can be a float i.e. 3.78")]
         private float _constantValue;
 
         [JsonConstructor]
@@ -31,6 +25,9 @@ namespace EVLAZA.PDMObjects
         [JsonIgnore]
         public override bool hasVisualRepresentation => true;
 
+        [Category("Value")]
+        [Display(Order = 1)]
+        [Description("The value ofthis constant. 1=TRUE, 0=FALSE but can be a float i.e. 3.78")]
         public float ConstantValue
         {
             get => _constantValue;
