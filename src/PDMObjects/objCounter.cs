@@ -12,28 +12,17 @@ namespace EVLAZA.PDMObjects
 	/// </summary>
 	public class objCounter : PDMobjBaseClass
 	{
-		[Category("Counter Settings")]
 		private int _resetValue;
 
-		[Category("Counter Settings")]
 		private int _resetWhenValue = 10;
 
-		[Category("Triggering")]
-		[System.ComponentModel.DataAnnotations.Display(Order = 7)]
 		[Description("When this trigger goes from 0->1 the counter will step by UP one.")]
-		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		private TriggerSource  _stepUpTriggerSource=new TriggerSource();
 
-		[Category("Triggering")]
-		[System.ComponentModel.DataAnnotations.Display(Order = 7)]
 		[Description("When this trigger goes from 0->1 the counter will step by DOWN one.")]
-		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		private TriggerSource  _stepDownTriggerSource=new TriggerSource();
 
-		[Category("Triggering")]
-		[System.ComponentModel.DataAnnotations.Display(Order = 7)]
 		[Description("When this trigger goes from 0->1 the counter will Reset to its ResetValue.")]
-		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		private TriggerSource  _resetTriggerSource=new TriggerSource();
 
 		[JsonConstructor]
@@ -50,6 +39,7 @@ namespace EVLAZA.PDMObjects
 		[JsonIgnore]
 		public override bool hasVisualRepresentation => true;
 
+		[Category("Counter Settings")]
 		[Description("The value the counter will reset to (or start from on powerup).")]
 		public int ResetValue
 		{
@@ -67,6 +57,7 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Counter Settings")]
 		[Description("The value of the counter which auto resets the Counter back to the Reset Value.")]
 		public int ResetWhenValue
 		{
@@ -84,6 +75,9 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Triggering")]
+		[System.ComponentModel.DataAnnotations.Display(Order = 7)]
+		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		public TriggerSource StepUpTriggerSource
 		{
 			get
@@ -100,6 +94,9 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Triggering")]
+		[System.ComponentModel.DataAnnotations.Display(Order = 7)]
+		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		public TriggerSource StepDownTriggerSource
 		{
 			get
@@ -116,6 +113,9 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Triggering")]
+		[System.ComponentModel.DataAnnotations.Display(Order = 7)]
+		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		public TriggerSource ResetTriggerSource
 		{
 			get
