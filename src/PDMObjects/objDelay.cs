@@ -12,13 +12,9 @@ namespace EVLAZA.PDMObjects
 	/// </summary>
 	public class objDelay : PDMobjBaseClass
 	{
-		[Category("Delay Settings")]
 		private int _delayTimeMs = 1000; // Default to 1000 ms
 
-		[Category("Triggering")]
-		[System.ComponentModel.DataAnnotations.Display(Order = 1)]
 		[Description("The input signal/pulse to be delayed.")]
-		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		private TriggerSource _inputTriggerSource = new TriggerSource();
 
 		[JsonConstructor]
@@ -35,6 +31,7 @@ namespace EVLAZA.PDMObjects
 		[JsonIgnore]
 		public override bool hasVisualRepresentation => true;
 
+		[Category("Delay Settings")]
 		[Description("The delay time in milliseconds before the input pulse is output.")]
 		public int DelayTimeMs
 		{
@@ -52,6 +49,9 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Triggering")]
+		[System.ComponentModel.DataAnnotations.Display(Order = 1)]
+		[Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
 		public TriggerSource Trigger
 		{
 			get
