@@ -16,18 +16,8 @@ namespace EVLAZA.PDMObjects
             [Description("Falling")]Falling = 1
         }
 
-        /// <summary>
-        /// These attributes sit on private fields, so property grids that read public properties
-        /// will not show them.
-        /// </summary>
-        [Category("Signal")]
-        [Display(Order = 0)]
-        [Description("Which edge to detect for pulses.")]
         private EdgeMode _triggerEdge = EdgeMode.Rising;
 
-        [Category("Signal")]
-        [Display(Order = 1)]
-        [Description("Trigger threshold voltage (0.0–5.0 V).")]
         private float _triggerLevelVoltage = 2.5f;
 
         [JsonConstructor]
@@ -40,12 +30,18 @@ namespace EVLAZA.PDMObjects
         public override string GetObjectTypeAsString() => "FreqInput";
 
         // ── Properties ──
+        [Category("Signal")]
+        [Display(Order = 0)]
+        [Description("Which edge to detect for pulses.")]
         public EdgeMode TriggerEdge
         {
             get => _triggerEdge;
             set { if (!Equals(_triggerEdge, value)) { _triggerEdge = value; OnPropertyChanged(nameof(TriggerEdge)); } }
         }
 
+        [Category("Signal")]
+        [Display(Order = 1)]
+        [Description("Trigger threshold voltage (0.0–5.0 V).")]
         [Range(0.0, 5.0)]
         public float TriggerLevelVoltage
         {
