@@ -51,43 +51,22 @@ namespace EVLAZA.PDMObjects
         // =========================================================
         //  FIELDS
         // =========================================================
-        [Category("Hysteresis")]
-        [Display(Order = 1)]
-        [Description("Threshold to switch ON when input rises to or above this value.")]
         private float _risingThreshold = 1.0f;
 
         /// <summary>
         /// The value shown falls below RisingThreshold. That gap is the hysteresis band where the
         /// current output is held.
         /// </summary>
-        [Category("Hysteresis")]
-        [Display(Order = 2)]
-        [Description("Threshold to switch OFF when input falls to or below this value.")]
         private float _fallingThreshold = 0.5f;
 
-        [Category("Hysteresis")]
-        [Display(Order = 3)]
-        [Description("Delay (ms) applied when turning ON after crossing the rising threshold.")]
         private int _risingDelayMs = 0;
 
-        [Category("Hysteresis")]
-        [Display(Order = 4)]
-        [Description("Delay (ms) applied when turning OFF after crossing the falling threshold.")]
         private int _fallingDelayMs = 0;
 
-        [Category("Hysteresis")]
-        [Display(Order = 5)]
-        [Description("If true, inverts the output state (useful when logic needs to be flipped).")]
         private bool _invertOutput = false;
 
-        [Category("Hysteresis")]
-        [Display(Order = 6)]
-        [Description("Initial output state before any input is processed.")]
         private bool _initialState = false;
-        [Category("Input")]
-        [Display(Order = 1)]
         [Description("Select the input source to monitor (expects a numeric value).")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _input = new TriggerSource();
 
         // =========================================================
@@ -111,36 +90,54 @@ namespace EVLAZA.PDMObjects
         // =========================================================
         //  CONFIG VALUES
         // =========================================================
+        [Category("Hysteresis")]
+        [Display(Order = 1)]
+        [Description("Threshold to switch ON when input rises to or above this value.")]
         public float RisingThreshold
         {
             get => _risingThreshold;
             set { if (!Equals(_risingThreshold, value)) { _risingThreshold = value; OnPropertyChanged(nameof(RisingThreshold)); } }
         }
 
+        [Category("Hysteresis")]
+        [Display(Order = 2)]
+        [Description("Threshold to switch OFF when input falls to or below this value.")]
         public float FallingThreshold
         {
             get => _fallingThreshold;
             set { if (!Equals(_fallingThreshold, value)) { _fallingThreshold = value; OnPropertyChanged(nameof(FallingThreshold)); } }
         }
 
+        [Category("Hysteresis")]
+        [Display(Order = 3)]
+        [Description("Delay (ms) applied when turning ON after crossing the rising threshold.")]
         public int RisingDelayMs
         {
             get => _risingDelayMs;
             set { if (!Equals(_risingDelayMs, value)) { _risingDelayMs = value; OnPropertyChanged(nameof(RisingDelayMs)); } }
         }
 
+        [Category("Hysteresis")]
+        [Display(Order = 4)]
+        [Description("Delay (ms) applied when turning OFF after crossing the falling threshold.")]
         public int FallingDelayMs
         {
             get => _fallingDelayMs;
             set { if (!Equals(_fallingDelayMs, value)) { _fallingDelayMs = value; OnPropertyChanged(nameof(FallingDelayMs)); } }
         }
 
+        [Category("Hysteresis")]
+        [Display(Order = 5)]
+        [Description("If true, inverts the output state (useful when logic needs to be flipped).")]
         public bool InvertOutput
         {
             get => _invertOutput;
             set { if (!Equals(_invertOutput, value)) { _invertOutput = value; OnPropertyChanged(nameof(InvertOutput)); } }
         }
 
+        [Category("Hysteresis")]
+        [Display(Order = 6)]
+        [Description("Initial output state before any input is processed.")]
         public bool InitialState
         {
             get => _initialState;
@@ -150,6 +147,9 @@ namespace EVLAZA.PDMObjects
         // =========================================================
         //  TRIGGER SOURCES
         // =========================================================
+        [Category("Input")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource Input
         {
