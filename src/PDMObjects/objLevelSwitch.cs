@@ -50,20 +50,11 @@ namespace EVLAZA.PDMObjects
         //  FIELDS (backing)
         // =============================================================
 
-        [Category("Comparison")]
-        [Display(Order = 0)]
-        [Description("Comparison mode used to evaluate the input value against the threshold.")]
         private ComparisonMode _mode = ComparisonMode.Above;
 
-        [Category("Comparison")]
-        [Display(Order = 1)]
-        [Description("Threshold to compare the input value against.")]
         private float _threshold = 0f;
 
-        [Category("Input")]
-        [Display(Order = 2)]
         [Description("Select the source providing the numeric input value to be compared.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _inputSource = new TriggerSource();
 
 
@@ -89,6 +80,9 @@ namespace EVLAZA.PDMObjects
         // =============================================================
         //  PROPERTIES (config + inputs)
         // =============================================================
+        [Category("Comparison")]
+        [Display(Order = 0)]
+        [Description("Comparison mode used to evaluate the input value against the threshold.")]
         public ComparisonMode Mode
         {
             get => _mode;
@@ -102,6 +96,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Comparison")]
+        [Display(Order = 1)]
+        [Description("Threshold to compare the input value against.")]
         public float Threshold
         {
             get => _threshold;
@@ -115,6 +112,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Input")]
+        [Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public TriggerSource InputSource
         {
             get => _inputSource;
