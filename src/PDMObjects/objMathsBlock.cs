@@ -18,11 +18,8 @@ namespace EVLAZA.PDMObjects
     public class objMathsBlock : PDMobjBaseClass
     {
         // Hidden backing fields per convention
-        [ReadOnly(true)]
         private string _expression;
 
-        [ReadOnly(true)]
-        [Browsable(false)]
         private string _parsedExpressionJson;
 
         [ReadOnly(true)]
@@ -66,6 +63,7 @@ namespace EVLAZA.PDMObjects
         /// <summary>
         /// Gets or sets the mathematical expression as a string
         /// </summary>
+        [ReadOnly(true)]
         public string Expression
         {
             get => _expression;
@@ -75,6 +73,8 @@ namespace EVLAZA.PDMObjects
         /// <summary>
         /// Gets or sets the parse expression tree in JSON format
         /// </summary>
+        [ReadOnly(true)]
+        [Browsable(false)]
         public string ParsedExpressionJson
         {
             get => _parsedExpressionJson;
