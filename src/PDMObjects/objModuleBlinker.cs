@@ -110,60 +110,34 @@ namespace EVLAZA.PDMObjects
         }
 
 
-        [Category("Fast-On-Fault")]
-        [Display(Order = 1)]
         private bool _fastOnFault;
 
-        [Category("Triggering")]
-        [Display(Order = 1)]
         [Description("If this is !0 then the 'left' blinker will be active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _leftTrg = new TriggerSource();
 
-        [Category("Triggering")]
-        [Display(Order = 2)]
         [Description("If this is !0 then the 'right' blinker will be active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _rightTrg = new TriggerSource();
 
-        [Category("Triggering")]
-        [Display(Order = 3)]
         [Description("If this is !0 then the 'Hazard' (i.e both left & right) will be active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _hazardTrg = new TriggerSource();
 
-        [Category("Triggering")]
-        [Display(Order = 4)]
         [Description("If this is !0 then the brake output will be active. Used for US-style combined brake/turn lights.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _brakeTrg = new TriggerSource();
 
         /// <summary>
         /// Default on and off times of 0.5 each give an even duty cycle, a full cycle of 1.0.
         /// </summary>
-        [Category("Blinker Settings")]
-        [Display(Order = 1)]
         private float _blinkTimeOff = 0.5f;
 
-        [Category("Blinker Settings")]
-        [Display(Order = 2)]
         private float _blinkTimeOn = 0.5f;
 
-        [Category("Fast-On-Fault")]
-        [Display(Order = 1)]
         [Description("Current (Amps) of the LEFT Power Output.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _leftCurSource = new TriggerSource();
 
-        [Category("Fast-On-Fault")]
-        [Display(Order = 1)]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _rightCurSource = new TriggerSource();
         /// <summary>
         /// Default threshold is 3 A; it is saved in the MinCurrentFault config slot.
         /// </summary>
-        [Category("Fast-On-Fault")]
-        [Display(Order = 1)]
         private float _typicalLowTriggerAmps = 3.0f; // 3 Amp
 
 
@@ -181,6 +155,9 @@ namespace EVLAZA.PDMObjects
         [JsonIgnore]
         public override bool hasVisualRepresentation => true;
 
+        [Category("Triggering")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource LeftTrigger
         {
             get => _leftTrg;
@@ -196,6 +173,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Triggering")]
+        [Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource RightTrigger
         {
             get => _rightTrg;
@@ -209,6 +189,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Triggering")]
+        [Display(Order = 3)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource HazardTrigger
         {
             get => _hazardTrg;
@@ -222,6 +205,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Triggering")]
+        [Display(Order = 4)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource BrakeTrigger
         {
             get => _brakeTrg;
@@ -235,6 +221,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Blinker Settings")]
+        [Display(Order = 1)]
         [Description("The time when blinking the outputs will be int he OFF state.")]
         public float BlinkTimeOff
         {
@@ -249,6 +237,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Blinker Settings")]
+        [Display(Order = 2)]
         [Description("The time when blinking the outputs will be int he ON state.")]
         public float BlinkTimeOn
         {
@@ -263,6 +253,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Fast-On-Fault")]
+        [Display(Order = 1)]
         [Description("If either of the output channel current are below 'typical min' current, flashing will double.")]
         public bool FastOnFault
         {
@@ -277,6 +269,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Fast-On-Fault")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [Description("Left Current Input")]
         public TriggerSource LeftCurSource
         {
@@ -291,6 +286,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Fast-On-Fault")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [Description("Right Current Input")]
         public TriggerSource RightCurSource
         {
@@ -305,6 +303,8 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Fast-On-Fault")]
+        [Display(Order = 1)]
         [Description("Set this to the Current (Amps) of a channel (either LEFT or RIGHT) that below which, we can assume at least one bulb has failed. \n Note this wil llikely  be above the 'open circuit' current minimum of the Power Output settings. \n If the current falls below this whilst on, the flash rate will double, simulating classic failure mode of an indicator bulb.")]
         public float TypicalLowTriggerAmps
         {
