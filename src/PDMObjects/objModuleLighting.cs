@@ -160,14 +160,14 @@ namespace EVLAZA.PDMObjects
         //Default values are important to setup and to make the UI easier to use.
         #region Config Variables
 
-        [Category("Pass Settings"), Display(Order = 3)]
-        [Description("Time in seconds for a single On/Off flash cycle.")]
         private float _passFlashInterval = 0.5f;
 
         /// <summary>
         /// This is sent to firmware unchanged, as a float in seconds. The default of 0.5 gives one
         /// on/off cycle every half second.
         /// </summary>
+        [Category("Pass Settings"), Display(Order = 3)]
+        [Description("Time in seconds for a single On/Off flash cycle.")]
         public float PassFlashInterval
         {
             get => _passFlashInterval; // Default value for the interval
@@ -176,10 +176,10 @@ namespace EVLAZA.PDMObjects
             set { if (!Equals(_passFlashInterval, value)) { _passFlashInterval = value; OnPropertyChanged(nameof(PassFlashInterval)); } }
         }
 
-        [Category("Pass Settings"), Display(Order = 3)]
-        [Description("Number of times to flash when configured for fixed count.")]
         private int _passFlashCount = 3;
 
+        [Category("Pass Settings"), Display(Order = 3)]
+        [Description("Number of times to flash when configured for fixed count.")]
         public int PassFlashCount
         {
             get => _passFlashCount; // Default fixed count
@@ -195,63 +195,63 @@ namespace EVLAZA.PDMObjects
         //Triggers are NOT serialized to the firmware - only linked values are serialized.
         #region Input Variables/Triggers
 
-        [Category("Triggering"), Display(Order = 1), Description("Single Button Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Single Button Trigger")]
         private TriggerSource _singleButtonTrigger = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource SingleButtonTrigger
         {
             get => _singleButtonTrigger;
             set { if (!Equals(_singleButtonTrigger, value)) { _singleButtonTrigger = value; OnPropertyChanged(nameof(SingleButtonTrigger)); } }
         }
 
-        [Category("Triggering"), Display(Order = 1), Description("Side Light Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Side Light Trigger")]
         private TriggerSource _sideLights = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource SideLights
         {
             get => _sideLights;
             set { if (!Equals(_sideLights, value)) { _sideLights = value; OnPropertyChanged(nameof(SideLights)); } }
         }
 
-        [Category("Triggering"), Display(Order = 1), Description("Dipped/Low Beam Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Dipped/Low Beam Trigger")]
         private TriggerSource _dippedBeam = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource DippedBeamTrigger
         {
             get => _dippedBeam;
             set { if (!Equals(_dippedBeam, value)) { _dippedBeam = value; OnPropertyChanged(nameof(DippedBeamTrigger)); } }
         }
 
-        [Category("Triggering"), Display(Order = 1), Description("Main/High Beam Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Main/High Beam Trigger")]
         private TriggerSource _mainBeamTrigger = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource MainBeamTrigger
         {
             get => _mainBeamTrigger;
             set { if (!Equals(_mainBeamTrigger, value)) { _mainBeamTrigger = value; OnPropertyChanged(nameof(MainBeamTrigger)); } }
         }
 
-        [Category("Triggering"), Display(Order = 1), Description("Pass/Flash Main Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Pass/Flash Main Trigger")]
         private TriggerSource _passTrigger = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource PassTrigger
         {
             get => _passTrigger;
             set { if (!Equals(_passTrigger, value)) { _passTrigger = value; OnPropertyChanged(nameof(PassTrigger)); } }
         }
 
-        [Category("Triggering"), Display(Order = 1), Description("Rear Fog Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Rear Fog Trigger")]
         private TriggerSource _rearFogTrigger = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource RearFogTrigger
         {
             get => _rearFogTrigger;
             set { if (!Equals(_rearFogTrigger, value)) { _rearFogTrigger = value; OnPropertyChanged(nameof(RearFogTrigger)); } }
         }
 
-        [Category("Triggering"), Display(Order = 1), Description("Front Fog Trigger"),
-        Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Front Fog Trigger")]
         private TriggerSource _frontFogTrigger = new TriggerSource();
+        [Category("Triggering"), Display(Order = 1), Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource FrontFogTrigger
         {
             get => _frontFogTrigger;
@@ -265,22 +265,22 @@ namespace EVLAZA.PDMObjects
         // ======== variables linked to Configs and/or triggers ========
         #region Linked Variables
 
-        [Category("Lighting Settings"), Display(Order = 2), Description("Single Bulb Drive Mode - If this is true, then only the mains or dipped can be on at once (unless passing). Otherwise, mains when commanded will come on and dipped will also remain on.")]
         private bool _allowDippedWithMains;
         /// <summary>
         /// Stored in firmware under ConfigIndex.AllowCombinedDippedMains as 1.0 or 0.0.
         /// </summary>
+        [Category("Lighting Settings"), Display(Order = 2), Description("Single Bulb Drive Mode - If this is true, then only the mains or dipped can be on at once (unless passing). Otherwise, mains when commanded will come on and dipped will also remain on.")]
         public bool AllowDippedWithMains
         {
             get => _allowDippedWithMains;
             set { if (!Equals(_allowDippedWithMains, value)) { _allowDippedWithMains = value; OnPropertyChanged(nameof(AllowDippedWithMains)); } }
         }
-        [Category("Pass Settings"), Display(Order = 3), Description("Determines behavior when Pass Trigger is active.")]
         private LightingPassMode _passMode;
         /// <summary>
         /// Stored in firmware as the enum ordinal in a float, so reordering LightingPassMode
         /// changes the meaning of stored values.
         /// </summary>
+        [Category("Pass Settings"), Display(Order = 3), Description("Determines behavior when Pass Trigger is active.")]
         public LightingPassMode PassMode
         {
             get => _passMode;
