@@ -135,9 +135,9 @@ namespace EVLAZA.PDMObjects
         [System.Text.Json.Serialization.JsonIgnore]
         public override bool hasVisualRepresentation => true;
 
-        [Category("Rain Sensing"), Display(Order = 2)]
         private float _rainVolumeForFast;
 
+        [Category("Rain Sensing"), Display(Order = 2)]
         [FirmwareRange(1)]
         [Description("When the Rain Sensor input to this module goes above this value, Fast Speed Output will be set. Below, only Low Speed Output will be active. Set to 0 to disable its use.")]
         public float RainVolumeForFast
@@ -155,10 +155,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Simple Triggering"), Display(Order = 1), Description("Feed the following values into this: 0 or 1=Off, 2=Intermitteant, 3=Slow, 4=Fast")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Feed the following values into this: 0 or 1=Off, 2=Intermitteant, 3=Slow, 4=Fast")]
         private TriggerSource _selectableModeTriggerSource = new TriggerSource();
 
+        [Category("Simple Triggering"), Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource SelectableModeTriggerSource
         {
@@ -173,10 +174,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Simple Triggering"), Display(Order = 1), Description("If this is !0 then the fast mode will be active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("If this is !0 then the fast mode will be active.")]
         private TriggerSource _fastModeTriggerSource = new TriggerSource();
 
+        [Category("Simple Triggering"), Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource FastModeTriggerSource
         {
@@ -191,10 +193,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Simple Triggering"), Display(Order = 2), Description("If this is !0 then the slow mode will be active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("If this is !0 then the slow mode will be active.")]
         private TriggerSource _slowModeTriggerSource = new TriggerSource();
 
+        [Category("Simple Triggering"), Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource SlowModeTriggerSource
         {
@@ -209,10 +212,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Intermittent"), Display(Order = 2), Description("Intermittent Mode Triggered. ")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Intermittent Mode Triggered. ")]
         private TriggerSource _intermittentTriggerSource = new TriggerSource();
 
+        [Category("Intermittent"), Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource IntermittentModeTriggerSource
         {
@@ -231,10 +235,11 @@ namespace EVLAZA.PDMObjects
         /// 0 uses the full delay time and 1 uses none of it. For example, with
         /// IntermittentDelayTime at 3 s, a scalar of 0.5 aims at about 1.5 s between swipes.
         /// </summary>
-        [Category("Intermittent"), Display(Order = 2), Description("Intermittent Delay Time Scalar (0 being all of the delay time used, to 1, being None of the delay time used. ")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Intermittent Delay Time Scalar (0 being all of the delay time used, to 1, being None of the delay time used. ")]
         private TriggerSource _intermittentScalarTriggerSource = new TriggerSource();
 
+        [Category("Intermittent"), Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource IntermittentScalarTriggerSource
         {
@@ -249,10 +254,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Parking"), Display(Order = 1), Description("This should be !0 when the wiper motor is in the parked position. Not suitable to all motor types.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("This should be !0 when the wiper motor is in the parked position. Not suitable to all motor types.")]
         private TriggerSource _parkPositionSensorTriggerSource = new TriggerSource();
 
+        [Category("Parking"), Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource ParkPositionSensorTriggerSource
         {
@@ -267,9 +273,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Parking"), Display(Order = 2)]
         private bool _runTillPark = true;
 
+        [Category("Parking"), Display(Order = 2)]
         [FirmwareRange(1)]
         [Description("The system will run continue to run slow/fast mode until park input is triggered (normally wire a Digital Input to this trigger from your wiper motors outputs.")]
         public bool RunTillPark
@@ -285,9 +291,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Parking"), Display(Order = 4)]
         private bool _braking = true;
 
+        [Category("Parking"), Display(Order = 4)]
         [FirmwareRange(1)]
         [Description("If connected to a channel that supports Low-Side Braking (i,e Channel 24), then choose to use it or not.")]
         public bool Braking
@@ -303,9 +309,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Parking"), Display(Order = 5)]
         private float _brakingStartDelay = 0.5f;
 
+        [Category("Parking"), Display(Order = 5)]
         [FirmwareRange(1)]
         [Description("If connected to a channel that supports Low-Side Braking, then how long from going in a driven state, do we wait before engaging the low-side..")]
         public float BrakingStartDelay
@@ -321,10 +327,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Wash-Wipe"), Display(Order = 1), Description("On a 0->1 transition, the Wipers will cycle once, outputting on fast rate.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("On a 0->1 transition, the Wipers will cycle once, outputting on fast rate.")]
         private TriggerSource _singleSwipeTriggerSource = new TriggerSource();
 
+        [Category("Wash-Wipe"), Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource SingleSwipeTriggerSource
         {
@@ -339,10 +346,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Wash-Wipe"), Display(Order = 2), Description("On a 0->1 transition, the washwipe cycle mode will be triggered once.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("On a 0->1 transition, the washwipe cycle mode will be triggered once.")]
         private TriggerSource _washWipeTriggerSource = new TriggerSource();
 
+        [Category("Wash-Wipe"), Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource WashWipeTriggerSource
         {
@@ -357,9 +365,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Wash-Wipe"), Display(Order = 3)]
         private float _washWipeTimeWipers = 5f;
 
+        [Category("Wash-Wipe"), Display(Order = 3)]
         [Description("The time the system will run the wipers during a wash-wipe cycle. They will run for this time or until Park is triggered.")]
         [FirmwareRange(1)]
         public float WashWipeTimeWipers
@@ -375,9 +383,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Wash-Wipe"), Display(Order = 4)]
         private float _washWipeTimeWashers = 2f;
 
+        [Category("Wash-Wipe"), Display(Order = 4)]
         [FirmwareRange(1)]
         [Description("The time the system will run the washer motor during a wash-wipe cycle.")]
         public float WashWipeTimeWashers
@@ -393,10 +401,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Vehicle Speed Sensing"), Display(Order = 1), Description("Vehicle Speed Source (should be in your standard unit of mph/kph as suitable. 0 means stationary, typcally.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Vehicle Speed Source (should be in your standard unit of mph/kph as suitable. 0 means stationary, typcally.")]
         private TriggerSource _vehicleSpeedSensorSource = new TriggerSource();
 
+        [Category("Vehicle Speed Sensing"), Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource VehicleSpeedSensorSource
         {
@@ -426,10 +435,11 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Rain Sensing"), Display(Order = 1), Description("Vehicle Rain Sensor Source (0 means 'no rain', typcally.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Vehicle Rain Sensor Source (0 means 'no rain', typcally.")]
         private TriggerSource _rainSensorSource = new TriggerSource();
 
+        [Category("Rain Sensing"), Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource RainSensorSource
         {
@@ -444,9 +454,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Fast/Low Speed Modes"), Display(Order = 1)]
         private WiperHighSpeedType _fastModeControlType = WiperHighSpeedType.HighByOutput;
 
+        [Category("Fast/Low Speed Modes"), Display(Order = 1)]
         [FirmwareRange(1)]
         [Description("Select whether to only use the FAST Output and drive it based on PWM settings, or, to use a dedicated FAST and SLOW Output Power Output instead. Note all modes should always AT LEAST connect the FAST Output.")]
         public WiperHighSpeedType FastModeControlType
@@ -462,9 +472,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Fast/Low Speed Modes"), Display(Order = 2)]
         private float _fastModeDriveDuty = 100f;
 
+        [Category("Fast/Low Speed Modes"), Display(Order = 2)]
         [FirmwareRange(1)]
         [Description("If using PWM mode, then the duty the output will be driven for Fast Mode.")]
         public float FastModeDriveDuty
@@ -480,9 +490,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Fast/Low Speed Modes"), Display(Order = 3)]
         private float _slowModeDriveDuty = 50f;
 
+        [Category("Fast/Low Speed Modes"), Display(Order = 3)]
         [FirmwareRange(1)]
         [Description("If using PWM mode, then this is the duty the output will be driven for Slow Mode.")]
         public float SlowModeDriveDuty
@@ -501,9 +511,9 @@ namespace EVLAZA.PDMObjects
         /// <summary>
         /// This is the upper bound of the intermittent pause. The scalar input can only shorten it.
         /// </summary>
-        [Category("Intermittent"), Display(Order = 3)]
         private float _intermittentDelayTime = 3f;
 
+        [Category("Intermittent"), Display(Order = 3)]
         [FirmwareRange(1)]
         [Description("The maxmium time in seconds between swipes when in intermittent mode.")]
         public float IntermittentDelayTime
@@ -519,9 +529,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Post-Wash Wipe"), Display(Order = 4)]
         private float _postWashWipeDelayS = 5f;
 
+        [Category("Post-Wash Wipe"), Display(Order = 4)]
         [FirmwareRange(1)]
         [Description("Delay, in seconds, between end of the wash and the post-wash drip wipe.")]
         public float PostWashWipedelayS
@@ -537,12 +547,12 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Post-Wash Wipe"), Display(Order = 4)]
         private float _postWashWipeCount = 1f;
 
         /// <summary>
         /// The count is held as a float because every config value goes to firmware as a float.
         /// </summary>
+        [Category("Post-Wash Wipe"), Display(Order = 4)]
         [FirmwareRange(1)]
         [Description("Number of wipes after the wash.")]
         public float PostWashWipeCount
