@@ -41,22 +41,13 @@ namespace EVLAZA.PDMObjects
         {
         }
 
-        [System.ComponentModel.Category("Inputs")]
-        [System.ComponentModel.DataAnnotations.Display(Order = 1)]
         [System.ComponentModel.Description("Selects which source to pass: 0 → Source1, 1 → Source2.")]
-        [System.ComponentModel.Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _choice = new TriggerSource();
 
-        [System.ComponentModel.Category("Inputs")]
-        [System.ComponentModel.DataAnnotations.Display(Order = 2)]
         [System.ComponentModel.Description("Source value used when Choice = 0.")]
-        [System.ComponentModel.Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _source1 = new TriggerSource();
 
-        [System.ComponentModel.Category("Inputs")]
-        [System.ComponentModel.DataAnnotations.Display(Order = 3)]
         [System.ComponentModel.Description("Source value used when Choice = 1.")]
-        [System.ComponentModel.Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _source2 = new TriggerSource();
 
 
@@ -81,6 +72,9 @@ namespace EVLAZA.PDMObjects
 
         // === Public config ===
 
+        [System.ComponentModel.Category("Inputs")]
+        [System.ComponentModel.DataAnnotations.Display(Order = 1)]
+        [System.ComponentModel.Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource Choice
         {
@@ -97,6 +91,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [System.ComponentModel.Category("Inputs")]
+        [System.ComponentModel.DataAnnotations.Display(Order = 2)]
+        [System.ComponentModel.Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource Source1
         {
@@ -110,6 +107,9 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        [System.ComponentModel.Category("Inputs")]
+        [System.ComponentModel.DataAnnotations.Display(Order = 3)]
+        [System.ComponentModel.Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [FirmwareRange(1)]
         public TriggerSource Source2
         {
