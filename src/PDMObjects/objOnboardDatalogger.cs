@@ -65,16 +65,10 @@ namespace EVLAZA.PDMObjects
         }
 
         // ── Public Configuration Properties ─────────────────────────────────
-        [Category("Logging")]
-        [System.ComponentModel.DataAnnotations.Display(Order = 60)]
         [FirmwareRange(1)]
-        [Description("On-board logging groups: log-on condition + channel list (each with a logging rate).")]
         private Logging.OnBoardLoggingSettings _OnBoardLogging = new Logging.OnBoardLoggingSettings();
 
-        [Category("Logging")]
-        [System.ComponentModel.DataAnnotations.Display(Order = 61)]
         [FirmwareRange(1)]
-        [Description("File creation interval in minutes.")]
         private float _OnBoardLoggingFileInterval = 10;
 
         [JsonConstructor]
@@ -92,6 +86,9 @@ namespace EVLAZA.PDMObjects
         // === Public config ===
 
         /// <summary>One or more logging groups, each with its own rate, condition and channels.</summary>
+        [Category("Logging")]
+        [System.ComponentModel.DataAnnotations.Display(Order = 60)]
+        [Description("On-board logging groups: log-on condition + channel list (each with a logging rate).")]
         public Logging.OnBoardLoggingSettings OnBoardLogging
         {
             // Lazily recreates the settings if deserialization left the field null, so callers
@@ -111,6 +108,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Logging")]
+        [System.ComponentModel.DataAnnotations.Display(Order = 61)]
+        [Description("File creation interval in minutes.")]
         public float OnBoardLoggingFileInterval
         {
             get => _OnBoardLoggingFileInterval;
