@@ -25,24 +25,15 @@ namespace EVLAZA.PDMObjects
         private float _outputMax = 100.0f;
         private ControlDirection _direction;
 
-        [Category("Triggering")]
-        [Display(Order = 1)]
         [Description("Channel providing the desired target (Set Point) value.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         private TriggerSource _setPointSource = new();
 
-        [Category("Triggering")]
-        [Display(Order = 2)]
         [Description("Channel providing the measured Process Value (feedback).")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         private TriggerSource _processValueSource = new();
 
-        [Category("Triggering")]
-        [Display(Order = 3)]
         [Description("Trigger for enabling/disabling PID operation (0=off, 1=on).")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         [FirmwareRange(1)]
         private TriggerSource _activationSource = new();
 
@@ -131,6 +122,9 @@ namespace EVLAZA.PDMObjects
 
         // --- Object References via TriggerSource ---
 
+        [Category("Triggering")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource SetPointSource
         {
             get => _setPointSource;
@@ -139,12 +133,18 @@ namespace EVLAZA.PDMObjects
             set { if (!Equals(_setPointSource, value)) { _setPointSource = value; OnPropertyChanged(nameof(SetPointSource)); } }
         }
 
+        [Category("Triggering")]
+        [Display(Order = 2)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource ProcessValueSource
         {
             get => _processValueSource;
             set { if (!Equals(_processValueSource, value)) { _processValueSource = value; OnPropertyChanged(nameof(ProcessValueSource)); } }
         }
 
+        [Category("Triggering")]
+        [Display(Order = 3)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource ActivationSource
         {
             get => _activationSource;
