@@ -43,9 +43,9 @@ namespace EVLAZA.PDMObjects
         /// <summary>
         /// Outtput D2D driver formats that can be selected in the drop down. 
         /// </summary>
+        private PowerOutputType _pWMType;
         [Category("Power Output General")]
         [Display(Order = 5)]
-        private PowerOutputType _pWMType;
         public PowerOutputType PWMType
         {
             // Setters across this class raise change notification only when the value actually
@@ -60,10 +60,10 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        private float _PWMDutyFixed;
         [Category("PWM Settings")]
         [Description("When in fixed PWM Mode, the duty the output is driven at when on.")]
         [Display(Order = 5)]
-        private float _PWMDutyFixed;
         public float PWMDutyFixed
         {
             get => _PWMDutyFixed;
@@ -77,10 +77,10 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private float _PWMFreq = 100;
         [Category("PWM Settings")]
         [Description("When in fixed PWM Mode, this is the base frequerncy the output is driven at.")]
         [Display(Order = 5)]
-        private float _PWMFreq = 100;
         public float PWMFreq
         {
             get => _PWMFreq;
@@ -94,10 +94,10 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private float _PWMMaxScale = 100f;
         [Category("PWM Settings")]
         [Description("The maximum the PWM range should scale to based on input value.")]
         [Display(Order = 5)]
-        private float _PWMMaxScale = 100f;
         public float PWMMaxScale
         {
             get => _PWMMaxScale;
@@ -111,14 +111,14 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Power Output General")]
-        [Display(Order = 1)]
-        [Description("The actual pin on the APEX system that the power output is routed out to. '0' indicates it has not been set.")]
         private int _outputPin; // For A1-A35 or B1-B35, this is the index (101 for A1, 111 for A11, 201 for B1)
 
         /// <summary>
         /// Property that translates the internal int value to a user-friendly string for display in PropertyGrid.
         /// </summary>
+        [Category("Power Output General")]
+        [Display(Order = 1)]
+        [Description("The actual pin on the APEX system that the power output is routed out to. '0' indicates it has not been set.")]
         public string OutputPin
         {
             get
@@ -178,9 +178,9 @@ namespace EVLAZA.PDMObjects
         }
 
 
+        private float _inrushLimit = 100.0f;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private float _inrushLimit = 100.0f;
         public float InrushLimit
         {
             get => _inrushLimit;
@@ -194,9 +194,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private bool _allowWithIgnOff;
         [Category("Fusing")]
         [Display(Order = 7)]
-        private bool _allowWithIgnOff;
         public bool AllowWithIgnOff
         {
             get => _allowWithIgnOff;
@@ -210,9 +210,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private bool _allowInAccMode = true;
         [Category("Fusing")]
         [Display(Order = 7)]
-        private bool _allowInAccMode = true;
         public bool AllowInAccMode
         {
             get => _allowInAccMode;
@@ -226,9 +226,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _inrushTimerMs = 100;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private int _inrushTimerMs = 100;
         public int InrushTimerMs
         {
             get => _inrushTimerMs;
@@ -242,9 +242,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private float _fuseCurrent = 15.0f;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private float _fuseCurrent = 15.0f;
         public float FuseCurrent
         {
             get => _fuseCurrent;
@@ -258,9 +258,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private float _minCurrent = 0.1f;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private float _minCurrent = 0.1f;
         public float MinCurrent
         {
             get => _minCurrent;
@@ -274,9 +274,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _retryAttempts = 3;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private int _retryAttempts = 3;
         public int RetryAttempts
         {
             get => _retryAttempts;
@@ -290,9 +290,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _retryIntervalMs = 500;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private int _retryIntervalMs = 500;
         public int RetryIntervalMs
         {
             get => _retryIntervalMs;
@@ -306,9 +306,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private bool _softStart;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private bool _softStart;
         public bool SoftStart
         {
             get => _softStart;
@@ -322,9 +322,9 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        private int _softStartDurationMs;
         [Category("Fusing")]
         [Display(Order = 6)]
-        private int _softStartDurationMs;
         public int SoftStartDurationMs
         {
             get => _softStartDurationMs;
@@ -340,9 +340,9 @@ namespace EVLAZA.PDMObjects
 
 
 
+        private TriggerMode _triggerMode;
         [Category("Triggering")]
         [Display(Order = 7)]
-        private TriggerMode _triggerMode;
         public TriggerMode TriggerMode
         {
             get => _triggerMode;
@@ -356,18 +356,18 @@ namespace EVLAZA.PDMObjects
             }
         }
 
-        [Category("Triggering")]
-        [Display(Order = 7)]
         [Description("If TriggerMode is TriggerDriven, specify the trigger source or module name.")]
-        [Editor(
-            typeof(PDMObjectsSelectorEditor),
-            typeof(System.Drawing.Design.UITypeEditor)
-        )]
         private TriggerSource _trigger = new TriggerSource();
 
         /// <summary>
         /// Tags the property for the firmware object version that supports it.
         /// </summary>
+        [Category("Triggering")]
+        [Display(Order = 7)]
+        [Editor(
+            typeof(PDMObjectsSelectorEditor),
+            typeof(System.Drawing.Design.UITypeEditor)
+        )]
         [FirmwareRange(1)] // Connects model to firmware
         public TriggerSource Trigger
         {
