@@ -18,25 +18,15 @@ namespace EVLAZA.PDMObjects
         #region private fields
 
 
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 2)]
         private bool _CAN1ResistorEnabled = true;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 3)]
         private CanBaudRate _CAN1Baud = CanBaudRate.Baud500k;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 4)]
         private bool _CAN2ResistorEnabled;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 5)]
         private CanBaudRate _CAN2Baud = CanBaudRate.Baud500k;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 6)]
         private int _MaxKeepAliveTime;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 7)]
         private bool _CyclingIgnitionResetsChannelFaults = true;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 8)]
         private int _StatusLEDBrightness = 100;
-        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 50)]
         private List<PageInfo> _Pages = new List<PageInfo>();
-        [Category("Triggering"), System.ComponentModel.DataAnnotations.Display(Order = 7), Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _resetFaultTrigger = new TriggerSource();
-        [Category("Triggering"), System.ComponentModel.DataAnnotations.Display(Order = 7), Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         private TriggerSource _keepAliveTrigger = new TriggerSource();
 
         #endregion
@@ -155,6 +145,7 @@ namespace EVLAZA.PDMObjects
 
 
 
+        [Category("Triggering"), System.ComponentModel.DataAnnotations.Display(Order = 7), Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("Reset Faults")]
         public TriggerSource ResetFaultTrigger
         {
@@ -169,6 +160,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Triggering"), System.ComponentModel.DataAnnotations.Display(Order = 7), Editor(typeof(PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("Keep Alive")]
         public TriggerSource KeepAliveTrigger
         {
@@ -183,6 +175,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 2)]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("CAN1 Bool resistor")]
         public bool CAN1ResistorEnabled
         {
@@ -197,6 +190,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 3)]
         [Description("Baud rate for CAN1.")]
         public CanBaudRate CAN1Baud
         {
@@ -211,6 +205,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 4)]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("Enable the on-board 120Ω termination for CAN2.")]
         public bool CAN2ResistorEnabled
         {
@@ -225,6 +220,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 5)]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("Baud rate for CAN2.")]
         public CanBaudRate CAN2Baud
         {
@@ -239,6 +235,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 8)]
         [FirmwareRange(FirmwareVersion.ResetWithSensitivity), Description("Sets the Status LED brightness from 0 to 100 percent.")]
         public int StatusLEDBrightness
         {
@@ -257,6 +254,7 @@ namespace EVLAZA.PDMObjects
             }
         }
             
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 6)]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), System.ComponentModel.DataAnnotations.Range(0, 600), Description("Maximum keep-alive time in seconds (0–600). 0 disables the keep-alive function.")]
         public int MaxKeepAliveTime
         {
@@ -273,6 +271,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 7)]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("When enabled, cycling the ignition will reset channel faults.")]
         public bool CyclingIgnitionResetsChannelFaults
         {
@@ -287,6 +286,7 @@ namespace EVLAZA.PDMObjects
             }
         }
 
+        [Category("Settings"), System.ComponentModel.DataAnnotations.Display(Order = 50)]
         [FirmwareRange(FirmwareVersion.OriginalLaunch), Description("List of pages. The order here determines display order.")]
         public List<PageInfo> Pages
         {
