@@ -63,28 +63,20 @@ namespace EVLAZA.PDMObjects
 	}
 		#region Parameters
 
-		[Category("Timer Settings")]
 		private TimerMode _mode;
 
 		/// <summary>
 		/// 3000 is the reset value used until the user or a firmware read replaces it.
 		/// </summary>
-		[Category("Timer Settings"), Description("The value the timer will reset to (or start from on powerup).")]
 		private int _resetTimeMs = 3000;
 
-		[Category("Triggering")]
-		[DataAnnotations.Display(Order = 7), Description("When this trigger goes from 0->1 the timer will start/resume.")]
-		[Editor(typeof(CustomEditors.PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Description("When this trigger goes from 0->1 the timer will start/resume.")]
 		private TriggerSource _startTriggerSource = new TriggerSource();
 
-		[Category("Triggering")]
-		[DataAnnotations.Display(Order = 7), Description("When this trigger goes from 0->1 the timer will Reset (And Stop).")]
-		[Editor(typeof(CustomEditors.PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Description("When this trigger goes from 0->1 the timer will Reset (And Stop).")]
 		private TriggerSource _resetTriggerSource = new TriggerSource();
 
-		[Category("Triggering")]
-		[DataAnnotations.Display(Order = 7), Description("When this trigger goes from 0->1 the timer will Stop/Pause.")]
-		[Editor(typeof(CustomEditors.PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Description("When this trigger goes from 0->1 the timer will Stop/Pause.")]
 		private TriggerSource _stopTriggerSource = new TriggerSource();
 
 		#endregion
@@ -105,6 +97,7 @@ namespace EVLAZA.PDMObjects
 		/// Setters raise PropertyChanged only when the value actually changes, so assigning the
 		/// same value again does not refresh bindings.
 		/// </summary>
+		[Category("Timer Settings")]
 		public TimerMode Mode
 		{
 			get { return _mode; }
@@ -118,6 +111,7 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 		
+		[Category("Timer Settings"), Description("The value the timer will reset to (or start from on powerup).")]
 		public int ResetTimeMs
 		{ 
 			get { return _resetTimeMs; }
@@ -129,6 +123,9 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Triggering")]
+		[DataAnnotations.Display(Order = 7)]
+		[Editor(typeof(CustomEditors.PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public TriggerSource StartTriggerSource
 		{
 			get { return _startTriggerSource; }
@@ -142,6 +139,9 @@ namespace EVLAZA.PDMObjects
 			}
 		}
 
+		[Category("Triggering")]
+		[DataAnnotations.Display(Order = 7)]
+		[Editor(typeof(CustomEditors.PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public TriggerSource ResetTriggerSource
 		{
 			get { return _resetTriggerSource; }
@@ -154,6 +154,9 @@ namespace EVLAZA.PDMObjects
 				}
 			}
 		}
+		[Category("Triggering")]
+		[DataAnnotations.Display(Order = 7)]
+		[Editor(typeof(CustomEditors.PDMObjectsSelectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public TriggerSource StopTriggerSource
 		{
 			get { return _stopTriggerSource; }
