@@ -37,19 +37,13 @@ namespace EVLAZA.PDMObjects
         // PROPERTIES
         // ============================================================
 
-        [Category("Triggering")]
-        [DataAnnotations.Display(Order = 7), Description("Momentary pulse input. Rising edge toggles Q.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Momentary pulse input. Rising edge toggles Q.")]
         private TriggerSource _pulse = new TriggerSource();
 
-        [Category("Triggering")]
-        [DataAnnotations.Display(Order = 8), Description("Optional: Force output OFF when active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Optional: Force output OFF when active.")]
         private TriggerSource _reset = new TriggerSource();
 
-        [Category("Triggering")]
-        [DataAnnotations.Display(Order = 9), Description("Optional: Force output ON when active.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
+        [Description("Optional: Force output ON when active.")]
         private TriggerSource _set = new TriggerSource();
 
         // ============================================================
@@ -64,8 +58,17 @@ namespace EVLAZA.PDMObjects
         {
         }
 
+        [Category("Triggering")]
+        [DataAnnotations.Display(Order = 7)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource Pulse { get => _pulse; set { if (!Equals(_pulse, value)) { _pulse = value; OnPropertyChanged(nameof(Pulse)); } } }
+        [Category("Triggering")]
+        [DataAnnotations.Display(Order = 8)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource Reset { get => _reset; set { if (!Equals(_reset, value)) { _reset = value; OnPropertyChanged(nameof(Reset)); } } }
+        [Category("Triggering")]
+        [DataAnnotations.Display(Order = 9)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource Set { get => _set; set { if (!Equals(_set, value)) { _set = value; OnPropertyChanged(nameof(Set)); } } }
 
         // ============================================================
