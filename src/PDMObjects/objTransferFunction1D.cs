@@ -44,10 +44,7 @@ namespace EVLAZA.PDMObjects
         /// Input 1 
         /// </summary>
 
-        [Category("Data Source")]
-        [Display(Order = 1)]
         [Description("The input source (the X Axis) for the transfer function.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _Input = new TriggerSource();
 
         private TransferFunction _transferFunction = new TransferFunction(16, "V Volts", "V (Volts)");
@@ -69,6 +66,9 @@ namespace EVLAZA.PDMObjects
         public override bool hasVisualRepresentation => true;
 
         // Input property with change notification
+        [Category("Data Source")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource Input
         {
             get => _Input;
