@@ -47,26 +47,17 @@ namespace EVLAZA.PDMObjects
         /// How far to offset the number from the input source (or 0). This can be positive or negative. If you are not using a datasource,
         /// set this a number for it to be the constant value of this variable.
         /// </summary>
-        [Category("Modifiers")]
-        [Display(Order = 1)]
-        [Description("How far to offset the number from the input source (or 0). This can be positive or negative. If you are not using a datasource, set this a number for it to be the constant value of this variable.")]
         private float _constantOffset = 0.0f;
 
         /// <summary>
         /// Something to hold the set number (or alt) coming in from a source.
         /// </summary>
-        [Category("Data Source")]
-        [Display(Order = 1)]
         [Description("If the input value is to be obtained from another source, select it here.")]
-        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         private TriggerSource _valueSource = new TriggerSource();
 
         /// <summary>
         /// The multiplier applied to the result.
         /// </summary>
-        [Category("Modifiers")]
-        [Display(Order = 1)]
-        [Description("How we should multiple the result.")]
         private float _multiplier = 1.0f;
 
 
@@ -86,6 +77,9 @@ namespace EVLAZA.PDMObjects
         public override bool hasVisualRepresentation => true;
 
         // ValueSource property with change notification
+        [Category("Data Source")]
+        [Display(Order = 1)]
+        [Editor(typeof(PDMObjectsSelectorEditor), typeof(UITypeEditor))]
         public TriggerSource ValueSource
         {
             get => _valueSource;
@@ -98,6 +92,9 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        [Category("Modifiers")]
+        [Display(Order = 1)]
+        [Description("How far to offset the number from the input source (or 0). This can be positive or negative. If you are not using a datasource, set this a number for it to be the constant value of this variable.")]
         public float ConstantOffset
         {
             get => _constantOffset;
@@ -110,6 +107,9 @@ namespace EVLAZA.PDMObjects
                 }
             }
         }
+        [Category("Modifiers")]
+        [Display(Order = 1)]
+        [Description("How we should multiple the result.")]
         public float Multiplier
         {
             get => _multiplier;
