@@ -314,6 +314,28 @@ namespace EVLAZA.Tests.Xunit
             finally { Coordinator.SetMainFormView(null); main.Dispose(); }
         }
 
+        /// <summary>
+        /// Other objects in the property grid: their settings have their categories and their input
+        /// links the grid's object selector, as the connector's input has.
+        /// </summary>
+        [Fact]
+        public void PropertyGridShowsOtherObjectsCategoriesAndInputSelectors()
+        {
+            int v = Coordinator.GetNewObjectVersion();
+            System.ComponentModel.PropertyDescriptor Grid(object o, string name) => System.ComponentModel.TypeDescriptor.GetProperties(o)[name];
+            void Input(object o, string name, string category)
+            {
+                Assert.Equal(category, Grid(o, name).Category);
+                Assert.IsType<CustomEditors.PDMObjectsSelectorEditor>(Grid(o, name).GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
+            }
+            Input(new objCANKeyPad(v), nameof(objCANKeyPad.DimmingSource), "KeyPad Settings");
+            Input(new objCANOutputMessage(v), nameof(objCANOutputMessage.BroadCastTriggerSource), "Broadcasting");
+            Input(new objModuleLighting(v), nameof(objModuleLighting.SingleButtonTrigger), "Triggering");
+            Assert.Equal("Signal", Grid(new objFreqInput(v), nameof(objFreqInput.TriggerEdge)).Category);
+            Assert.Equal("Physical Connection", Grid(new objDigitalInput(v), nameof(objWiredInput.Pullup)).Category);
+            Assert.Equal("Fusing", Grid(new objPowerOutput(v), nameof(objPowerOutput.FuseCurrent)).Category);
+        }
+
         private static void ClickAt(cnVisualDesigner c, PointF at)
         {
             Mouse(c, "MouseDown", at);

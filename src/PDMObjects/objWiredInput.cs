@@ -75,17 +75,11 @@ namespace EVLAZA.PDMObjects
             /// Sets what the pins default value should be when the physical connection is broken. This can either be High (5V), Low (0V floating / GND)
             /// or None where it will default to whatever the analogue to digital converter inside the PDM outputs.
             /// </summary>
-            [Category("Physical Connection")]
-        [Display(Order = 1)]
-        [Description("Whether the onboard pull-ups are pulled high (to 5V via 2K7), low (to ground via 2K7), or disabled.")]
         private PullupMode _pullup = PullupMode.PullUp;
 
         /// <summary>
         /// The filtering level applied to the input reading.
         /// </summary>
-        [Category("Physical Connection")]
-        [Display(Order = 1)]
-        [Description("Filtering level 1 is typical normal mode. Higher numbers means slower response but smoother data.")]
         private float _filterLevel = 1.0f;
 
         [JsonConstructor]
@@ -102,6 +96,9 @@ namespace EVLAZA.PDMObjects
         [ReadOnly(true)]
         public float rtCurrentVoltage = 0.0f;
 
+        [Category("Physical Connection")]
+        [Display(Order = 1)]
+        [Description("Whether the onboard pull-ups are pulled high (to 5V via 2K7), low (to ground via 2K7), or disabled.")]
         public PullupMode Pullup
         {
             get => _pullup;
@@ -118,6 +115,9 @@ namespace EVLAZA.PDMObjects
         /// <summary>
         /// Filtering function ( 1 is normal operation, increasing number lowers the response but returns a smoother value read, decimal value between 1-50)
         /// </summary>
+        [Category("Physical Connection")]
+        [Display(Order = 1)]
+        [Description("Filtering level 1 is typical normal mode. Higher numbers means slower response but smoother data.")]
         public float FilterLevel
         {
             get { return _filterLevel; }
