@@ -127,11 +127,11 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((objCANKeyPad.BLColor.Blue, objCANKeyPadButton.eCANButtonType.Latching), (keypad.BacklightColor, keypad.Buttons[0].ButtonType));
         }
 
-        /// <summary>The frequency input wizard's pull-up list shows the input's mode, and Save keeps the mode picked.</summary>
+        /// <summary>The frequency input wizard shows the input's pull-up mode and a filter level above 10, and Save keeps them.</summary>
         [Fact]
         public void FreqInputWizardKeepsThePullupMode()
         {
-            var input = new objFreqInput(Coordinator.GetNewObjectVersion()) { SourcePin = "A16", Pullup = PullupMode.PullDown };
+            var input = new objFreqInput(Coordinator.GetNewObjectVersion()) { SourcePin = "A16", Pullup = PullupMode.PullDown, FilterLevel = 20 };
             using var wizard = new UI.WizardsGeneral.frmWizFreqInput(input);
             wizard.Show();
             var list = Field<ComboBox>(wizard, "cmbPullupMode");
@@ -139,6 +139,7 @@ namespace EVLAZA.Tests.Xunit
             list.SelectedItem = PullupMode.NoPullup;
             Click(wizard, "Save");
             Assert.Equal(PullupMode.NoPullup, input.Pullup);
+            Assert.Equal(20f, input.FilterLevel);
         }
 
         /// <summary>A ribbon heading given a font with SetCustomFont paints its text in that font (its height follows the text's).</summary>

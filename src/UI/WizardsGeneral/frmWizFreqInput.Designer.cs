@@ -132,7 +132,7 @@ namespace EVLAZA.UI.WizardsGeneral
             // numFilterLevel
             // 
             this.numFilterLevel.Location = new System.Drawing.Point(62, 108);
-            this.numFilterLevel.Maximum = new decimal(new int[] { 10, 0, 0, 0 });
+            this.numFilterLevel.Maximum = new decimal(new int[] { 100, 0, 0, 0 });
             this.numFilterLevel.Name = "numFilterLevel";
             this.numFilterLevel.Size = new System.Drawing.Size(40, 23);
             this.numFilterLevel.TabIndex = 14;
