@@ -405,6 +405,40 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal(("DashPad_B5", keypad.Buttons[4].ObjectID, 2), (variable.Name, variable.ValueSource.SourceObjectID, variable.ValueSource.OutputLinkID));
         }
 
+        /// <summary>Export in one keypad wizard's menu, then Import in another's, answering the file dialogs and message boxes.</summary>
+        private static void ExportThenImport(frmWizCANKeyPad from, frmWizCANKeyPad to)
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".apx");
+            foreach (var (wizard, menu) in new[] { (from, "exportKeypadToolStripMenuItem_Click"), (to, "importKeypadToolStripMenuItem_Click") })
+            {
+                AnswerNextModal(dialog =>
+                {
+                    AllControls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                    AllControls(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") is "Save" or "Open").PerformClick();
+                    AnswerNextModal(done => done.Close());
+                });
+                Call(wizard, menu, null, EventArgs.Empty);
+            }
+            System.IO.File.Delete(file);
+        }
+
+        /// <summary>A 2 x 3 keypad exported and imported into a new keypad wizard (a 1 x 6 one) keeps its buttons' settings.</summary>
+        [Fact]
+        public void ImportedKeypadKeepsItsButtons()
+        {
+            NewCanvas();
+            using var saved = new frmWizCANKeyPad(null, "DashPad");
+            saved.Show();
+            Field<ComboBox>(saved, "cmbPartNumber").SelectedItem = "Blink PKP-2300-SI";
+            saved.GetConfiguredKeyPad().Buttons[1].LEDColorState1 = objCANKeyPadButton.KeypadLEDColor.Red;
+            Call(saved, "btnFinish_Click", null, EventArgs.Empty);
+            using var wizard = new frmWizCANKeyPad(null, "Copy");
+            wizard.Show();
+            ExportThenImport(saved, wizard);
+            var keypad = wizard.GetConfiguredKeyPad();
+            Assert.Equal((6, objCANKeyPadButton.KeypadLEDColor.Red), (keypad.Buttons.Count, keypad.Buttons[1].LEDColorState1));
+        }
+
         /// <summary>
         /// Maths block: a variable, an expression, a name (a name in use is refused); the block is
         /// added once. Double-click reopens it and Save keeps the new expression.

@@ -1106,16 +1106,20 @@ public partial class frmWizCANKeyPad : Form
                 // Update form title
                 this.Text = "CAN KeyPad Configuration | " + _keyPad.Name;
 
-                // Set dropdown, force disabled
+                // Set dropdown, force disabled. _isInitializing keeps the part number handler from
+                // regenerating the imported keypad's buttons.
+                _isInitializing = true;
                 cmbPartNumber.SelectedItem = keyPadTypeToPartNumberMap[_keyPad.KeyPadType];
+                _isInitializing = false;
                 cmbPartNumber.Enabled = false;
 
-                // Update visual layout dimensions
+                // Update visual layout dimensions; the imported buttons are kept.
                 if (layoutMap.TryGetValue(cmbPartNumber.SelectedItem.ToString(), out var importDims))
                 {
                     if (importDims.rows != KeyPadRows || importDims.cols != KeyPadCols)
                     {
-                        GenerateNewButtonsDatabase();
+                        KeyPadRows = importDims.rows;
+                        KeyPadCols = importDims.cols;
                     }
                     picKeypad.Invalidate();
                 }
