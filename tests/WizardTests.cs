@@ -439,6 +439,24 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((6, objCANKeyPadButton.KeypadLEDColor.Red), (keypad.Buttons.Count, keypad.Buttons[1].LEDColorState1));
         }
 
+        /// <summary>The keypad's own controls, edited after an import, change the imported keypad the wizard returns.</summary>
+        [Fact]
+        public void KeypadEditsAfterImportReachTheImportedKeypad()
+        {
+            NewCanvas();
+            using var saved = new frmWizCANKeyPad(null, "DashPad");
+            saved.Show();
+            Call(saved, "btnFinish_Click", null, EventArgs.Empty);
+            using var wizard = new frmWizCANKeyPad(null, "Copy");
+            wizard.Show();
+            ExportThenImport(saved, wizard);
+            Field<NumericUpDown>(wizard, "nudButtonBrightness").Value = 40;
+            Field<ComboBox>(wizard, "cmbBLColour").SelectedItem = objCANKeyPad.BLColor.Blue;
+            Field<CheckBox>(wizard, "chkStoreState").Checked = true;
+            var keypad = wizard.GetConfiguredKeyPad();
+            Assert.Equal((40, objCANKeyPad.BLColor.Blue, true), (keypad.ButtonBrightness, keypad.BacklightColor, keypad.StoreButtonStates));
+        }
+
         /// <summary>
         /// Maths block: a variable, an expression, a name (a name in use is refused); the block is
         /// added once. Double-click reopens it and Save keeps the new expression.

@@ -1090,6 +1090,16 @@ public partial class frmWizCANKeyPad : Form
                 // Set the new keypad instance
                 _keyPad = importData.KeyPad;
 
+                // The controls Load bound to the replaced keypad are bound to the imported one.
+                foreach (Control bound in new Control[] { nudButtonBrightness, nudBackLightBrightness, nudDimmedPercentage, chkStoreState, cmbBLColour, chkRotate })
+                {
+                    Binding old = bound.DataBindings[0];
+                    // Mono keeps a cleared binding writing to its old keypad unless it is told not to.
+                    old.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                    bound.DataBindings.Clear();
+                    bound.DataBindings.Add(old.PropertyName, _keyPad, old.BindingMemberInfo.BindingField, true, DataSourceUpdateMode.OnPropertyChanged);
+                }
+
                 // Initialize _selectedButton to first button, if any
                 _selectedButton = _keyPad.Buttons.FirstOrDefault();
 
