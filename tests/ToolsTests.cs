@@ -268,6 +268,30 @@ namespace EVLAZA.Tests.Xunit
             Assert.All(objs, o => Assert.Same(o, Coordinator.Repository.GetById(o.ObjectID)));
         }
 
+        /// <summary>Simple switched circuit: the keypad button picked with Choose Button... is the switch.</summary>
+        [Fact]
+        public void KeypadSwitchLinksThePickedButton()
+        {
+            BlankDesign();
+            int v = Coordinator.GetNewObjectVersion();
+            var button = new objCANKeyPadButton(v) { Name = "Dash_B1", ButtonNumber = 1, ObjectID = Coordinator.Repository.GetNextUserObjectID() };
+            var keypad = new objCANKeyPad(v) { Name = "Dash" };
+            keypad.Buttons.Add(button);
+            Coordinator.AddObjectToSystem(keypad);
+            using var builder = Shown(new frmCBSwitchBuilder(new PointF(50, 50)));
+            Field<RadioButton>(builder, "radKeypad").Checked = true;
+            CanvasTests.AnswerNextModal(f =>
+            {
+                var tree = CanvasTests.AllControls(f).OfType<TreeView>().Single();
+                tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text.StartsWith("In State 1"));
+                CanvasTests.Click(f, "Ok");
+            });
+            Field<Button>(builder, "btnChooseCAN").PerformClick();
+
+            var link = Field<objVariable>(builder, "canLink");
+            Assert.Equal(("Dash_B1", button.ObjectID), (Field<Label>(builder, "lblCANSignal").Text, link?.ValueSource.SourceObjectID));
+        }
+
         [Fact]
         public void AnalogTriggeredSwitchLinksInputHysteresisAndOutput()
         {

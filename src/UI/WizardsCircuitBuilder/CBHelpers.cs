@@ -61,8 +61,7 @@ namespace EVLAZA.UI.WizardsCircuitBuilder
         {
             var repo = PDMApplicationCoordinator.Instance.Repository;
 
-            // The guard checks keypads, but the selected ID is later looked up among CAN Input
-            // Message variables.
+            // With no keypad there is no button to pick.
             if (!repo.GetObjectsOfType<objCANKeyPad>().Any())
             {
                 MessageBox.Show("No CAN Key Pads available. Please create a Keypad first from the 'CANbus' menu on the main screen",
@@ -77,11 +76,11 @@ namespace EVLAZA.UI.WizardsCircuitBuilder
                 int selectedID = frmSelect.SelectedTriggerSource?.SourceObjectID ?? 0;
                 if (selectedID <= 0) return null;
 
-                // Lookup goes through message variables, so a keypad button ID with no matching
-                // variable returns null here.
-                var selectedCANVar = repo.GetObjectsOfType<objCANInputMessage>()
-                                              .SelectMany(msg => msg.Variables)
-                                              .FirstOrDefault(v => v.ObjectID == selectedID);
+                // The ID is resolved against the keypads' buttons, so an ID that matches no
+                // button yields null rather than a dangling link.
+                var selectedCANVar = repo.GetObjectsOfType<objCANKeyPad>()
+                                              .SelectMany(kp => kp.Buttons)
+                                              .FirstOrDefault(b => b.ObjectID == selectedID);
                 if (selectedCANVar == null) return null;
 
                 // OutputLinkID 1 distinguishes a keypad button link from a plain CAN input link
