@@ -457,6 +457,34 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((40, objCANKeyPad.BLColor.Blue, true), (keypad.ButtonBrightness, keypad.BacklightColor, keypad.StoreButtonStates));
         }
 
+        /// <summary>Two state-based buttons keep the on-state counts set on them as the selection moves between them.</summary>
+        [Fact]
+        public void KeypadButtonsKeepTheirOnStatesAcrossSelection()
+        {
+            using var wizard = new frmWizCANKeyPad(null, "DashPad");
+            wizard.Show();
+            var pic = Field<PictureBox>(wizard, "picKeypad");
+            void Set(int onStates)
+            {
+                Field<ComboBox>(wizard, "cmbButtonType").SelectedItem = objCANKeyPadButton.eCANButtonType.StateBased;
+                Field<NumericUpDown>(wizard, "nudOnStates").Value = onStates;
+            }
+            void Pick(int index)
+            {
+                using (var bmp = new Bitmap(pic.Width, pic.Height))
+                using (var g = Graphics.FromImage(bmp))
+                    Call(wizard, "picKeypad_Paint", pic, new PaintEventArgs(g, pic.ClientRectangle));
+                var rect = Field<List<(int index, Rectangle rect)>>(wizard, "buttonRects").Single(b => b.index == index).rect;
+                Call(wizard, "picKeypad_MouseClick", pic, new MouseEventArgs(MouseButtons.Left, 1, rect.X + rect.Width / 2, rect.Y + rect.Height / 2, 0));
+            }
+            Set(3);
+            Pick(1);
+            Set(2);
+            Pick(0);
+            var keypad = wizard.GetConfiguredKeyPad();
+            Assert.Equal((3, 2, 3m), (keypad.Buttons[0].NumStates, keypad.Buttons[1].NumStates, Field<NumericUpDown>(wizard, "nudOnStates").Value));
+        }
+
         /// <summary>
         /// Maths block: a variable, an expression, a name (a name in use is refused); the block is
         /// added once. Double-click reopens it and Save keeps the new expression.

@@ -564,6 +564,9 @@ public partial class frmWizCANKeyPad : Form
 
         // 3. Scalar controls
         txtButtonName.Text = _selectedButton.Name;
+        // Read before the type combo is reset below: its handler sets the on-state count to 1,
+        // which the ValueChanged handlers write into this button.
+        int numStates = _selectedButton.NumStates;
 
         // Clear comes first because adding a second binding to the same property throws, and this
         // method runs on every selection change.
@@ -579,7 +582,7 @@ public partial class frmWizCANKeyPad : Form
         // selected at that moment.
         nudIconCode.ValueChanged += (_, __) => _selectedButton.ButtonIcon = (int)nudIconCode.Value;
 
-        nudOnStates.Value = _selectedButton.NumStates;             // re-bind NumStates
+        nudOnStates.Value = numStates;                             // re-bind NumStates
         nudOnStates.ValueChanged += (_, __) => _selectedButton.NumStates = (int)nudOnStates.Value;
 
         chkHoldToReset.Checked = _selectedButton.HoldToReset;       // re-bind HoldToReset
