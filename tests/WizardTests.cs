@@ -439,6 +439,20 @@ namespace EVLAZA.Tests.Xunit
             Assert.Equal((6, objCANKeyPadButton.KeypadLEDColor.Red), (keypad.Buttons.Count, keypad.Buttons[1].LEDColorState1));
         }
 
+        /// <summary>A keypad exported before Finish names the model chosen for it, so it imports.</summary>
+        [Fact]
+        public void KeypadExportedBeforeFinishImports()
+        {
+            NewCanvas();
+            using var saved = new frmWizCANKeyPad(null, "DashPad");
+            saved.Show();
+            Field<ComboBox>(saved, "cmbPartNumber").SelectedItem = "Blink PKP-2300-SI";
+            using var wizard = new frmWizCANKeyPad(null, "Copy");
+            wizard.Show();
+            ExportThenImport(saved, wizard);
+            Assert.Equal(("Blink PKP-2300-SI", objCANKeyPad.eKeyPadType.Blink2300), (Field<ComboBox>(wizard, "cmbPartNumber").SelectedItem, wizard.GetConfiguredKeyPad().KeyPadType));
+        }
+
         /// <summary>The keypad's own controls, edited after an import, change the imported keypad the wizard returns.</summary>
         [Fact]
         public void KeypadEditsAfterImportReachTheImportedKeypad()

@@ -423,8 +423,8 @@ public partial class frmWizCANKeyPad : Form
             // Keep this dialog open:
             return;
         }
-        // KeyPadType is written only here, on Finish. Until then it keeps its earlier value while
-        // the combo box already shows the chosen model.
+        // KeyPadType is written here, on Finish, and on Export. Until then it keeps its earlier
+        // value while the combo box already shows the chosen model.
         if (cmbPartNumber.SelectedItem != null)
         {
             string selectedPart = cmbPartNumber.SelectedItem.ToString();
@@ -1031,6 +1031,12 @@ public partial class frmWizCANKeyPad : Form
 
         if (saveFileDialog.ShowDialog() == DialogResult.OK)
         {
+            // The file names the model chosen in the combo box, as Finish would write it; import
+            // looks its part number up by KeyPadType.
+            if (cmbPartNumber.SelectedItem != null && partNumberToKeyPadTypeMap.TryGetValue(cmbPartNumber.SelectedItem.ToString(), out var exportType))
+            {
+                _keyPad.KeyPadType = exportType;
+            }
             // FileType keeps its default "KeyPadWizard", which the import checks.
             var exportContainer = new KeyPadExportFile
             {
