@@ -289,7 +289,30 @@ namespace EVLAZA.Tests.Xunit
             Field<Button>(builder, "btnChooseCAN").PerformClick();
 
             var link = Field<objVariable>(builder, "canLink");
-            Assert.Equal(("Dash_B1", button.ObjectID), (Field<Label>(builder, "lblCANSignal").Text, link?.ValueSource.SourceObjectID));
+            Assert.Equal(("Dash_B1", button.ObjectID, (int)objCANKeyPadButton.OutputIndex.InState1), (Field<Label>(builder, "lblCANSignal").Text, link?.ValueSource.SourceObjectID, link?.ValueSource.OutputLinkID));
+        }
+
+        /// <summary>Simple switched circuit: the CAN signal picked with Choose Signal... is read for its value.</summary>
+        [Fact]
+        public void CanSwitchReadsThePickedSignalsValue()
+        {
+            BlankDesign();
+            var message = new objCANInputMessage(Coordinator.GetNewObjectVersion(), 0x100, "ECU1");
+            var horn = new objCANInputVariable(message.ObjectVersion) { Name = "HornReq", BitLength = 1, Multiplier = 1, ObjectID = Coordinator.Repository.GetNextUserObjectID() };
+            message.Variables.Add(horn);
+            Coordinator.AddObjectToSystem(message);
+            using var builder = Shown(new frmCBSwitchBuilder(new PointF(50, 50)));
+            Field<RadioButton>(builder, "radCAN").Checked = true;
+            CanvasTests.AnswerNextModal(f =>
+            {
+                var tree = CanvasTests.AllControls(f).OfType<TreeView>().Single();
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                CanvasTests.Click(f, "Ok");
+            });
+            Field<Button>(builder, "btnChooseCAN").PerformClick();
+
+            var link = Field<objVariable>(builder, "canLink");
+            Assert.Equal((horn.ObjectID, (int)objCANInputVariable.OutputIndex.Value), (link?.ValueSource.SourceObjectID, link?.ValueSource.OutputLinkID));
         }
 
         [Fact]

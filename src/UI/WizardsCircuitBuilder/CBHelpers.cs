@@ -41,11 +41,11 @@ namespace EVLAZA.UI.WizardsCircuitBuilder
                                               .FirstOrDefault(v => v.ObjectID == selectedID);
                 if (selectedCANVar == null) return null;
 
-                // OutputLinkID 0 marks this as a CAN input variable link; the keypad helper uses 1
-                // for the same TriggerSource shape.
+                // The variable reads the output picked in the selector, the signal's Value (1);
+                // output 0 is only the received flag.
                 var newLinkVar = new objVariable(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
                 {
-                    ValueSource = new TriggerSource { SourceObjectID = selectedCANVar.ObjectID, OutputLinkID = 0 },
+                    ValueSource = new TriggerSource { SourceObjectID = selectedCANVar.ObjectID, OutputLinkID = frmSelect.SelectedTriggerSource.OutputLinkID },
                     X = spawnPoint.X,
                     Y = spawnPoint.Y
                 };
@@ -83,11 +83,11 @@ namespace EVLAZA.UI.WizardsCircuitBuilder
                                               .FirstOrDefault(b => b.ObjectID == selectedID);
                 if (selectedCANVar == null) return null;
 
-                // OutputLinkID 1 distinguishes a keypad button link from a plain CAN input link
-                // built with 0.
+                // The variable reads the button output picked in the selector; output 1 is "In
+                // State 0 (off)", so a fixed 1 would switch on while the button is off.
                 var newLinkVar = new objVariable(PDMApplicationCoordinator.Instance.GetNewObjectVersion())
                 {
-                    ValueSource = new TriggerSource { SourceObjectID = selectedCANVar.ObjectID, OutputLinkID = 1 },
+                    ValueSource = new TriggerSource { SourceObjectID = selectedCANVar.ObjectID, OutputLinkID = frmSelect.SelectedTriggerSource.OutputLinkID },
                     X = spawnPoint.X,
                     Y = spawnPoint.Y
                 };
