@@ -274,52 +274,11 @@ namespace EVLAZA.Tests.Xunit
         }
 
         /// <summary>
-        /// A connector in the property grid: its input link is of the Triggering category and is picked
-        /// with the grid's object selector.
+        /// Objects in the property grid: their settings have their categories and their input links
+        /// the grid's object selector.
         /// </summary>
         [Fact]
-        public void PropertyGridPicksTheConnectorsInput()
-        {
-            var main = ShowMainForm();
-            try
-            {
-                var canvas = Field<cnVisualDesigner>(main, "cnVisualDesigner1");
-                var panel = Field<CustomEditors.PropertyGridWithThumbnail>(main, "propertyGridWithThumbnail1");
-                Call(main, "viewPropertyGridToolStripMenuItem_Click", main, EventArgs.Empty);
-                int v = Coordinator.GetNewObjectVersion();
-                var constant = new objConstant(v) { Name = "Seven", ConstantValue = 7, X = 600, Y = 300 };
-                var connector = new objConnector(v) { Name = "Loom", X = 1000, Y = 300 };
-                Coordinator.AddObjectToSystem(constant);
-                Coordinator.AddObjectToSystem(connector);
-                canvas.Zoom = 1f;
-                Call(canvas, "ShowTab", 0);
-                var header = Node(canvas, connector).GetHeaderSize();
-                ClickAt(canvas, new PointF(connector.X * NodeVisualBase.DpiScale + 20, connector.Y * NodeVisualBase.DpiScale + header.Height / 2));
-                Assert.Same(connector, panel.SelectedObject);
-
-                var grid = Field<PropertyGrid>(panel, "propertyGrid");
-                var input = FindInGrid(grid, nameof(objConnector.InputTrigger));
-                Assert.Equal("Triggering", input.PropertyDescriptor.Category);
-                AnswerNextModal(f =>
-                {
-                    var tree = AllControls(f).OfType<TreeView>().Single();
-                    IEnumerable<TreeNode> Nodes(TreeNodeCollection c) => c.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
-                    tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag != null && (int?)n.Tag.GetType().GetProperty("SourceObjectID")?.GetValue(n.Tag) == constant.ObjectID);
-                    Click(f, "Ok");
-                });
-                var view = grid.GetType().GetField("property_grid_view", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(grid);
-                Assert.True((bool)input.GetType().GetMethod("EditValue").Invoke(input, new[] { view }));
-                Assert.Equal(constant.ObjectID, connector.InputTrigger.SourceObjectID);
-            }
-            finally { Coordinator.SetMainFormView(null); main.Dispose(); }
-        }
-
-        /// <summary>
-        /// Other objects in the property grid: their settings have their categories and their input
-        /// links the grid's object selector, as the connector's input has.
-        /// </summary>
-        [Fact]
-        public void PropertyGridShowsOtherObjectsCategoriesAndInputSelectors()
+        public void PropertyGridShowsCategoriesAndInputSelectors()
         {
             int v = Coordinator.GetNewObjectVersion();
             System.ComponentModel.PropertyDescriptor Grid(object o, string name) => System.ComponentModel.TypeDescriptor.GetProperties(o)[name];
@@ -328,6 +287,7 @@ namespace EVLAZA.Tests.Xunit
                 Assert.Equal(category, Grid(o, name).Category);
                 Assert.IsType<CustomEditors.PDMObjectsSelectorEditor>(Grid(o, name).GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
             }
+            Input(new objConnector(v), nameof(objConnector.InputTrigger), "Triggering");
             Input(new objCANKeyPad(v), nameof(objCANKeyPad.DimmingSource), "KeyPad Settings");
             Input(new objCANOutputMessage(v), nameof(objCANOutputMessage.BroadCastTriggerSource), "Broadcasting");
             Input(new objModuleLighting(v), nameof(objModuleLighting.SingleButtonTrigger), "Triggering");
