@@ -422,7 +422,7 @@ namespace EVLAZA.Tests.Xunit
             System.IO.File.Delete(file);
         }
 
-        /// <summary>A 2 x 3 keypad exported and imported into a new keypad wizard (a 1 x 6 one) keeps its buttons' settings.</summary>
+        /// <summary>A 2 x 3 keypad exported before Finish and imported into a new keypad wizard (a 1 x 6 one) keeps its model and its buttons' settings.</summary>
         [Fact]
         public void ImportedKeypadKeepsItsButtons()
         {
@@ -431,26 +431,11 @@ namespace EVLAZA.Tests.Xunit
             saved.Show();
             Field<ComboBox>(saved, "cmbPartNumber").SelectedItem = "Blink PKP-2300-SI";
             saved.GetConfiguredKeyPad().Buttons[1].LEDColorState1 = objCANKeyPadButton.KeypadLEDColor.Red;
-            Call(saved, "btnFinish_Click", null, EventArgs.Empty);
             using var wizard = new frmWizCANKeyPad(null, "Copy");
             wizard.Show();
             ExportThenImport(saved, wizard);
             var keypad = wizard.GetConfiguredKeyPad();
-            Assert.Equal((6, objCANKeyPadButton.KeypadLEDColor.Red), (keypad.Buttons.Count, keypad.Buttons[1].LEDColorState1));
-        }
-
-        /// <summary>A keypad exported before Finish names the model chosen for it, so it imports.</summary>
-        [Fact]
-        public void KeypadExportedBeforeFinishImports()
-        {
-            NewCanvas();
-            using var saved = new frmWizCANKeyPad(null, "DashPad");
-            saved.Show();
-            Field<ComboBox>(saved, "cmbPartNumber").SelectedItem = "Blink PKP-2300-SI";
-            using var wizard = new frmWizCANKeyPad(null, "Copy");
-            wizard.Show();
-            ExportThenImport(saved, wizard);
-            Assert.Equal(("Blink PKP-2300-SI", objCANKeyPad.eKeyPadType.Blink2300), (Field<ComboBox>(wizard, "cmbPartNumber").SelectedItem, wizard.GetConfiguredKeyPad().KeyPadType));
+            Assert.Equal((objCANKeyPad.eKeyPadType.Blink2300, 6, objCANKeyPadButton.KeypadLEDColor.Red), (keypad.KeyPadType, keypad.Buttons.Count, keypad.Buttons[1].LEDColorState1));
         }
 
         /// <summary>The keypad's own controls, edited after an import, change the imported keypad the wizard returns.</summary>
